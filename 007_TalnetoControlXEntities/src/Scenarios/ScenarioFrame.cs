@@ -1,0 +1,3 @@
+namespace Talneto.ControlX.Entities.Scenarios
+{
+}

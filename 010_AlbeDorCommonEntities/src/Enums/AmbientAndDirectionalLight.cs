@@ -1,0 +1,11 @@
+namespace AlbeDor.CommonEntities.Enums
+{
+    /// <summary>
+    /// On is 0, so a default-initialised value means On.
+    /// </summary>
+    public enum AmbientAndDirectionalLight : byte
+    {
+        On,
+        Off
+    }
+}

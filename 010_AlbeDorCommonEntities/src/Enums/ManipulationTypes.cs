@@ -1,0 +1,19 @@
+namespace AlbeDor.CommonEntities.Enums;
+
+/// <summary>
+/// None is 0, so the default means no manipulation.
+/// </summary>
+public enum ManipulationTypes : byte
+{
+	None,
+	Translate,
+	Rotate,
+	ClusterDimension,
+	ClusterScale,
+	ClusterRadius,
+	ClusterAngle,
+	AttachToSurface,
+	AimingPoint,
+	Scale,
+	Ruler
+}

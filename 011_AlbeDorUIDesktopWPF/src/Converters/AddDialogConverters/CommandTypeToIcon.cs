@@ -1,0 +1,37 @@
+using AlbeDor.ViewModel.DialogWindows.AddEntityWindow;
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace AlbeDor.UI.Desktop.WPF.Converters.AddDialogConverters
+{
+    public class CommandTypeToIcon : IValueConverter
+    {
+        /// <summary>
+        /// Must be set before the first conversion. A missing key reads as null rather than
+        /// throwing.
+        /// </summary>
+        public ResourceDictionary ResourceDictionary { get; set; }
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if(value is CommandAddDialogType tipe)
+            {
+                switch (tipe) 
+                { 
+                    case CommandAddDialogType.Add:  return ResourceDictionary["Add"];
+                    case CommandAddDialogType.Remove: return ResourceDictionary["Remove"];
+                    case CommandAddDialogType.Import: return ResourceDictionary["Import"];
+                    // The Favourites member maps to the singular "Favourite" key.
+                    case CommandAddDialogType.Favourites: return ResourceDictionary["Favourite"];
+                }
+            }
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Throws, so only one-way bindings may use this converter.
+            throw new NotImplementedException();
+        }
+    }
+}

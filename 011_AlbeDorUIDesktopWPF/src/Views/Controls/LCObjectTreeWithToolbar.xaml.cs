@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using AlbeDor.ViewModel.Controls.TreeViewModel.Reference;
+
+namespace AlbeDor.UI.Desktop.WPF.Views.Controls
+{
+    /// <summary>
+    /// LCObjectTreeWithToolbar.xaml 的交互逻辑
+    /// </summary>
+    public partial class LCObjectTreeWithToolbar : UserControl
+    {
+        /// <summary>
+        /// All behaviour is declared in XAML.
+        /// </summary>
+        public LCObjectTreeWithToolbar()
+        {
+            InitializeComponent();
+        }
+    }
+}

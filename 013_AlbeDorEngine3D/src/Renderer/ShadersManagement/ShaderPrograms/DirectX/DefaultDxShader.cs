@@ -1,0 +1,33 @@
+using AlbeDor.Mathematics;
+using SharpDX.Direct3D11;
+using SharpDX.Mathematics.Interop;
+
+namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
+{
+    /// <summary>
+    /// Shared by the Default, WeightBlended and PointMeshDecor ids in ShaderStorage, so a layout
+    /// change here affects all three.
+    /// </summary>
+    public class DefaultDxShader : DxShaderProgram
+    {
+        private const string VertexShaderFileName = "Default_Vert.fx";
+        private const string PixelShaderFileName = "Default_Frag.fx";
+
+        public DefaultDxShader(string vertexShaderFileName = VertexShaderFileName, string pixelShaderFileName = PixelShaderFileName)
+            : base(vertexShaderFileName, pixelShaderFileName)
+        { }
+
+        /// <summary>
+        /// Position then normal, 12 bytes each by the sizes noted elsewhere, giving a 24-byte
+        /// stride.
+        /// </summary>
+        protected override List<VertexFormatItem> GetVertexFormat()
+        {
+            return new List<VertexFormatItem>
+                {
+                    VertexFormatItem.Pos,
+                    VertexFormatItem.Normal,
+                };
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using AlbeDor.Engine3D.Renderer.ShadersManagement;
+using SharpDX.Direct3D11;
+using Device = SharpDX.Direct3D11.Device;
+
+namespace AlbeDor.Engine3D.Renderer.Storages.DirectX;
+
+public class DxOutliningGraphicObjectSubStorage : BaseDxGraphicObjectSubStorage
+{
+    /// <summary>
+    /// Adds no behaviour; it keeps outlining objects in their own store.
+    /// </summary>
+    public DxOutliningGraphicObjectSubStorage(Device device, ShaderStorage shaders)
+        : base(device, shaders)
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using AlbeDor.Engine3D.Renderer.ShadersManagement;
+using SharpDX.Direct3D11;
+using Device = SharpDX.Direct3D11.Device;
+
+namespace AlbeDor.Engine3D.Renderer.Storages.DirectX;
+
+public class DxShadowRectangleGraphicObjectSubStorage : BaseDxGraphicObjectSubStorage
+{
+    /// <summary>
+    /// Adds no behaviour; it keeps shadow rectangle objects in their own store.
+    /// </summary>
+    public DxShadowRectangleGraphicObjectSubStorage(Device device, ShaderStorage shaders)
+        : base(device, shaders)
+    {
+    }
+}

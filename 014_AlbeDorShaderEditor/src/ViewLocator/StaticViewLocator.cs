@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using DialogHost;
+using AlbeDor.ShaderEditor.Services.Dialogs.ConfirmDialogs;
+using AlbeDor.ShaderEditor.ViewModels;
+using Splat;
+
+namespace AlbeDor.ShaderEditor.ViewLocator;
+
+public class StaticViewLocator : IDataTemplate, IStaticViewLocator
+{
+    private IDictionary<string, Func<Control>> _container =
+        new Dictionary<string, Func<Control>>();
+
+    /// <summary>
+    /// Keys are full type names; a second registration for the same type is ignored, so the first
+    /// one wins.
+    /// </summary>
+    public void AddView<TType>(Func<Control> activator)
+    {
+        var type = typeof(TType).FullName;
+
+        if (string.IsNullOrEmpty(type))
+            return;
+
+        if (!_container.ContainsKey(type))
+        {
+            _container.Add(type, activator);
+        }
+    }
+
+    public Control? Build(object? data)
+    {
+        if (data is null)
+            return null;
+
+        var viewType = data.GetType().FullName;
+
+        // Lookup uses the exact runtime type, so a derived view model does not pick up its base
+        // type's view.
+        if (!string.IsNullOrEmpty(viewType) && _container.TryGetValue(viewType, out var activator))
+        {
+            return activator();
+        }
+
+        // A visible placeholder is returned instead of null so a missing registration shows on
+        // screen.
+        return new TextBlock() { Text = $"Not Found template for: {viewType ?? "<empty>"}" };
+    }
+
+    public bool Match(object? data)
+    {
+        if (data is not null)
+            return _container.TryGetValue(data.GetType()?.FullName ?? "", out _);
+
+        return false;
+    }
+}

@@ -1,0 +1,45 @@
+using Newtonsoft.Json;
+using System.Numerics;
+
+namespace AlbeDor.Serialization.JsonConverters;
+
+public class Vector2Converter : JsonConverter {
+    public override bool CanConvert(Type objectType) {
+        return typeof(Vector2).IsAssignableFrom(objectType);
+    }
+    public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer) {
+        var vecStr = reader.Value as string;
+        return AlbeDor.Mathematics.LCMath.ToVector2(vecStr);
+    }
+    public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) {
+        var vecStr = AlbeDor.Mathematics.LCMath.Vector2ToString((Vector2)value!);
+        serializer.Serialize(writer, vecStr);
+    }
+}
+
+public class Vector3Converter : JsonConverter<Vector3> {
+    public override Vector3 ReadJson(JsonReader reader, Type objectType, Vector3 existingValue, bool hasExistingValue, JsonSerializer serializer) {
+        var vecStr = reader.Value as string;
+        return AlbeDor.Mathematics.LCMath.ToVector3(vecStr);
+    }
+    public override void WriteJson(JsonWriter writer, Vector3 value, JsonSerializer serializer) {
+        var vecStr = AlbeDor.Mathematics.LCMath.Vector3ToString(value);
+        writer.WriteValue(vecStr);
+    }
+}
+
+public class Vector4Converter : JsonConverter {
+    public override bool CanConvert(Type objectType) {
+        return typeof(Vector4).IsAssignableFrom(objectType);
+    }
+
+    public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer) {
+        var vecStr = reader.Value as string;
+        return AlbeDor.Mathematics.LCMath.ToVector4(vecStr);
+    }
+
+    public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) {
+        var vecStr = AlbeDor.Mathematics.LCMath.Vector4ToString((Vector4)value!);
+        serializer.Serialize(writer, vecStr);
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlbeDor.ViewModel.DialogWindows.ExportWindow;
+
+/// <summary>
+/// Outcome of an export run.
+/// </summary>
+enum ExportResultEnum
+{
+    Completed,
+    Failed,
+    Cancelled,
+};

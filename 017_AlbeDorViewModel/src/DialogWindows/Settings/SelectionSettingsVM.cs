@@ -1,0 +1,55 @@
+using AlbeDor.CommonEntities.Enums;
+using AlbeDor.CommonEntities.Interfaces;
+using AlbeDor.CommonEntities.UniParams;
+using AlbeDor.Model.Settings;
+using AlbeDor.ViewModel.Base;
+using AlbeDor.ViewModel.ParamVM;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using UniParamBool = AlbeDor.CommonEntities.UniParams.UniParamBool;
+
+namespace AlbeDor.ViewModel.DialogWindows.Settings
+{
+    /// <summary>
+    /// Settings page with the two selection-highlight toggles from the application settings.
+    /// </summary>
+    public class SelectionSettingsVM : BaseSettingsVM
+    {
+        private readonly ApplicationSettings _sett;
+
+        public SelectionSettingsVM(SettingsType type, ISettingsService settingsService)
+            : base(type, settingsService)
+        {
+            _sett = _settings as ApplicationSettings;
+        }
+
+        /// <summary>
+        /// Does nothing when the settings are not ApplicationSettings.
+        /// </summary>
+        public void Activate()
+        {
+            if (_sett == null)
+            {
+                return;
+            }
+
+            // A new collection is created on every activation, so handlers attached to the old
+            // items no longer see changes. Callers must subscribe after this call.
+            Collection = new ObservableCollection<UniParamVM>();
+            UniParamVM paramViewModel;
+
+            paramViewModel = CreateParamViewModel(_sett.SelectionOutliningEnabled);
+            paramViewModel.DisplayName = _sett.SelectionOutliningEnabled.Name;
+            Collection.Add(paramViewModel);
+
+
+            paramViewModel = CreateParamViewModel(_sett.SelectionBoundingBoxEnabled);
+            paramViewModel.DisplayName = _sett.SelectionBoundingBoxEnabled.Name;
+            Collection.Add(paramViewModel);
+
+
+            NotifyPropertyChanged(nameof(Collection));
+
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.Windows.Input;
+using AlbeDor.ViewModel.Controls;
+
+namespace AlbeDor.ViewModel.MenuVM
+{
+    /// <summary>
+    /// Undo or redo menu button, enabled only while its history list has entries.
+    /// </summary>
+    public class UndoRedoButtonVM : BaseButtonVM
+    {
+        private HistoryActionViewModel _viewModel;
+
+        public UndoRedoButtonVM(string caption, Enum icon, HistoryActionViewModel viewModel, ICommand command)
+            : base(caption, icon)
+        {
+            _viewModel = viewModel;
+            Command = command;
+            // Set once before subscribing so the initial state matches the current history.
+            UpdateEnable();
+            _viewModel.CommandCountChanged += OnCommandCountChanged;
+        }
+
+        public HistoryActionViewModel ViewModel
+        {
+            get => _viewModel;
+            set
+            {
+                // Assigning a new view model does not move the count subscription, which stays on
+                // the view model given to the constructor.
+                _viewModel = value;
+                NotifyPropertyChanged(nameof(ViewModel));
+            }
+        }
+
+        public string Footer => _viewModel?.Footer;
+
+        private void OnCommandCountChanged(object sender, EventArgs e) { UpdateEnable(); }
+
+        private void UpdateEnable()
+        {
+            IsEnabled = _viewModel.HistoryActions.Any();
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using AlbeDor.CommonEntities.Interfaces;
+using AlbeDor.Model.Entities.Report;
+using AlbeDor.Model.Services.ProjectManager;
+using AlbeDor.UI.Strings;
+using AlbeDor.ViewModel.Services;
+using AlbeDor.ViewModel.Utils;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace AlbeDor.ViewModel.PropertyGridItems.Report
+{
+    /// <summary>
+    /// View model for a page layout that adds a third image with its caption on top of what the
+    /// second layout already shows.
+    /// </summary>
+    public class ReportVisualizationPage3VM<T> : ReportVisualizationPage2VM<T> where T : LCReportVisualizationPage3
+    {
+        public ReportVisualizationPage3VM(T model, IProjectManager projectManager, IInteractionService interactionService, ISettingsService settingsService) : base(model, projectManager, interactionService, settingsService)
+        {
+            // The handler is detached in Dispose, so every instance has to be disposed or the
+            // model keeps it alive.
+            model.ImageFileName3Changed += Model_ImageFileNameChanged;
+        }
+
+        /// <summary>
+        /// This override does not call the base Dispose, so only the third-image handler is
+        /// detached here.
+        /// </summary>
+        public override void Dispose()
+        {
+            (Model as LCReportVisualizationPage3).ImageFileName3Changed -= Model_ImageFileNameChanged;
+        }
+
+        /// <summary>
+        /// Refreshes the grid whenever the model's third image file name changes, including changes
+        /// that do not come from this view model.
+        /// </summary>
+        private void Model_ImageFileNameChanged()
+        {
+            this.DoRefresh();
+        }
+
+
+        public string ImageFileName3
+        {
+            get => (Model as LCReportVisualizationPage3).ImageFileName3;
+            set => (Model as LCReportVisualizationPage3).ImageFileName3 = value;
+        }
+
+        public string ImageTitle3
+        {
+            get => (Model as LCReportVisualizationPage3).ImageTitle3;
+            set => (Model as LCReportVisualizationPage3).ImageTitle3 = value;
+        }
+
+
+        protected override List<ControlDescription> GetGeneralPropertyColl()
+        {
+            var collection = base.GetGeneralPropertyColl();
+
+            // The combo box lists the images in the picture folder, and its load action goes
+            // through the same copy and conflict handling as the other images.
+            collection.Add(new ControlDescription() { PropertyName = "ImageFileName3", DisplayName = Resources.FileName, Control = ControlEnum.ComboBoxLoadFile, ItemSource = Images, Category = Resources.Image3, Action = SelectImageFile3 });
+            collection.Add(new ControlDescription() { PropertyName = "ImageTitle3", DisplayName = Resources.Caption, Control = ControlEnum.MultilineTextEdit, Category = Resources.Image3 });
+
+            return collection;
+        }
+
+        protected override List<ControlDescription> GetAttachPropertyColl()
+        {
+            return GetStandartPropertyColl();
+        }
+
+        /// <summary>
+        /// Async void, so an exception that escapes SelectFile is not caught here. SelectFile
+        /// returns an empty string on cancel or failure, which clears the current file name.
+        /// </summary>
+        private async void SelectImageFile3()
+        {
+            ImageFileName3 = await SelectFile();
+        }
+    }
+
+
+}
