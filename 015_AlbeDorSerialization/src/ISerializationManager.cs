@@ -8,5 +8,7 @@ public interface ISerializationManager {
 
 public enum SerializerSettingsVersions {
     Version1,
-    Version2
+    Version2,
+    // The plain Newtonsoft settings of Version1, without the vector converters.
+    Newtonsoft = Version1
 }

@@ -99,8 +99,6 @@ namespace AlbeDor.Mathematics
             // 确保方向向量是归一化的
             lookDir = Vector3.Normalize(lookDir);
             upDir = Vector3.Normalize(upDir);
-            // Up × look here, whereas the ortho builder uses look × up; the two give opposite
-            // right directions, and the corner names below depend on which one is used.
             var rightDir = Vector3.Normalize(Vector3.Cross(upDir, lookDir));
 
             // 计算近平面和远平面的半高和半宽
@@ -144,7 +142,7 @@ namespace AlbeDor.Mathematics
         {
             lookDir = Vector3.Normalize(lookDir);
             upDir = Vector3.Normalize(upDir);
-            Vector3 rightDir = Vector3.Normalize(Vector3.Cross(lookDir, upDir));
+            Vector3 rightDir = Vector3.Normalize(Vector3.Cross(upDir, lookDir));
 
             float nHeight = height / 2;
             float nWidth = width / 2;

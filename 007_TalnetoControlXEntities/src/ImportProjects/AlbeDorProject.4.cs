@@ -46,8 +46,7 @@ public class AlbeDorProject
     }
 
     /// <summary>
-    /// Kept out of the project file JSON. In Load it is assigned from info.json only on the
-    /// newer-model-version path.
+    /// Kept out of the project file JSON. Load assigns it from info.json.
     /// </summary>
     [JsonIgnore]
     public AlbeDorProjectInfo ProjectInfo { get; set; } = new AlbeDorProjectInfo();
@@ -293,6 +292,8 @@ public class AlbeDorProject
             {
                 throw new LoadProjectException("Can't deserialize project " + filename);
             }
+
+            albeDorProject.ProjectInfo = info;
 
             // A bare file name has no directory part, so it fails here.
             albeDorProject._projectDirectory = Path.GetDirectoryName(filename) ?? string.Empty;

@@ -1,5 +1,4 @@
 using Talneto.ControlX.Entities.Base;
-using Talneto.ControlX.Entities.Bitmaps;
 using Talneto.ControlX.Entities.CompositeColors;
 using Talneto.ControlX.Entities.Lamps;
 using Talneto.ControlX.Entities.Scenarios.Effects;

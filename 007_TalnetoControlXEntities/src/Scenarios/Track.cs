@@ -1,4 +1,3 @@
-using Talneto.ControlX.Entities.Bitmaps;
 using Talneto.ControlX.Entities.Lamps;
 using Talneto.ControlX.Entities.Scenarios.Effects;
 using System;

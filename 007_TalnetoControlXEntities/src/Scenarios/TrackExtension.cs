@@ -1,4 +1,3 @@
-using Talneto.ControlX.Entities.Bitmaps;
 using Talneto.ControlX.Entities.CompositeColors;
 using Talneto.ControlX.Entities.Lamps;
 using System.Collections.Generic;
