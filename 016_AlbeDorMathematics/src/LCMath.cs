@@ -60,7 +60,7 @@ namespace AlbeDor.Mathematics
             return value;
         }
 
-        public static float ToRadians(this float degrees)
+        public static float ToRadians(float degrees)
         {
             return degrees * (MathF.PI / 180f);
         }
@@ -302,5 +302,17 @@ namespace AlbeDor.Mathematics
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// LCMath.ToRadians in extension form; LCMath keeps the plain form so that it can also be
+    /// imported with "using static".
+    /// </summary>
+    public static class LCMathExtensions
+    {
+        public static float ToRadians(this float degrees)
+        {
+            return LCMath.ToRadians(degrees);
+        }
     }
 }

@@ -203,6 +203,23 @@ public class ShaderTests : IDisposable
         Assert.Equal(0, RgbaAt(shader, 2, 0, 0).R);
     }
 
+    [Fact]
+    public void DrawThroughAQueueingDispatcherHandsTheFrameOnWhenTheQueueRuns()
+    {
+        var dispatcher = new QueueingDispatcher();
+        using var glService = new GlService(dispatcher);
+        using var stream = new MemoryStream(Encoding.UTF8.GetBytes(PulseShader));
+        var shader = Shader.CreateShader("new", stream, glService, out _);
+        shader.SetSize(2, 2, PixelFormat.Rgba);
+        dispatcher.IsQueueing = true;
+
+        Assert.True(shader.Draw(0f, 2f, 0f));
+        Assert.Empty(shader.PixelBuffer);
+
+        dispatcher.RunQueue();
+        Assert.InRange(RgbaAt(shader, 2, 0, 0).R, 190, 192);
+    }
+
     [Theory]
     [InlineData("<0.5, 1>", true)]
     [InlineData("0.5,1", true)]
@@ -230,5 +247,28 @@ public class ShaderTests : IDisposable
     private sealed class InlineDispatcher : IGlDispatcher
     {
         public void Invoke(Action action) => action();
+    }
+
+    /// <summary>
+    /// Like the editor's dispatcher called off the UI thread: the work waits for the UI thread.
+    /// </summary>
+    private sealed class QueueingDispatcher : IGlDispatcher
+    {
+        private readonly Queue<Action> _queue = new();
+        public bool IsQueueing { get; set; }
+
+        public void Invoke(Action action)
+        {
+            if (IsQueueing)
+                _queue.Enqueue(action);
+            else
+                action();
+        }
+
+        public void RunQueue()
+        {
+            while (_queue.TryDequeue(out var action))
+                action();
+        }
     }
 }
