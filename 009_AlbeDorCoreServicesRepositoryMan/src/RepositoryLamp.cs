@@ -181,7 +181,7 @@ namespace AlbeDor.Core.Services.RepositoryManager
 					{
 						var strValue = XmlHelper.GetValue(paramNode);
 						EmissionType = (EmissionTypes)(Enum.IsDefined(typeof(EmissionTypes), strValue)
-							? (int)Enum.Parse(typeof(EmissionTypes), strValue, true)
+							? (int)(EmissionTypes)Enum.Parse(typeof(EmissionTypes), strValue, true)
 							: 0);
 					}
 					else if (paramName.Equals("ManufactureName"))

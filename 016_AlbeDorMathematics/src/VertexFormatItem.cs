@@ -43,6 +43,7 @@ namespace AlbeDor.Mathematics
         TextureCoordinates = TextureCoordinate,
         Texture = TextureCoordinate,
         TextureUV = TextureCoordinate,
+        Tex = TextureCoordinate,
         TANGENT = Tangent,
         Tangents = Tangent,
         Tan = Tangent,

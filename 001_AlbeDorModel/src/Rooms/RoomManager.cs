@@ -12,8 +12,6 @@ using System;
 
 namespace AlbeDor.Model.Rooms
 {
-    public delegate void RoomChangedDelegate(Room room);
-
     public class RoomManager : IRoomManager
     {
         public RoomManager(ILogicalTreeService logicalTreeService,

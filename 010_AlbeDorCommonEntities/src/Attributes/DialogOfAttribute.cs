@@ -4,6 +4,15 @@ namespace AlbeDor.CommonEntities.Attributes
 {
     public class DialogOfAttribute : Attribute
     {
+        public DialogOfAttribute()
+        {
+        }
+
+        public DialogOfAttribute(System.Type viewModelType)
+        {
+            ViewModelType = viewModelType;
+        }
+
         /// <summary>
         /// View model type paired with the marked dialog; null unless set.
         /// </summary>

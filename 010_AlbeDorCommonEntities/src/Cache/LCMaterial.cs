@@ -169,6 +169,10 @@ namespace AlbeDor.CommonEntities.Cache
 
 		public void Save(string projectFolderPath)
 		{
+			// The texture slots are saved as the ids Load resolves them by.
+			_diffuseTextureId = DiffuseTexture?.Id ?? 0;
+			_opacityTextureId = OpacityTexture?.Id ?? 0;
+			_specularTextureId = SpecularTexture?.Id ?? 0;
 			return;
 		}
 

@@ -51,7 +51,27 @@ namespace AlbeDor.CommonEntities.Color
         /// <summary>
         /// Белый цвет с цветовой температорой 5000K, для использования при работе со значениями регистров.
         /// </summary>
-        White5000 = 7
+        White5000 = 7,
+        V = 8,
+        RGB = 9,
+        RGBW = 10,
+        RGBWW = 11,
+        TunableWhite = 12,
+        ByAci = 13,
+        ByBlock = 14,
+        ByLayer = 15,
+        R = Red,
+        G = Green,
+        B = Blue,
+        C = Cian,
+        WW = White3000,
+        WarmWhite = White3000,
+        W = White4000,
+        White = White4000,
+        ColdWhite = White5000,
+        _3000K = White3000,
+        _4000K = White4000,
+        _5000K = White5000,
     }
 
     /// <summary>

@@ -8,4 +8,6 @@ public enum BackgroundTaskType : byte
     Render,
     AutoSave,
     Baking,
+    VoxelGridRebuild,
+    BakingLight = Baking,
 }

@@ -6,6 +6,8 @@ namespace AlbeDor.CommonEntities.Enums
     public enum ClusterTypes : byte
     {
         Rectangular,
-        Radial
+        Radial,
+        Linear,
+        Surface = Rectangular,
     }
 }

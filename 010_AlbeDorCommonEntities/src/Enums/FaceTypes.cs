@@ -11,5 +11,8 @@ public enum FaceTypes : byte
 	Right,
 	Left,
 	Top,
-	Bottom
+	Bottom,
+	Forward = Front,
+	Backward = Back,
+	Rear = Back,
 }

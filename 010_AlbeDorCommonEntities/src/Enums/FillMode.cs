@@ -12,5 +12,9 @@ public enum FillMode : byte
 	[Description("FillMode_Wireframe")]
 	Wireframe,
 	[Description("FillMode_SolidAndWireframe")]
-	SolidAndWireframe
+	SolidAndWireframe,
+	HiddenLine,
+	Textured,
+	WireFrame = Wireframe,
+	SolidAndWireFrame = SolidAndWireframe,
 }

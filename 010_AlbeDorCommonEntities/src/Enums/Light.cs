@@ -6,6 +6,11 @@ namespace AlbeDor.CommonEntities.Enums
     public enum Light : byte
     {
         On,
-        Off
+        Off,
+        NotDefined,
+        Normal = On,
+        Push = On,
+        None = Off,
+        MovingHead = Off,
     }
 }

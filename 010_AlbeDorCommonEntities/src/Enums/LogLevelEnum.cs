@@ -8,5 +8,7 @@ public enum LogLevelEnum
 {
 	Error = 4,
 	Trace = 0,
-	Disabled = 6
+	Disabled = 6,
+	Info = 2,
+	Off = Disabled,
 }

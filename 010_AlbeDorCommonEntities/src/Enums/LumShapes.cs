@@ -23,6 +23,14 @@ namespace AlbeDor.CommonEntities.Enums
 		/// onwards free.
 		/// </summary>
 		OtherShape = 99,
-		Unknown = 100
+		Unknown = 100,
+		Rectangle = RectangularBox,
+		RectBase = RectangularBox,
+		BulbBox = RectangularBox,
+		BulbSphere = Sphere,
+		BulbCylinder = VerticalCylinder,
+		Ellipse = EllipticDisk,
+		Other = OtherShape,
+		Undefined = Unknown,
 	}
 }

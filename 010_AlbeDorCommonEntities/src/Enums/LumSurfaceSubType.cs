@@ -44,6 +44,16 @@ namespace AlbeDor.CommonEntities.Enums
 		/// <summary>
 		/// Возможность указать прямо в json кривую свечения
 		/// </summary>
-		CustomDirectView
+		CustomDirectView,
+		Lum_ColorBySources,
+		Lum_Selection_0,
+		Lum_Selection_1,
+		Lum_Selection_2,
+		Lum_Selection_3,
+		Lum_Default = None,
+		Point = Dot,
+		Panel = Tile,
+		TabletWindow = Tile,
+		Plane = Frame,
 	}
 }

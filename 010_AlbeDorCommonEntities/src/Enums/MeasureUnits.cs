@@ -19,5 +19,11 @@ public enum MeasureUnits : byte
         [Description("Inches")]
         Inches,
         [Description("Feet")]
-        Feet
+        Feet,
+        Millimeter = Millimeters,
+        Centimeter = Centimeters,
+        Meter = Meters,
+        Kilometer = Kilometers,
+        Inch = Inches,
+        Foot = Feet,
 	}

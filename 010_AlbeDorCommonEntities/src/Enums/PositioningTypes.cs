@@ -6,5 +6,14 @@ namespace AlbeDor.CommonEntities.Enums;
 public enum PositioningTypes : byte
 {
 	Positioning,
-	Magnification
+	Magnification,
+	Relative = Positioning,
+	Top = Positioning,
+	View = Positioning,
+	Solid = Positioning,
+	Sector = Positioning,
+	LightingEntity = Positioning,
+	FixedDistanceFromWall = Positioning,
+	FixedIntervalBetweenBorders = Magnification,
+	ToRight = Magnification,
 }

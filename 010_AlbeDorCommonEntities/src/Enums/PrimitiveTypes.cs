@@ -9,5 +9,8 @@ public enum PrimitiveTypes : byte
 	PointList,
 	LineList,
 	TriangleList,
-	TriangleStrip
+	TriangleStrip,
+	Point = PointList,
+	Line = LineList,
+	Triangle = TriangleList,
 }

@@ -6,6 +6,7 @@ namespace AlbeDor.CommonEntities.Enums
     public enum ProjectionTypes : byte
     {
         Projection,
-        Regular
+        Regular,
+        NonRegular = Projection,
     }
 }

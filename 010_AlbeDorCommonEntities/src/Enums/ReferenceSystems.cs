@@ -13,5 +13,6 @@ public enum ReferenceSystems : byte
 	[Description(nameof(UiStrings.ReferenceSystem_Parent))]
 	Parent,
 	[Description(nameof(UiStrings.ReferenceSystem_Local))]
-	Local
+	Local,
+	Axis = World,
 }

@@ -6,5 +6,6 @@ namespace AlbeDor.CommonEntities.Enums;
 public enum SamplingType : byte
 {
 	Linear,
-	Nearest
+	Nearest,
+	Wrap,
 }

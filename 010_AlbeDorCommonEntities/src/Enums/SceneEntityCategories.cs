@@ -10,5 +10,7 @@ public enum SceneEntityCategories : byte
 	Interior,
 	Technics,
 	Infrastructure,
-	Vegetation
+	Vegetation,
+	Other = Others,
+	Interier = Interior,
 }

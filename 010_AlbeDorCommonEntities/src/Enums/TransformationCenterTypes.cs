@@ -6,5 +6,9 @@ namespace AlbeDor.CommonEntities.Enums;
 public enum TransformationCenterTypes
 {
 	CenterPivot,
-	CenterSelection
+	CenterSelection,
+	PivotPoint = CenterPivot,
+	PivotPointSelected = CenterPivot,
+	GeometricCenter = CenterSelection,
+	ModelCenter = CenterSelection,
 }

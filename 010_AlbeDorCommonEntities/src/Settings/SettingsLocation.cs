@@ -6,6 +6,14 @@ namespace AlbeDor.CommonEntities.Settings
     public enum SettingsLocation
     {
         Application,
-        Project
+        Project,
+        Local,
+        AnyWhere = Application,
+        Global = Application,
+        OnlyProgram = Application,
+        ProjectInternal = Project,
+        ProjectFile = Project,
+        OnlyProject = Project,
+        Viewer = Local,
     }
 }

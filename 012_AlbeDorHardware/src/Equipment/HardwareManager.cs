@@ -20,7 +20,7 @@ namespace AlbeDor.Hardware.Equipment
     /// Owns the single SynchroSender and blocks all output once the license key changes or the demo
     /// runs out.
     /// </summary>
-    public class HardwareManager
+    public class HardwareManager : IHardwareManager
     {
         private int _totalFootPrint;
         private readonly SynchroSender _synchroSender;

@@ -19,6 +19,7 @@ public enum CameraFeatures
 {
         Full,
         Restricted,
+        Base = Restricted,
 }
 
 /// <summary>

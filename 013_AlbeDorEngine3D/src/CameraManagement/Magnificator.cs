@@ -1,6 +1,7 @@
 using System;
 using System.Numerics;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.Engine3D.CameraManagement.Cameras;
 

@@ -10,12 +10,12 @@ using AlbeDor.Engine3D.Entities;
 using AlbeDor.Engine3D.Entities.Enums;
 using AlbeDor.Engine3D.Entities.GUI;
 using AlbeDor.Engine3D.Entities.Settings;
-using AlbeDor.Engine3D.Scenes.FlyingCam;
 using AlbeDor.Mathematics;
 using AlbeDor.UI.Strings;
 using Array = System.Array;
 
 namespace AlbeDor.Engine3D.CameraManagement;
+using Resources = AlbeDor.UI.Strings.Resources;
 
 /// <summary>
 /// Layout and state of one viewport. The parent window size argument is accepted but not stored.

@@ -1,16 +1,9 @@
 using AlbeDor.Engine3D.Entities.Settings;
 using AlbeDor.Engine3D.VCL.Base;
 using AlbeDor.Engine3D.VCL.Decorations;
-using AlbeDor.Engine3D.VCL.DisplayPoint;
-using AlbeDor.Engine3D.VCL.Options;
-using AlbeDor.Engine3D.VCL.StaticGUI;
-using AlbeDor.Engine3D.VCL.UIGUI;
-using AlbeDor.Engine3D.VCL.Utilities;
-using AlbeDor.Engine3D.VCL.Utilities.Drawings.TriangleList;
 using AlbeDor.Engine3D.VCL.VisualComponentsManagement;
 using AlbeDor.Mathematics;
 using System.Numerics;
-using AlbeDor.Engine3D.Engine;
 
 namespace AlbeDor.Engine3D.Core
 {

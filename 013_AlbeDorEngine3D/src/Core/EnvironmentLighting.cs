@@ -109,7 +109,7 @@ namespace AlbeDor.Engine3D.Core
         private void SetEnvironmentLightDirection(BaseLightSettings environmentLightSettings)
         {
             // The int cast drops fractional degrees before conversion.
-            float yawDrgre = (int)environmentLightSettings.LightDirection.Value;
+            float yawDrgre = (int)(WorldSides)environmentLightSettings.LightDirection.Value;
             // Adding 90 tilts the up vector so a vertical angle of 0 lies on the horizon rather
             // than straight up.
             float pitchDegree = (int)environmentLightSettings.VerticalAngle + 90;
@@ -144,7 +144,7 @@ namespace AlbeDor.Engine3D.Core
             }
             // Sky is turned 180 degrees from the light yaw, opposite to the yaw used for the light
             // direction.
-            float yawDrgre = (int)environmentLightSettings.LightDirection.Value + 180;
+            float yawDrgre = (int)(WorldSides)environmentLightSettings.LightDirection.Value + 180;
             _skybox.UpdateOrientation(yawDrgre.ToRadians());
         }
 
@@ -165,7 +165,7 @@ namespace AlbeDor.Engine3D.Core
             // Local skyboxes are resolved against the application folder; otherwise against a
             // Skyboxes folder under the project settings path.
             return Path.Combine(
-                _settings.SkyboxLocation.Value ==SkyboxLocation.LocalComputer 
+                (SkyboxLocation)_settings.SkyboxLocation.Value == SkyboxLocation.AppDirectory 
                     ? AppDomain.CurrentDomain.BaseDirectory
                     : Path.Combine(_settingsService.ProjectSettingsPath,"Skyboxes")
                 , _settings.SkyboxResource.Value);

@@ -4,14 +4,12 @@ using AlbeDor.Engine3D.Entities;
 using AlbeDor.Engine3D.VCL.Base;
 using AlbeDor.Engine3D.VCL.Common;
 using AlbeDor.Engine3D.VCL.GizmoController;
-using AlbeDor.Engine3D.VCL.GUI;
 using AlbeDor.Engine3D.VCL.Interfaces;
 using AlbeDor.Engine3D.VCL.Selection;
 using System;
 using System.Collections.Generic;
 using static System.Math;
 using static AlbeDor.Mathematics.LCMath;
-using static AlbeDor.CommonEntities.Colors5RGBA;
 
 namespace AlbeDor.Engine3D.VCL;
 
@@ -56,7 +54,8 @@ public enum VCLAlpha
         RotateGizmo,
         ScaleGizmo,
         Centroids3D,
-        BaseVisualFrame
+        BaseVisualFrame,
+        Ruler
 }
 
 /// <summary>
@@ -84,9 +83,9 @@ public interface IVclManager
                 bool updateOnlyVisibleComponents,
                 bool updateSkybox,
                 bool updateGizmo,
-                bool updateAxes,
-                bool updateFrames,
-                bool updateGrids
+                bool updateAxes = false,
+                bool updateFrames = false,
+                bool updateGrids = false
 	);
         
         /// <summary>

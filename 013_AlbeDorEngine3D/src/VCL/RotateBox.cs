@@ -195,8 +195,7 @@ public class RotateBox : VclComponent
             Transform.Position,
             Transform.Orientation,
             Vector3.One,
-            isEditable: true,
-            isLocal: false);
+            axisAligned: false);
 
         // Recorded before the gizmo call so a re-entrant change sees the new position and does not
         // loop.

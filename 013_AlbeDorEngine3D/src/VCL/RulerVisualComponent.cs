@@ -16,6 +16,8 @@ public class RulerVisualComponent : VCLRuler, IRulerProvider
     private enum States { Idle, Start, End }
 
     private States _state;
+
+    public override VCLAlpha Alpha => VCLAlpha.Ruler;
     private Vector3 _pointA;
     private Vector3 _pointB;
     private Vector3 _lastPoint;

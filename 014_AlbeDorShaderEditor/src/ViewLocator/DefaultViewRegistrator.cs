@@ -1,5 +1,5 @@
 using Avalonia.Controls;
-using DialogHost;
+using DialogHostAvalonia;
 using AlbeDor.ShaderEditor.Services.Dialogs.ConfirmDialogs;
 using AlbeDor.ShaderEditor.ViewModels;
 using AlbeDor.ShaderEditor.Views.Controls;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
-using DialogHost;
+using DialogHostAvalonia;
 using AlbeDor.ShaderEditor.Services.Dialogs.ConfirmDialogs;
 using AlbeDor.ShaderEditor.ViewModels;
 using Splat;

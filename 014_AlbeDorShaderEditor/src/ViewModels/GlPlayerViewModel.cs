@@ -114,8 +114,9 @@ namespace AlbeDor.ShaderEditor.ViewModels
             }
 
             // The name contains only the date. A second snapshot of the same shader on the same
-            // day overwrites the first.
-            var filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), $"{_currentShader.Name}_{DateTime.Now:dd_MM_yyyy}.png");
+            // day overwrites the first. The Documents folder is created when missing (on Linux
+            // GetFolderPath gives "" for a missing one, and the file would land in the working folder).
+            var filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), $"{_currentShader.Name}_{DateTime.Now:dd_MM_yyyy}.png");
             _bitmap?.Save(filename);
         }
 

@@ -88,8 +88,10 @@ public partial class MainViewModel : ViewModelBase
     [Reactive]
     private SourceCodeViewModel _sourceCode;
 
-    [ObservableAsProperty]
-    private string _title;
+    // ReactiveUI.SourceGenerators 4.2 no longer generates [ObservableAsProperty] fields: the helper
+    // is written by hand, as its README shows for ReactiveUI 20.
+    private readonly ObservableAsPropertyHelper<string> _titleHelper;
+    public string Title => _titleHelper.Value;
 
     public MainViewModel()
     {

@@ -19,5 +19,7 @@ public enum ControlTypes
 
 	PLC,
 
-	Wireless
+	Wireless,
+	Analog_0_10v = Analog1_10v,
+	线性控制 = Analog1_10v,
 }

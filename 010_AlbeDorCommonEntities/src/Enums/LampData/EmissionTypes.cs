@@ -12,4 +12,10 @@ public enum EmissionTypes : byte
 
     [Description("DirectView")]
     DirectView,
+    Photometric = Spotlight,
+    Optical = Spotlight,
+    DowlightLamp = Spotlight,
+    Wide = DirectView,
+    Diffused = DirectView,
+    Colors = DirectView,
 }

@@ -8,5 +8,6 @@ public enum LampApplicationTypes
 	Indoor,
 
 	[Description("Outdoor")]
-	Outdoor
+	Outdoor,
+	室外 = Outdoor,
 }

@@ -33,6 +33,7 @@ namespace AlbeDor.CommonEntities.Enums.LampData
         Mercury,
 
 		[Description("Projector")]
-        Projector
+        Projector,
+        直管灯 = Luminescent,
     }
 }

@@ -42,6 +42,12 @@ namespace AlbeDor.CommonEntities.Enums.LampData
 		/// Display this value in combo box
 		/// </summary>
 		[Description("ImportModel")]
-		Model3D
+		Model3D,
+		Cylinder = Round,
+		圆柱 = Round,
+		Hex = Square,
+		方形 = Square,
+		FBX = Model3D,
+		_3DModel = Model3D,
 	}
 }

@@ -13,6 +13,16 @@ namespace AlbeDor.CommonEntities.Enums.LampData
 	    [Description(nameof(UiStrings.Line))]
 	    Line,
 	    [Description(nameof(UiStrings.Tube))]
-	    Tube
+	    Tube,
+	    Emitter,
+	    Reflector,
+	    Side,
+	    UnderObjectOnly,
+	    Lower = UnderObjectOnly,
+	    Linear = Line,
+	    SelfGlow = Line,
+	    Surface = Tube,
+	    Rectangular = Tube,
+	    平面 = Tube,
     }
 }

@@ -17,4 +17,5 @@ public enum MountingTypes
 	Pendant,
 	[Description(nameof(UiStrings.Ground))]
 	Ground,
+	嵌顶 = Recessed,
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using AlbeDor.Engine3D.CameraManagement.FlyingCamera.Pathes;
 using NLog;
 

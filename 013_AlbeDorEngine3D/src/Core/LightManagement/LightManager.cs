@@ -297,7 +297,7 @@ public class LightManager
         if (lamp.PixelCount == 1)
         {
             var instance = new LightSourceInstance(lamp, engSrc);
-            instance.Update(lamp, sectionIndex: -1);
+            instance.Update(lamp, pixelIndex: -1);
             engSrc.AddInstance(lamp, instance);
         }
         else
@@ -305,7 +305,7 @@ public class LightManager
             for (int i = 0; i < lamp.PixelCount; i++)
             {
                 var instance = new LightSourceInstance(lamp, engSrc);
-                instance.Update(lamp, sectionIndex: i);
+                instance.Update(lamp, pixelIndex: i);
                 engSrc.AddInstance(lamp, instance);
             }
         }
@@ -367,7 +367,7 @@ public class LightManager
         if (lamp.PixelCount == 1)
         {
             var instance = new LightSourceInstance(lamp, lightSource);
-            instance.UpdateFromCluster(cluster, lamp, sectionIndex: -1);
+            instance.UpdateFromCluster(cluster, lamp, pixelIndex: -1);
             lightSource.AddInstance(lamp, instance);
         }
         else
@@ -375,7 +375,7 @@ public class LightManager
             for (int i = 0; i < lamp.PixelCount; i++)
             {
                 var instance = new LightSourceInstance(lamp, lightSource);
-                instance.UpdateFromCluster(cluster, lamp, sectionIndex: i);
+                instance.UpdateFromCluster(cluster, lamp, pixelIndex: i);
                 lightSource.AddInstance(lamp, instance);
             }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using AlbeDor.Engine3D.CameraManagement;
-using AlbeDor.Engine3D.SceneControl;
 using AlbeDor.Engine3D.SpatialIndex;
 using AlbeDor.Mathematics;
 

@@ -1,7 +1,6 @@
 using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.CommonEntities.Settings;
-using AlbeDor.CommonEntities.Settings.Exchange;
 using AlbeDor.CommonEntities.UniParams;
 using AlbeDor.Engine3D.Resources;
 

@@ -1,5 +1,4 @@
 using AlbeDor.CommonEntities.Settings;
-using AlbeDor.CommonEntities.Settings.Exchange;
 using AlbeDor.CommonEntities.UniParams;
 
 namespace AlbeDor.Engine3D.Core.Settings

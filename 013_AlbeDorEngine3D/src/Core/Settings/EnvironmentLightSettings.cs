@@ -2,7 +2,6 @@ using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.CommonEntities.Settings;
 using AlbeDor.CommonEntities.UniParams;
-using AlbeDor.CommonEntities.UniParams.UiParams;
 using AlbeDor.Engine3D.Core.Selection;
 using AlbeDor.Engine3D.Resources;
 using ResourcesUI = AlbeDor.UI.Strings.Resources;
@@ -51,8 +50,8 @@ public class EnvironmentLightSettings : BaseLightSettings
         RGB white = new RGB(255, 255, 255);
         RGB gray = new RGB(128, 128, 128);
         
-        ObjectsWindowLightSettings = CreatePresetLightSettings(white, 2000.0F, white, 0.0F, WorldSides.West, 90, "", SkyboxLocation.AppDirectory, 100, "Objects_Window", true);
-        LuminariesWindowLightSettings = CreatePresetLightSettings(gray, 100.0F, gray, 0.0F, WorldSides.West, 45, "", SkyboxLocation.AppDirectory, 100, "Luminaries_Window", true);
+        ObjectsWindowLightSettings = CreatePresetLightSettings(white, 2000.0F, white, 0.0F, WorldSides.West, 90, "", Core.Settings.SkyboxLocation.AppDirectory, 100, "Objects_Window", true);
+        LuminariesWindowLightSettings = CreatePresetLightSettings(gray, 100.0F, gray, 0.0F, WorldSides.West, 45, "", Core.Settings.SkyboxLocation.AppDirectory, 100, "Luminaries_Window", true);
 
         // Must be created before InitDefaultPresets, which appends to it.
         DefaultPresets = new List<BaseLightSettings>(100);
@@ -336,21 +335,21 @@ public class EnvironmentLightSettings : BaseLightSettings
         RGB golden = new RGB(255, 255, 255); //#FFFFFF
         RGB sunSet = new RGB(20, 11, 8); //#140B08
 
-        BaseLightSettings noneEnvironmentLS = CreatePresetLightSettings(colorMedium2, 0, colorMedium2, 0, WorldSides.South, 45, string.Empty, SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_None, true);
+        BaseLightSettings noneEnvironmentLS = CreatePresetLightSettings(colorMedium2, 0, colorMedium2, 0, WorldSides.South, 45, string.Empty, Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_None, true);
             
         // Clear day, bright sun at noon
-        BaseLightSettings theDayIsClearLS = CreatePresetLightSettings(whiteColor, 12000, golden, 100000, WorldSides.South, 25, "Pictures/Skyboxes/Day.png", SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_TheDayIsClear, true);
+        BaseLightSettings theDayIsClearLS = CreatePresetLightSettings(whiteColor, 12000, golden, 100000, WorldSides.South, 25, "Pictures/Skyboxes/Day.png", Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_TheDayIsClear, true);
 
-        BaseLightSettings dayCloudyLS = CreatePresetLightSettings(whiteColor, 2000, whiteColor, 0, WorldSides.West, 90, "Pictures/Skyboxes/Cloudy.png", SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_DayCloudy, true);
+        BaseLightSettings dayCloudyLS = CreatePresetLightSettings(whiteColor, 2000, whiteColor, 0, WorldSides.West, 90, "Pictures/Skyboxes/Cloudy.png", Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_DayCloudy, true);
 
         // Sunset time
-        BaseLightSettings eveningClearLS = CreatePresetLightSettings(colorAtMidnight, 50, sunSet, 50, WorldSides.South, 5, "Pictures/Skyboxes/Evening.png", SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_EveningClear, true);
+        BaseLightSettings eveningClearLS = CreatePresetLightSettings(colorAtMidnight, 50, sunSet, 50, WorldSides.South, 5, "Pictures/Skyboxes/Evening.png", Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_EveningClear, true);
             
         // Clear night, full moon
-        BaseLightSettings nightClearFullMoonLS = CreatePresetLightSettings(nightAmbientMoon, 0.0F, nightAmbientStarlight, 1.0F, WorldSides.South, 45, "Pictures/Skyboxes/Night.png", SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_NightClearFullMoon, true);
+        BaseLightSettings nightClearFullMoonLS = CreatePresetLightSettings(nightAmbientMoon, 0.0F, nightAmbientStarlight, 1.0F, WorldSides.South, 45, "Pictures/Skyboxes/Night.png", Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_NightClearFullMoon, true);
 
         // Clear night, starlight
-        BaseLightSettings starlightNightLS = CreatePresetLightSettings(colorMedium2, 0, colorMedium2, 0, WorldSides.East, 0, "Pictures/Skyboxes/Night.png", SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_StarlightNight, true);
+        BaseLightSettings starlightNightLS = CreatePresetLightSettings(colorMedium2, 0, colorMedium2, 0, WorldSides.East, 0, "Pictures/Skyboxes/Night.png", Core.Settings.SkyboxLocation.AppDirectory, 100, Resources.Resources.Preset_StarlightNight, true);
                         
         // This order sets the "d" indices written to saved files, so reordering changes which
         // preset an older file restores.

@@ -8,5 +8,6 @@ namespace AlbeDor.Engine3D.Entities.Enums;
 public enum CameraProjectionType : byte
 {
         Perspective,
-        Ortho
+        Ortho,
+        Orthographic = Ortho
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Numerics;
 using AlbeDor.Engine3D.Entities.Utilities;
+using AlbeDor.Global;
 
 namespace AlbeDor.Engine3D.Entities.GUI
 {

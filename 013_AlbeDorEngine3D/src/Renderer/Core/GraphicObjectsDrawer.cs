@@ -7,6 +7,7 @@ using AlbeDor.Engine3D.Renderer.Storages.DirectX;
 using SharpDX.Direct3D11;
 using BlendState = SharpDX.Direct3D11.BlendState;
 using CullMode = SharpDX.Direct3D11.CullMode;
+using FillMode = AlbeDor.CommonEntities.Enums.FillMode;
 
 namespace AlbeDor.Engine3D.Renderer.Core
 {
@@ -152,7 +153,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
             var samplingType = graphicObject.DiffuseTextureSamplingType;
             // The shader program depends on the pass as well as the object's shader id, so one
             // object can use different programs in different passes.
-            var shaderProgram = ShaderProgramSelector.GetShaderProgram(shaderId, _shaders, renderStage);
+            var shaderProgram = ShaderProgramSelector.GetShaderProgram(shaderId, _shaders, renderStage, FillMode.Solid);
             shaderProgram.Use(_dx11.Context, samplingType);
 
             _shaderData.ModelAmbient = graphicObject.Ambient;

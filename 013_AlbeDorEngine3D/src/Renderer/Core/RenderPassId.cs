@@ -13,6 +13,7 @@ public enum RenderPassId : byte
         #region GBuffer
 
         ClearScreenPass,
+        BackgroundRenderingPass,
         SkyRenderingPass,
         GridsRenderingPass,
         DepthPrePass,
@@ -32,6 +33,7 @@ public enum RenderPassId : byte
         VertBlurOfGlowTextureRenderingPass,
         ScreenShotVertBlurOfGlowTextureRenderingPass,
         UpSamplingOfGlowTextureRenderingPass,
+        ScreenShotUpSamplingOfGlowTextureRenderingPass,
 
         #endregion
 
@@ -39,18 +41,26 @@ public enum RenderPassId : byte
 
         SelectedObjectsOutliningRenderingPass0,
         SelectedObjectsOutliningRenderingPass1,
+        SelectedObjectsOutliningRenderingPass2,
+        SelectedObjectsForOutliningRenderingPass1,
+        SelectedObjectsForOutliningRenderingPass2,
+        ScreenShotSelectedObjectsOutliningRenderingPass,
         SelectedObjectsIndicesRenderingPass0,
         SelectedObjectsIndicesRenderingPass1,
+        SelectedObjectsForIndicesRenderingPass1,
+        SelectedObjectsForIndicesRenderingPass2,
         /// <summary>
         /// Outlining passes come in numbered pairs 0 and 1.
         /// </summary>
         BlackSelectedObjectsOutliningRenderingPass,
+        ScreenShotBlackSelectedObjectsOutliningRenderingPass,
         
         #endregion
 
         #region Outlining
 
         CompositingOfOutliningTextureRenderingPass,
+        ScreenShotCompositingOfOutliningTextureRenderingPass,
 
         #endregion
 
@@ -79,6 +89,10 @@ public enum RenderPassId : byte
         ShadowMapSimpleBlurRenderingPass,
         ShadowMapHorizBlur7x1RenderingPass,
         ShadowMapVertBlur7x1RenderingPass,
+        ShadowMapRefBlur7x1RenderingPass,
+        ShadowMapRefBlur1x7RenderingPass,
+        ScreenShotShadowMapRefBlur7x1RenderingPass,
+        ScreenShotShadowMapRefBlur1x7RenderingPass,
 
         #endregion
 
@@ -91,10 +105,16 @@ public enum RenderPassId : byte
         #region Canvas
 
         CanvasRenderingPass,
+        OverlayRenderingPass,
 
         #endregion
 
         #region Final
+
+        PointOpaqueOrTransparentPass,
+        PointSelectionMaskPass,
+        PointSelectionOutliningPass,
+
 
         FinalRenderingPass,
         ScreenShotFinalRenderingPass,

@@ -23,6 +23,8 @@ public enum RenderRequestType : byte
         VisibilityChanged,
         EndTransformation,
         SelectionChanged,
+        AnimationGeometryChanged,
+        AnimationSelectionChanged,
         ScreenCapture,
         RefreshRedraw,
         ZeroRequest

@@ -1,6 +1,7 @@
 using AlbeDor.CommonEntities.Cache;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
+using Device = SharpDX.Direct3D11.Device;
 #nullable disable
 namespace AlbeDor.Engine3D.Renderer.Resources
 {

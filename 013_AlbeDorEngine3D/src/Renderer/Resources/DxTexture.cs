@@ -6,6 +6,7 @@ using AlbeDor.CommonEntities.Cache;
 using AlbeDor.Engine3D.Renderer.Helpers.DirectX;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
+using Device = SharpDX.Direct3D11.Device;
 using ImageFormats.NetStandard;
 #nullable disable
 namespace AlbeDor.Engine3D.Renderer.Resources

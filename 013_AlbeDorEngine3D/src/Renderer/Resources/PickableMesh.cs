@@ -56,7 +56,7 @@ namespace AlbeDor.Engine3D.Renderer.Resources
             // without transforming them per instance.
             Matrix4x4.Invert(instanceTransform, out Matrix4x4 inv);
             var invertedRay = ray.Transform(ref inv);
-            return AlbeDor.Mathematics.Collision.RayIntersectsBox(ref invertedRay, ref _bounds);
+            return AlbeDor.Mathematics.Collision.RayIntersectsBox(ref invertedRay, in _bounds);
         }
 
         public bool Intersects(AlbeDor.Mathematics.Frustum boundingFrustum, ref Matrix4x4 instanceTransform) {

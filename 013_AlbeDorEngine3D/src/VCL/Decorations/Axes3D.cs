@@ -4,7 +4,6 @@ using AlbeDor.Engine3D.Entities.Utilities;
 using static AlbeDor.Engine3D.Entities.Utilities.BuildPrimitives;
 using System;
 using System.Collections.Generic;
-using AlbeDor.Engine3D.LCEngine3D;
 using AlbeDor.Engine3D.Entities.Settings;
 using AlbeDor.Engine3D.Entities;
 

@@ -2,7 +2,6 @@ using System.Numerics;
 using AlbeDor.Engine3D.VCL.Base;
 using static AlbeDor.Engine3D.Entities.Utilities.BuildPrimitives;
 using System.Collections.Generic;
-using AlbeDor.Engine3D.LCEngine3D;
 using static AlbeDor.Engine3D.Entities.Settings.ColorSettings;
 using AlbeDor.Engine3D.Entities;
 using AlbeDor.Mathematics;

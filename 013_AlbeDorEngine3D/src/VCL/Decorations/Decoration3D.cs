@@ -1,5 +1,6 @@
 using AlbeDor.Engine3D.Entities.Settings;
 using AlbeDor.Engine3D.VCL.Decorations;
+using AlbeDor.Mathematics;
 using System;
 using System.Collections.Generic;
 using System.Numerics;

@@ -62,7 +62,7 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             {
                 // Only the file-name part is parsed, so a colour can be passed with leading path
                 // segments.
-                var colorName = Path.GetFileName(pathOrColor);
+                var colorName = System.IO.Path.GetFileName(pathOrColor);
                 if (colorName?.StartsWith("#") != true)
                 {
                     Color = Vector4.Zero;

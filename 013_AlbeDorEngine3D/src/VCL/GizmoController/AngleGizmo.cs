@@ -1,17 +1,15 @@
 using AlbeDor.CommonEntities.Cache;
-using AlbeDor.CommonEntities.Utilities.Events;
 using AlbeDor.Engine3D.Entities.Utilities;
 using AlbeDor.Engine3D.VCL.Base;
 using AlbeDor.Mathematics;
 using System.Numerics;
-using QuaternionStatic = AlbeDor.CommonEntities.Utilities.QuaternionStatic;
 
-using GizmoComponentsContainer = System.Collections.Generic.Dictionary<AlbeDor.CommonEntities.Enums.GizmoComponentEnum,
+using GizmoComponentsContainer = System.Collections.Generic.Dictionary<AlbeDor.Engine3D.VCL.GizmoController.GizmoComponentEnum,
     AlbeDor.Engine3D.VCL.GizmoController.GizmoComponent>;
 
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Input;
-using static AlbeDor.CommonEntities.Enums.GizmoComponentEnum;
+using static AlbeDor.Engine3D.VCL.GizmoController.GizmoComponentEnum;
 
 namespace AlbeDor.Engine3D.VCL.GizmoController
 {

@@ -3,7 +3,7 @@ using AlbeDor.CommonEntities.Input;
 using AlbeDor.Engine3D.VCL.Base;
 using AlbeDor.Mathematics;
 using System.Numerics;
-using static AlbeDor.CommonEntities.Enums.GizmoComponentEnum;
+using static AlbeDor.Engine3D.VCL.GizmoController.GizmoComponentEnum;
 
 namespace AlbeDor.Engine3D.VCL.GizmoController
 {
@@ -23,7 +23,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
         protected override void BuildRotateGizmo()
         {
-            BuildGizmoComponent(GizmoComponentEnum.Y, GizmoRing3D(normal: Direction.Y, GizmoSettings.Y3DGizmoAxisColorNoAlpha));
+            BuildGizmoComponent(GizmoComponentEnum.Y, GizmoRing3D(Direction.Y, GizmoSettings.Y3DGizmoAxisColorNoAlpha));
             SetTransparent(true);
         }
 

@@ -1,8 +1,6 @@
 using System.Numerics;
-using AlbeDor.CommonEntities.Rendering;
 using AlbeDor.CommonEntities.Cache;
 using AlbeDor.Engine3D.Entities;
-using AlbeDor.Engine3D.Visual;
 using AlbeDor.Engine3D.VCL.Base;
 using AlbeDor.Mathematics;
 using AlbeDor.CommonEntities.Enums;

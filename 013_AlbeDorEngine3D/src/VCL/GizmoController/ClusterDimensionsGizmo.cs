@@ -3,7 +3,6 @@ using AlbeDor.Engine3D.Entities.Utilities;
 using AlbeDor.Engine3D.VCL.Common;
 using AlbeDor.Mathematics;
 using AlbeDor.CommonEntities.Enums;
-using Ui;
 
 namespace AlbeDor.Engine3D.VCL.GizmoController;
 

@@ -7,6 +7,7 @@ using System.Numerics;
 using System.Reactive;
 using System.Collections.ObjectModel;
 using Silk.NET.OpenGL;
+using Shader = AlbeDor.ShaderEffects.LCShaders.Shader;
 using AlbeDor.ShaderEffects.Gl;
 using AlbeDor.ShaderEffects.ShaderManager;
 using ReactiveUI;

@@ -127,7 +127,9 @@ public partial class SourceEditorControl : ReactiveUserControl<SourceCodeViewMod
         _editor.Options.EnableTextDragDrop = true;
         _editor.Options.ShowBoxForControlCharacters = true;
         _editor.Options.HighlightCurrentLine = true;
-        _editor.Options.CompletionAcceptAction = CompletionAcceptAction.DoubleTapped;
+        // Avalonia.AvaloniaEdit 11.2.0 has no CompletionAcceptAction option (and the editor opens
+        // no completion window).
+        // _editor.Options.CompletionAcceptAction = CompletionAcceptAction.DoubleTapped;
 
         _editor.TextArea.IndentationStrategy = new CSharpIndentationStrategy(_editor.Options);
     }

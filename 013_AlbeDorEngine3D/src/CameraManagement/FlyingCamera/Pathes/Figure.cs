@@ -1,3 +1,4 @@
+using System.Numerics;
 namespace AlbeDor.Engine3D.CameraManagement.FlyingCamera.Pathes;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System.Numerics;
 using System;
 
 namespace AlbeDor.Engine3D.CameraManagement.FlyingCamera.Pathes;

@@ -10,6 +10,7 @@ namespace AlbeDor.Engine3D.Renderer.ProcessingUnits.DirectX
     using Global;
     using Helpers.DirectX;
     using Device = SharpDX.Direct3D11.Device;
+    using Vector4 = System.Numerics.Vector4;
 
     /// <summary>
     /// Collects light photometry, light instance data, colours and voxel data from callers, and

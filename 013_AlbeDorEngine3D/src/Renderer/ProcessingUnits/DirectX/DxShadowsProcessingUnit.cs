@@ -20,6 +20,7 @@ using Device = SharpDX.Direct3D11.Device;
 using Resource = SharpDX.Direct3D11.Resource;
 using Rectangle = System.Drawing.Rectangle;
 using FillMode = AlbeDor.CommonEntities.Enums.FillMode;
+using CullMode = SharpDX.Direct3D11.CullMode;
 
 namespace AlbeDor.Engine3D.Renderer.ProcessingUnits.DirectX
 {
@@ -298,10 +299,10 @@ namespace AlbeDor.Engine3D.Renderer.ProcessingUnits.DirectX
             RenderTask renderTask = _renderFrame.RenderTasks[shaderId];
             var shaderProgram = GetShaderProgram(shaderId);
 
-            // Back-face culling, solid fill and no material binding, because only depth into R32
+            // Back-face culling, clockwise front faces and solid fill, because only depth into R32
             // matters.
             var drawer = new SceneObjectsDrawer(_dx11, shaderProgram, shaderData, CullMode.Back,
-                applyMaterial: false, FillMode.Solid, false);
+                false, FillMode.Solid, false);
 
             renderTask.Perform(drawer, renderStage);
         }

@@ -27,6 +27,7 @@ using System.Numerics;
 using System.Linq;
 using CullMode = SharpDX.Direct3D11.CullMode;
 using FillMode = AlbeDor.CommonEntities.Enums.FillMode;
+using Bitmap = System.Drawing.Bitmap;
 using Matrix4x4 = System.Numerics.Matrix4x4;
 using Device = SharpDX.Direct3D11.Device;
 using Color = SharpDX.Color;
@@ -704,7 +705,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
             // shader or name.
             _vclManager.SetViewport(_viewPort, true, true, false, false, false, false);
             _graphicObjectStorage.ProcessVCLComponentsRenderQueue();
-            var vclGraphicObjects = _graphicObjectStorage.GetVCLComponentsGraphicObjects().Where(graphicObject => graphicObject.ShaderId == ShaderId.Sky);
+            var vclGraphicObjects = _graphicObjectStorage.GetVCLComponentsGraphicObjects().Where(graphicObject => graphicObject.ShaderId == ShaderId.Skybox);
             RenderGraphicObjects(vclGraphicObjects, _viewPort, RenderPassId.SkyRenderingPass);
         }
 
@@ -928,7 +929,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
             _dx11.SetScreenShotFinalBufferRenderPassNoDepthBuffer();
             // The glow graphic objects are fetched again before the final composite, which matches
             // the on-screen path.
-            glowObjectsGraphicObjects = _graphicObjectStorage.GetGlowGraphicObject();
+            glowObjectsGraphicObjects = _graphicObjectStorage.GetGlowGraphicObject().ToArray();
             _dx11.Context.Rasterizer.SetViewport(0, 0, _screenShotWidth, _screenShotHeight, 0, 1);
             RenderGraphicObjects(glowObjectsGraphicObjects, null, RenderPassId.ScreenShotFinalRenderingPass);
         }
@@ -995,7 +996,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
             // Gizmos are every VCL object not claimed by the sky, axes, frame or grid passes. A
             // newly named component drawn by one of those passes must also be excluded here, or it
             // will be drawn twice.
-            var vclGraphicObjects = _graphicObjectStorage.GetVCLComponentsGraphicObjects().Where(graphicObject => graphicObject.ShaderId != ShaderId.Sky &&
+            var vclGraphicObjects = _graphicObjectStorage.GetVCLComponentsGraphicObjects().Where(graphicObject => graphicObject.ShaderId != ShaderId.Skybox &&
                                                                                                                    graphicObject.Name != "AXES3D" &&
                                                                                                                    graphicObject.Name != "AXES2D" &&
                                                                                                                    graphicObject.Name != "BASE_VISUAL_FRAME" &&

@@ -14,7 +14,9 @@ using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
 using Buffer = SharpDX.Direct3D11.Buffer;
+using CullMode = SharpDX.Direct3D11.CullMode;
 using Device = SharpDX.Direct3D11.Device;
+using FillMode = SharpDX.Direct3D11.FillMode;
 using ShaderProgram = AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX.DxShaderProgram;
 
 namespace AlbeDor.Engine3D.Renderer.Storages.DirectX;

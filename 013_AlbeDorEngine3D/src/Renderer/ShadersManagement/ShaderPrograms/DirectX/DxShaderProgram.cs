@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using AlbeDor.CommonEntities.Enums;
-using AlbeDor.Engine3D.Renderer.Extensions;
 using AlbeDor.Engine3D.Renderer.Shaders;
 using AlbeDor.Global;
 using AlbeDor.Mathematics;

@@ -1,0 +1,11 @@
+#include "Common.fxh"
+
+struct PSInput
+{
+    float4 Position : SV_POSITION;
+};
+
+float4 PS(PSInput input) : SV_TARGET
+{
+    return float4(input.Position.z, 0, 0, 1);
+}

@@ -1,0 +1,12 @@
+#include "Common.fxh"
+
+struct PSInput
+{
+    float4 Position : SV_POSITION;
+    float4 Color : COLOR;
+};
+
+float4 PS(PSInput input) : SV_TARGET
+{
+    return input.Color;
+}

@@ -1,0 +1,32 @@
+// Stand-in for the Emgu.CV library (not served by any registry): the video and image calls this
+// project makes, handed on to OpenCvSharp4 (the same OpenCV underneath).
+using Emgu.CV.CvEnum;
+
+namespace Emgu.CV
+{
+    /// <summary>
+    /// Reads a video file.
+    /// </summary>
+    public class VideoCapture : IDisposable
+    {
+        private readonly OpenCvSharp.VideoCapture _capture;
+
+        public VideoCapture(string fileName)
+        {
+            _capture = new OpenCvSharp.VideoCapture(fileName);
+        }
+
+        /// <summary>
+        /// The value of a property; 0 where the backend does not know it.
+        /// </summary>
+        public double Get(CapProp index)
+        {
+            return _capture.Get((OpenCvSharp.VideoCaptureProperties)(int)index);
+        }
+
+        public void Dispose()
+        {
+            _capture.Dispose();
+        }
+    }
+}
