@@ -16,6 +16,13 @@ namespace AlbeDor.CommonEntities
         public Quaternion Orientation;
         public Vector3 Scale;
 
+        /// <summary>
+        /// All fields zero, for object initializers.
+        /// </summary>
+        public Transforms()
+        {
+        }
+
         public Transforms(Vector3 position, Quaternion orientation, Vector3 scale)
         {
             Position = position;

@@ -112,9 +112,12 @@ namespace AlbeDor.Global
                 action(item);
         }
 
+        /// <summary>
+        /// Each value once, in order, even where the enum gives a value a second name.
+        /// </summary>
         public static List<T> GetEnumValues<T>() where T : struct, Enum
         {
-            return Enum.GetValues<T>().ToList();
+            return Enum.GetValues<T>().Distinct().ToList();
         }
 
         /// <summary>
@@ -128,8 +131,11 @@ namespace AlbeDor.Global
                 return string.Empty;
 
             var name = value.ToString();
-            var field = value.GetType().GetField(name, BindingFlags.Public | BindingFlags.Static);
-            var description = field?.GetCustomAttribute<DescriptionAttribute>()?.Description;
+            // A value with several names takes the description of whichever name has one.
+            var description = value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => Equals(f.GetValue(null), value))
+                .Select(f => f.GetCustomAttribute<DescriptionAttribute>()?.Description)
+                .FirstOrDefault(d => !string.IsNullOrEmpty(d));
             if (string.IsNullOrEmpty(description))
                 return name;
 

@@ -96,6 +96,12 @@ namespace AlbeDor.CommonEntities.Color
         }
 
         /// <summary>
+        /// True when a lamp with these colour channels can show the colour: every lit channel has
+        /// its emitter.
+        /// </summary>
+        public bool Contains(IEnumerable<LampColor> lampColors) => GetLampColor(lampColors) == this;
+
+        /// <summary>
         /// The RGB seen when all channels are lit together: amber adds (255, 191, 0), white adds
         /// a white tinted by CCT from warm (255, 180, 110) to cold (200, 220, 255).
         /// </summary>

@@ -12,5 +12,25 @@ namespace AlbeDor.CommonEntities.Color
         public static int RandomNext(int maxValue) => Random.Shared.Next(maxValue);
 
         public static byte RandomNextByte() => (byte)Random.Shared.Next(256);
+
+        /// <summary>
+        /// A well-mixed value that depends only on its arguments, so an effect gives the same
+        /// picture whenever the same tick is played again.
+        /// </summary>
+        public static uint Hash(int a, int b, long c)
+        {
+            unchecked
+            {
+                uint h = (uint)a * 0x9E3779B1u;
+                h ^= (uint)b * 0x85EBCA77u + (h << 6) + (h >> 2);
+                h ^= (uint)c * 0xC2B2AE3Du + (uint)(c >> 32) + (h << 6) + (h >> 2);
+                h ^= h >> 16;
+                h *= 0x7FEB352Du;
+                h ^= h >> 15;
+                h *= 0x846CA68Bu;
+                h ^= h >> 16;
+                return h;
+            }
+        }
     }
 }

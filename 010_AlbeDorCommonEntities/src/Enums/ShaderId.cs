@@ -1,8 +1,8 @@
 namespace AlbeDor.CommonEntities.Enums
 {
 	/// <summary>
-	/// 54 members, None 0 through SelectionThickness 53, within the byte limit of 256; inserting
-	/// one renumbers everything after it.
+	/// 133 members, None 0 through SelectionThickness 53 and the engine's shaders after it, within
+	/// the byte limit of 256; inserting one renumbers everything after it.
 	/// </summary>
 	public enum ShaderId : byte
 	{

@@ -1,7 +1,7 @@
 namespace AlbeDor.CommonEntities.Enums;
 
 /// <summary>
-/// Twelve layouts, 0 to 11; OnePane is the default.
+/// Fourteen layouts, 0 to 13, the rest being other names of these; OnePane is the default.
 /// </summary>
 public enum ViewportsLayoutType : byte
 {

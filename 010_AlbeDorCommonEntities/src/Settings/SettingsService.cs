@@ -137,6 +137,8 @@ namespace AlbeDor.CommonEntities
                 var doc = new XmlDocument();
                 doc.Load(filePath);
                 entry.Setting.Load(doc);
+                // What was just read matches its file.
+                entry.Setting.IsChanged = false;
             }
             catch (Exception e)
             {

@@ -4,6 +4,9 @@ using Avalonia.ReactiveUI;
 using AlbeDor.Tests.ShaderEditor;
 
 [assembly: AvaloniaTestApplication(typeof(ShaderEditorTestApp))]
+// One application for all tests: the player builds its bitmap on a timer 500 ms after it is made,
+// which may be after its test has ended.
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
 
 namespace AlbeDor.Tests.ShaderEditor;
 

@@ -1,0 +1,146 @@
+using AlbeDor.CommonEntities.Enums;
+using AlbeDor.Core.Services.Importer;
+using Xunit;
+
+namespace AlbeDor.Tests.Importer;
+
+/// <summary>
+/// Photometric files written here and read through LuminariesConverter, which picks the parser by
+/// extension.
+/// </summary>
+public class LuminariesConverterTests : IDisposable
+{
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "lum_" + Guid.NewGuid().ToString("N"));
+
+    public LuminariesConverterTests()
+    {
+        Directory.CreateDirectory(_dir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_dir, true);
+    }
+
+    private string Write(string name, params string[] lines)
+    {
+        var path = Path.Combine(_dir, name);
+        File.WriteAllLines(path, lines);
+        return path;
+    }
+
+    /// <summary>
+    /// Three polar and two azimuth angles; the candela multiplier is 2 and the units are given by
+    /// unitsCode (2 meters, 1 feet).
+    /// </summary>
+    private static string[] Ies(string unitsCode = "2", bool withTilt = true, bool allCandelas = true)
+    {
+        var lines = new List<string> { "IESNA:LM-63-2002", "[TEST] T-1", "[MANUFAC] Acme" };
+        if (withTilt)
+            lines.Add("TILT=NONE");
+        lines.Add($"1 1000 2 3 2 1 {unitsCode} 0.5 0.6 0.1");
+        lines.Add("1 1 50");
+        lines.Add("0 45 90");
+        lines.Add("0 180");
+        lines.Add("100 80 20");
+        if (allCandelas)
+            lines.Add("90 70 10");
+        return lines.ToArray();
+    }
+
+    /// <summary>
+    /// EULUMDAT: 42 header lines, then 2 azimuths, 3 polar angles and 6 intensities, one value per
+    /// line, no symmetry.
+    /// </summary>
+    private static string[] Ldt(string lampCount = "1")
+    {
+        var lines = new List<string>
+        {
+            "Acme", "1", "0", "2", "180", "3", "45", "R-1", "Panel", "P-1", "panel.ldt", "2024-01-01",
+            "600", "300", "50", "580", "280", "0", "0", "0", "0", "100", "80", "1", "0", "1",
+            lampCount, "LED", "3000", "4000", "80", "30"
+        };
+        lines.AddRange(Enumerable.Repeat("0.5", 10));
+        lines.AddRange(new[] { "0", "180" });
+        lines.AddRange(new[] { "0", "45", "90" });
+        lines.AddRange(new[] { "300", "250", "100", "280", "230", "90" });
+        return lines.ToArray();
+    }
+
+    [Fact]
+    public void IesFile_IsReadIntoCandelaTableAnglesAndFlux()
+    {
+        var lum = new LuminariesConverter().ImportFile(Write("lamp.ies", Ies()));
+
+        Assert.NotNull(lum);
+        Assert.Equal(new[] { 0f, 45f, 90f }, lum.Photometry.PolarAngles);
+        Assert.Equal(new[] { 0f, 180f }, lum.Photometry.AzimutAngles);
+        // Rows are azimuths; every intensity carries the file's multiplier of 2.
+        Assert.Equal(new float[,] { { 200, 160, 40 }, { 180, 140, 20 } }, lum.Photometry.Candels);
+        Assert.Equal(1000f, lum.LightFlux);
+        Assert.Equal(50f, lum.Power);
+        Assert.Equal(0.5f, lum.Geometry.Width, 4);
+        Assert.Equal(LumShapes.Rectangle, lum.Geometry.Shape);
+    }
+
+    [Fact]
+    public void EulumdatFile_IsReadIntoCandelaTableAnglesAndFlux()
+    {
+        var lum = new LuminariesConverter().ImportFile(Write("panel.ldt", Ldt()));
+
+        Assert.NotNull(lum);
+        Assert.Equal(new[] { 0f, 45f, 90f }, lum.Photometry.PolarAngles);
+        Assert.Equal(new[] { 0f, 180f }, lum.Photometry.AzimutAngles);
+        Assert.Equal(new float[,] { { 300, 250, 100 }, { 280, 230, 90 } }, lum.Photometry.Candels);
+        Assert.Equal(3000f, lum.LightFlux);
+        Assert.Equal(30f, lum.Power);
+        Assert.Equal(300f, lum.Geometry.Width);
+        Assert.Equal(LumShapes.RectBase, lum.Geometry.Shape);
+    }
+
+    [Fact]
+    public void IesSizesInFeet_AreConvertedToMeters()
+    {
+        var lum = new LuminariesConverter().ImportFile(Write("feet.ies", Ies(unitsCode: "1")));
+
+        Assert.Equal(0.5f * 0.3048f, lum.Geometry.Width, 4);
+        Assert.Equal(0.6f * 0.3048f, lum.Geometry.Length, 4);
+    }
+
+    [Fact]
+    public void EulumdatWithSeveralLamps_GivesFluxPerLampAndIntensitiesForAll()
+    {
+        var lum = new LuminariesConverter().ImportFile(Write("twin.ldt", Ldt(lampCount: "2")));
+
+        Assert.Equal(1500f, lum.LightFlux);
+        Assert.Equal(new float[,] { { 600, 500, 200 }, { 560, 460, 180 } }, lum.Photometry.Candels);
+    }
+
+    public static IEnumerable<object[]> MalformedFiles => new[]
+    {
+        new object[] { "notilt.ies", Ies(withTilt: false) },
+        new object[] { "short.ies", Ies(allCandelas: false) },
+        new object[] { "short.ldt", Ldt().Take(30).ToArray() },
+        new object[] { "lamp.txt", Ies() },
+    };
+
+    [Theory]
+    [MemberData(nameof(MalformedFiles))]
+    public void MalformedOrUnknownFile_IsRejectedAsNull(string name, string[] lines)
+    {
+        Assert.Null(new LuminariesConverter().ImportFile(Write(name, lines)));
+    }
+
+    [Fact]
+    public void RejectedPath_StaysRejectedAfterTheFileIsMended()
+    {
+        var converter = new LuminariesConverter();
+        var path = Write("later.ies", Ies(withTilt: false));
+        Assert.Null(converter.ImportFile(path));
+
+        File.WriteAllLines(path, Ies());
+
+        Assert.Null(converter.ImportFile(path));
+        Assert.NotNull(new LuminariesConverter().ImportFile(path));
+    }
+}
