@@ -7,6 +7,9 @@ namespace Emgu.CV.CvEnum
     /// </summary>
     public enum CapProp
     {
+        PosFrames = 1,
+        FrameWidth = 3,
+        FrameHeight = 4,
         Fps = 5,
         FrameCount = 7
     }

@@ -24,6 +24,22 @@ namespace Emgu.CV
             return _capture.Get((OpenCvSharp.VideoCaptureProperties)(int)index);
         }
 
+        /// <summary>
+        /// Sets a property, e.g. the index of the next frame to read.
+        /// </summary>
+        public bool Set(CapProp property, double value)
+        {
+            return _capture.Set((OpenCvSharp.VideoCaptureProperties)(int)property, value);
+        }
+
+        /// <summary>
+        /// Reads the next frame into frame; false at the end of the video.
+        /// </summary>
+        public bool Read(IOutputArray frame)
+        {
+            return _capture.Read(CvArrays.Output(frame));
+        }
+
         public void Dispose()
         {
             _capture.Dispose();
