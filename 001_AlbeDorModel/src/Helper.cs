@@ -197,5 +197,28 @@ namespace AlbeDor.Model
             return !rootEntity.IsLocked && rootEntity.IsLockFeatureEnabled;
         }
         #endregion Property pick
+
+        #region Types and hashes
+
+        /// <summary>
+        /// The classes of baseType's assembly that objects can have and that are baseType or derive
+        /// from it, e.g. for LCLamp: LCLamp, LCCustomLamp, LCCustomDirectViewLamp.
+        /// </summary>
+        public static IEnumerable<Type> GetDerivedTypes(Type baseType)
+        {
+            return baseType.Assembly.GetTypes()
+                .Where(t => t.IsClass && !t.IsAbstract && baseType.IsAssignableFrom(t));
+        }
+
+        /// <summary>
+        /// Hash of a content (the first four bytes of its SHA-256), so equal contents give equal
+        /// values.
+        /// </summary>
+        public static int ComputeHash(byte[] data)
+        {
+            return BitConverter.ToInt32(System.Security.Cryptography.SHA256.HashData(data), 0);
+        }
+
+        #endregion Types and hashes
     }
 }

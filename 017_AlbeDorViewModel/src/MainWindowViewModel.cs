@@ -60,8 +60,8 @@ namespace AlbeDor.ViewModel
         private IServiceContainer _serviceContainer;
 		protected Dictionary<BlockNames, BlockVM> BlocksVMs;
         protected Dictionary<BlockNames, BlockLayoutVM> BlocksLayoutVMs;
-        protected readonly Dictionary<Rooms, BlockNames[]> _activeBlocksAtRoom;
-        protected Dictionary<Rooms, RoomVM> RoomDict;
+        protected readonly Dictionary<Model.Rooms.Rooms, BlockNames[]> _activeBlocksAtRoom;
+        protected Dictionary<Model.Rooms.Rooms, RoomVM> RoomDict;
 
 		private RoomVM _roomVm;
 		private bool _mouseCaptured;
@@ -134,7 +134,7 @@ namespace AlbeDor.ViewModel
 			RoomManager.RoomChanged += Instance_RoomChanged;
 			RoomManager.SendCommandsToDevicesChanged += SetHardwareStatusAndVisibility;
 
-			SceneManager = (SceneManager)logicalTreeService.GetLogicalTree(LogicalTreeType.Scene);
+			SceneManager = (SceneManager)logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
 			SceneManager.AttachObjectChanged += OnAttachObjectChanged;
 
             _addressingManager.LicenseChanged += AddressingManager_LicenseChanged;
@@ -144,11 +144,11 @@ namespace AlbeDor.ViewModel
 
 			// The start room's array holds one default BlockNames value rather than a real panel
 			// list.
-			_activeBlocksAtRoom = new Dictionary<Rooms, BlockNames[]>
+			_activeBlocksAtRoom = new Dictionary<Model.Rooms.Rooms, BlockNames[]>
 			{
-				{Rooms.StartRoom, new BlockNames[1]},
+				{Model.Rooms.Rooms.Start, new BlockNames[1]},
 				{
-					Rooms.SceneRoom, new[]
+					Model.Rooms.Rooms.Scene, new[]
 					{
 						BlockNames.Tree,
 						BlockNames.Graphic,
@@ -157,7 +157,7 @@ namespace AlbeDor.ViewModel
 					}
 				},
                 {
-                    Rooms.RasterRoom, new[]
+                    Model.Rooms.Rooms.Raster, new[]
                     {
                         BlockNames.LampsTree,
                         BlockNames.Graphic,
@@ -167,7 +167,7 @@ namespace AlbeDor.ViewModel
                     }
                 },
                 {
-                    Rooms.ScenarioRoom, new[]
+                    Model.Rooms.Rooms.Scenario, new[]
                     {
                         BlockNames.ScenarioTree,
                         BlockNames.Graphic,
@@ -178,13 +178,13 @@ namespace AlbeDor.ViewModel
                     }
                 },
                 {
-                    Rooms.PlayerRoom, new[]
+                    Model.Rooms.Rooms.Player, new[]
                     {
                         BlockNames.Graphic,
                     }
                 },
 				{
-					Rooms.DocumentationRoom, new[]
+					Model.Rooms.Rooms.Documentation, new[]
 					{
 						BlockNames.ProjectReport,
 						BlockNames.ReportStructure,
@@ -192,7 +192,7 @@ namespace AlbeDor.ViewModel
 					}
 				},
 				{
-					Rooms.EngineeringRoom, new[]
+					Model.Rooms.Rooms.Engineering, new[]
 					{
 						BlockNames.AddressLampsTree,
 						BlockNames.RasterTree,
@@ -437,7 +437,7 @@ namespace AlbeDor.ViewModel
         /// Must run before any room change: RoomDict, BlocksVMs and BlocksLayoutVMs are all created
         /// here, and handlers such as Instance_RoomChanged index into them.
         /// </summary>
-        public void CreateViewModels(IEnumerable<IBlock> blocks, Rooms[] availableRooms)
+        public void CreateViewModels(IEnumerable<IBlock> blocks, Model.Rooms.Rooms[] availableRooms)
         {
             RoomManager.AvailableRooms = availableRooms;
 
@@ -466,34 +466,34 @@ namespace AlbeDor.ViewModel
             {
                 graphicVM.MouseStateChanged += GraphicViewModelMouseStateChanged;
             }
-            RoomDict = new Dictionary<Rooms, RoomVM>();
+            RoomDict = new Dictionary<Model.Rooms.Rooms, RoomVM>();
 
             // Each available room is added once; listing a room twice throws from Dictionary.Add,
             // and an unknown room value throws ArgumentOutOfRangeException.
-            foreach (Rooms room in availableRooms)
+            foreach (Model.Rooms.Rooms room in availableRooms)
             {
                 switch (room)
                 {
-                    case Rooms.StartRoom:
-                        RoomDict.Add(Rooms.StartRoom, new StartRoomVM(GetRoom(Rooms.StartRoom), GetRoomBlockLayouts(Rooms.StartRoom), startPageVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _updatingService));
+                    case Model.Rooms.Rooms.Start:
+                        RoomDict.Add(Model.Rooms.Rooms.Start, new StartRoomVM(GetRoom(Model.Rooms.Rooms.Start), GetRoomBlockLayouts(Model.Rooms.Rooms.Start), startPageVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _updatingService));
                         break;
-                    case Rooms.SceneRoom:
-                        RoomDict.Add(Rooms.SceneRoom, new SceneRoomVM(GetRoom(Rooms.SceneRoom), GetRoomBlockLayouts(Rooms.SceneRoom), treeVM, propertyGridVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, _saveLoadMeshService, _treeVmFactory, ScenarioPlayer, _updatingService));
+                    case Model.Rooms.Rooms.Scene:
+                        RoomDict.Add(Model.Rooms.Rooms.Scene, new SceneRoomVM(GetRoom(Model.Rooms.Rooms.Scene), GetRoomBlockLayouts(Model.Rooms.Rooms.Scene), treeVM, propertyGridVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, _saveLoadMeshService, _treeVmFactory, ScenarioPlayer, _updatingService));
                         break;
-                    case Rooms.ScenarioRoom:
-                        RoomDict.Add(Rooms.ScenarioRoom, new ScenarioRoomVM(GetRoom(Rooms.ScenarioRoom), GetRoomBlockLayouts(Rooms.ScenarioRoom), scenarioTreeVM, propertyGridVM, scenarioEditorVM, effectPreviewVM, Selection, TrySave, ProjectManager, ScenarioManager, LayerManager, SceneManager, RoomManager, ScenarioPlayer, SettingsService, InteractionService, _treeVmFactory, _updatingService));
+                    case Model.Rooms.Rooms.Scenario:
+                        RoomDict.Add(Model.Rooms.Rooms.Scenario, new ScenarioRoomVM(GetRoom(Model.Rooms.Rooms.Scenario), GetRoomBlockLayouts(Model.Rooms.Rooms.Scenario), scenarioTreeVM, propertyGridVM, scenarioEditorVM, effectPreviewVM, Selection, TrySave, ProjectManager, ScenarioManager, LayerManager, SceneManager, RoomManager, ScenarioPlayer, SettingsService, InteractionService, _treeVmFactory, _updatingService));
                         break;
-                    case Rooms.RasterRoom:
-                        RoomDict.Add(Rooms.RasterRoom, new RasterRoomVM(GetRoom(Rooms.RasterRoom), GetRoomBlockLayouts(Rooms.RasterRoom), graphicVM, lamptreeVM, rasterTreeVM, rasterEditorVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _rasterManager, _updatingService));
+                    case Model.Rooms.Rooms.Raster:
+                        RoomDict.Add(Model.Rooms.Rooms.Raster, new RasterRoomVM(GetRoom(Model.Rooms.Rooms.Raster), GetRoomBlockLayouts(Model.Rooms.Rooms.Raster), graphicVM, lamptreeVM, rasterTreeVM, rasterEditorVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _rasterManager, _updatingService));
                         break;
-                    case Rooms.PlayerRoom:
+                    case Model.Rooms.Rooms.Player:
                         AddPlayerRoom();
                         break;
-                    case Rooms.EngineeringRoom:
+                    case Model.Rooms.Rooms.Engineering:
                         AddEngineeringRoom(engineeringVM, deviceVM, universeTreeVM, graphicVM, lamptreeAddressVM, propertyGridVM);
                         break;
-                    case Rooms.DocumentationRoom:
-                        RoomDict.Add(Rooms.DocumentationRoom, new DocumentationRoomVM(GetRoom(Rooms.DocumentationRoom), GetRoomBlockLayouts(Rooms.DocumentationRoom), docProjectVM, reportStructureVM, propertyGridVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, _documentationManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _updatingService));
+                    case Model.Rooms.Rooms.Documentation:
+                        RoomDict.Add(Model.Rooms.Rooms.Documentation, new DocumentationRoomVM(GetRoom(Model.Rooms.Rooms.Documentation), GetRoomBlockLayouts(Model.Rooms.Rooms.Documentation), docProjectVM, reportStructureVM, propertyGridVM, Selection, TrySave, ProjectManager, LayerManager, SceneManager, _documentationManager, RoomManager, SettingsService, InteractionService, ScenarioPlayer, _updatingService));
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -508,7 +508,7 @@ namespace AlbeDor.ViewModel
 		protected virtual void AddEngineeringRoom(EngineeringViewModel engineering, DevicesViewModel devicesViewModel,
 			UniversesTreeViewModel universeTree, GraphicViewModel graphicViewModel,  AddressRoomSceneTreeViewModel addressLampsTree, PropertyGridViewModel propertyGridVM)
 		{
-			RoomDict.Add(Rooms.EngineeringRoom, new EngineeringRoomVM(GetRoom(Rooms.EngineeringRoom), GetRoomBlockLayouts(Rooms.EngineeringRoom), engineering, devicesViewModel, universeTree, graphicViewModel, addressLampsTree, propertyGridVM, 
+			RoomDict.Add(Model.Rooms.Rooms.Engineering, new EngineeringRoomVM(GetRoom(Model.Rooms.Rooms.Engineering), GetRoomBlockLayouts(Model.Rooms.Rooms.Engineering), engineering, devicesViewModel, universeTree, graphicViewModel, addressLampsTree, propertyGridVM, 
 				Selection, TrySave, ProjectManager, LayerManager, SceneManager, _addressingManager, ScenarioManager, RoomManager, SettingsService, InteractionService, _treeVmFactory, ScenarioPlayer, _updatingService));
 		}
 
@@ -517,7 +517,7 @@ namespace AlbeDor.ViewModel
         /// </summary>
         protected virtual void AddPlayerRoom()
         {
-            RoomDict.Add(Rooms.PlayerRoom, new PlayerRoomVM(GetRoom(Rooms.PlayerRoom), GetRoomBlockLayouts(Rooms.PlayerRoom), Selection, TrySave, ProjectManager, LayerManager, SceneManager, 
+            RoomDict.Add(Model.Rooms.Rooms.Player, new PlayerRoomVM(GetRoom(Model.Rooms.Rooms.Player), GetRoomBlockLayouts(Model.Rooms.Rooms.Player), Selection, TrySave, ProjectManager, LayerManager, SceneManager, 
                 ScenarioManager, RoomManager, ScenarioPlayer, SettingsService, InteractionService, _updatingService));
         }
 
@@ -537,7 +537,7 @@ namespace AlbeDor.ViewModel
 
 			result = string.IsNullOrEmpty(ProjectManager.ProjectName) ? result : $"{ProjectManager.ProjectName} - {result}";
 
-			if (_roomVm?.Model.Type is Rooms.ScenarioRoom or Rooms.PlayerRoom or Rooms.EngineeringRoom)
+			if (_roomVm?.Model.Type is Model.Rooms.Rooms.Scenario or Model.Rooms.Rooms.Player or Model.Rooms.Rooms.Engineering)
 			{
 				uint dmxCount = _addressingManager.LicensedDmxCount;
 				if (dmxCount > 0)
@@ -554,7 +554,7 @@ namespace AlbeDor.ViewModel
             return result;
 		}
 
-		protected Room GetRoom(Rooms type)
+		protected Room GetRoom(Model.Rooms.Rooms type)
 		{
 			return RoomManager.GetRoom(type);
 		}
@@ -628,7 +628,7 @@ namespace AlbeDor.ViewModel
 			// content while the project loads.
 			if (RoomManager.CurrentRoom == null)
 			{//Если это первый запуск, то сделать корневым стартовый экран
-				RoomManager.ChangeRoom(Rooms.StartRoom);
+				RoomManager.ChangeRoom(Model.Rooms.Rooms.Start);
 			}
 
 			// The file path is passed as the event sender; any non-string sender is treated as a
@@ -695,7 +695,7 @@ namespace AlbeDor.ViewModel
 					// If the stored starting room is not available in this configuration, the last
 					// available room is used; with no available rooms this yields the default
 					// Rooms value.
-					Rooms roomForOpening = ProjectManager.GetStartingRoom();
+					Model.Rooms.Rooms roomForOpening = ProjectManager.GetStartingRoom();
 					if (RoomManager.AvailableRooms.Contains(roomForOpening) == false)
 					{
 						roomForOpening = RoomManager.AvailableRooms.LastOrDefault();
@@ -772,7 +772,7 @@ namespace AlbeDor.ViewModel
 			ToolBar = _roomVm.ToolBar;
 
 			// Settings are enabled only in the scene and raster rooms.
-			StatusBarViewModel.IsSettingsEnabled = (_roomVm?.Model?.Type == Rooms.SceneRoom) || (_roomVm?.Model?.Type == Rooms.RasterRoom);
+			StatusBarViewModel.IsSettingsEnabled = (_roomVm?.Model?.Type == Model.Rooms.Rooms.Scene) || (_roomVm?.Model?.Type == Model.Rooms.Rooms.Raster);
 			OnWriteStatusMessage(string.Empty);
 
 			SetHardwareStatusAndVisibility();
@@ -895,8 +895,8 @@ namespace AlbeDor.ViewModel
             BlocksVMs = new Dictionary<BlockNames, BlockVM>
             {
                 { BlockNames.StartPage, new StartPageViewModel(SettingsService, ProjectManager, InteractionService) },
-                { BlockNames.Tree, new SceneTreeViewModel(Selection, SceneManager, InteractionService, RoomManager, RoomManager.GetRoom(Rooms.SceneRoom)) },
-                { BlockNames.LampsTree, new SceneTreeViewModel(Selection, SceneManager, InteractionService, RoomManager, RoomManager.GetRoom(Rooms.RasterRoom)) },
+                { BlockNames.Tree, new SceneTreeViewModel(Selection, SceneManager, InteractionService, RoomManager, RoomManager.GetRoom(Model.Rooms.Rooms.Scene)) },
+                { BlockNames.LampsTree, new SceneTreeViewModel(Selection, SceneManager, InteractionService, RoomManager, RoomManager.GetRoom(Model.Rooms.Rooms.Raster)) },
                 { BlockNames.DevicesTree, new DevicesViewModel(_addressingManager, InteractionService, ScenarioPlayer, _treeVmFactory) },
                 { BlockNames.RasterTree, new RastersTreeViewModel(Selection, InteractionService, _rasterManager) },
                 { BlockNames.ScenarioTree, new ScenarioTreeViewModel(Selection, ScenarioManager, ScenarioPlayer, InteractionService, ProjectManager, RoomManager) },
@@ -911,7 +911,7 @@ namespace AlbeDor.ViewModel
 				{ BlockNames.ProjectReport, new ProjectReportViewModel(_documentationManager, InteractionService) },
 				{ BlockNames.ReportStructure, new ReportStructureViewModel(_documentationManager, ProjectManager, Selection) },
 				{ BlockNames.UniversesTree, new UniversesTreeViewModel(Selection, _addressingManager, InteractionService)},
-				{ BlockNames.AddressLampsTree, new AddressRoomSceneTreeViewModel(Selection, SceneManager, _addressingManager, InteractionService, RoomManager, ScenarioPlayer, RoomManager.GetRoom(Rooms.EngineeringRoom)) }
+				{ BlockNames.AddressLampsTree, new AddressRoomSceneTreeViewModel(Selection, SceneManager, _addressingManager, InteractionService, RoomManager, ScenarioPlayer, RoomManager.GetRoom(Model.Rooms.Rooms.Engineering)) }
             };
 
             BlocksLayoutVMs = new Dictionary<BlockNames, BlockLayoutVM>
@@ -941,7 +941,7 @@ namespace AlbeDor.ViewModel
         /// Layouts are returned in the order listed in _activeBlocksAtRoom; each listed block must
         /// exist in BlocksLayoutVMs.
         /// </summary>
-        protected BlockLayoutVM[] GetRoomBlockLayouts(Rooms room)
+        protected BlockLayoutVM[] GetRoomBlockLayouts(Model.Rooms.Rooms room)
         {
             List<BlockLayoutVM> layouts = new List<BlockLayoutVM>();
             foreach (BlockNames blockName in _activeBlocksAtRoom[room])
@@ -1165,7 +1165,7 @@ namespace AlbeDor.ViewModel
 
 		public void SwitchToStartRoom()
 		{
-			RoomManager.ChangeRoom(Rooms.StartRoom);
+			RoomManager.ChangeRoom(Model.Rooms.Rooms.Start);
 		}
 
 		#region Updates

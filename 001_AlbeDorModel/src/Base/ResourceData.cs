@@ -3,6 +3,7 @@ using AlbeDor.Global;
 
 namespace AlbeDor.Model.Base
 {
+    using Helper = AlbeDor.Global.Helper;
     public class ResourceData
     {
         public int InstanceId { get; set; }

@@ -50,6 +50,7 @@ public class Project : LCObject, ISaveLoad //项目类型对象，存储项目�
 
     public string TempSettingsPath { get; private set; }// 临时项目路径中的设置文件夹
 
+    [SaveLoad]
     public List<string> ScenarioNames { get; set; } //内置场景名称列表
     public string AssetsPath { get; private set; }//当前项目 Assets 文件夹路径
     /// <summary>
@@ -130,6 +131,7 @@ public class Project : LCObject, ISaveLoad //项目类型对象，存储项目�
     #endregion
 
     /// <summary>项目信息</summary>
+    [SaveLoad]
     public ProjectInfo ProjectInfo { get; set; }
 
     /// <summary>项目关联的Guid</summary>

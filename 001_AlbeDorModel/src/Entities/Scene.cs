@@ -1,6 +1,5 @@
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Model.Entities.Base;
-using AlbeDor.Model.Entities.Primitive;
 
 namespace AlbeDor.Model.Entities;
 

@@ -7,6 +7,9 @@ namespace AlbeDor.Model.Enums
     {
         Time,    //point
         Sunrize, //relative to time interval
-        Sunset   //relative to time interval
+        Sunset,  //relative to time interval
+        TIME = Time,
+        SUNRISE = Sunrize,
+        SUNSET = Sunset,
     }
 }

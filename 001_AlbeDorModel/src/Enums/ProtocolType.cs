@@ -10,6 +10,7 @@ namespace AlbeDor.Model.Enums
     {
         [Description("ArtNet")]
         ArtNet,
+        Artnet = ArtNet,
 
         [Description("sACN")]
         SAcn

@@ -88,7 +88,7 @@ public interface IAddressingManager
     /// <summary>
     /// autoSave lets one call serve both manual and automatic saves.
     /// </summary>
-    void Save(string projectPath, string projectName, bool autoSave);
+    void Save(string projectPath, string projectName, bool autoSave = false);
 
     /// <summary>
     /// isNewFormat chooses between the two project formats; a false result means the addressing

@@ -55,7 +55,7 @@ public interface ILayerManager
     /// </summary>
     /// <param name="transformationObjects">Объекты сцены</param>
     /// <param name="isTransformationObjectRemoved">Удален ли объект вместе с родительским контейнером</param>
-    void RemoveSceneObjectsFromLayer(IEnumerable<LCSceneObject> transformationObjects, bool isTransformationObjectRemoved);
+    void RemoveSceneObjectsFromLayer(IEnumerable<LCSceneObject> transformationObjects, bool isTransformationObjectRemoved = true);
 
     /// <summary>
     /// Takes the same scene tree type as CreateDefaultLayer, which gives scene objects without a

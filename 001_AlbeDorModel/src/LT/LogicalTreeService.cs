@@ -7,6 +7,7 @@ using System;
 
 namespace AlbeDor.Model.LT
 {
+    using Helper = AlbeDor.Global.Helper;
     public class LogicalTreeService : ILogicalTreeService
     {
         private SceneManager _sceneManager;

@@ -1,9 +1,7 @@
 using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Cache;
 using AlbeDor.CommonEntities.Enums;
-using AlbeDor.CommonEntities.Exceptions;
 using AlbeDor.CommonEntities.Interfaces;
-using AlbeDor.CommonEntities.Serialization;
 using AlbeDor.Engine3D.CameraManagement;
 using AlbeDor.Engine3D.CameraManagement.Layouts;
 using AlbeDor.Engine3D.Core;
@@ -17,7 +15,6 @@ using AlbeDor.Model.Entities.Drawable.SceneEntityData;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Entities.Nondrawable.Cluster;
 using AlbeDor.Model.Exceptions;
-using AlbeDor.Model.LT.Sync;
 using AlbeDor.Model.Services;
 using AlbeDor.Model.Settings;
 using AlbeDor.Model.Utils;
@@ -348,7 +345,7 @@ namespace AlbeDor.Model.LT {
 			OnObjectsHid();
 		}
 
-		public void UpdateEngineInstances(IEnumerable<LCSceneObject> objects, bool onlyLights, bool rebuildVoxels) {
+		public void UpdateEngineInstances(IEnumerable<LCSceneObject> objects, bool onlyLights = false, bool rebuildVoxels = false) {
 			// An array is used as is; any other sequence is copied once so it is not enumerated
 			// twice.
 			var arrayObjs = objects as LCObject[] ?? objects.Cast<LCObject>().ToArray();
@@ -408,7 +405,7 @@ namespace AlbeDor.Model.LT {
 			IsTransformStateChanged?.Invoke(IsTransformState);
 		}
 
-		public void CameraToBoundingBox(BoundingBox bb, PositioningTypes positioningType, bool startMagnify) {
+		public void CameraToBoundingBox(BoundingBox bb, PositioningTypes positioningType, bool startMagnify = true) {
 			ViewPort viewPort = Engine.CurrentViewPort;
 			var boundingBox = bb;
 			// With no box given in Sector mode the whole scene is framed instead.
@@ -426,7 +423,7 @@ namespace AlbeDor.Model.LT {
 			}
 		}
 
-		public void CameraToObject(LCSceneObject? obj, PositioningTypes positioningType, bool startMagnify) {
+		public void CameraToObject(LCSceneObject? obj, PositioningTypes positioningType, bool startMagnify = true) {
 			if (obj == null) return;
 			var boundingBox = obj.GetBoundingBox();
 			CameraToBoundingBox(boundingBox, positioningType, startMagnify);

@@ -4,6 +4,7 @@ using System.Linq;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Nondrawable.Cluster;
+using AlbeDor.Model.Enums;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.History;
 using AlbeDor.Model.Services.ProjectManager;
@@ -205,7 +206,7 @@ namespace AlbeDor.Model.Rooms
 
                     // In partial mode an object is dropped unless every descendant that has
                     // resource data was also hit in the viewports.
-                    if(RoomState.SelectMode == SelectMode.Partial)
+                    if(RoomState.SelectMode == SelectMode.Part)
                     {
                         var childrens = root.GetAllChildren<LCSceneEntity>();
                         // Built again for every entity; duplicate Ids in coll make ToDictionary

@@ -12,6 +12,7 @@ using System;
 
 namespace AlbeDor.Model.Rooms
 {
+    using Helper = AlbeDor.Global.Helper;
     public class RoomManager : IRoomManager
     {
         public RoomManager(ILogicalTreeService logicalTreeService,

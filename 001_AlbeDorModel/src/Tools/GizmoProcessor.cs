@@ -9,7 +9,6 @@ namespace AlbeDor.Model.Tools
     using AlbeDor.Model.Entities.Nondrawable.Cluster;
     using AlbeDor.Model.Enums;
     using AlbeDor.Model.LT;
-    using AlbeDor.Model.Repository.Extensions;
     using AlbeDor.Model.Rooms;
     using AlbeDor.Model.Services.CommandBuilder;
     using AlbeDor.UI.Strings;

@@ -1,20 +1,9 @@
 using AlbeDor.CommonEntities;
-using AlbeDor.CommonEntities.CommonTools;
 using AlbeDor.CommonEntities.Enums;
-using AlbeDor.CommonEntities.ManipEntities;
-using AlbeDor.CommonEntities.Manipulators;
 using AlbeDor.Mathematics;
 using AlbeDor.Model.Base;
-using AlbeDor.Model.Commands;
 using AlbeDor.Model.Entities;
 using AlbeDor.Model.Interfaces;
-using AlbeDor.Model.LcObjects;
-using AlbeDor.Model.LcObjects.AuxiliaryObjects;
-using AlbeDor.Model.LcObjects.Building;
-using AlbeDor.Model.LcObjects.Fixture;
-using AlbeDor.Model.LcObjects.Mep;
-using AlbeDor.Model.LcObjects.StructureBuilding;
-using AlbeDor.Two.Command;
 
 namespace AlbeDor.Model.Tools
 {

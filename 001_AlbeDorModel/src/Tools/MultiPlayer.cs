@@ -186,7 +186,7 @@ public class MultiPlayer
                 // had.
                 if (kvp.Value.dimming > 0 && TryGetFrame(scenario, tick, kvp.Value.dimming, out var frame))
                 {
-                    _colorsMap.SetColors(frame!.LampColorsMap, erase: false);
+                    _colorsMap.SetColors(frame!.LampColorsMap, clear: false);
                 }
             }
         }

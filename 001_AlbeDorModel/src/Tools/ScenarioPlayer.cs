@@ -237,7 +237,7 @@ namespace AlbeDor.Model.Tools
 
         public void UpdateColorMap(ScenarioFrame frame)
         {
-            _colorsMap.SetColors(frame.LampColorsMap, erase: false);
+            _colorsMap.SetColors(frame.LampColorsMap, clear: false);
             _colorsMap.Refresh();
         }
 

@@ -133,6 +133,15 @@ namespace AlbeDor.Model.Tools
             Notify();
         }
 
+        public SelectionType GetPreviewType(IEnumerable<LCObject> newSelection, SelectionOption selectionOption, out ClusterTypes newClusterType)
+        {
+            var objs = GetNewSelection(newSelection, selectionOption);
+            var transformationObjects = _roomManager.CurrentRoom.GetSelectableSceneObjectsFromTree(
+                objs.OfType<LCSceneObject>()).ToList();
+            newClusterType = GetClusterType(transformationObjects);
+            return objs.OfType<Raster>().Any() ? SelectionType.Raster : GetSelectionType(transformationObjects);
+        }
+
         public Vector3 GetSize() => _bounds.GetSize();
         public Vector3 GetCenter() => _bounds.GetCenter();
         public BoundingBox GetBounds() => _bounds;

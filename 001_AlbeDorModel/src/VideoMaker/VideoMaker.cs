@@ -51,7 +51,7 @@ namespace AlbeDor.Model.VideoMaker
             _settings = (VideoMakerSettings)_settingsService.GetSettings(SettingsType.VideoMakerSettings);
             if (_settings != null)
             {
-                Resolution = _settings.Resolution.Value;
+                Resolution = (RenderResolution)_settings.Resolution.Value;
                 Fps = _settings.Fps.Value;
             }
         }

@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Editors.Internal;
 using DevExpress.Xpf.Grid;
-using AlbeDor.UI.Desktop.WPF.Controls.ControlsVM;
 using Microsoft.Win32.SafeHandles;
 using Newtonsoft.Json.Bson;
 using System.Windows;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using AlbeDor.Model.Entities.Addressing.CreationParams;
-using AlbeDor.UI.Desktop.WPF.Views.Controls.RasterCanvas;
+using static AlbeDor.UI.Desktop.WPF.Views.Controls.RasterCanvas;
 using static AlbeDor.Model.Entities.Addressing.CreationParams.AddressingCreationParams;
 
 namespace AlbeDor.UI.Desktop.WPF.Converters;

@@ -64,6 +64,12 @@ namespace AlbeDor.UI.Desktop.WPF.Themes
             // resolved against registered themes.
             LightweightThemeManager.RegisterTheme(overridenTheme);
             ApplicationThemeHelper.ApplicationThemeName = overridenTheme.Name;
+
+            // The brushes, styles, templates and icons the views and their code look up.
+            System.Windows.Application.Current.Resources.MergedDictionaries.Add(new System.Windows.ResourceDictionary
+            {
+                Source = new System.Uri("pack://application:,,,/AlbeDor.UI.Desktop.WPF;component/Styles/AppResources.xaml", System.UriKind.Absolute)
+            });
         }
     }
 }

@@ -1,6 +1,5 @@
 using DevExpress.Mvvm.Native;
 using AlbeDor.ViewModel.MenuVM;
-using AlbeDor.ViewModel.ObjectPropertiesVM;
 using System;
 
 namespace AlbeDor.ViewModel.Base

@@ -68,7 +68,7 @@ namespace AlbeDor.ViewModel.Base
             { 
                 throw new ArgumentNullException(nameof(logicalTreeService));
             }
-            _sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Scene);
+            _sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
             InitFunctionDictionary();
         }
 

@@ -24,6 +24,7 @@ using System.Linq;
 
 namespace AlbeDor.ViewModel.Blocks
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     /// <summary>
     /// Scene tree for one room's address view: lists clusters, groups and lamps, splitting lamps by
     /// whether they carry address data, and supports copy, cut and paste of items.

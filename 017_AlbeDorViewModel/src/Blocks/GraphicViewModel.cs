@@ -35,6 +35,7 @@ using NLog;
 
 namespace AlbeDor.ViewModel.Blocks
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     public class GraphicViewModel : BlockVM, IDisposable
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();

@@ -2,12 +2,10 @@ using DevExpress.Mvvm;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using AlbeDor.ViewModel.Services;
-using AlbeDor.ViewModel.Strings;
 using AlbeDor.ViewModel.Controls;
 using AlbeDor.Model.LT;
 using DevExpress.Xpf.Printing.PreviewControl.Native;
 using DevExpress.Xpf.DocumentViewer;
-using AlbeDor.ViewModel.UICommands;
 
 namespace AlbeDor.ViewModel.Blocks
 {

@@ -14,7 +14,6 @@ using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
-using AlbeDor.Model.Utils.EventArgs;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Commands;
 using AlbeDor.ViewModel.Controls.TreeViewModel;
@@ -27,6 +26,7 @@ using UI_Strings = AlbeDor.UI.Strings;
 
 namespace AlbeDor.ViewModel.Blocks
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     /// <summary>
     /// Tree panel for the scene: lists objects with name, visibility and freeze columns, and keeps
     /// a local copy/cut buffer for pasting objects within the scene.

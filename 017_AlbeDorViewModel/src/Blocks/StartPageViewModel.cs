@@ -11,7 +11,6 @@ using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Enums;
 using AlbeDor.ViewModel.MenuVM;
-using AlbeDor.ViewModel.MenuVMs;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.ViewModel.Utils;
 using System;
@@ -25,8 +24,8 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DevExpress.Xpf.Core;
 using System.Windows;
+using Helper = AlbeDor.Global.Helper;
 
-using static AlbeDor.ViewModel.MenuVMs.MenuProvider;
 
 namespace AlbeDor.ViewModel.Blocks
 {

@@ -9,7 +9,6 @@ using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
 using AlbeDor.ViewModel.Commands;
-using AlbeDor.ViewModel.Compatibility;
 using AlbeDor.ViewModel.Controls.TreeViewModel;
 using AlbeDor.ViewModel.Controls.TreeViewModel.Columns;
 using AlbeDor.ViewModel.Controls.TreeViewModel.Items;

@@ -12,6 +12,7 @@ using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Utils;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
+using SceneEntityData = AlbeDor.Model.Entities.Drawable.SceneEntityData;
 
 namespace AlbeDor.ViewModel.Commands
 {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Engine3D.Core.Settings;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.Model.Systems;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Enums;

@@ -9,7 +9,6 @@ using AlbeDor.Model.Entities.Nondrawable.Cluster;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
-using AlbeDor.Model.View;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
 using NLog;

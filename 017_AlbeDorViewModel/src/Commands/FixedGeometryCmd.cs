@@ -1,9 +1,6 @@
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
-using AlbeDor.Model.Entities.Ero;
-using AlbeDor.Model.Entities.Layout;
 using AlbeDor.Model.Entities.Nondrawable.Cluster;
-using AlbeDor.Model.Entities.Primitive;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
 using AlbeDor.ViewModel.Base;

@@ -2,7 +2,7 @@ using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
 using AlbeDor.UI.Strings;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
 using System.Linq;

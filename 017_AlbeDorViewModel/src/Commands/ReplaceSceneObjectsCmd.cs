@@ -16,6 +16,8 @@ using System.Linq;
 
 namespace AlbeDor.ViewModel.Commands;
 
+using Rooms = AlbeDor.Model.Rooms.Rooms;
+
 /// <summary>
 /// Swaps every selected transformable object, with cluster members expanded, for a clone of a model
 /// picked in a dialog, keeping each object's layer and global position and orientation.

@@ -14,12 +14,14 @@ using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Utils;
 using AlbeDor.UI.ResourcesEmbedded;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using System.Linq;
 using System.Numerics;
 
 namespace AlbeDor.ViewModel.Commands;
+
+using Rooms = AlbeDor.Model.Rooms.Rooms;
 
 /// <summary>
 /// Builds a custom lamp from the bundled model, optionally loads a photometry file passed as the

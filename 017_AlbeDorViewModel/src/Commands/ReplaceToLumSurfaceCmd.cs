@@ -10,13 +10,15 @@ using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Tools;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 
 namespace AlbeDor.ViewModel.Commands;
+
+using Rooms = AlbeDor.Model.Rooms.Rooms;
 
 /// <summary>
 /// Turns selected non-lamp scene entities into direct-view lamps whose meshes glow, replacing them

@@ -1,8 +1,6 @@
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.Model.Tools;
-using AlbeDor.ViewModel.Commands.SelectTool;
-using AlbeDor.ViewModel.Services.KeyboardService;
 using AlbeDor.Model.LT;
 
 namespace AlbeDor.ViewModel.Commands

@@ -1,9 +1,7 @@
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
-using AlbeDor.ViewModel.Commands.SelectTool;
 using AlbeDor.Model.Tools;
-using AlbeDor.ViewModel.Services.KeyboardService;
 using AlbeDor.Model.Entities.Drawable;
 using System.Linq;
 using AlbeDor.Model.LT;

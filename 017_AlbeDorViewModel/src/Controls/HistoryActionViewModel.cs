@@ -7,10 +7,10 @@ using AlbeDor.Model.LT;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.Model.Services.History;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
-using UI = AlbeDor.UI.Strings;
 
 namespace AlbeDor.ViewModel.Controls
 {
+    using UI = AlbeDor.UI.Strings;
     /// <summary>
     /// View model for one undo or redo dropdown; which one is fixed at construction by isUndoList
     /// and never changes.

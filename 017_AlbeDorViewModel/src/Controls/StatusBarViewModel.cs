@@ -7,7 +7,6 @@ using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Tools;
 using AlbeDor.UI.Strings;
 using System.Windows;
-using AlbeDor.CommonEntities.Settings.EventArgs;
 #endregion
 namespace AlbeDor.ViewModel.Controls
 {

@@ -1,7 +1,6 @@
 using AlbeDor.Model;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Drawable.SceneEntityData;
-using AlbeDor.Model.Entities.Interfaces;
 using AlbeDor.Model.Settings;
 using AlbeDor.Model.Utils;
 using AlbeDor.ViewModel.Base;

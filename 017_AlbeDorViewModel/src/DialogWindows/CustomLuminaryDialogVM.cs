@@ -29,14 +29,15 @@ using AlbeDor.CommonEntities.Cache;
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Enums.LampData;
-using AlbeDor.CommonEntities.Extensions;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.CommonEntities;
 using AlbeDor.Model.Rooms;
 using AlbeDor.UI.Strings;
+using SceneEntityData = AlbeDor.Model.Entities.Drawable.SceneEntityData;
 
 namespace AlbeDor.ViewModel.DialogWindows
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     public class CustomLuminaryDialogVM : BaseDialogViewModel
     {
         private readonly ApplicationSettings _applicationSettings;
@@ -83,7 +84,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             _settingsService = settingsService;
             _saveLoadMeshService = saveLoadMeshService;
 
-            _logicalTree = (SceneManager)logicalTreeService.GetLogicalTree(Model.LT.LogicalTreeType.CUSTOM_LUMINARY);
+            _logicalTree = (SceneManager)logicalTreeService.GetLogicalTree(Model.LT.LogicalTreeType.CustomLuminaryWindow);
             Model3DVM = new LuminaryGraphicViewModel(_logicalTree, projectManager);
             Model3DVM.EngineInitialized += Model3DEngineInitialized;
             Model3DVM.LeftMouseClick += LeftMouseClickOnModel3D;

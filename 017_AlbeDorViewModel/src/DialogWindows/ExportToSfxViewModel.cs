@@ -9,7 +9,7 @@ using System.Windows.Input;
 using DevExpress.Mvvm;
 using AlbeDor.Global;
 using AlbeDor.UI.Strings;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using NLog;
 using Forms = System.Windows.Forms;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AlbeDor.Model.Services.Providers;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Commands;
-using AlbeDor.ViewModel.Commands.Abstract;
 
 namespace AlbeDor.ViewModel.DialogWindows
 {

@@ -9,7 +9,6 @@ using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Model.Entities.Drawable.SceneEntityData;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
-using AlbeDor.ViewModel.Commands.OperationCommands;
 using ApplicationSettings = AlbeDor.Model.Settings.ApplicationSettings;
 
 namespace AlbeDor.ViewModel.DialogWindows{

@@ -12,7 +12,6 @@ using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.CommonEntities.Settings;
 using AlbeDor.Global;
 using AlbeDor.Model.Entities.Base;
-using AlbeDor.Model.Entities.Constructors;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Drawable.SceneEntityData;
 using AlbeDor.Model.Entities.Nondrawable;
@@ -25,8 +24,6 @@ using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Blocks;
 using AlbeDor.ViewModel.Controls;
 using AlbeDor.ViewModel.DialogWindows.Settings;
-using AlbeDor.ViewModel.Dto;
-using AlbeDor.ViewModel.Helpers;
 using AlbeDor.ViewModel.PropertyGridItems;
 using AlbeDor.ViewModel.Services;
 using NLog;
@@ -68,7 +65,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             _applicationSettings = settingsService.GetSettings(SettingsType.Application) as ApplicationSettings;
             // The import scene is a separate logical tree, so loading here does not touch the main
             // drawing.
-            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Import);
+            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.ImportObjectWindow);
             Model3DVM = new PrimitiveGraphicViewModel(_logicalTree);
             PropertyGridVM = new PropertyGridViewModel();
             InitSettings(settingsService);

@@ -4,7 +4,6 @@ using AlbeDor.CommonEntities.Cache;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Core.Services.RepositoryManager;
-using AlbeDor.Core.Services.RepositoryManager.Item;
 using AlbeDor.Global;
 using AlbeDor.Mathematics;
 using AlbeDor.Model;
@@ -135,7 +134,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             this._treeVmFactory = treeVmFactory ?? throw new ArgumentNullException(nameof(treeVmFactory));
             this._sceneObjectImporter = sceneObjectImporter ?? throw new ArgumentNullException(nameof(sceneObjectImporter));
-            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Luminary);
+            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.LuminaryWindow);
             _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.ApplicationSettings);
             _saveLoadMeshService = saveLoadMeshService;
             _interactionService = interactionService;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Numerics;
 using AlbeDor.CommonEntities.Cache;
 using AlbeDor.CommonEntities.Enums;
-using AlbeDor.CommonEntities.Extensions;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.UI.Strings;
 using AlbeDor.Global;
@@ -42,7 +41,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             _treeVmFactory = treeVmFactory ?? throw new ArgumentNullException(nameof(treeVmFactory));
             _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.ApplicationSettings);
-            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.SceneEntityPreview);
+            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.ObjectWindow);
 
             ObjectViewModel = new PrimitiveGraphicViewModel(_logicalTree);
             PropertyGridVM = new PropertyGridViewModel();

@@ -27,6 +27,7 @@ using NLog;
 using Application = System.Windows.Application;
 using DevExpress.Mvvm;
 using System.Windows;
+using Helper = AlbeDor.Global.Helper;
 
 namespace AlbeDor.ViewModel.DialogWindows
 {

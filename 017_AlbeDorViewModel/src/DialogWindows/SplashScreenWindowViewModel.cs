@@ -5,6 +5,7 @@ using AlbeDor.UI.Strings;
 using System;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Helper = AlbeDor.Global.Helper;
 
 namespace AlbeDor.ViewModel.DialogWindows
 {

@@ -9,6 +9,10 @@ namespace AlbeDor.ViewModel.Enums;
 public enum ToolbarIcons
 {
     None,
+    /// <summary>
+    /// No icon: toolbars show the caption instead (CustomToolbar).
+    /// </summary>
+    Default = None,
     Sensor,
     Lamp,
     Cluster,
@@ -100,5 +104,7 @@ public enum ToolbarIcons
     AddToLayer,
     SetLayerAsActive,
     Import,
-    TestingLab
+    TestingLab,
+    Delete,
+    ZoomToSelect
 }

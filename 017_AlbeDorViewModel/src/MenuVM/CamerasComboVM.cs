@@ -5,7 +5,6 @@ using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
 using AlbeDor.ViewModel.Commands;
 using AlbeDor.UI.Strings;
-using AlbeDor.ViewModel.Factories;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

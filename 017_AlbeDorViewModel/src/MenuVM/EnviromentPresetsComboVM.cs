@@ -2,7 +2,6 @@ using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Engine3D.Core.Settings;
 using AlbeDor.ViewModel.DialogWindows.Settings;
-using AlbeDor.ViewModel.Factories;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.UI.Strings;
 using System;

@@ -12,10 +12,10 @@ using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Commands;
-using UI = AlbeDor.UI.Strings.Resources;
 
 namespace AlbeDor.ViewModel.MenuVM
 {
+    using UI = AlbeDor.UI.Strings.Resources;
     /// <summary>
     /// Menu button whose sub-items are one entry per stored selection, plus fixed "New" and
     /// "Delete" entries; it tracks the scene so that list follows additions, removals and closing.

@@ -1,6 +1,5 @@
 using System.Numerics;
 using System.Runtime.CompilerServices;
-using AlbeDor.Model.Entities.Utils;
 using AlbeDor.CommonEntities.UniParams;
 
 namespace AlbeDor.ViewModel.ParamVM

@@ -1,9 +1,7 @@
 using AlbeDor.Model.Entities.Addressing.CreationParams;
-using AlbeDor.Model.Entities.Addressing.Displayer;
 using AlbeDor.Model.LT;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
-using AlbeDor.ViewModel.Shared;
 using AlbeDor.ViewModel.Utils;
 using System.Collections.Generic;
 using static AlbeDor.Model.Entities.Addressing.CreationParams.AddressingCreationParams;

@@ -1,8 +1,5 @@
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Nondrawable;
-using AlbeDor.Model.Services.CommandBuilder.JsonConverters.QuaternionConverter;
-using AlbeDor.Model.Services.CommandBuilder.Serialization.IdGenerators;
-using AlbeDor.Runtime;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
 using AlbeDor.ViewModel.Utils;
 using System;

@@ -7,7 +7,6 @@ using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
-using AlbeDor.Runtime;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.ViewModel.Utils;
@@ -15,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
+using AlbeDor.ViewModel.PropertyGridItems.Base;
 
 namespace AlbeDor.ViewModel.PropertyGridItems
 {

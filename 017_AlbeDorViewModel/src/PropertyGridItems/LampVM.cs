@@ -22,6 +22,7 @@ using UIStrings = AlbeDor.UI.Strings;
 
 namespace AlbeDor.ViewModel.PropertyGridItems
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     /// <summary>
     /// One view model class serves every lamp, sensor, point and connector type listed here; the
     /// type checks in the row builders tailor it for direct-view lamps.
@@ -384,7 +385,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             // Address order only matters when the lamp has more than one pixel, so the Reversed
             // row is offered only in the engineering room and only for a multi-pixel lamp with
             // address data.
-            if (RoomManager.CurrentRoomType == Rooms.EngineeringRoom && Model.AddressData != null && Model.AddressData.PixelsCount > 1)
+            if (RoomManager.CurrentRoomType == Rooms.Engineering && Model.AddressData != null && Model.AddressData.PixelsCount > 1)
             {
                 properties.Add(new ControlDescription()
                 {
@@ -608,7 +609,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// </summary>
         private void ExceptPropertiesForEngineeringRoom(List<ControlDescription> properties)
         {
-            if (RoomManager.CurrentRoomType != Rooms.EngineeringRoom) return;
+            if (RoomManager.CurrentRoomType != Rooms.Engineering) return;
 
             var colorProperty = properties.FirstOrDefault(p => p.PropertyName == nameof(Color));
             properties.Remove(colorProperty);

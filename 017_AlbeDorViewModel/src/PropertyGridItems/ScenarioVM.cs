@@ -5,7 +5,6 @@ using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
 using AlbeDor.ViewModel.Utils;
-using EnumExt = AlbeDor.ViewModel.Utils.EnumExt;
 using Resources = AlbeDor.UI.Strings.Resources;
 
 namespace AlbeDor.ViewModel.PropertyGridItems;

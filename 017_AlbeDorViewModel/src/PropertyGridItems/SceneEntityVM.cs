@@ -21,6 +21,7 @@ using System.ComponentModel;
 
 namespace AlbeDor.ViewModel.PropertyGridItems
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     /// <summary>
     /// This is the property panel for a scene entity. It has a standard layout, an import layout
     /// for models and a DXF import layout, and the layout that was built decides how Illuminable is

@@ -10,13 +10,10 @@ using AlbeDor.Model.Entities.Nondrawable.Cluster;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
-using AlbeDor.Model.Services.CommandBuilder.CommandContainers;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
-using AlbeDor.ViewModel.Base.HistoryChangesRows;
-using AlbeDor.ViewModel.Parameters;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.ViewModel.Utils;
@@ -25,9 +22,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using System.Threading.Tasks;
+using AlbeDor.CommonEntities;
 
 namespace AlbeDor.ViewModel.PropertyGridItems
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     public class SelectionVM : PropertyGridBaseVM<List<LCSceneObject>>
     {
         private readonly ISelection _selection;

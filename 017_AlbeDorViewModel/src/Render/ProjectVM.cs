@@ -17,7 +17,7 @@ namespace AlbeDor.ViewModel.Render
         public ProjectVM(ILogicalTreeService logicalTreeService, ScenarioManager scenarioManager)
         {
             _scenarioManager = scenarioManager ?? throw new ArgumentNullException(nameof(scenarioManager));
-            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Scene);
+            _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
             
             Cameras = new ObservableCollection<CameraVM>();
             Scenarios = new ObservableCollection<ScenarioVM>();

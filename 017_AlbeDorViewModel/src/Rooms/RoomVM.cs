@@ -31,12 +31,12 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
-using UI = AlbeDor.UI.Strings.Resources;
 using Providers = AlbeDor.Model.Services.Providers;
-using Windows = System.Windows;
 
 namespace AlbeDor.ViewModel.Rooms;
 
+using Windows = System.Windows;
+using UI = AlbeDor.UI.Strings.Resources;
 using Rooms = AlbeDor.Model.Rooms.Rooms;
 
 public abstract class RoomVM : BaseViewModel<Room>
@@ -411,7 +411,7 @@ public abstract class RoomVM : BaseViewModel<Room>
     }
 
     /// <summary>
-    /// Builds one checked button per available workspace, leaving out Standby. A workspace in
+    /// Builds one checked button per available workspace, leaving out the start room. A workspace in
     /// AvailableRooms that is missing from the caption map below makes the indexer throw
     /// KeyNotFoundException.
     /// </summary>
@@ -431,7 +431,7 @@ public abstract class RoomVM : BaseViewModel<Room>
         var result = new List<CheckButtonVM>();
         foreach (var availableRoom in RoomManager.AvailableRooms)
         {
-            if (availableRoom == Rooms.Standby)
+            if (availableRoom == Rooms.Start)
                 continue;
 
             var item = new CheckButtonVM(rooms[availableRoom], ToolbarIcons.None)
@@ -550,7 +550,7 @@ public abstract class RoomVM : BaseViewModel<Room>
     /// Each name in subitems has to be a key added by InitGeneralMenuCommands, or the indexer
     /// throws. The icon is picked by an exact match on the application name.
     /// </summary>
-    protected BarButtonVM ConstructFileMenu(string[] subitems)
+    protected BarButtonVM ConstructFileMenu(params string[] subitems)
     {
         var file = new BarButtonVM("File",
             Global.Helper.ApplicationName switch
@@ -580,12 +580,12 @@ public abstract class RoomVM : BaseViewModel<Room>
 
     private void DoCloseProject()
     {
-        // Closes only if the user did not cancel the save prompt, then switches to the Standby
+        // Closes only if the user did not cancel the save prompt, then switches to the start
         // workspace.
         if (TrySaveProject())
         {
             _projectManager.CloseProject();
-            RoomManager.ChangeRoom(Rooms.Standby);
+            RoomManager.ChangeRoom(Rooms.Start);
         }
     }
 

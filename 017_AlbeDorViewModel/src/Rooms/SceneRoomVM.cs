@@ -12,7 +12,6 @@ using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Enums;
-using AlbeDor.Model.LN;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
@@ -27,8 +26,8 @@ using AlbeDor.ViewModel.Commands;
 using AlbeDor.ViewModel.Enums;
 using AlbeDor.ViewModel.MenuVM;
 using AlbeDor.ViewModel.Services;
-using AlbeDor.Model.Services.CommandBuilder.Converters;
 using AlbeDor.UI.Strings;
+using Helper = AlbeDor.Global.Helper;
 
 namespace AlbeDor.ViewModel.Rooms
 {

@@ -3,7 +3,6 @@ using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.Engine3D.VCL.GizmoController;
 using AlbeDor.Model.Base;
-using AlbeDor.Model.Core;
 using AlbeDor.Model.Entities;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;

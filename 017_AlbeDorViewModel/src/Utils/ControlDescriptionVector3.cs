@@ -1,4 +1,4 @@
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

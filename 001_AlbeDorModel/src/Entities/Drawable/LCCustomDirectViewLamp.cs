@@ -7,7 +7,6 @@ using AlbeDor.CommonEntities.Drawable;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Enums.LampData;
 using AlbeDor.CommonEntities.Interfaces;
-using AlbeDor.CommonEntities.Records;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable.LampData;

@@ -159,13 +159,12 @@ namespace AlbeDor.Model.Entities.Playing
         }
 
         /// <summary>
-        /// A change of length reaches every container above, since their lengths follow it.
+        /// Containers listen to their children's event, since their lengths follow them.
         /// </summary>
         protected void RaiseTotalTicksChanged()
         {
             RequestPreviewUpdate();
             TotalTicksChanged?.Invoke(this, EventArgs.Empty);
-            (Parent as PlayingEntity)?.RaiseTotalTicksChanged();
         }
         #endregion
 

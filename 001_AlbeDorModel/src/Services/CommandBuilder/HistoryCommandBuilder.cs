@@ -5,11 +5,9 @@ using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Global;
 using AlbeDor.Model.Entities.Base;
-using AlbeDor.Model.Entities.Light;
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.Entities.Playing.Effects.Enums;
 using AlbeDor.Mathematics;
-using AlbeDor.Model.ExternalConverters.DWG;
 using AlbeDor.UI.Strings;
 using Quaternion = System.Numerics.Quaternion;
 using Transits = AlbeDor.Model.Entities.Playing.Effects.Transit;
@@ -18,7 +16,6 @@ using Vector3 = System.Numerics.Vector3;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Addressing;
 using AlbeDor.Model.Entities.Drawable;
-using AlbeDor.Model.Entities.Loaded;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Entities.Nondrawable.Cluster;
 using AlbeDor.Model.Entities.Playing;
@@ -27,7 +24,6 @@ using AlbeDor.Model.Entities.Schedule;
 using AlbeDor.Model.Enums;
 using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.LT;
-using AlbeDor.Model.Modes;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder.Commands;
 using AlbeDor.Model.Services.CommandBuilder.Commands.ShaderEffectCommands;
@@ -36,11 +32,11 @@ using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils;
 using AlbeDor.Model.Utils.Collections;
-using AlbeDor.Model.Utils.Math;
 using AlbeDor.Serialization;
 using NLog;
 
 namespace AlbeDor.Model.Services.CommandBuilder;
+using Helper = AlbeDor.Global.Helper;
 
 public class HistoryCommandBuilder
 {
@@ -1361,7 +1357,7 @@ public class HistoryCommandBuilder
         RoomState roomState)
     {
         SelectionType selectionType = _selection.GetPreviewType(
-            objects: null,
+            newSelection: null,
             SelectionOption.New,
             out ClusterTypes clusterType);
         //Получить тип манипуляции для следующего выбора
@@ -1571,9 +1567,8 @@ public class HistoryCommandBuilder
             // when there is no parent, so the paste keeps the same place in the world.
             Transforms localChildTrans = TransformHelper.GetLocalTransform(globChildTrans, globParentTrans);
 
-            // Guids are copied, so a paste in the moving sense keeps its identity while the
-            // originals are removed below.
-            if (child.Clone(parent, isCopyGuid: true) is LCSceneEntity pastedChild)
+            // The clone's scale is recalculated so it keeps its world size under the new parent.
+            if (child.Clone(parent, calculateScale: true) is LCSceneEntity pastedChild)
             {
                 pastedChild.PivotPoint.Position = localChildTrans.Position;
                 pastedChild.PivotPoint.Orientation = localChildTrans.Orientation;
@@ -1630,7 +1625,7 @@ public class HistoryCommandBuilder
                 Transforms globParentTrans = parent.GetPivotGlobalTransforms();
                 Transforms localChildTrans = TransformHelper.GetLocalTransform(globChildTrans, globParentTrans);
 
-                if (child.Clone(parent, isCopyGuid: false) is not LCSceneEntity pastedChild)
+                if (child.Clone(parent, calculateScale: false) is not LCSceneEntity pastedChild)
                 {
                     continue;
                 }
@@ -1909,7 +1904,7 @@ public class HistoryCommandBuilder
             if (_isCommandsContainerOpened)
             {
                 // Выполнять команду внутри контейнера без записи в стек истории
-                _roomManager.CurrentRoom.History.Execute(command, canAddCommandToUndo: false);
+                _roomManager.CurrentRoom.History.Execute(command, addCommandToUndoStack: false);
                 //Объединение последовательных однотипных команд
                 var mustPush = true;
                 // If the newest buffered command absorbs the incoming one through Union, only the

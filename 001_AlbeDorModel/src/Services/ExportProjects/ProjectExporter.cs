@@ -15,8 +15,6 @@ using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.Global;
 using AlbeDor.Model.Base;
-using AlbeDor.Model.BaseClasses.Node;
-using AlbeDor.Model.Common;
 using AlbeDor.Model.Entities;
 using AlbeDor.Model.Entities.Addressing;
 using AlbeDor.Model.Entities.Drawable;
@@ -45,9 +43,11 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using CompositeColor = Talneto.ControlX.Entities.CompositeColors.CompositeColor;
+using DmxScenario = AlbeDor.Model.Services.ExportProjects.DmxStream.DmxScenario;
 using LightColor = AlbeDor.CommonEntities.Color.CompositeColor;
 using Raster = Talneto.ControlX.Entities.Rasters.Raster;
 using Scenario = AlbeDor.Model.Entities.Playing.Scenario;
+using ScenarioFrame = AlbeDor.Model.Base.ScenarioFrame;
 using ScenarioTask = Talneto.ControlX.Entities.Scenarios.ScenarioTask;
 using Track = Talneto.ControlX.Entities.Scenarios.Track;
 using Transition = Talneto.ControlX.Entities.Scenarios.Transition;
@@ -469,7 +469,7 @@ public class ProjectExporter : IProjectExporter
             PixelsCount = l.LampDescriptor?.AddressMapInfo?.LogicalPixelsCount ?? 0,
             IsReverse = l.AddressData?.IsReverse ?? false,
             Id = l.Id,
-            ColorCodes = l.LampDescriptor?.Colors?.Select(c => c.ColorCode).ToArray() ?? []
+            ColorCodes = l.LampDescriptor?.Colors?.Select(c => c.ColorCode.ToLightPlayerColorCode()).ToArray() ?? []
         }).ToList();
 
         if (ProgressChanged is null)
@@ -817,7 +817,7 @@ public class ProjectExporter : IProjectExporter
                         {
                             var tr = new Transition()
                             {
-                                TransitionType = t.TransitionType,
+                                TransitionType = (Talneto.ControlX.Entities.Scenarios.TransitionType)t.TransitionType,
                                 From = t.GetFirstItemId(),
                                 To = t.GetSecondItemId()
                             };
@@ -837,7 +837,7 @@ public class ProjectExporter : IProjectExporter
                 foreach (var m in unit.TrackToMixingDictionary)
                 {
                     // Mixing is keyed by track id; two tracks with the same id make Add throw.
-                    scenarioUnit.TrackMixings.Add(m.Key.Id, m.Value);
+                    scenarioUnit.TrackMixings.Add(m.Key.Id, (MixingType)m.Value);
                 }
 
                 prev = scenarioUnit;
@@ -986,13 +986,13 @@ public class ProjectExporter : IProjectExporter
                         CompColor = fill.CompColor.ToLightPlayerColor(),
                         CyclicFadeTime = fill.CyclicFadeTime,
                         CyclicRiseTime = fill.CyclicRiseTime,
-                        Direction = fill.Direction,
-                        FillStyle = fill.FillStyle,
+                        Direction = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.InOutDirection)fill.Direction,
+                        FillStyle = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.FillStyles)fill.FillStyle,
                         IsRandomAngle = fill.IsRandomAngle,
                         IsRandomColor = fill.IsRandomColor,
                         IsRevertEven = fill.IsRevertEven,
                         Repeat = fill.Repeat,
-                        Rotation = fill.Rotation,
+                        Rotation = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.Rotation)fill.Rotation,
                     };
                 case AlbeDor.Model.Entities.Playing.Effects.Transit transit:
                     return new Talneto.ControlX.Entities.Scenarios.Effects.TransitionEffect()
@@ -1019,9 +1019,9 @@ public class ProjectExporter : IProjectExporter
                         Fade = gradient.FadeTime,
                         Angle = gradient.Angle,
                         IsRandomAngle = gradient.IsRandomAngle,
-                        Direction = gradient.Direction,
-                        FillStyle = gradient.FillStyle,
-                        Rotation = gradient.Rotation,
+                        Direction = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.InOutDirection)gradient.Direction,
+                        FillStyle = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.FillStyles)gradient.FillStyle,
+                        Rotation = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.Rotation)gradient.Rotation,
                         Scale = gradient.Scale,
                         Speed = gradient.Speed,
                     };

@@ -88,6 +88,25 @@ public static class ProjectExporterExtensions
         return result;
     }
 
+    /// <summary>
+    /// Maps by name, as the two enums number their codes differently. A channel the controller has
+    /// no colour for keeps its place and gets 0 from GetColorBytes.
+    /// </summary>
+    public static ColorCodes ToLightPlayerColorCode(this AlbeDor.CommonEntities.Color.ColorCodes code)
+    {
+        return code switch
+        {
+            AlbeDor.CommonEntities.Color.ColorCodes.Red => ColorCodes.Red,
+            AlbeDor.CommonEntities.Color.ColorCodes.Green => ColorCodes.Green,
+            AlbeDor.CommonEntities.Color.ColorCodes.Blue => ColorCodes.Blue,
+            AlbeDor.CommonEntities.Color.ColorCodes.Amber => ColorCodes.Amber,
+            AlbeDor.CommonEntities.Color.ColorCodes.White => ColorCodes.White,
+            AlbeDor.CommonEntities.Color.ColorCodes.WarmWhite => ColorCodes.WarmWhite,
+            AlbeDor.CommonEntities.Color.ColorCodes.ColdWhite => ColorCodes.ColdWhite,
+            _ => (ColorCodes)(-1)
+        };
+    }
+
     public static Talneto.ControlX.Entities.CompositeColors.CompositeColor ToLightPlayerColor(this CompositeColor color)
     {
         return new Talneto.ControlX.Entities.CompositeColors.CompositeColor(color.Red, color.Green, color.Blue, color.Amber, color.White);

@@ -9,9 +9,7 @@ using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
-using AlbeDor.Model.Entities.Drawable.LampRelated;
 using AlbeDor.Model.Entities.Nondrawable;
-using AlbeDor.Model.History;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Settings;
@@ -26,6 +24,7 @@ using Timer = System.Timers.Timer;
 
 
 namespace AlbeDor.Model.Services.ProjectManager;
+using Helper = AlbeDor.Global.Helper;
 
     public class ProjectManager : IProjectManager
     {
@@ -231,10 +230,10 @@ namespace AlbeDor.Model.Services.ProjectManager;
             }
             var val = CurrentProject.ProjectSettings.RoomType.Value;
             var rooms = Enum.GetValues(typeof(Rooms.Rooms));
-            // Stored room values past the last enum index fall back to index 1. Undefined becomes
-            // Scene.
+            // Stored room values past the last enum index fall back to index 1. Start (0, no
+            // room of a project) becomes Scene.
             var room = (Rooms.Rooms)(val > rooms.Length - 1 ? 1 : val);
-            if (room == Rooms.Rooms.Undefined) 
+            if (room == Rooms.Rooms.Start) 
             { 
                 room = Rooms.Rooms.Scene; 
             }

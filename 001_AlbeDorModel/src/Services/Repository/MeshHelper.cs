@@ -4,7 +4,7 @@ namespace AlbeDor.Model.Services.Repository
 {
     using System.Linq;
     using System.Numerics;
-    using static AlbeDor.CommonEntities.Enums.LampData;
+    using AlbeDor.CommonEntities.Enums.LampData;
     using AlbeDor.CommonEntities.Enums;
 
     public static class MeshHelper {

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Core;
-using AlbeDor.UI.Desktop.WPF.Utils;
 using AlbeDor.ViewModel.Controls;
 using AlbeDor.ViewModel.Controls.TreeViewModel;
 using AlbeDor.ViewModel.Controls.TreeViewModel.Items;

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Markup;
-using XamlInfo;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 {

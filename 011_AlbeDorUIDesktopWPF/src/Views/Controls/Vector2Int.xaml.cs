@@ -6,16 +6,6 @@ using System.Numerics;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 {
-    /// <summary>
-    /// Shared by the two-field and three-field controls; the two-field ones never use Z.
-    /// </summary>
-    public enum Vector3ControlFocus
-    {
-        X,
-        Y,
-        Z
-    }
-
     public partial class Vector2Int
     {
         public Vector2Int()
@@ -96,8 +86,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 
         private Vector3ControlFocus _currentFocus;
         /// <summary>
-        /// Tab cycling starts from whichever field was last clicked; before any click the tracked
-        /// focus is X.
+        /// Tab cycling starts from whichever field was last clicked; before any click Tab is not
+        /// intercepted.
         /// </summary>
         private void FieldPreviewMouseUp(object sender, MouseButtonEventArgs e)
         {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using DevExpress.Xpf.Core;
 
-using AlbeDor.Database.DbObjects;
 using AlbeDor.UI.Desktop.WPF.Controls;
 using AlbeDor.CommonEntities.Attributes;
 using AlbeDor.ViewModel.DialogWindows;

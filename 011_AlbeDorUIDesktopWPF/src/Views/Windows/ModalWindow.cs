@@ -95,8 +95,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Windows
                 SetBinding(IsVisibilityProperty, new Binding
                 {
                     Source = DataContext,
-                    Path = new PropertyPath(nameof(IsVisibility)),
-                    Mode = BindingMode.OneWay,
+                    Path = new PropertyPath(nameof(IsVisible)),
+                    Mode = BindingMode.OneWayToSource,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
                 // Two-way by default for this property, so the result flows back to the view

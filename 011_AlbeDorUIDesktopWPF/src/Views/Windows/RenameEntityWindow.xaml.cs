@@ -1,5 +1,4 @@
 using AlbeDor.CommonEntities.Attributes;
-using AlbeDor.UI.Controls;
 using AlbeDor.ViewModel.DialogWindows;
 using System.Windows;
 using System.Windows.Controls;

@@ -16,7 +16,6 @@ using AlbeDor.CommonEntities.Input;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.CommonEntities.Settings;
 using AlbeDor.Mathematics;
-using AlbeDor.Mathematics.Shapes;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.CommonEntities.Enums;

@@ -17,6 +17,7 @@ using AlbeDor.ViewModel.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GizmoController = AlbeDor.Engine3D.VCL.GizmoController;
 
 namespace AlbeDor.ViewModel.Blocks.Components
 {

@@ -12,16 +12,15 @@ using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
-using AlbeDor.Model.Services.Undo;
 using AlbeDor.Model.Settings;
 using AlbeDor.Mathematics;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.Model.Enums;
-using AlbeDor.Model.Statuses;
 using AlbeDor.Model.Tools;
 
 namespace AlbeDor.ViewModel.Blocks.Components
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
     /// <inheritdoc />
     /// <summary>
     /// Класс реализует логику манипуляции растрами на схеме потолка

@@ -10,8 +10,6 @@ using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
-using Point = AlbeDor.Model.Utils.ObjectBase.Point;
-using Vector = AlbeDor.CommonEntities.Vector;
 
 namespace AlbeDor.ViewModel.Blocks.Components
 {

@@ -8,6 +8,7 @@ using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Tools;
 using AlbeDor.ViewModel.Base;
 using System;
+using AlbeDor.CommonEntities.Enums;
 
 namespace AlbeDor.ViewModel.Blocks.Components
 {

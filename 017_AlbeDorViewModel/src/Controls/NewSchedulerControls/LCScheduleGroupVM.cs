@@ -1,4 +1,12 @@
 using AlbeDor.ViewModel.Blocks;
+using System.Collections.ObjectModel;
+using AlbeDor.CommonEntities.Interfaces;
+using AlbeDor.Model.Entities.Schedule;
+using AlbeDor.Model.LT;
+using AlbeDor.Model.Tools;
+using AlbeDor.ViewModel.Base;
+using AlbeDor.ViewModel.DialogWindows;
+using AlbeDor.ViewModel.Services;
 namespace AlbeDor.ViewModel.Controls.NewSchedulerControls;
 
 /// <summary>

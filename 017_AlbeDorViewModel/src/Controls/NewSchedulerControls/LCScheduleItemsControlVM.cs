@@ -9,7 +9,6 @@ using AlbeDor.Model.LT;
 using AlbeDor.Model.Settings;
 using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils.CustomEventArgs;
-using AlbeDor.Model.Utils.GroupedChangedList;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Blocks;
@@ -22,6 +21,7 @@ using System.Linq;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
+using Timer = System.Timers.Timer;
 
 namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
 {

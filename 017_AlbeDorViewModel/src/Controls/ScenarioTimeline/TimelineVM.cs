@@ -11,7 +11,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using AlbeDor.Model.Entities.Playing.Timeline;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline
 {

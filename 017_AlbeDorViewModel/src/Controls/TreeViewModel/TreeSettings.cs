@@ -3,6 +3,8 @@ using System;
 
 namespace AlbeDor.ViewModel.Controls.TreeViewModel;
 
+using Rooms = AlbeDor.Model.Rooms.Rooms;
+
 /// <summary>
 /// Per-tree display defaults: the room, the entity types the tree shows, and which columns, icons
 /// and sorting are on.

@@ -138,7 +138,7 @@ public class LuminaryViewModel : BusyViewModel
         _sceneObjectImporter = sceneObjectImporter ?? throw new ArgumentNullException(nameof(sceneObjectImporter));
         // Everything this dialog shows goes into the preview tree, so the main scene is never
         // touched here.
-        _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Preview);
+        _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.LuminaryWindow);
         _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
         _interactionService = interactionService;
         _repositoryItemLoader = repositoryItemLoader;

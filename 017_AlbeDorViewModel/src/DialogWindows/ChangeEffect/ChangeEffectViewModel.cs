@@ -21,7 +21,7 @@ using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Settings;
 using AlbeDor.ShaderEffects.ShaderManager;
 using AlbeDor.UI.Strings;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Blocks;
 using AlbeDor.ViewModel.Controls;

@@ -1,4 +1,4 @@
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using System;
 using System.Collections.Generic;

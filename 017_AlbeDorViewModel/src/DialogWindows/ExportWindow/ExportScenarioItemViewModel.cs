@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using AlbeDor.Model.ConnectionClient;
 using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Entities.Playing;

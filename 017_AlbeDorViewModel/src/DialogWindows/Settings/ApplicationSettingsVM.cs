@@ -11,6 +11,7 @@ using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
 using NLog.Config;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace AlbeDor.ViewModel.DialogWindows.Settings
 {

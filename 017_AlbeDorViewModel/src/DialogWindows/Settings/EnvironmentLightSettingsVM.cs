@@ -15,6 +15,7 @@ using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.ParamVM;
 using AlbeDor.ViewModel.Services;
 using Resources = AlbeDor.UI.Strings.Resources;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace AlbeDor.ViewModel.DialogWindows.Settings
 {

@@ -6,7 +6,6 @@ using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.ParamVM;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using UniParamBool = AlbeDor.CommonEntities.UniParams.UniParamBool;
 
 namespace AlbeDor.ViewModel.DialogWindows.Settings
 {

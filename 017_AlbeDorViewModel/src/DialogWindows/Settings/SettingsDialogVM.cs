@@ -1,15 +1,12 @@
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;
-using AlbeDor.Core.Services.LoaderManager;
 using AlbeDor.Global;
 using AlbeDor.Hardware.Equipment.Settings;
 using AlbeDor.Model.Settings;
 using AlbeDor.Model.Tools;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Controls;
-using AlbeDor.ViewModel.CUIModules.EngineForms;
 using AlbeDor.ViewModel.Services;
-using AlbeDor.ViewModel.ToolManagers;
 using System.ComponentModel;
 using System.Windows;
 

@@ -12,6 +12,7 @@ using AlbeDor.UI.Strings;
 using AlbeDor.Model;
 using System.Windows.Input;
 using System.Windows.Forms;
+using Helper = AlbeDor.Global.Helper;
 
 
 

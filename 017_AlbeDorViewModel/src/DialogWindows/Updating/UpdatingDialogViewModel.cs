@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
 

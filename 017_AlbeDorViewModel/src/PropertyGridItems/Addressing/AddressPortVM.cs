@@ -2,7 +2,6 @@ using AlbeDor.Global;
 using AlbeDor.Model.Entities.Addressing;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Enums;
-using AlbeDor.Model.Extensions;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.PropertyGridItems.Base;

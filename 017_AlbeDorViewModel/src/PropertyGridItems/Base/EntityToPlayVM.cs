@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Services.CommandBuilder;
-using Color = AlbeDor.Model.Base.Color;
 using Res = AlbeDor.UI.Strings.Resources;
 using Helper = AlbeDor.Global.Helper;
 

@@ -1,7 +1,6 @@
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.Services.CommandBuilder;
-using AlbeDor.Model.TimeManager;
 using AlbeDor.Global;
 using AlbeDor.ViewModel.Utils;
 using System;

@@ -20,10 +20,11 @@ using System.Numerics;
 using System.Windows.Forms;
 using AlbeDor.CommonEntities;
 using System.Threading.Tasks;
-using UI = AlbeDor.UI.Strings.Resources;
 
 namespace AlbeDor.ViewModel.PropertyGridItems.Base
 {
+    using Rooms = AlbeDor.Model.Rooms.Rooms;
+    using UI = AlbeDor.UI.Strings.Resources;
     public abstract class SceneObjectVM<T> : TreeVM<T> where T : LCSceneObject
     {
         protected const int ScaleRoundDigits = 3;

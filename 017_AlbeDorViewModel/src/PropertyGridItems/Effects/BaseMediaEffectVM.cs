@@ -13,7 +13,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.Model.Services;
-using AlbeDor.Model.Services.History.Commands.Entities;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.DialogWindows;

@@ -5,7 +5,6 @@ using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.ViewModel.Utils;
-using Color = AlbeDor.CommonEntities.Color.Color;
 
 namespace AlbeDor.ViewModel.PropertyGridItems.Effects;
 

@@ -7,7 +7,6 @@ using AlbeDor.ViewModel.Controls;
 using AlbeDor.ViewModel.PropertyGridItems.Base;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.ViewModel.Utils;
-using Color = AlbeDor.CommonEntities.Color.Color;
 
 namespace AlbeDor.ViewModel.PropertyGridItems.Effects;
 

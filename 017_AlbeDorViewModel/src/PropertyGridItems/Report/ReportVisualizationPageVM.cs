@@ -18,6 +18,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Helper = AlbeDor.Global.Helper;
 
 namespace AlbeDor.ViewModel.PropertyGridItems.Report
 {

@@ -1,3 +1,4 @@
+using Helper = AlbeDor.Global.Helper;
 namespace AlbeDor.ViewModel.PropertyGridItems.Report
 {
     using AlbeDor.CommonEntities.Enums;

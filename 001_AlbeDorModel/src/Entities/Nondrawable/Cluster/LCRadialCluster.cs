@@ -294,6 +294,10 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
             double semiAxis2 = newSize.Y / 2;
             SetSemiAxes(semiAxis1, semiAxis2);
         }
+        public override void RecalculateInstances(Vector3 newSize, Vector3 centerInGlobal)
+        {
+            SetSemiAxesChange(newSize.X / 2, newSize.Y / 2);
+        }
         public override Dictionary<LCSceneObject, Vector3> GetRegularInstancePosition()
         {
             Dictionary<LCSceneObject, Transforms> transforms = GetInstanceTransform();

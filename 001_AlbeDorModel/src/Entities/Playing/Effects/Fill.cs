@@ -190,6 +190,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             IsRevertEven = isRevertEven;
         }
 
+        [SaveLoad]
         public FillStyles FillStyle
         {
             get => _fillStyle;
@@ -204,6 +205,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         }
 
 
+        [SaveLoad]
         public InOutDirection Direction
         {
             get => _direction;
@@ -219,6 +221,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
         }
 
+        [SaveLoad]
         public Rotation Rotation
         {
             get => _rotation;
@@ -260,6 +263,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
         }
 
+        [SaveLoad]
         public CompositeColor BackgroundColor
         {
             get => _backgroundColor;
@@ -272,6 +276,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
         }
 
+        [SaveLoad]
         public CompositeColor CompColor
         {
             get => _compColor;
@@ -299,6 +304,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
         }
 
+        [SaveLoad]
         public int BlurFactor
         {
             get => _blurFactor;
@@ -311,6 +317,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
         }
 
+        [SaveLoad]
         public bool IsRevertEven
         {
             get => _isRevertEven;
@@ -846,7 +853,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         {
             // && binds tighter than ||. Random is resolved once, when this runs, not on every
             // frame.
-            _isInside = _direction == InOutDirection.In || _direction == InOutDirection.Random && LCRandom.RandomNext(2) < 1;
+            _isInside = _direction == InOutDirection.Inside || _direction == InOutDirection.Random && LCRandom.RandomNext(2) < 1;
         }
 
         private void UpdateCompositeClockwise()

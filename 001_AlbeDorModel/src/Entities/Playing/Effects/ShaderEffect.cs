@@ -1,8 +1,5 @@
 using AlbeDor.CommonEntities.Color;
-using AlbeDor.CommonEntities.Extensions;
 using AlbeDor.CommonEntities.Interfaces;
-using AlbeDor.CommonEntities.Json;
-using AlbeDor.Math;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Interfaces;
 using AlbeDor.ShaderEffects.Extensions;
@@ -11,6 +8,7 @@ using AlbeDor.ShaderEffects.LCShaders;
 using AlbeDor.ShaderEffects.ShaderManager;
 using NLog;
 using Silk.NET.OpenGL;
+using Shader = AlbeDor.ShaderEffects.LCShaders.Shader;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -1,7 +1,6 @@
+using AlbeDor.CommonEntities.Attributes;
 using AlbeDor.CommonEntities.Color;
-using AlbeDor.CommonEntities.Extensions;
 using AlbeDor.CommonEntities.Interfaces;
-using AlbeDor.Math;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Interfaces;
 using System;
@@ -44,6 +43,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             DimmingLevel = dimmingLevel;
         }
 
+        [SaveLoad]
         public CompositeColor BackgroundColor
         {
             get => _backgroundColor;

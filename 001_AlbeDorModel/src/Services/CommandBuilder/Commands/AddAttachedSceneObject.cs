@@ -5,7 +5,6 @@ using AlbeDor.Model.Enums;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
 using AlbeDor.Model.Tools;
-using AlbeDor.UI.Services.LocalizationService.Extensions;
 using AlbeDor.UI.Strings;
 using System;
 using System.Collections.Generic;

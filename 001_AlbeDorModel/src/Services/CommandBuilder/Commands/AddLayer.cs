@@ -1,7 +1,6 @@
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
-using AlbeDor.UI.Services.LocalizationService.Extensions;
 using AlbeDor.UI.Strings;
 using System;
 

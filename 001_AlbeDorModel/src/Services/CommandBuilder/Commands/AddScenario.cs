@@ -6,7 +6,6 @@ using AlbeDor.Model.Entities.Playing.Effects.Enums;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
 using AlbeDor.Model.Utils;
-using AlbeDor.UI.Services.LocalizationService.Extensions;
 using AlbeDor.UI.Strings;
 
 namespace AlbeDor.Model.Services.CommandBuilder.Commands

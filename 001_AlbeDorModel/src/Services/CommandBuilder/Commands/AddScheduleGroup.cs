@@ -3,7 +3,6 @@ using System.Linq;
 using AlbeDor.Model.Entities.Schedule;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
-using AlbeDor.UI.Services.LocalizationService.Extensions;
 using AlbeDor.UI.Strings;
 
 namespace AlbeDor.Model.Services.CommandBuilder.Commands

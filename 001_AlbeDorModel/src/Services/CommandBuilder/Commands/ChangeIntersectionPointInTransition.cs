@@ -42,8 +42,8 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
             DisplayName = UI.Strings.Resources.Cmd_ChangeIntersectionPoint;
             _transition = transition;
             _newIntersectionPoint = newIntersectionPoint;
-            // The value restored by Undo is read from TotalTicks when the command is created.
-            _oldIntersectionPoint = transition.TotalTicks;
+            // The value restored by Undo is read when the command is created.
+            _oldIntersectionPoint = transition.IntersectionPoint;
         }
 
         public bool CommandChangesProject => true;

@@ -1,5 +1,4 @@
 using AlbeDor.Model.Entities.Playing.Effects;
-using AlbeDor.Model.KeyboardBinding;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
 using AlbeDor.UI.Strings;
 using NLog;

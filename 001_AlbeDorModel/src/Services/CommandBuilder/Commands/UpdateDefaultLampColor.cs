@@ -1,4 +1,3 @@
-using AlbeDor.CommonEntities.Extensions;
 using AlbeDor.Global;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;

@@ -3,11 +3,9 @@ using AlbeDor.Global;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
-using AlbeDor.Model.Entities.Utils;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
 using AlbeDor.UI.Strings;
-using AlbeDor.UI.Strings.Override;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -10,7 +10,7 @@ using AlbeDor.ViewModel.DialogWindows;
 using AlbeDor.ViewModel.Services;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using netDxf.Collections;
+using System.Collections.ObjectModel;
 using netDxf.Tables;
 using System;
 using System.Collections;

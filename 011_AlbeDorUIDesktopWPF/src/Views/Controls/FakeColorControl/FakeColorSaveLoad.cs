@@ -1,5 +1,5 @@
 using AlbeDor.Model.Entities.Drawable;
-using netDxf.Collections;
+using System.Collections.ObjectModel;
 
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls.FakeColorControl

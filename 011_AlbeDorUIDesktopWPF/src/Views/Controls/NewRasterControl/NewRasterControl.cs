@@ -561,11 +561,11 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			{
 				SeparatorId = 2
 			});
-			_menuVM.Add(new ButtonVM(AlbeDor.UI.Strings.Resources.FlipVertical, ToolbarIcons.FlipVertically, _ => {FlipNlp(false); }  , CanFlipOrRotate)
+			_menuVM.Add(new ButtonVM(AlbeDor.UI.Strings.Resources.FlipVertical, ToolbarIcons.FlipVertical, _ => {FlipNlp(false); }  , CanFlipOrRotate)
 			{
 				SeparatorId = 2
 			});
-			_menuVM.Add(new ButtonVM(AlbeDor.UI.Strings.Resources.FlipHorizontal, ToolbarIcons.FlipHorizontally, _ => { FlipNlp(true); }  , CanFlipOrRotate)
+			_menuVM.Add(new ButtonVM(AlbeDor.UI.Strings.Resources.FlipHorizontal, ToolbarIcons.FlipHorizontal, _ => { FlipNlp(true); }  , CanFlipOrRotate)
 			{
 				SeparatorId = 2
 			});

@@ -34,10 +34,10 @@ public partial class ChangeEffectDialog : ModalWindow
                 case EffectsCategoryEnum.Classic:
                     ClassicListBox.ScrollIntoView( viewModel.SelectedItem );
                     break;
-                case EffectsCategoryEnum.Standard:
+                case EffectsCategoryEnum.StandardShaders:
                     StandardListBox.ScrollIntoView( viewModel.SelectedItem );
                     break;
-                case EffectsCategoryEnum.User:
+                case EffectsCategoryEnum.UsersShaders:
                     UsersListBox.ScrollIntoView( viewModel.SelectedItem );
                     break;
             }

@@ -1,5 +1,6 @@
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.UI.Strings;
+using AlbeDor.Global;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 

@@ -1,5 +1,6 @@
 using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.Services.CommandBuilder;
+using AlbeDor.Model.Entities.Base;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 

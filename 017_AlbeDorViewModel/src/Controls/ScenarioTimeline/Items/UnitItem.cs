@@ -1,5 +1,6 @@
 using AlbeDor.UI.Strings;
 using Unit = AlbeDor.Model.Entities.Playing.Unit;
+using AlbeDor.Global;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 

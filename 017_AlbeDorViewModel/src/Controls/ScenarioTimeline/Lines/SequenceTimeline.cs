@@ -1,17 +1,12 @@
 using AlbeDor.Model;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Playing;
-using AlbeDor.Model.Entities.Playing.Base;
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder;
-using AlbeDor.Model.Services.PlayerServices;
-using AlbeDor.Model.Transfering.Parameters;
-using AlbeDor.Model.Updating;
 using AlbeDor.Model.Utils.Collections;
 using AlbeDor.Model.Utils.CustomEventArgs;
-using AlbeDor.Model.Utils.Helpers;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 using System.Collections.ObjectModel;

@@ -1,3 +1,7 @@
+using System.Collections.ObjectModel;
+using AlbeDor.Model.Entities.Base;
+using AlbeDor.Model.LT;
+using AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Lines;
 
 /// <summary>

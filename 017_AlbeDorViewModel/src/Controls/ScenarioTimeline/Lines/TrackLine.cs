@@ -1,4 +1,9 @@
 using Effect = AlbeDor.Model.Entities.Playing.Effects.Effect;
+using AlbeDor.Global;
+using AlbeDor.Model.Entities.Playing;
+using AlbeDor.Model.LT;
+using AlbeDor.ViewModel.Commands;
+using AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Lines;
 

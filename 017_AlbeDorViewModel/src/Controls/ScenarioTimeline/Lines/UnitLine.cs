@@ -1,4 +1,7 @@
 using Unit = AlbeDor.Model.Entities.Playing.Unit;
+using System.Collections.ObjectModel;
+using AlbeDor.Model.LT;
+using AlbeDor.ViewModel.Controls.ScenarioTimeline.Items;
 
 namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Lines;
 

@@ -6,7 +6,7 @@ using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.ShaderEffects.Decorators.Attached;
 using AlbeDor.ViewModel.Commands;
 using AlbeDor.ViewModel.Enums;
-using AlbeDor.ViewModel.Interfaces;
+using AlbeDor.Model.Interfaces;
 using System;
 using System.Linq;
 

@@ -14,7 +14,6 @@ using AlbeDor.Core.Services.RepositoryManager.Manager;
 using AlbeDor.CommonEntities.UniParams;
 using Microsoft.Win32;
 using AlbeDor.ViewModel.Services;
-using AlbeDor.CommonEntities.Interfaces.GL;
 
 namespace AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories
 {

@@ -23,7 +23,7 @@ public class OnSceneRepositoryViewModel : BaseRepositoryViewModel
     public OnSceneRepositoryViewModel(IInteractionService interactionService,
         ILogicalTreeService logicalTreeService) : base(interactionService)
     {
-        _sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main);
+        _sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
         _appRepositoryManager = LCApplication.Instance.AppRepositoryManager;
         _userRepositoryManager = LCApplication.Instance.UserRepositoryManager;
     }

@@ -40,7 +40,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings.ProjectInfo
             _rasterManager = rasterManager;
             // Meshes, clusters and lamps come from the scene tree, universes and devices from
             // addressing.
-            _sceneManager = logicalTreeService.GetLogicalTree(AlbeDor.Model.LT.LogicalTreeType.Scene);
+            _sceneManager = logicalTreeService.GetLogicalTree(AlbeDor.Model.LT.LogicalTreeType.Default);
 
             StatisticCalculate();
         }

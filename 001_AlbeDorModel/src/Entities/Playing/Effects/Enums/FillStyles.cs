@@ -24,6 +24,15 @@ namespace AlbeDor.Model.Entities.Playing.Effects.Enums
         Circle,
         
         [Description("FillStyles_Fan")]
-        Fan
+        Fan,
+
+        [Description("FillStyles_ByBox")]
+        ByBox,
+
+        [Description("FillStyles_ByAngle")]
+        ByAngle,
+
+        [Description("FillStyles_ByDistance")]
+        ByDistance
     }
 }

@@ -1,0 +1,35 @@
+using AlbeDor.Model.Base;
+using AlbeDor.Model.Entities.Base;
+using AlbeDor.Model.Interfaces;
+using AlbeDor.Model.LT;
+using AlbeDor.Model.Utils.Collections;
+
+namespace AlbeDor.Model.Entities.Playing
+{
+    /// <summary>
+    /// A time line of units inside a scenario. The tasks of a scenario play side by side.
+    /// </summary>
+    public class ScenarioTask : Sequence<Unit>
+    {
+        public override bool TryGetFrame(long tick, out ScenarioFrame frame, bool calculateDefaultImage, float riseOrFadeLevel)
+        {
+            return TryGetSequenceFrame(StartToEntityDictionary, Transitions, tick, out frame, calculateDefaultImage, riseOrFadeLevel);
+        }
+
+        /// <summary>
+        /// Copies the task with copies of its units at the same starts.
+        /// </summary>
+        public override LCObject Clone(BaseLCObjectsManager lcObjectsManager, LCObject parent)
+        {
+            var clone = new ScenarioTask
+            {
+                Id = lcObjectsManager.GetNewCurrentId(),
+                Name = Name,
+                Parent = parent as IPlayingEntity,
+            };
+            CopyRasterParams(clone);
+            Track.CloneSequence(this, clone, lcObjectsManager);
+            return clone;
+        }
+    }
+}
