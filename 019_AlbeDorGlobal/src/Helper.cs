@@ -125,7 +125,7 @@ namespace AlbeDor.Global
         /// current UI culture. A value without a description, or whose entry is missing, shows its
         /// description or its name as it is.
         /// </summary>
-        public static string GetEnumFriendlyName(Enum value)
+        public static string GetEnumFriendlyName(this Enum value)
         {
             if (value == null)
                 return string.Empty;
@@ -146,7 +146,7 @@ namespace AlbeDor.Global
         /// <summary>
         /// The enum value's name, e.g. for a parser key; a value with no name gives its number.
         /// </summary>
-        public static string ConvertToString(Enum value) => value.ToString();
+        public static string ConvertToString(this Enum value) => value.ToString();
 
         /// <summary>
         /// Written in the current culture, which is how the repository reads it back

@@ -277,7 +277,7 @@ namespace AlbeDor.Model.LT
         /// The colours map lays its byte buffer out by the registered map, and the hardware sends
         /// that buffer by the device map.
         /// </summary>
-        public void RegisterDeviceMap(LCAddressRegisteredMap lcAddressRegisteredMap, LCMap lcMap)
+        public virtual void RegisterDeviceMap(LCAddressRegisteredMap lcAddressRegisteredMap, LCMap lcMap)
         {
             var registeredMap = lcAddressRegisteredMap ?? new LCAddressRegisteredMap { RegisteredLamps = new List<LCAddressRegisteredLamp>() };
             _colorsMap.RegisteredMap = registeredMap;

@@ -28,7 +28,7 @@ public class ColorsMap : IColorsMap
     private float _signalLevel;
     private List<LCLamp> _lamps;
     private Vector4[] _defaultColors;
-    private Vector4[] _colors;
+    protected Vector4[] _colors;
     private byte[] _colorsInBytes;
     private bool _sendCommandsToDevices = true;
     private bool _highlightLampFirstPixel;
@@ -176,7 +176,7 @@ public class ColorsMap : IColorsMap
         }
     }
 
-    public void SetColors(IReadOnlyDictionary<int, List<Vector4>> lampIdToColor, bool clear) { }
+    public virtual void SetColors(IReadOnlyDictionary<int, List<Vector4>> lampIdToColor, bool clear) { }
 
     public void Refresh()
     {

@@ -149,14 +149,15 @@ public class SaveLoadSceneObject : ISaveLoadSceneObject
     #endregion
 
     /// <summary>
-    /// Every object gets the whole list and its own index, so it can find its parent. Cluster
-    /// instances other than the first are rebuilt by their cluster and added after it.
+    /// Every object gets the whole list and its own index, so it can find its parent. Clusters
+    /// load last: they rebuild their instances (all but the first, which is saved as it is) by
+    /// cloning the loaded first one, and these are added to the result.
     /// </summary>
     private List<ISaveLoad> LoadObjects(string filePath, ISceneManager sceneManager, bool isZipFile, out bool withError)
     {
         var folderPath = Path.GetDirectoryName(filePath);
         var objects = _versionControlManagerEx.LoadAndConvertFromVC(filePath, isZipFile, out withError);
-        for (int i = 0; i < objects.Count; i++)
+        foreach (int i in Enumerable.Range(0, objects.Count).OrderBy(x => objects[x] is LCBaseCluster))
         {
             if (objects[i] is LCBaseCluster cluster && sceneManager != null)
             {

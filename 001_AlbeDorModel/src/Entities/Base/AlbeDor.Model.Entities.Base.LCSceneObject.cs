@@ -41,6 +41,7 @@ namespace AlbeDor.Model.Entities.Base
 
 		private bool _isFixed;
 
+		[SaveLoad]
 		public MeasureUnits MeasurementUnits { get; set; } = MeasureUnits.Meters;
 
 
@@ -74,6 +75,7 @@ namespace AlbeDor.Model.Entities.Base
 			PositionChanged?.Invoke(this, EventArgs.Empty);
 		}
 
+		[SaveLoad]
 		public Pivot PivotPoint
 		{
 			// Never returns null. Reading after the pivot was set to null creates a new default
@@ -118,6 +120,7 @@ namespace AlbeDor.Model.Entities.Base
 			Parent = null;
 		}
 
+		[SaveLoad]
 		public Vector3 Position
 		{
 			get
@@ -148,6 +151,7 @@ namespace AlbeDor.Model.Entities.Base
 			}
 		}
 
+		[SaveLoad]
 		public Quaternion Orientation
 		{
 			get
@@ -182,6 +186,7 @@ namespace AlbeDor.Model.Entities.Base
 		/// </summary>
 		public Vector3 Scale => OriginalScale * UserScale;
 
+		[SaveLoad]
 		public Vector3 OriginalScale
 		{
 			get
@@ -247,6 +252,16 @@ namespace AlbeDor.Model.Entities.Base
 		}
 
 		public BoundingBox Bounds { get; set; }
+
+		/// <summary>
+		/// Bounds as saved, by its two corners.
+		/// </summary>
+		[SaveLoad]
+		private Vector3[] BoundsCorners
+		{
+			get => [Bounds.Minimum, Bounds.Maximum];
+			set => Bounds = new BoundingBox(value[0], value[1]);
+		}
 
 		public LCSceneObject Parent
 		{

@@ -377,6 +377,8 @@ using Helper = AlbeDor.Global.Helper;
             }
 
             CurrentProject = SceneManager.CurrentProject;
+            CurrentProject.UpdatePaths(Path.GetDirectoryName(fullName), SettingsService, _serializer);
+            CurrentProject.UpdateProjectSettingsPath(SettingsService);
 
             return res;
         }

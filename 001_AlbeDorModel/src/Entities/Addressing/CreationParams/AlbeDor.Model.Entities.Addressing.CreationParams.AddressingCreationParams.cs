@@ -1,4 +1,5 @@
 using System;
+using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Nondrawable;
 using AlbeDor.Model.Enums;
 
@@ -9,7 +10,7 @@ namespace AlbeDor.Model.Entities.Addressing.CreationParams
     /// (LampProjection), the order the raster is walked in, and how the lamps are spread over
     /// universes (CreationOption).
     /// </summary>
-    public class AddressingCreationParams
+    public class AddressingCreationParams : LCObject
     {
         /// <summary>
         /// The order lamps get their addresses in. Spatial takes them in the order of their

@@ -333,6 +333,17 @@ public abstract partial class LCBaseCluster : LCSceneObject
     #region For Save and load
 
     /// <summary>
+    /// Keeps the ids of the instances and their cells, in map order, for RestoreInstances.
+    /// </summary>
+    public override void Save(string projectFolderPath)
+    {
+        base.Save(projectFolderPath);
+        Dictionary<Dimension, int> mapping = GetMapping();
+        ChildrenIdsForSave = mapping.Values.ToArray();
+        ChildrenDimensionsForSave = string.Join(";", mapping.Keys);
+    }
+
+    /// <summary>
     /// Get old instance map, and new InstanceEntityLoadInfo which used for save
     /// </summary>
     public Tuple<Dictionary<int, LCSceneObject>, List<LCSaveLoadInstanceItem>> GetInstancesForSave()
@@ -493,6 +504,8 @@ public abstract partial class LCBaseCluster : LCSceneObject
                 DimensionsMap[newDimension] = newEntity;
             }
         }
+        // Dimensions are not saved; they follow from the rebuilt map.
+        SetDimensionsMap(DimensionsMap);
     }
 
 

@@ -9,9 +9,8 @@ using AlbeDor.Model.Entities.Drawable;
 namespace AlbeDor.Model.Entities.Nondrawable.Cluster;
 
 /// <summary>
-/// Record of a grouped instance for saving and loading; only the members marked with SaveLoad take
-/// part in attribute-driven persistence, while Transforms, Pivot and ChildrenIds are set through
-/// the constructor only.
+/// Record of a grouped instance for saving and loading; the members marked with SaveLoad take part
+/// in attribute-driven persistence.
 /// </summary>
 public class LCSaveLoadInstanceItem : LCObject, ISaveLoad
 {
@@ -52,8 +51,10 @@ public class LCSaveLoadInstanceItem : LCObject, ISaveLoad
     [SaveLoad]
     public bool IsVisible { get; set; }
 
+    [SaveLoad]
     public Transforms Transforms { get; set; }
 
+    [SaveLoad]
     public Pivot Pivot { get; set; }
 
     [SaveLoad]
@@ -62,6 +63,7 @@ public class LCSaveLoadInstanceItem : LCObject, ISaveLoad
     [SaveLoad]
     public int SaveParentId { get; set; }
     
+    [SaveLoad]
     public int[] ChildrenIds { get; set; }
     
     /// <summary>
