@@ -232,10 +232,10 @@ namespace AlbeDor.ViewModel
 				case LoadProjectStage.Scheduler:
 					message = Resources.LoadingScheduler;
 					break;
-				case LoadProjectStage.Building:
+				case LoadProjectStage.Build:
 					message = Resources.LoadingBuild;
 					break;
-                case LoadProjectStage.Finish:
+                case LoadProjectStage.Complete:
 					message = Resources.LoadingComplete;
 					break;
 				default:

@@ -262,6 +262,47 @@ namespace DevExpress.XtraReports.UI
         /// <summary>Builds the document: raises BeforeBuildPages and AfterBuildPages; no pages are laid out.</summary>
         public void CreateDocument(bool buildPagesInBackground = true) => PrintingSystem.BuildPages();
 
+        /// <summary>
+        /// Writes the report as a PDF file. No pages are laid out here, so the file lists the
+        /// visible texts of the bands and subreports in order, 50 lines a page, in Helvetica.
+        /// </summary>
+        public void ExportToPdf(string path)
+        {
+            var lines = new List<string>();
+            void Collect(XRControl control)
+            {
+                if (!control.Visible) return;
+                if (!string.IsNullOrEmpty(control.Text)) lines.Add(control.Text);
+                if (control is XRSubreport { ReportSource: not null } sub) sub.ReportSource.Bands.ToList().ForEach(Collect);
+                control.Controls.ToList().ForEach(Collect);
+            }
+            Bands.ToList().ForEach(Collect);
+            var pages = lines.Select((l, i) => (l, i)).GroupBy(x => x.i / 50, x => x.l).Select(g => g.ToList()).DefaultIfEmpty(new List<string>()).ToList();
+            string Escape(string s) => s.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)").Replace("\r", "").Replace("\n", " ");
+            var objects = new List<string> { "<< /Type /Catalog /Pages 2 0 R >>", null, "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" };
+            var kids = new List<string>();
+            foreach (var page in pages)
+            {
+                var content = "BT /F1 10 Tf 14 TL 50 800 Td " + string.Concat(page.Select(l => "(" + Escape(l) + ") ' ")) + "ET";
+                objects.Add($"<< /Length {content.Length} >>\nstream\n{content}\nendstream");
+                objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {objects.Count} 0 R >>");
+                kids.Add($"{objects.Count} 0 R");
+            }
+            objects[1] = $"<< /Type /Pages /Kids [{string.Join(" ", kids)}] /Count {kids.Count} >>";
+            var pdf = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Count; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append($"xref\n0 {objects.Count + 1}\n0000000000 65535 f \n");
+            offsets.ForEach(o => pdf.Append($"{o:D10} 00000 n \n"));
+            pdf.Append($"trailer\n<< /Size {objects.Count + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
+            System.IO.File.WriteAllBytes(path, System.Text.Encoding.Latin1.GetBytes(pdf.ToString()));
+        }
+
         /// <summary>The control with this name in the report's bands, or null.</summary>
         public new XRControl FindControl(string name, bool ignoreCase)
         {

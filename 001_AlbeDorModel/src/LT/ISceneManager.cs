@@ -19,7 +19,7 @@ public enum InformAction
     {
         Project CurrentProject { get; }
 
-        void RegisterObject(LCObject obj, int parentId);
+        void RegisterObject(LCObject obj, int parentId = 0);
 
         void AddObjects(params LCObject[] objects);
 

@@ -179,7 +179,7 @@ namespace AlbeDor.Model.LT {
 		}
 
 
-		public void RegisterObject(LCObject obj, int parentId) {
+		public void RegisterObject(LCObject obj, int parentId = 0) {
 			if (obj is LCSceneEntity sceneNode) {
 				RegisterObjectAndChild(sceneNode, parentId);
 				return;

@@ -43,7 +43,7 @@ public interface ISelection
     /// </summary>
     T GetSingleObject<T>() where T : class;
 
-    void Update(IEnumerable<LCObject> newSelection, SelectionOption selectionOption);
+    void Update(IEnumerable<LCObject> newSelection, SelectionOption selectionOption = SelectionOption.New);
 
     /// <summary>
     /// Previews the selection type for a candidate set; the cluster type comes out separately.

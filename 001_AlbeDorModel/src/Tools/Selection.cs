@@ -109,7 +109,7 @@ namespace AlbeDor.Model.Tools
         /// and bounds from the transformable objects, Type from both, and the transform box from
         /// Type and bounds.
         /// </summary>
-        public void Update(IEnumerable<LCObject> newSelection, SelectionOption selectionOption)
+        public void Update(IEnumerable<LCObject> newSelection, SelectionOption selectionOption = SelectionOption.New)
         {
             var objs = GetNewSelection(newSelection, selectionOption);
             Objects = objs;

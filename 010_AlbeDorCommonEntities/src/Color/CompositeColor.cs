@@ -131,39 +131,41 @@ namespace AlbeDor.CommonEntities.Color
         #region HSB
 
         /// <summary>
-        /// Hue 0-360, saturation and brightness 0-1 of the red, green and blue channels.
+        /// Hue 0-359, saturation and brightness 0-100 of the red, green and blue channels, rounded.
         /// </summary>
-        public void GetHSB(ref float hue, ref float saturation, ref float brightness)
+        public void GetHSB(ref int hue, ref byte saturation, ref byte brightness)
         {
             float r = Red / 255f, g = Green / 255f, b = Blue / 255f;
             var max = Math.Max(r, Math.Max(g, b));
             var min = Math.Min(r, Math.Min(g, b));
             var delta = max - min;
 
-            brightness = max;
-            saturation = max <= 0 ? 0 : delta / max;
+            brightness = (byte)MathF.Round(max * 100f);
+            saturation = (byte)MathF.Round(max <= 0 ? 0 : delta / max * 100f);
             if (delta <= 0)
             {
                 hue = 0;
                 return;
             }
 
+            float h;
             if (max == r)
-                hue = 60f * (((g - b) / delta) % 6f);
+                h = 60f * (((g - b) / delta) % 6f);
             else if (max == g)
-                hue = 60f * ((b - r) / delta + 2f);
+                h = 60f * ((b - r) / delta + 2f);
             else
-                hue = 60f * ((r - g) / delta + 4f);
-            if (hue < 0)
-                hue += 360f;
+                h = 60f * ((r - g) / delta + 4f);
+            hue = ((int)MathF.Round(h) + 360) % 360;
         }
 
         /// <summary>
-        /// Red, green and blue 0-255 from hue 0-360, saturation and value 0-1.
+        /// Red, green and blue 0-255 from hue 0-360, saturation and value 0-100, as GetHSB gives them.
         /// </summary>
         public static void HsvToRgb(out float r, out float g, out float b, float h, float s, float v)
         {
             h = ((h % 360f) + 360f) % 360f;
+            s /= 100f;
+            v /= 100f;
             var c = v * s;
             var x = c * (1 - Math.Abs((h / 60f) % 2f - 1));
             var m = v - c;

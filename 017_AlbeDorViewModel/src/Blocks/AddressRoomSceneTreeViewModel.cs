@@ -118,7 +118,7 @@ namespace AlbeDor.ViewModel.Blocks
         private void SetTreeViewSettings()
         {
             // The filter array has one element left at the enum's default value.
-            EntitiesFilter = new EntitiesTreeFilter(new FilterType[1], visible: true, freeze: true, planner: true);
+            EntitiesFilter = new EntitiesTreeFilter(new FilterType[1], true, true, true);
             TreeViewModel.ShowEntityIcons = true;
 
             TreeViewModel.Columns = new ObservableCollection<ColumnViewModel>
@@ -299,19 +299,19 @@ namespace AlbeDor.ViewModel.Blocks
             _isBusy = true;
             if (e.Action == InformAction.Add)
             {
-                // The second argument is true only when the room is a floor.
+                // The second argument is true only in the engineering room.
                 Add(e.Objects
                     .Where(a => !BlackListTypes.Contains(a.GetType()))
                     .ToList(),
-                    _room.Type == Rooms.Floor);
+                    _room.Type == Rooms.Engineering);
             }
-            else if (e.Action == InformAction.Invalid)
+            else if (e.Action == InformAction.Remove)
             {
                 Remove(e.Objects);
             }
             else
             {
-                // Any action other than Add or Invalid clears the whole tree.
+                // Any action other than Add or Remove clears the whole tree.
                 ClearTreeView();
             }
             _isBusy = false;

@@ -250,7 +250,7 @@ namespace AlbeDor.ViewModel.Blocks
 
         private bool CanCreateRegularProjection()
         {
-            return (_selection.Type == SelectionType.BaseClusters || _selection.Type == SelectionType.ClusterWithTransform)
+            return (_selection.Type == SelectionType.Cluster || _selection.Type == SelectionType.SingleInstance)
                    && !HasTempObject();
         }
 
@@ -297,8 +297,8 @@ namespace AlbeDor.ViewModel.Blocks
             // Regular mode needs a cluster selection. If the selection no longer fits, or no mode
             // is checked, the projection mode is forced before the type is read below.
             if (((_regularBtn.IsChecked
-                  && _selection.Type != SelectionType.BaseClusters
-                  && _selection.Type != SelectionType.ClusterWithTransform)
+                  && _selection.Type != SelectionType.Cluster
+                  && _selection.Type != SelectionType.SingleInstance)
                  || !_regularBtn.IsChecked && !_projectionBtn.IsChecked))
             {
                 SetTypeAsProjection();
@@ -381,7 +381,7 @@ namespace AlbeDor.ViewModel.Blocks
             // cluster with transform.
             var cluster = GetCluster();
             var instance = cluster.GetInstances().First();
-            var dims = cluster.Dimensions;
+            List<int> dims = cluster.Dimensions;
             // The cluster has three axes, indices 0, 1 and 2. The axis with the smallest size is
             // dropped, and the other two become the X and Y of the flat raster. Example: dims {4,
             // 1, 6} drops index 1, so X is axis 0 (size 4) and Y is axis 2 (size 6).
@@ -448,11 +448,11 @@ namespace AlbeDor.ViewModel.Blocks
 
         private AlbeDor.Model.Entities.Nondrawable.Cluster.LCBaseCluster GetCluster()
         {
-            if (_selection.Type == SelectionType.BaseClusters)
+            if (_selection.Type == SelectionType.Cluster)
             {
                 return _selection.GetSingleObject<AlbeDor.Model.Entities.Nondrawable.Cluster.LCBaseCluster>();
             }
-            else if (_selection.Type == SelectionType.ClusterWithTransform)
+            else if (_selection.Type == SelectionType.SingleInstance)
             {
                 return _selection.TransformationObjects.First().Parent as AlbeDor.Model.Entities.Nondrawable.Cluster.LCBaseCluster;
             }
@@ -533,8 +533,8 @@ namespace AlbeDor.ViewModel.Blocks
             if (HasTempObject())
             {
                 if (_type == ProjectionTypes.Regular
-                    && _selection.Type != SelectionType.BaseClusters
-                    && _selection.Type != SelectionType.ClusterWithTransform)
+                    && _selection.Type != SelectionType.Cluster
+                    && _selection.Type != SelectionType.SingleInstance)
                 {
                     SetTypeAsProjection();
                 }

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using DevExpress.Utils;
-using DevExpress.Xpf.Core.Commands;
 using DevExpress.Xpf.Grid;
 using DevExpress.XtraGrid;
 using AlbeDor.Model.Entities.Addressing;
@@ -83,7 +82,7 @@ public class DevicesTreeViewModel : LCObjectTreeWithToolbarViewModel {
     }
 
     private void SetTreeViewSettings() {
-        EntitiesFilter = new EntitiesTreeFilter([FilterType.Block], true, true, true);
+        EntitiesFilter = new EntitiesTreeFilter([FilterType.None], true, true, true);
         TreeViewModel.ShowEntityIcons = false;
         TreeViewModel.Columns = [
             new TextColumnViewModel {

@@ -108,7 +108,7 @@ public class EffectPreviewViewModel : BlockVM, IDisposable {
     private void ScenarioManagerObjectsUpdated(object? sender, UpdateObjectsEventArgs e) {
         // Clear notifications are skipped; any other update rebuilds the preview from the current
         // selection.
-        if(e.Action == InformAction.Clear) return;
+        if(e.Action == InformAction.RemoveAll) return;
         SelectionChanged();
     }
 

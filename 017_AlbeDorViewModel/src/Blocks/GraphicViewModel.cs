@@ -133,7 +133,7 @@ namespace AlbeDor.ViewModel.Blocks
             // Special mouse mode is turned on for every new view model.
             SpecialMouseModeOn = true;
 
-            if (_roomManager.CurrentRoomType != Rooms.OpticScene)
+            if (_roomManager.CurrentRoomType != Rooms.Scene)
             {
                 _fclVisibility = false;
             }
@@ -367,16 +367,16 @@ namespace AlbeDor.ViewModel.Blocks
             component.IsEditable = isEditable;
             component.ConsiderPixelsCountInLamp = considerPixelsCountInLamp;
             Raster raster = null;
-            // The projected raster comes from the room: a light scene prefers the temporary raster
-            // and otherwise takes the first selected Raster, an addressing scene takes the lamp
+            // The projected raster comes from the room: the raster room prefers the temporary raster
+            // and otherwise takes the first selected Raster, the engineering room takes the lamp
             // projection, and every other room leaves it null so the method returns without
             // changes.
-            if (_roomManager.CurrentRoomType == Rooms.LightScene)
+            if (_roomManager.CurrentRoomType == Rooms.Raster)
             {
                 raster = _rasterManager.TempRaster ??
                     _selection.Objects.OfType<Raster>().FirstOrDefault();
             }
-            else if (_roomManager.CurrentRoomType == Rooms.AddressingScene)
+            else if (_roomManager.CurrentRoomType == Rooms.Engineering)
             {
                 raster = _addressingManager.AddressingCreationParams?.LampProjection;
             }
@@ -388,7 +388,7 @@ namespace AlbeDor.ViewModel.Blocks
             component.Raster = raster;
             // The component gets the raster either way, but it is shown only when something is
             // selected.
-            if (!component.IsVisible && _selection.Type != SelectionType.Empty)
+            if (!component.IsVisible && _selection.Type != SelectionType.None)
             {
                 component.Show();
             }
@@ -397,7 +397,7 @@ namespace AlbeDor.ViewModel.Blocks
         {
             var component = _cmpProject as ProjectionComponentVM;
             // The selection box comes back only when something is selected.
-            if (!_cmpSelectionBox.IsVisible && _selection.Type != SelectionType.Empty)
+            if (!_cmpSelectionBox.IsVisible && _selection.Type != SelectionType.None)
             {
                 _cmpSelectionBox.Show();
             }           
@@ -534,9 +534,8 @@ namespace AlbeDor.ViewModel.Blocks
             // Selection is blocked in rooms without free object picking and in modes where a click
             // means attach or measure; SelectLastPickedSceneObject and OnMouseLeftDown read this
             // flag.
-            _disableSelection = _currentRoom.Type == Rooms.NotInitialized
-                || _currentRoom.Type == Rooms.LightCharacteristics
-                || _currentRoom.Type == Rooms.PlacingLuminaire
+            _disableSelection = _currentRoom.Type == Rooms.Start
+                || _currentRoom.Type == Rooms.Documentation
                 || _manipType == ManipulationTypes.AttachObject
                 || _manipType == ManipulationTypes.SelectLightRectangle;
         }
@@ -641,9 +640,9 @@ namespace AlbeDor.ViewModel.Blocks
         }
         private void SelectLastPickedSceneObject()
         {
-            // In the LightCharacteristics room a click never changes the selection, not even on
+            // In the documentation room a click never changes the selection, not even on
             // empty space.
-            if (_roomManager.CurrentRoomType == Rooms.LightCharacteristics)
+            if (_roomManager.CurrentRoomType == Rooms.Documentation)
             {
                 return;
             }
@@ -707,7 +706,7 @@ namespace AlbeDor.ViewModel.Blocks
             // Reparenting is redirected only for a single selection with no pivot selected: a
             // top-level object is used as it is, a first-level cluster child is replaced by its
             // cluster, and anything nested deeper yields null so no attach happens.
-            if (_selection.Type == SelectionType.Single && !_currentRoom.RoomState.IsPivotSelected)
+            if (_selection.Type == SelectionType.SingleInstance && !_currentRoom.RoomState.IsPivotSelected)
             {
                 if (sceneObject.Parent == null)
                 {
@@ -740,7 +739,7 @@ namespace AlbeDor.ViewModel.Blocks
             }
             else if (_lastPickedInstanceId < 0)
             {
-                _sceneManager.CameraToBoundingBox(_selection.Type == SelectionType.Empty ? BoundingBox.Zero : _selection.GetBounds(),
+                _sceneManager.CameraToBoundingBox(_selection.Type == SelectionType.None ? BoundingBox.Zero : _selection.GetBounds(),
                     mode);
             }
             else

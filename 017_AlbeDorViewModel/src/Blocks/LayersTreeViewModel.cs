@@ -192,8 +192,8 @@ namespace AlbeDor.ViewModel.Blocks
         }
         private void InitToolbarMenu()
         {
-            // Only the layer and cluster filter toggles are offered in this panel's filter popup.
-            var filterButtons = InitFilterPopup(layer: true, cluster: true);
+            // This panel's filter popup offers the frozen and hidden toggles besides the type buttons.
+            var filterButtons = InitFilterPopup(true, true);
             ToolbarMenu = new ObservableCollection<BaseButtonVM>
             {
                 new ButtonVM(UIStrings.CollapseAll, ToolbarIcons.Collapse, TreeViewModel.CollapseAllCmd) { SeparatorId = 0 },

@@ -199,6 +199,14 @@ namespace AlbeDor.ViewModel.Blocks
         {
             PreviewControl.Print();
         }
+        /// <summary>
+        /// Asks where to save and writes the generated report there as PDF.
+        /// </summary>
+        public void ExportReport()
+        {
+            _interactionService.ShowSelectSaveFileDialog(UI.Strings.Resources.ExportToPDF, "PDF (*.pdf)|*.pdf", "Report.pdf",
+                path => Report.ExportToPdf(path));
+        }
         public void Thumbnail()
         {
             bool showthumbnail = PreviewControl.ShowThumbnails;

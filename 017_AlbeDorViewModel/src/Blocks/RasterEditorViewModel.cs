@@ -79,7 +79,7 @@ namespace AlbeDor.ViewModel.Blocks
 		/// </summary>
 		private void OnProjectClosing(object sender, UpdateObjectsEventArgs e)
 		{
-			if(e.Action == InformAction.Cleared)
+			if(e.Action == InformAction.RemoveAll)
 			{
 				Raster = null;
 			}
@@ -269,7 +269,7 @@ namespace AlbeDor.ViewModel.Blocks
 		private bool CanCreateRaster()
 		{
 			var sLamps = Selection.Lamps;
-			return Selection.Type != SelectionType.Tip && sLamps.Any() && !HasTempObject();
+			return Selection.Type != SelectionType.Raster && sLamps.Any() && !HasTempObject();
         }
 
 		private bool HasTempObject()
@@ -279,7 +279,7 @@ namespace AlbeDor.ViewModel.Blocks
 
 		private bool CanCreateProjectionRaster()
 		{
-			return Selection.Type != SelectionType.Empty && !HasTempObject();
+			return Selection.Type != SelectionType.None && !HasTempObject();
 		}
 
 		private bool CanCreateRegularRaster()
@@ -288,11 +288,11 @@ namespace AlbeDor.ViewModel.Blocks
             {
 				return false;
             }
-			if (Selection.Type == SelectionType.ClusterInstance)
+			if (Selection.Type == SelectionType.Cluster)
 			{
 				return true;
 			}
-			if (Selection.Type == SelectionType.ClusterTemplate)
+			if (Selection.Type == SelectionType.SingleInstance)
 			{
 				// A cluster template qualifies only if its first instance is a lamp.
 				var cluster = Selection.TransformationObjects.FirstOrDefault() as LCBaseCluster;
@@ -313,8 +313,8 @@ namespace AlbeDor.ViewModel.Blocks
 		{
 			// Falls back to projection when Regular is checked but no cluster is selected, or when
 			// no type button is checked.
-			if ((_regularBtn.IsChecked && Selection.Type != SelectionType.ClusterInstance
-				 						&& Selection.Type != SelectionType.ClusterTemplate) ||
+			if ((_regularBtn.IsChecked && Selection.Type != SelectionType.Cluster
+				 						&& Selection.Type != SelectionType.SingleInstance) ||
 				(!_regularBtn.IsChecked && !_projectionBtn.IsChecked))
 			{
 				SetTypeAsProjection();
@@ -348,7 +348,7 @@ namespace AlbeDor.ViewModel.Blocks
 		private void End()
 		{
             _tempRaster.IsEditable = false;
-            HistoryCommandBuilder.Current.AddRasters(_tempRaster);
+            HistoryCommandBuilder.Current.AddRasters(new[] { _tempRaster });
             Cancel();
 		}
 
@@ -383,7 +383,7 @@ namespace AlbeDor.ViewModel.Blocks
             }
             int pixelCount = lamp.LampDescriptor.AddressMapInfo.LogicalPixelsCount;
 			int dimX, dimY;
-            var dim = cl.Dimensions.ToArray();
+            var dim = ((List<int>)cl.Dimensions).ToArray();
 
             // For multi-pixel lamps, pixels lie along the raster X axis, so the width is the
             // cluster dimension times pixelCount. The PixelStep axis picks the cluster dimension
@@ -429,7 +429,7 @@ namespace AlbeDor.ViewModel.Blocks
 
 			foreach (var mapping in cl.GetMapping())
 			{
-				var pos = mapping.Key;
+				List<int> pos = mapping.Key;
 				var lampProjection = new LampProjection(mapping.Value,0,0);
 
 				for (var r = 0; r < pixelCount; r++)
@@ -510,11 +510,11 @@ namespace AlbeDor.ViewModel.Blocks
 
 		private LCBaseCluster GetCluster()
 		{
-			if (Selection.Type == SelectionType.ClusterInstance)
+			if (Selection.Type == SelectionType.Cluster)
 			{
                 return Selection.GetSingleObject<LCBaseCluster>();
             }
-			if (Selection.Type == SelectionType.ClusterTemplate)
+			if (Selection.Type == SelectionType.SingleInstance)
 			{
 				// For a template selection, the cluster is the parent of the first transformation
 				// object. First() throws on an empty list.
@@ -696,14 +696,14 @@ namespace AlbeDor.ViewModel.Blocks
 			// выбрано что-то
 			if (HasTempObject())
 			{
-                if (Selection.Type == SelectionType.Empty)
+                if (Selection.Type == SelectionType.None)
 				{
 					return;
 				}
 
 				if (_type == ProjectionTypes.Regular
-					&& Selection.Type != SelectionType.ClusterInstance
-					&& Selection.Type != SelectionType.ClusterTemplate)
+					&& Selection.Type != SelectionType.Cluster
+					&& Selection.Type != SelectionType.SingleInstance)
 				{
 					SetTypeAsProjection();
 				}

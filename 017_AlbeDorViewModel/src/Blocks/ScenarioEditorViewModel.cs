@@ -72,7 +72,7 @@ namespace AlbeDor.ViewModel.Blocks
     {
       // Clear events are ignored, so the current player stays. All other actions rebuild it from
       // the current selection.
-      if (e.Action != InformAction.Clear) SelectionChanged();
+      if (e.Action != InformAction.RemoveAll) SelectionChanged();
     }
 
     private void OnSelectionChanged(object sender, EventArgs e)

@@ -302,10 +302,8 @@ namespace AlbeDor.ViewModel.Blocks {
                         Remove(e.Objects);
                         break;
 
-                    // DocumentClear, Changed and any unknown action all clear the tree rather than
-                    // patching it.
-                    case InformAction.DocumentClear:
-                    case InformAction.Changed:
+                    // RemoveAll and any unknown action clear the tree rather than patching it.
+                    case InformAction.RemoveAll:
                     default:
                         ClearTreeView();
                         break;

@@ -281,8 +281,8 @@ namespace AlbeDor.ViewModel.Blocks
                 new ButtonVM(UI_Strings.Resources.UnFreeze, ToolbarIcons.Unfreeze, unfreezeCmd){ SeparatorId = 5 },
             };
             
-            // The raster lamp filter button is added only in light rooms.
-            if (_room.Type == Rooms.Light)
+            // The raster lamp filter button is added only in the raster room.
+            if (_room.Type == Rooms.Raster)
             {
                 collection.Add(new CheckButtonVM(UI_Strings.Resources.RasterLampFilter, ToolbarIcons.Raster, _ => FilterLampsInCurRaster(), null) { SeparatorId = 6 });
             }
@@ -296,8 +296,8 @@ namespace AlbeDor.ViewModel.Blocks
             _isBusy = true;
             if (e.Action == InformAction.Add)
             {
-                // The second argument is true only in light rooms.
-                Add(e.Objects.Where(a => !BlackListTypes.Contains(a.GetType())).ToList(), _room.Type == Rooms.Light );
+                // The second argument is true only in the raster room.
+                Add(e.Objects.Where(a => !BlackListTypes.Contains(a.GetType())).ToList(), _room.Type == Rooms.Raster );
             }
             else if (e.Action == InformAction.Remove)
             {

@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.POCO;
 using DevExpress.Utils.Extensions;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;

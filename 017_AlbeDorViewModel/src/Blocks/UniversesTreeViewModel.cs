@@ -59,11 +59,11 @@ namespace AlbeDor.ViewModel.Blocks
             // until the rebuild is finished. If Add or Remove throws, the flag stays set and later
             // selection changes are dropped.
             _isBusy = true;
-            if (e.Action == InformAction.AddObjects)
+            if (e.Action == InformAction.Add)
             {
                 Add(e.Objects);
             }
-            else if (e.Action == InformAction.RemoveObjects)
+            else if (e.Action == InformAction.Remove)
             {
                 Remove(e.Objects);
             }

@@ -72,7 +72,7 @@ namespace AlbeDor.ViewModel.Commands
                     return;
 
                 // A full clone keeps the dialog's object separate from the scene copy.
-                lcScene = lcScene.Clone(null, fullClone: true) as LCSceneEntity;
+                lcScene = lcScene.Clone(null, true) as LCSceneEntity;
 
                 if (lcScene == null) return;
 

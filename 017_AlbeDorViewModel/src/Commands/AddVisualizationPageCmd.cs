@@ -46,7 +46,7 @@ namespace AlbeDor.ViewModel.Commands
             report.AddPage(newPage);
 
             HistoryCommandBuilder.Current.OpenContainer();
-            HistoryCommandBuilder.Current.AddDocumentationObjects(newPage);
+            HistoryCommandBuilder.Current.AddDocumentationObjects(new[] { newPage });
             HistoryCommandBuilder.Current.SelectObjects(new[] { newPage });
             HistoryCommandBuilder.Current.CloseContainer();
         }

@@ -35,7 +35,7 @@ namespace AlbeDor.ViewModel.Commands
             {
                 bounds = _selection.GetBounds();
             }
-            else if (_selection.Type == SelectionType.Entity)
+            else if (_selection.Type == SelectionType.StandaloneSceneObject)
             {
                 var obj = _selection.Objects.OfType<LCSceneObject>().FirstOrDefault();
                 if (obj != null)

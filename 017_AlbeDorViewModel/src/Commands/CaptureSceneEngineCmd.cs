@@ -44,13 +44,13 @@ public class CaptureSceneEngineCmd : CustomCommand
         // The timestamp has one-second precision, so two captures within the same second get the
         // same file name.
         string fileName = $"sceneview_{DateTime.Now:yyMMdd-HHmmss}.png";
-        var widthHeight = GetWidthHeightByEnum(_renderingSettingsProject.Resolution.Value);
+        var widthHeight = GetWidthHeightByEnum((AlbeDor.Engine3D.Core.Settings.Resolutions)_renderingSettingsProject.Resolution.Value);
         // The capture runs on a pool thread so the UI thread stays free while the image is
         // rendered and saved.
         bool isSuccess = await Task.Factory.StartNew(() => _projectManager.MakeAndSaveScreenCapture(fileName, widthHeight.Item1, widthHeight.Item2));
         string title = Resources.ApplicationName;
         string message = isSuccess ? Resources.ScreenshotCapturedMessage : Resources.ScreenshotCaptureError;
-        NotificationType type = isSuccess ? NotificationType.Info : NotificationType.Error;
+        NotificationType type = isSuccess ? NotificationType.Information : NotificationType.Error;
         var imagesFolder = AlbeDor.Global.LCFileManager.GetVisualizationFolderPath(projPath);
 
        // The folder is opened only when the user acts on the notification, and this happens on
@@ -59,18 +59,18 @@ public class CaptureSceneEngineCmd : CustomCommand
     }
 
     /// <summary>
-    /// Maps the resolution setting to width and height in pixels, e.g. FullHd gives 1920 x 1080;
-    /// any value not listed falls back to 800 x 480, the same as Qwga.
+    /// Maps the resolution setting to width and height in pixels, e.g. Res1920x1080 gives 1920 x
+    /// 1080; any value not listed falls back to 800 x 480, the same as Res800x480.
     /// </summary>
     Tuple<int, int> GetWidthHeightByEnum(AlbeDor.Engine3D.Core.Settings.Resolutions resolution)
     {            
         switch (resolution)
         {
-            case AlbeDor.Engine3D.Core.Settings.Resolutions.Qwga: return new Tuple<int, int>(800, 480);
-            case AlbeDor.Engine3D.Core.Settings.Resolutions.Xga: return new Tuple<int, int>(1024, 768);
-            case AlbeDor.Engine3D.Core.Settings.Resolutions.Sxga: return new Tuple<int, int>(1280, 1024);
-            case AlbeDor.Engine3D.Core.Settings.Resolutions.Hd: return new Tuple<int, int>(1280, 720);
-            case AlbeDor.Engine3D.Core.Settings.Resolutions.FullHd: return new Tuple<int, int>(1920, 1080);
+            case AlbeDor.Engine3D.Core.Settings.Resolutions.Res800x480: return new Tuple<int, int>(800, 480);
+            case AlbeDor.Engine3D.Core.Settings.Resolutions.Res1024x768: return new Tuple<int, int>(1024, 768);
+            case AlbeDor.Engine3D.Core.Settings.Resolutions.Res1280х1024: return new Tuple<int, int>(1280, 1024);
+            case AlbeDor.Engine3D.Core.Settings.Resolutions.Res1280х720: return new Tuple<int, int>(1280, 720);
+            case AlbeDor.Engine3D.Core.Settings.Resolutions.Res1920х1080: return new Tuple<int, int>(1920, 1080);
             default: return new Tuple<int, int>(800,480);
         }
     }

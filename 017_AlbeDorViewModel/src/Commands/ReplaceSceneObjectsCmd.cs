@@ -42,7 +42,7 @@ internal class ReplaceSceneObjectsCmd : CustomCommand
     _layerManager = layerManager;
     _roomManager = roomManager;
 
-    Predicate = (_) => roomManager.CurrentRoomType == Rooms.Plan && _selection.TransformationObjects.Any();
+    Predicate = (_) => roomManager.CurrentRoomType == Rooms.Scene && _selection.TransformationObjects.Any();
   }
 
   public override void Execute(object parameter)
@@ -84,7 +84,7 @@ internal class ReplaceSceneObjectsCmd : CustomCommand
       newObjects.AddRange(layerNewObjects);
     }
     // Objects are removed with their children, so nothing of a replaced object stays in the scene.
-    HistoryCommandBuilder.Current.RemoveSceneObjects(layerObjectsToReplace.SelectMany((KeyValuePair<Layer, List<LCSceneObject>> pair) => pair.Value).ToList(), deleteWithChildren: true);
+    HistoryCommandBuilder.Current.RemoveSceneObjects(layerObjectsToReplace.SelectMany((KeyValuePair<Layer, List<LCSceneObject>> pair) => pair.Value).ToList(), true);
     HistoryCommandBuilder.Current.SelectObjects(newObjects, false);
     HistoryCommandBuilder.Current.CloseContainer();
   }
@@ -98,7 +98,7 @@ internal class ReplaceSceneObjectsCmd : CustomCommand
     List<LCSceneObject> list = new List<LCSceneObject>();
     foreach (LCSceneObject item in objectsToReplace)
     {
-      LCSceneObject clone = (LCSceneObject)newObject.Clone();
+      LCSceneObject clone = (LCSceneObject)newObject.Clone(null);
       Transforms globalTransforms = item.GetGlobalTransforms();
       clone.PivotPoint.Position = globalTransforms.Position;
       clone.PivotPoint.Orientation = globalTransforms.Orientation;

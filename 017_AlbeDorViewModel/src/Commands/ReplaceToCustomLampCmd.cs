@@ -47,7 +47,7 @@ public class ReplaceToCustomLampCmd : CustomCommand
     _projectManager = projectManager;
     _roomManager = roomManager;
 
-    Predicate = (_) => roomManager.CurrentRoomType == Rooms.Plan;
+    Predicate = (_) => roomManager.CurrentRoomType == Rooms.Scene;
   }
 
   public override void Execute(object parameter)

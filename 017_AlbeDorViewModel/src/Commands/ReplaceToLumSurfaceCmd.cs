@@ -55,7 +55,7 @@ internal class ReplaceToLumSurfaceCmd : CustomCommand
 
   private bool CanExecute()
   {
-    return _roomManager.CurrentRoomType == Rooms.Plan &&
+    return _roomManager.CurrentRoomType == Rooms.Scene &&
            _selection.TransformationObjects.Any() && 
            !_selection.Lamps.Any(); // Temporarily disable tablet window from lamp selection
   }
@@ -74,7 +74,7 @@ internal class ReplaceToLumSurfaceCmd : CustomCommand
     foreach (var sceneEntity in sceneEntities.Where(x => x is not LCLamp))
     {
       var transforms = sceneEntity.GetGlobalTransforms();
-      var clone = (LCSceneEntity)sceneEntity.Clone();
+      var clone = (LCSceneEntity)sceneEntity.Clone(null);
       var customLamp = GetCustomDirectViewLamp(clone, transforms);
       customLamps.Add(customLamp);
 
@@ -90,7 +90,7 @@ internal class ReplaceToLumSurfaceCmd : CustomCommand
     {
       // Originals are removed before the lamps are added, and the lamps go to the active layer,
       // not the originals' layers.
-      HistoryCommandBuilder.Current.RemoveSceneObjects(objectsToRemove, deleteWithChildren: true);
+      HistoryCommandBuilder.Current.RemoveSceneObjects(objectsToRemove, true);
 
       _logicalTree.AddResources(_allEntitiesAndMeshes.Geometry, _allEntitiesAndMeshes.Materials);
       HistoryCommandBuilder.Current.AddLayeredObjects(_layerManager.ActiveLayer, customLamps);

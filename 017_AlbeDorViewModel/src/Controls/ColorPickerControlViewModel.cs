@@ -335,7 +335,7 @@ namespace AlbeDor.ViewModel.Controls
             {
                 if (_workingColor.CCT != value)
                 {
-                    _workingColor = new CompositeColor(_workingColor.Red, _workingColor.Green, _workingColor.Blue, _workingColor.Amber, value, _workingColor.White);
+                    _workingColor = new CompositeColor(_workingColor.Red, _workingColor.Green, _workingColor.Blue, _workingColor.Amber, (byte)value, _workingColor.White);
                     CalculateResultColor();
                 }
                 NotifyPropertyChanged(nameof(CCT));
@@ -547,7 +547,7 @@ namespace AlbeDor.ViewModel.Controls
             // The index is found by reference, so the slot's position in SavedColors matches its
             // index in the settings list. The list must hold at least twelve entries for this to
             // work.
-            settings.SavedColors.Value[SavedColors.IndexOf(x => x == rgbaItemVm)] = rgbaItemVm.Color.ToString();
+            settings.SavedColors.Value[Array.FindIndex(SavedColors, x => x == rgbaItemVm)] = rgbaItemVm.Color.ToString();
         }
 
         private void OnClearSavedColors()
@@ -559,7 +559,7 @@ namespace AlbeDor.ViewModel.Controls
                 var list = settings.SavedColors;
                 foreach (var c in SavedColors)
                 {
-                    list.Value[SavedColors.IndexOf(x => x == c)] = string.Empty;
+                    list.Value[Array.FindIndex(SavedColors, x => x == c)] = string.Empty;
                     c.Color = null;
                 }
 

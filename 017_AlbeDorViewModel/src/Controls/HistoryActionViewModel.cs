@@ -39,7 +39,7 @@ namespace AlbeDor.ViewModel.Controls
         public RelayCommand ItemClickCommand { get; set; }
         #endregion
         public event EventHandler CommandCountChanged;
-        public HistoryActionViewModel(HistoryManager hm, SceneManager logicalTree, bool isUndoList, Action<object> action)
+        public HistoryActionViewModel(HistoryManager hm, SceneManager logicalTree, bool isUndoList, Action<object> action = null)
             : base(null, action)
         {
             if (hm == null)

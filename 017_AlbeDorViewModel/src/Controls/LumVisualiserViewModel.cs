@@ -16,7 +16,7 @@ namespace AlbeDor.ViewModel.Controls
         public event EventHandler AngleChanged;
 
         #region Constructor
-        public LumVisualiserViewModel(LumDescriptor lumDescriptor, double rotation)
+        public LumVisualiserViewModel(LumDescriptor lumDescriptor, double rotation = 0)
             : this(lumDescriptor.Photometry.AzimutAngles,
                    lumDescriptor.Photometry.PolarAngles,
                    lumDescriptor.Photometry.Candels,

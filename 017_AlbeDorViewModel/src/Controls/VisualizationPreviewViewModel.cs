@@ -136,11 +136,11 @@ namespace AlbeDor.ViewModel.Controls
         /// <summary>
         /// Slot 2 is hidden only for one-image pages.
         /// </summary>
-        public Visibility Image2Visibility => _model.PageType == LCReportVisualizationPage.PageTypes.OneImage ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility Image2Visibility => _model.PageType == LCReportVisualizationPage.PageTypes.Visualization1 ? Visibility.Collapsed : Visibility.Visible;
         /// <summary>
         /// Slot 3 is shown only for three-image pages.
         /// </summary>
-        public Visibility Image3Visibility => _model.PageType != LCReportVisualizationPage.PageTypes.ThreeImages ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility Image3Visibility => _model.PageType != LCReportVisualizationPage.PageTypes.Visualization3 ? Visibility.Collapsed : Visibility.Visible;
         /// <summary>
         /// Must mirror the constructor's subscriptions exactly, otherwise the page keeps this view
         /// model alive through its event handlers.

@@ -70,7 +70,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             // that a newly added entry is appended at the end.
             AddCustomLuminaryCommand = new Command(()=>
             {
-                _interactionService.ShowAddCustomLuminaryDialog();
+                _interactionService.ShowAddCustomLuminaryDialog(null);
                 LuminariesVM.CustomLuminariesRepositoryVM.SelectedItem = LuminariesVM.CustomLuminariesRepositoryVM.SourceItems.LastOrDefault();
             });
 

@@ -324,7 +324,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 if (Application.Current.MainWindow.DataContext is MainWindowViewModel mainWindowViewModel)
                 {
-                    if (visibleAddEntityWindow == null && mainWindowViewModel.RoomManager.CurrentRoomType == Rooms.PowerElectrician)
+                    if (visibleAddEntityWindow == null && mainWindowViewModel.RoomManager.CurrentRoomType == Rooms.Scene)
                     {
                         RoomState roomState = mainWindowViewModel.RoomManager.CurrentRoom.RoomState;
                         IModeAnalyzer modeAnalyzer = mainWindowViewModel.RoomManager.CurrentRoom.ModeAnalyzer;

@@ -95,7 +95,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         public void Deactivate()
         {
             UnselectItem();
-            Model3DVM.Deactivate(force: true);
+            Model3DVM.Deactivate(true);
             Environment?.SaveSettings();
             ConverterSettings?.SaveSettings();
         }
@@ -191,7 +191,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                     if (clone != null)
                     {
                         // Регистрируем объект в LogicalTree
-                        _logicalTree.RegisterObject(clone, LayoutType.Paper);
+                        _logicalTree.RegisterObject(clone);
 
                         // Задаём объекту размер
                         clone.UserScale = GetObjectScaleForEngine(clone.GetBoundingBox().GetSize());
@@ -212,7 +212,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                         _logicalTree.UpdateCamera(camera);
 
                         // Приближаем камеру к объекту
-                        _logicalTree.CameraToObject(clone);
+                        _logicalTree.CameraToObject(clone, PositioningTypes.Solid);
                     }
                 }
 

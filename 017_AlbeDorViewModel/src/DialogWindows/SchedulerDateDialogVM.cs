@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DevExpress.Xpf.LayoutControl;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.LT;

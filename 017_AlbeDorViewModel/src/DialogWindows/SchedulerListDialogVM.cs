@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Collections.ObjectModel;
-using DevExpress.Xpf.LayoutControl;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Services;
 using DevExpress.Mvvm;

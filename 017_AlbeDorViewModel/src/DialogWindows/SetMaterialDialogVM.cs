@@ -171,7 +171,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             dialog.Filter = Resources.FileDialog_image_filter_opacity;;
             dialog.InitialDirectory = folderPath;
             var result = dialog.ShowDialog();
-            if(result == DialogResult.OK && dialog.CheckFileExists)
+            if(result == System.Windows.Forms.DialogResult.OK && dialog.CheckFileExists)
             {
                 OnSetDiffuseFile(dialog.FileName);
             }
@@ -187,7 +187,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             dialog.Filter = Resources.FileDialog_image_filter_opacity;;
             dialog.InitialDirectory = folderPath;
             var result = dialog.ShowDialog();
-            if (result == DialogResult.OK && dialog.CheckFileExists)
+            if (result == System.Windows.Forms.DialogResult.OK && dialog.CheckFileExists)
             {
                 OnSetOpacityFile(dialog.FileName);
             }

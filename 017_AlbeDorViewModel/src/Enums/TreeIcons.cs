@@ -21,6 +21,7 @@ public enum TreeIcons : byte
     StoredSelection,
     SceneEntity,
     Path,
+    Person,
     Raster,
     AddressGroups,
     AddressLamp,

@@ -66,7 +66,7 @@ namespace AlbeDor.ViewModel.MenuVM
             // the changes are marshalled to the dispatcher.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (e.Action == InformAction.Clear)
+                if (e.Action == InformAction.RemoveAll)
                 {
                     ItemsSource.Clear();
                     NullTextValue = Resources.NoCameras;
@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.MenuVM
                     // count check below then sees cameras only.
                     ItemsSource.Remove(_addCameraPlaceholder);
 
-                    if (e.Action == InformAction.ObjectsErased)
+                    if (e.Action == InformAction.Remove)
                         cameras.ForEach(x => { ItemsSource.Remove(x); });
                     else
                         cameras.ForEach(x => { ItemsSource.Add(x); });

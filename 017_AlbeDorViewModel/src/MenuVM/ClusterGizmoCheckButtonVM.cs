@@ -29,7 +29,7 @@ namespace AlbeDor.ViewModel.MenuVM
             // earlier mode.
             var type = IsChecked ? ManipulationType : ManipulationTypes.None;
 
-            if (_selection.Type == SelectionType.Components)
+            if (_selection.Type == SelectionType.SingleInstance)
             {
                 var singleObject = _selection.GetSingleObject<LCSceneObject>();
                     // If the component has no cluster parent, nothing is changed at all, not even

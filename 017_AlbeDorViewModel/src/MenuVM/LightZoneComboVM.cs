@@ -25,7 +25,7 @@ namespace AlbeDor.ViewModel.MenuVM
                 {
                     Glyph = MainToolbarIcons.LightZoneHide
                 },
-                new ComboEnumItemVM(LightZoneVisibility.Show, true)
+                new ComboEnumItemVM(LightZoneVisibility.Selected, true)
                 {
                     Glyph = MainToolbarIcons.LightZoneSelected,
                 },

@@ -14,7 +14,7 @@ namespace AlbeDor.ViewModel.MenuVM
         /// <summary>
         /// По умолчанию свойства на контроллы в левой тулбар панели
         /// </summary>
-        public RootButtonVM(string caption, IEnumerable<BaseButtonVM> lst, bool checkAvailability = false) : base(caption)
+        public RootButtonVM(string caption, IEnumerable<BaseButtonVM> lst = null, bool checkAvailability = false) : base(caption)
         {
             // A null list yields an empty SubItems collection.
             SubItems = lst != null ? new ObservableCollection<BaseButtonVM>(lst) : new ObservableCollection<BaseButtonVM>();

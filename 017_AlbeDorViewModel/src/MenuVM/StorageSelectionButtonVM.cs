@@ -57,7 +57,7 @@ namespace AlbeDor.ViewModel.MenuVM
         {
             // Closing clears every stored-selection entry regardless of which objects the event
             // carries, so it is handled before the group filter.
-            if (e.Action == InformAction.CLOSE)
+            if (e.Action == InformAction.RemoveAll)
             {
                 RemoveAllItemsFromMenu();
                 return;
@@ -71,10 +71,10 @@ namespace AlbeDor.ViewModel.MenuVM
 
             switch (e.Action)
             {
-                case InformAction.ADD:
+                case InformAction.Add:
                     AddItemsToMenu(groups);
                     break;
-                case InformAction.REMOVE:
+                case InformAction.Remove:
                     RemoveItemsFromMenu(groups);
                     break;
             }

@@ -54,8 +54,8 @@ namespace AlbeDor.ViewModel.ParamVM
         else if (value != null && ItemSource.ContainsKey(value))
         {
           _selectedItem = value;
-          // Preset selections always report SkyboxLocation.Local, with the preset's value.
-          SkyboxChanged?.Invoke(SkyboxLocation.Local, ItemSource[_selectedItem]);
+          // Preset selections always report SkyboxLocation.AppDirectory, with the preset's value.
+          SkyboxChanged?.Invoke(SkyboxLocation.AppDirectory, ItemSource[_selectedItem]);
         }
         // Raised even when the value was rejected, so the binding reverts to the previous
         // selection.

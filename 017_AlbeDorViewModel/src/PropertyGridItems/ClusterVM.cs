@@ -116,9 +116,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         }
         protected override List<ControlDescription> GetStandartPropertyColl()
         {
-            // Step, dimensions and reset can be edited only on the first-floor room and when the
+            // Step, dimensions and reset can be edited only in the scene room and when the
             // cluster is visible and unlocked. This is evaluated each time the list is built.
-            bool stepEditable = RoomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.First_floor
+            bool stepEditable = RoomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.Scene
                                     && Model.IsVisible
                                     && !Model.IsLocked;
             // The step descriptor is a shared instance, so its enabled state is set here before it

@@ -377,10 +377,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         {
             var properties = base.GetStandartPropertyColl();
             // Colour, light-on, dimming, shadow and influence-radius rows are editable only in the
-            // equipment room; in other rooms they are still listed but disabled.
-            bool isEnabledColor = RoomManager.CurrentRoomType == Rooms.EquipmentRoom;
+            // scene room; in other rooms they are still listed but disabled.
+            bool isEnabledColor = RoomManager.CurrentRoomType == Rooms.Scene;
             // The colour view model is disabled as well as its row, so the popup cannot change the
-            // colour outside the equipment room.
+            // colour outside the scene room.
             Color.IsEnabled = isEnabledColor;
             // Address order only matters when the lamp has more than one pixel, so the Reversed
             // row is offered only in the engineering room and only for a multi-pixel lamp with

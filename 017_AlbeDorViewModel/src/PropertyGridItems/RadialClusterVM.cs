@@ -185,9 +185,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
 
         protected override List<ControlDescription> GetStandartPropertyColl()
         {
-            // Editing is allowed only in the RcpDesign room and only while the cluster is visible
+            // Editing is allowed only in the scene room and only while the cluster is visible
             // and unlocked; this is evaluated when the list is built, not on each edit.
-            bool isEditable = RoomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.RcpDesign && Model.IsVisible && !Model.IsLocked;
+            bool isEditable = RoomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.Scene && Model.IsVisible && !Model.IsLocked;
             List<ControlDescription> baseClusterPropertyColl = base.GetStandartPropertyColl();
             baseClusterPropertyColl.AddRange(new ControlDescription[]
             {

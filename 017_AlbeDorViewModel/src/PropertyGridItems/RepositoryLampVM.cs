@@ -18,7 +18,6 @@ using AlbeDor.ViewModel.Utils;
 using AlbeDor.Model.Settings;
 using AlbeDor.UI.Strings;
 using System.Windows.Forms;
-using DevExpress.Mvvm.POCO;
 
 namespace AlbeDor.ViewModel.PropertyGridItems
 {

@@ -163,10 +163,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems
 
         protected override List<ControlDescription> GetStandartPropertyColl()
         {
-            // Scale editing requires a visible, unlocked entity in the light room with no lamps
+            // Scale editing requires a visible, unlocked entity in the scene room with no lamps
             // beneath it. The scale field and the normalize button share this one result.
             bool isScaleEnabled = IsScaleEnabled();
-            bool isIlluminableEnabled = RoomManager.CurrentRoomType == Rooms.LightRoom;
+            bool isIlluminableEnabled = RoomManager.CurrentRoomType == Rooms.Scene;
 
             List<ControlDescription> propertyGridKontrolDescriptionCollection = base.GetStandartPropertyColl();
             propertyGridKontrolDescriptionCollection.Add(new ControlDescription()
@@ -197,7 +197,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Category = Resources.General
             });
 
-            // The pivot control is shown only in the light room, which is the same condition that
+            // The pivot control is shown only in the scene room, which is the same condition that
             // enables the Illuminable checkbox.
             if (isIlluminableEnabled)
                 propertyGridKontrolDescriptionCollection.Add(PivotControlDescription);
@@ -347,7 +347,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             if (!(Model.IsVisible && !Model.IsLocked))
                 return false;
 
-            return RoomManager.CurrentRoomType == Rooms.LightRoom
+            return RoomManager.CurrentRoomType == Rooms.Scene
                 && !Model.GetAllChildren<LCLamp>().Any();
         }
     }

@@ -327,9 +327,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
 
         private List<ControlDescription> GetStandartPropertyColl()
         {
-            // Position, orientation and the lamp and material edits are enabled only in the Items
+            // Position, orientation and the lamp and material edits are enabled only in the scene
             // room. Elsewhere they stay visible but read-only.
-            var writeAccess = _roomManager.CurrentRoomType == Rooms.Items;
+            var writeAccess = _roomManager.CurrentRoomType == Rooms.Scene;
             // The frame is refreshed on every panel rebuild. Position and Orientation read this
             // cached field, which tracks the room state only after a rebuild.
             _referenceSystem = _roomManager.CurrentRoom.RoomState.ReferenceSystem;
@@ -378,9 +378,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Category = Resources.General
             });
 
-            if (_roomManager.CurrentRoomType == Rooms.LedModules)
+            if (_roomManager.CurrentRoomType == Rooms.Engineering)
             {
-                // The reversed checkbox appears only in the LED modules room, and only when every
+                // The reversed checkbox appears only in the engineering room, and only when every
                 // lamp has address data with more than one pixel.
                 if (_lamps.All(x => x.AddressData != null && x.AddressData.PixelsCount > 1))
                 {
@@ -649,7 +649,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 }
                 finally
                 {
-                    HistoryCommandBuilder.Current.CloseContainer(resetPivotChanged: true, isGroup: true);
+                    HistoryCommandBuilder.Current.CloseContainer(isUndoableCommand: true, isGroupable: true);
                 }
             }
             finally
@@ -689,7 +689,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 }
                 finally
                 {
-                    HistoryCommandBuilder.Current.CloseContainer(resetPivotChanged: true, isGroup: true);
+                    HistoryCommandBuilder.Current.CloseContainer(isUndoableCommand: true, isGroupable: true);
                 }
             }
             finally

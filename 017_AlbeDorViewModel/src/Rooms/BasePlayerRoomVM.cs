@@ -63,14 +63,14 @@ namespace AlbeDor.ViewModel.Rooms
 
             // Assigned before _toolbarTemplate is built below, which reads these entries by key.
             _toolbarTemplatesDict[ToolbarCmds.Scenarios] =
-                new RootButtonVM(AlbeDor.UI.Strings.Resources.Scenarios, ScenariosList);
+                new RootButtonVM(AlbeDor.UI.Strings.Resources.Scenarios, [ScenariosList]);
             _toolbarTemplatesDict[ToolbarCmds.ScenarioPlayer] =
-                new RootButtonVM(AlbeDor.UI.Strings.Resources.Player, PlayerControl);
+                new RootButtonVM(AlbeDor.UI.Strings.Resources.Player, [PlayerControl]);
 
             SendCommandsToDevicesButton = new SendCommandsToDevicesButtonVm(RoomManager);
             SignalLevelButton = new SignalLevelButtonVM(RoomManager);
             _toolbarTemplatesDict[ToolbarCmds.Device] =
-                new RootButtonVM(AlbeDor.UI.Strings.Resources.Engineering, SignalLevelButton, SendCommandsToDevicesButton);
+                new RootButtonVM(AlbeDor.UI.Strings.Resources.Engineering, [SignalLevelButton, SendCommandsToDevicesButton]);
 
             // Extends the GraphicMode entry that the base class created.
             _toolbarTemplatesDict[ToolbarCmds.GraphicMode].SubItems.Add(new LightButtonVM(RoomManager));
@@ -88,24 +88,24 @@ namespace AlbeDor.ViewModel.Rooms
                 {
                     // The player stops before the render window opens so playback does not run
                     // during video rendering.
-                    _scenarioPlayer.Stop(lazy: true);
+                    _scenarioPlayer.Stop(switchOffLamps: false);
                     mw.ShowRenderVideoWindow();
                 });
 
             _toolbarTemplatesDict[ToolbarCmds.Visualization] = new RootButtonVM(
                 AlbeDor.UI.Strings.Resources.Visualization,
-                new ButtonVM(AlbeDor.UI.Strings.Resources.MakeScreenshot, MainToolbarIcons.ScreenshotLC,
+                [new ButtonVM(AlbeDor.UI.Strings.Resources.MakeScreenshot, MainToolbarIcons.ScreenshotLC,
                     new CaptureSceneEngineCmd(_projectManager, mw, _settingsService)),
-                MakeVideoButton);
+                MakeVideoButton]);
 
             // The argument order sets the order of the toolbar groups.
             _toolbarTemplate = new RootButtonVM(string.Empty,
-                _toolbarTemplatesDict[ToolbarCmds.UndoRedo],
+                [_toolbarTemplatesDict[ToolbarCmds.UndoRedo],
                 _toolbarTemplatesDict[ToolbarCmds.Scenarios],
                 _toolbarTemplatesDict[ToolbarCmds.ScenarioPlayer],
                 _toolbarTemplatesDict[ToolbarCmds.GraphicMode],
                 _toolbarTemplatesDict[ToolbarCmds.Visualization],
-                _toolbarTemplatesDict[ToolbarCmds.Device]);
+                _toolbarTemplatesDict[ToolbarCmds.Device]]);
         }
 
         #region implement RoomVM
@@ -172,7 +172,7 @@ namespace AlbeDor.ViewModel.Rooms
         {
             base.Deactivate();
 
-            _scenarioPlayer.Stop(lazy: true);
+            _scenarioPlayer.Stop(switchOffLamps: false);
             // Colors set by playback are cleared so other rooms do not show them.
             _scenarioPlayer.ResetColors();
 

@@ -566,7 +566,7 @@ public class DocumentationRoomVM : RoomVM
                 {
                     var pagetitle = new XRLabel { Font = new Font("Segoe UI", 12f, FontStyle.Regular), Text = page.DisplayName, BookmarkParent = visheader, Bookmark = page.DisplayName, Tag = page.Id, WidthF = 700, TopF = y + 10 };
                     visdetail.Controls.Add(pagetitle);
-                    if (page.PageType == LCReportVisualizationPage.PageTypes.Page1)
+                    if (page.PageType == LCReportVisualizationPage.PageTypes.Visualization1)
                     {
                         var page1 = page as LCReportVisualizationPage1;
                         var pagepict1 = new XRPictureBox { WidthF = 750, HeightF = 750, TopF = y + 60, ImageUrl = page1.ImageFile1FullPath, ImageAlignment = DevExpress.XtraPrinting.ImageAlignment.MiddleCenter, Sizing = DevExpress.XtraPrinting.ImageSizeMode.Squeeze };
@@ -574,7 +574,7 @@ public class DocumentationRoomVM : RoomVM
                         var pagetext1 = new XRLabel { Font = new Font("Segoe UI", 12f, FontStyle.Regular), Text = page1.ImageTitle1, WidthF = 750, TopF = y + 830, Multiline = true, HeightF = 50, TextAlignment = DevExpress.XtraPrinting.TextAlignment.MiddleCenter };
                         visdetail.Controls.Add(pagetext1);
                     }
-                    else if (page.PageType == LCReportVisualizationPage.PageTypes.Page2)
+                    else if (page.PageType == LCReportVisualizationPage.PageTypes.Visualization2)
                     {
                         var page2 = page as LCReportVisualizationPage2;
                         var pagepict1 = new XRPictureBox { WidthF = 750, HeightF = 350, TopF = y + 60, ImageUrl = page2.ImageFile1FullPath, ImageAlignment = DevExpress.XtraPrinting.ImageAlignment.MiddleCenter, Sizing = DevExpress.XtraPrinting.ImageSizeMode.Squeeze };
@@ -586,7 +586,7 @@ public class DocumentationRoomVM : RoomVM
                         var pagetext2 = new XRLabel { Font = new Font("Segoe UI", 12f, FontStyle.Regular), Text = page2.ImageTitle2, WidthF = 750, TopF = y + 880, Multiline = true, HeightF = 50, TextAlignment = DevExpress.XtraPrinting.TextAlignment.MiddleCenter };
                         visdetail.Controls.Add(pagetext2);
                     }
-                    else if (page.PageType == LCReportVisualizationPage.PageTypes.Page3)
+                    else if (page.PageType == LCReportVisualizationPage.PageTypes.Visualization3)
                     {
                         var page3 = page as LCReportVisualizationPage3;
                         var pagepict1 = new XRPictureBox { WidthF = 750, HeightF = 250, TopF = y + 50, ImageUrl = page3.ImageFile1FullPath, ImageAlignment = DevExpress.XtraPrinting.ImageAlignment.MiddleCenter, Sizing = DevExpress.XtraPrinting.ImageSizeMode.Squeeze };

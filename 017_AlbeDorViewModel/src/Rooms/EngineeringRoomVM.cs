@@ -218,14 +218,14 @@ namespace AlbeDor.ViewModel.Rooms
         }
 
         /// <summary>
-        /// Rebuilds the lamp tree context menu from the current selection. A cluster part offers
+        /// Rebuilds the lamp tree context menu from the current selection. A cluster selection offers
         /// cluster commands first, a stored selection offers storage commands first, and anything
         /// else offers grouping first. The common items and tree commands follow in every case.
         /// </summary>
         protected virtual void UpdateContextMenu()
         {
             var template = new ObservableCollection<BaseButtonVM>();
-            if (_selection.Type == SelectionType.PartOfCluster)
+            if (_selection.Type == SelectionType.Cluster)
             {
                 template.Add(_contextTemplateDict[TreeContextMenuCmd.Cluster]);
                 template.Add(new SeparatorBaseButtonVM());

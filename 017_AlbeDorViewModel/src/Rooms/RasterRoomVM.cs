@@ -181,9 +181,9 @@ namespace AlbeDor.ViewModel.Rooms
         private void UpdateContextMenu()
         {
             ObservableCollection<BaseButtonVM> menu = [];
-            // A static cluster selection puts the Cluster commands first; a selection holding a
+            // A cluster selection puts the Cluster commands first; a selection holding a
             // stored selection puts StorageSelection first; any other selection starts with Group.
-            if (_selection.Type == SelectionType.StaticCluster)
+            if (_selection.Type == SelectionType.Cluster)
             {
                 menu.Add(_contextTemplateDict[TreeContextMenuCmd.Cluster]);
                 menu.Add(new SeparatorBaseButtonVM());

@@ -274,8 +274,8 @@ public abstract class RoomVM : BaseViewModel<Room>
 
         var cmbItems = new List<object>
         {
-            new ComboEnumItemVM(SelectMode.PartSelect, true) { Glyph = MainToolbarIcons.SelectPart },
-            new ComboEnumItemVM(SelectMode.DirectSelect, true) { Glyph = MainToolbarIcons.SelectWhole }
+            new ComboEnumItemVM(SelectMode.Part, true) { Glyph = MainToolbarIcons.SelectPart },
+            new ComboEnumItemVM(SelectMode.Whole, true) { Glyph = MainToolbarIcons.SelectWhole }
         };
 
         var cmb = new ComboBoxVM(UI.SelectionFunction, cmbItems)
@@ -559,7 +559,7 @@ public abstract class RoomVM : BaseViewModel<Room>
                 "AlbeDor.Control" => MainToolbarIcons.ControlApplicationIcon,
                 "AlbeDor.Visualizer" => MainToolbarIcons.VisualizerApplicationIcon,
                 _ => MainToolbarIcons.ApplicationIcon
-            });
+            }, null);
         foreach (var item in subitems)
             file.SubItems.Add(_itemTemplatesDict[item]);
         return file;
@@ -610,7 +610,7 @@ public abstract class RoomVM : BaseViewModel<Room>
     private void InitHotKeysCommand()
     {
         _baseHotKeys = new Dictionary<Operation, Providers.HotKeyAccordance>();
-        _baseHotKeys.Add(Operation.OpenSettings, new Providers.HotKeyAccordance("F10",
+        _baseHotKeys.Add(Operation.OpenOptionsWindow, new Providers.HotKeyAccordance("F10",
             new Command(() => OpenSettingDialog()), UI.OpenSettingsWindow, Visibility.Visible));
         _baseHotKeys.Add(Operation.NewProject, new Providers.HotKeyAccordance(
             "CTRL+N", _newProjectCommand, UI.NewProject, Visibility.Visible));
@@ -620,9 +620,9 @@ public abstract class RoomVM : BaseViewModel<Room>
             new Command(() => Model.History.Undo()), UI.Undo, Visibility.Visible));
         _baseHotKeys.Add(Operation.Redo, new Providers.HotKeyAccordance("CTRL+Y",
             new Command(() => Model.History.Redo()), UI.Redo, Visibility.Visible));
-        _baseHotKeys.Add(Operation.ToDefaultPos, new Providers.HotKeyAccordance("Z",
+        _baseHotKeys.Add(Operation.ResetCamera, new Providers.HotKeyAccordance("Z",
             new Command(() => ResetCamera()), UI.SetCameraDefaultPos, Visibility.Visible));
-        _baseHotKeys.Add(Operation.DeleteSelected, new Providers.HotKeyAccordance(
+        _baseHotKeys.Add(Operation.Delete, new Providers.HotKeyAccordance(
             "DELETE", _removeCommand, UI.DeleteSelected, Visibility.Visible));
         _baseHotKeys.Add(Operation.Save, new Providers.HotKeyAccordance(
             "CTRL+S", new Command(() => LCApplication.Instance.SaveProject()), UI.Save, Visibility.Visible));
@@ -642,15 +642,15 @@ public abstract class RoomVM : BaseViewModel<Room>
             "ALT+X", new Command(() => mv.Engine.SetActiveViewportViewType(CommonEntities.Enums.CameraViewType.Bottom)), UI.ActiveViewportViewBottom, Visibility.Visible));
         _baseHotKeys.Add(Operation.ActiveViewportViewFree, new Providers.HotKeyAccordance(
             "ALT+F", new Command(() => mv.Engine.SetActiveViewportViewType(CommonEntities.Enums.CameraViewType.Free)), UI.ActiveViewportViewFree, Visibility.Visible));
-        _baseHotKeys.Add(Operation.Grid3DVisible, new Providers.HotKeyAccordance(
+        _baseHotKeys.Add(Operation.Grid, new Providers.HotKeyAccordance(
             "G", new Command(() => RoomManager.Grid3DVisibility = !RoomManager.Grid3DVisibility), UI.Primary3DGridVisible, Visibility.Visible));
-        _baseHotKeys.Add(Operation.LightOnOff, new Providers.HotKeyAccordance(
+        _baseHotKeys.Add(Operation.Light, new Providers.HotKeyAccordance(
             "L", new Command(() => RoomManager.LightOnOff = RoomManager.LightOnOff == CommonEntities.Enums.Light.Push ? CommonEntities.Enums.Light.MovingHead : CommonEntities.Enums.Light.Push), UI.Light, Visibility.Visible));
-        _baseHotKeys.Add(Operation.UseFakeColors, new Providers.HotKeyAccordance(
+        _baseHotKeys.Add(Operation.FakeColors, new Providers.HotKeyAccordance(
             "F", new Command(() => RoomManager.UseFakeColors = !RoomManager.UseFakeColors), UI.FakeColors, Visibility.Visible));
-        // Pushes every lamp to the engine again, with both the UI and GPU updates requested.
-        _baseHotKeys.Add(Operation.RecalculateLight, new Providers.HotKeyAccordance(
-            "F5", new Command(() => mv.UpdateEngineInstances(mv.GetPrimitives<LCLamp>(), needsUIUpdating: true, needsGpuUpdating: true)), UI.RecalculateLight, Visibility.Visible));
+        // Pushes every lamp's light sources to the engine again and rebuilds the voxels.
+        _baseHotKeys.Add(Operation.Redraw, new Providers.HotKeyAccordance(
+            "F5", new Command(() => mv.UpdateEngineInstances(mv.GetPrimitives<LCLamp>(), onlyLights: true, rebuildVoxels: true)), UI.RecalculateLight, Visibility.Visible));
 
         //temporary commands for checking light on frame, just for testing
         if (Global.Helper.IsDevelopingMode)
@@ -709,7 +709,7 @@ public abstract class RoomVM : BaseViewModel<Room>
 
     private void ResetCamera()
     {
-        new CameraToObjectCmd(_selection, mv).Execute(null);
+        new CameraToObjectCmd(_selection, mv, RoomManager).Execute(null);
     }
 
     public void LoadRecentProjects()

@@ -138,11 +138,11 @@ namespace AlbeDor.ViewModel.Rooms
         }
         protected override void LoadHotKeys()
         {
-            // Circle, Equal and Polygon are added first and then appear again through the full set
+            // Light, FakeColors and Redraw are added first and then appear again through the full set
             // of base hotkeys, so they are listed twice.
-            _hotKeyItems.Add(_baseHotKeys[Operation.Circle]);
-            _hotKeyItems.Add(_baseHotKeys[Operation.Equal]);
-            _hotKeyItems.Add(_baseHotKeys[Operation.Polygon]);
+            _hotKeyItems.Add(_baseHotKeys[Operation.Light]);
+            _hotKeyItems.Add(_baseHotKeys[Operation.FakeColors]);
+            _hotKeyItems.Add(_baseHotKeys[Operation.Redraw]);
             _hotKeyItems.AddRange(_baseHotKeys.Values);
 
             _hotKeyItems.Add(new Model.Services.Providers.HotKeyAccordance("ALT+K", new CaptureSceneEngineCmd(_projectManager, mw, _settingsService),

@@ -272,10 +272,10 @@ namespace AlbeDor.ViewModel.Rooms
         private void UpdateContextMenu()
         {
             var menu = new System.Collections.ObjectModel.ObservableCollection<BaseButtonVM>();
-            // The first entries depend on the selection. A pivot selection starts with Cluster, a
+            // The first entries depend on the selection. A cluster selection starts with Cluster, a
             // selection holding a stored selection starts with that entry, and any other selection
             // starts with Group.
-            if (_selection.Type == SelectionType.Pivot)
+            if (_selection.Type == SelectionType.Cluster)
             {
                 menu.Add(_contextTemplateDict[TreeContextMenuCmd.Cluster]);
                 menu.Add(new SeparatorBaseButtonVM());
@@ -343,13 +343,13 @@ namespace AlbeDor.ViewModel.Rooms
 
            // Only the dictionary's values are registered as hot keys.
            var gizmoBtns = new Dictionary<Operation,HotKeyAccordance>
-           { { Operation.LogicalTreeSelectNextObject,
+           { { Operation.Translate,
                 new HotKeyAccordance("W", new Command(() => OnOffGizmo(ManipulationTypes.Translate), o => _translateGizmoBtn.IsEnabled), Resources.Move) },
 
-               { Operation.LogicalTreeSelectPreviousObject,
+               { Operation.Rotate,
                 new HotKeyAccordance("E", new Command(() => OnOffGizmo(ManipulationTypes.Rotate), o => _rotateGizmoBtn.IsEnabled), Resources.Rotate) },
 
-                { Operation.LogicalTreeSelectFirstVisibleChildren,
+                { Operation.Scale,
                 new HotKeyAccordance("R", new Command(() => OnOffGizmo(ManipulationTypes.Scale), o => _scaleGizmoBtn.IsEnabled), Resources.Dimensions ) },
            };
             _hotKeyItems.AddRange(gizmoBtns.Values);

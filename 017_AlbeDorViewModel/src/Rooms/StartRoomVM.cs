@@ -57,6 +57,6 @@ public class StartRoomVM : RoomVM
     {
         _hotKeyItems.Add(_baseHotKeys[Operation.NewProject]);
         _hotKeyItems.Add(_baseHotKeys[Operation.OpenProject]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.OpenSettings]);
+        _hotKeyItems.Add(_baseHotKeys[Operation.OpenOptionsWindow]);
     }
 }

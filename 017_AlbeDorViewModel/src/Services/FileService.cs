@@ -71,8 +71,8 @@ internal class IesFileLoader : IFileLoader
     public void LoadFile(string filePath)
     {
           
-        // Files arriving outside the luminaire room are dropped silently.
-        if (_roomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.LuminaireRoomType&&!isOpen)
+        // Files arriving outside the scene room are dropped silently.
+        if (_roomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.Scene&&!isOpen)
         {
             // The flag is cleared only if the command returns normally; an exception leaves it set
             // and later files are then ignored.

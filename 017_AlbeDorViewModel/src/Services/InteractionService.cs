@@ -172,6 +172,23 @@ namespace AlbeDor.ViewModel.Services
             view.ShowDialog();
         }
         /// <summary>
+        /// Modeless counterpart of ShowDialog: the window is shown owned by the main window and
+        /// the call returns at once.
+        /// </summary>
+        public void ShowWindow(BaseViewModel<object> viewModel)
+        {
+            var view = GetView(viewModel.GetType());
+            if (view is null)
+            {
+                LogManager.GetCurrentClassLogger().Error($"View for {viewModel} not found");
+                return;
+            }
+
+            view.SetDataContext(viewModel);
+            view.SetOwner(_mainWindow);
+            view.Show();
+        }
+        /// <summary>
         /// The action runs only when DialogResult is true. Both null, meaning closed without a
         /// result, and false are ignored.
         /// </summary>
@@ -335,7 +352,7 @@ namespace AlbeDor.ViewModel.Services
             ofd.Filter = filter;
             // A missing or empty lastPath falls back to the user's Documents folder.
             ofd.InitialDirectory = Directory.Exists(lastPath) ? lastPath : Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            if (ofd.ShowDialog() != DialogResult.OK)
+            if (ofd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 return string.Empty;
 
             var filePath = ofd.FileName;
@@ -369,7 +386,7 @@ namespace AlbeDor.ViewModel.Services
             {
                 sfd.InitialDirectory = settings.ProjectsFolderPath;
             }
-            if (sfd.ShowDialog() != DialogResult.OK)
+            if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 return;
 
             // Choosing the project's current path and name leaves the project untouched. For
@@ -438,7 +455,7 @@ namespace AlbeDor.ViewModel.Services
             openFileDialog.Filter = "All supported|*.fbx;*.obj;*.3ds;*.ifc;*.gltf;*.glb";
 
             openFileDialog.RestoreDirectory = true;
-            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 path = openFileDialog.FileName;
             }
@@ -698,7 +715,7 @@ namespace AlbeDor.ViewModel.Services
         public void ShowSelectFolderDialog(Action<string> action)
         {
             using var folderDialog = new FolderBrowserDialog();
-            if (folderDialog.ShowDialog() == DialogResult.OK)
+            if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 action(folderDialog.SelectedPath);
             }
@@ -717,7 +734,7 @@ namespace AlbeDor.ViewModel.Services
             // The overwrite prompt is off, so an existing file is handed to okAction without
             // confirmation.
             saveFileDialog.OverwritePrompt = false;
-            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+            if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 okAction(saveFileDialog.FileName);
             }

@@ -54,7 +54,7 @@ namespace AlbeDor.ViewModel.Services
 			// Every call first hides and forgets all shown zones, so a selection or visibility
 			// change always rebuilds from nothing.
 			RemoveAllVclComponents();
-			if (_currentLightZoneVisibility == LightZoneVisibility.Off) return;
+			if (_currentLightZoneVisibility == LightZoneVisibility.Hide) return;
 
 			var lamps = GetLamps();
 			// A lone lamp and a cluster holding one lamp both count as one; two or more lamps show

@@ -23,6 +23,7 @@ namespace AlbeDor.Model.Entities.Playing
         public event EventHandler FadeTimeChanged;
         public event EventHandler DimmingLevelChanged;
         public event EventHandler UpdateRequested;
+        public event EventHandler ParentIdChanged;
         #endregion
 
         #region Fields
@@ -48,6 +49,7 @@ namespace AlbeDor.Model.Entities.Playing
                 if (value != null)
                 {
                     _parentId = value.Id;
+                    ParentIdChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }

@@ -446,7 +446,7 @@ public class HistoryCommandBuilder
         PrepareExecute(command);
     }
 
-    public void AddLayeredObjects(Layer layer, IEnumerable<LCLayeredObject> so)
+    public void AddLayeredObjects(Layer layer, params IEnumerable<LCLayeredObject> so)
     {
         List<LCLayeredObject> layeredObjects = so.ToList();
         var command = new AddLayeredObjects(layer, layeredObjects, _sceneManager, _layerManager);
@@ -1148,8 +1148,8 @@ public class HistoryCommandBuilder
     /// <param name="addTransition"></param>
     /// <param name="removeTransition"></param>
     /// <param name="changeChildStartMap"></param>
-    public void ChangeSequenceCommand<T, V>(V? entity, IEnumerable<KeyValuePair<T, long>>? addChildren, IEnumerable<KeyValuePair<T, long>>? removeChildren,
-        IEnumerable<Transition>? addTransition, IEnumerable<Transition>? removeTransition, OldNewMapValues<T, long>? changeChildStartMap)
+    public void ChangeSequenceCommand<T, V>(V? entity, IEnumerable<KeyValuePair<T, long>>? addChildren, IEnumerable<KeyValuePair<T, long>>? removeChildren = null,
+        IEnumerable<Transition>? addTransition = null, IEnumerable<Transition>? removeTransition = null, OldNewMapValues<T, long>? changeChildStartMap = null)
         where T : PlayingEntity
         where V : Sequence<T>
     {
@@ -1423,7 +1423,7 @@ public class HistoryCommandBuilder
     /// Receiving null throws in ToList despite the nullable annotation. Nothing is done when both
     /// the current and the new selection are empty, which keeps no-op clears out of history.
     /// </summary>
-    public void SelectObjects(IEnumerable<LCObject>? objects, bool useSceneSelectionOption)
+    public void SelectObjects(IEnumerable<LCObject>? objects, bool useSceneSelectionOption = false)
     {
         var listObjects = objects.ToList();
         if (_selection.Objects.Count == 0 && listObjects.Count == 0)

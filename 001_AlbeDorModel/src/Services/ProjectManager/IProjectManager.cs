@@ -69,7 +69,7 @@ namespace AlbeDor.Model.Services.ProjectManager
         /// <summary>
         /// saveAs asks for a new location; the other overload takes folder and name directly.
         /// </summary>
-        void SaveProject(bool saveAs);
+        void SaveProject(bool saveAs = false);
 
         void SaveProject(string directoryPath, string projectName);
 

@@ -241,7 +241,7 @@ using Helper = AlbeDor.Global.Helper;
         }
 
         /// <inheritdoc />
-        public void SaveProject(bool saveAs)
+        public void SaveProject(bool saveAs = false)
         {
             Save(ProjectPath, ProjectSettingsPath, saveAs);
             IsProjectChanged = false;

@@ -178,7 +178,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // For a single object the gizmo follows that object's pivot. For lamps it sits at the
             // first lamp's global position with identity orientation. With neither, it returns
             // null and Show does nothing.
-            if (_selection.Type == SelectionType.Object)
+            if (_selection.Type == SelectionType.StandaloneSceneObject)
             {
                 LCSceneObject item = _selection.GetSingleObject<LCSceneObject>();
                 return new GizmoArgs(item.PositionWithPivot, item.OrientationWithPivot, false, false);
@@ -199,7 +199,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
         {
             // Activation opens a transformation and a history container. Any other state closes
             // both, so every aim adjustment between the two becomes one undo step.
-            if (_gizmo.CurrentState == AimingPointGizmo.States.Activated)
+            if (_gizmo.CurrentState == AimingPointGizmo.States.Changing)
             {
                 _sceneManager.StartTransformation();
                 HistoryCommandBuilder.Current.OpenContainer();
@@ -219,7 +219,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             if (transforms == null)
                 return;
 
-            GizmoChanged(this, new GizmoChangedEventArgs(transforms.Position, transforms.Orientation, transforms.Scale));
+            GizmoChanged(this, new GizmoChangedEventArgs(transforms.Position, transforms.Orientation, transforms.Scale, false));
             // The lamps are updated before the gizmo is moved, so the orientation is computed from
             // the snapped surface point.
             _gizmo.Transform = transforms;
@@ -332,7 +332,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // The gizmo hides when the selection is empty. It also hides when the pivot is
             // selected and the selection is a plain object, which the aiming point does not
             // handle.
-            if (_selection.Type == SelectionType.None || (_isPivotSelected && _selection.Type == SelectionType.Object))
+            if (_selection.Type == SelectionType.None || (_isPivotSelected && _selection.Type == SelectionType.StandaloneSceneObject))
             {
                 Hide();
                 return;

@@ -145,7 +145,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 else
                 {
                     _sceneManager.AttachObject = null;
-                    _selection.Update(new LCObject[] { CurrentSceneObject }, SelectionOption.Replace);
+                    _selection.Update(new LCObject[] { CurrentSceneObject }, SelectionOption.New);
                 }
 
                 SceneObjectAttached?.Invoke(_mouseBox.Transform);

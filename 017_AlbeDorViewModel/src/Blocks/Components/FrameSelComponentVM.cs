@@ -67,9 +67,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // Hiding happens first, but the selection below still runs for the completed frame, so
             // the final rectangle is applied.
             if (e.Completed) Hide();
-            // In cluster select mode the engine is asked to return objects by top-level cluster
-            // rather than by single instance.
-            bool byLevelTopCluster =_roomManager.CurrentRoom.RoomState.SelectMode==SelectMode.Cluster;
+            // In whole select mode the engine returns only objects lying entirely inside the
+            // frame.
+            bool byLevelTopCluster =_roomManager.CurrentRoom.RoomState.SelectMode==SelectMode.Whole;
 
             var instanceIds = _logicalTree.Engine.GetObjectsByFrame(e.LeftTop, e.RightBottom, byLevelTopCluster);
 

@@ -28,7 +28,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _lamp = lamp ?? throw new ArgumentNullException(nameof(lamp));
             _logicalTree = logicalTree ?? throw new ArgumentNullException(nameof(logicalTree));
 
-            _lightZoneComponent = new LightZoneVclComponent(lamp.ToLightSource(), _lightZoneScale);
+            _lightZoneComponent = new LightZoneVclComponent(Helper.ToLightSource(lamp), _lightZoneScale);
 
             _component = _lightZoneComponent;
             // The initial transform is set before registration so the first frame already shows

@@ -144,9 +144,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
             transformBox.Position += Vector3.Transform(localPositionToCenter, Matrix4x4.CreateFromQuaternion(transformBox.Orientation));
             // Global surface transform converted into the parent's local space; an object with no
             // parent is treated as already global.
-            var localPosition = transformBox.Position.GetLocalPosition(obj.Parent?.GetGlobalTransforms());
+            var localPosition = TransformHelper.GetLocalPosition(transformBox.Position, obj.Parent?.GetGlobalTransforms());
             var localOrientation =
-                transformBox.Orientation.GetLocalOrientation(obj.Parent?.GetGlobalTransforms().Orientation ?? Quaternion.Identity);
+                TransformHelper.GetLocalOrientation(transformBox.Orientation, obj.Parent?.GetGlobalTransforms().Orientation ?? Quaternion.Identity);
             if (_addCommandtoHistory)
             {
                 var dictionary = new Dictionary<LCSceneObject, Transforms> {

@@ -49,7 +49,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _component = new RotateBox();
             _lampPositions = new Dictionary<LCLamp, Vector3[]>();
             _projectionBox = (RotateBox)_component;
-            _projectionBox.BoxType = AlbeDor.Engine3D.VCL.Selection.VisualBoxType.InvisibleCenter;
+            _projectionBox.BoxType = AlbeDor.Engine3D.VCL.Selection.VisualBoxType.GridFace;
             _sceneManager.Engine.RegisterVcl(_component);
             _projectionBox.Face = FaceTypes.None;
             _projectionBox.GridWidth = 1;
@@ -434,9 +434,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 Hide();
             }
 
-            // The box is only kept on the ceiling views and only while something is selected.
+            // The box is only kept in the raster room and only while something is selected.
             if (_selection.Type == SelectionType.None ||
-                (_roomManager.CurrentRoomType != Rooms.Ceiling && _roomManager.CurrentRoomType != Rooms.CeilingSchema))
+                _roomManager.CurrentRoomType != Rooms.Raster)
             {
                 _lampPositions.Clear();
                 return;
@@ -614,6 +614,25 @@ namespace AlbeDor.ViewModel.Blocks.Components
         {
             GetStartPointArgs(out Corners corner, out Quaternion quaternion, out bool isLinear);
             _projectionBox.ShowStartPoint(corner, quaternion, isLinear);
+        }
+
+        /// <summary>
+        /// The corner of the unturned grid that holds cell (0, 0) of the raster as shown (column 0
+        /// left, row 0 top), the clockwise turn by Angle about the box Z axis, and whether the grid
+        /// is shown unmirrored: one flip mirrors it, two flips are a half turn.
+        /// </summary>
+        private void GetStartPointArgs(out Corners corner, out Quaternion quaternion, out bool isLinear)
+        {
+            int angle = ((Raster.Angle % 360) + 360) % 360;
+            bool isRight = angle is 180 or 270;
+            bool isBottom = angle is 90 or 180;
+            isRight ^= Raster.IsFlipHorizontal;
+            isBottom ^= Raster.IsFlipVertical;
+            corner = isBottom
+                ? (isRight ? Corners.BottomRight : Corners.BottomLeft)
+                : (isRight ? Corners.TopRight : Corners.TopLeft);
+            quaternion = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, -angle * MathF.PI / 180f);
+            isLinear = Raster.IsFlipHorizontal == Raster.IsFlipVertical;
         }
     }
 }

@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Core.DragDrop.Native;
 using AlbeDor.Model.Entities.Addressing;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Drawable;
@@ -127,7 +126,7 @@ namespace AlbeDor.ViewModel.Controls.AddressMap
                         RemoveFromMap(filteredObjects.Select(x => x.Id).ToArray());
                         break;
                     }
-                case InformAction.Clear:
+                case InformAction.RemoveAll:
                     {
                         // Clear makes a new collection instead of emptying the old one, and lamp
                         // subscriptions in _addressLamps are kept.

@@ -82,7 +82,7 @@ internal class FactorySceneTreeItem
         // gets the group icon and matches both the group and scene-object filters.
         bool isEndObj = tree.IsAlwaysFixed || !tree.Children.Any();
         return new SceneEntityTreeItem(tree, isEndObj ? TreeIcons.SceneEntity : TreeIcons.Group,
-            isEndObj ? FilterType.SceneObject : FilterType.Group | FilterType.SceneObject);
+            isEndObj ? FilterType.SceneEntity : FilterType.Group | FilterType.SceneEntity);
     }
 
     private static CartesianClusterTreeItem CreateCartesianClusterTreeItem(LCObject entity)

@@ -160,7 +160,7 @@ public class LuminaryViewModel : BusyViewModel
 
     public void Deactivate()
     {
-        Model3DVM.Deactivate();
+        Model3DVM.Deactivate(false);
     }
 
     private void Model3DEngineInitialized(object sender, EventArgs e)

@@ -562,7 +562,7 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
 
         private void OnEffectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(Effect.Duration))
+            if (e.PropertyName == nameof(PropertyGridItems.Base.EffectVM<Effect>.Duration))
             {
                 // The displayed duration is read from TotalTicks whenever Duration changes.
                 CurrentPreviewDuration = _previewEffect.TotalTicks;

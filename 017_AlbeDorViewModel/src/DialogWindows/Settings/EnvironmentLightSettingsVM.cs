@@ -51,7 +51,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             {
                 Name = Resources.SelectFile,
                 Value = string.Empty,
-                Type = SkyboxLocation.FromFile,
+                Type = SkyboxLocation.ProjectDirectory,
                 Action = OnSelectFile,                
             };
 
@@ -59,7 +59,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             {
                 Name = Resources.SelectColor,
                 Value = string.Empty,
-                Type = SkyboxLocation.ByColor,
+                Type = SkyboxLocation.Color,
                 Action = OnSelectColor,
             };
 
@@ -69,7 +69,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             {
                 Name = "Separator",
                 Value = "Separator",
-                Type = SkyboxLocation.ByColor,
+                Type = SkyboxLocation.Color,
                 Action = null,
             };
 
@@ -77,7 +77,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             {
                 Name = "Separator2",
                 Value = "Separator",
-                Type = SkyboxLocation.ByColor,
+                Type = SkyboxLocation.Color,
                 Action = null,
             };
 
@@ -98,8 +98,8 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         {
             get
             {
-                return (SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.Embedded ||
-                    (SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.FromFile;
+                return (SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.AppDirectory ||
+                    (SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.ProjectDirectory;
             }
         }
 
@@ -206,7 +206,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
                     {
                         _skyboxParam.SkyboxChanged -= SkyboxParam_SkyboxChanged;
                         _envLightSettings.ToPreset(_selectedPreset.Model);
-                        if ((SkyboxLocation)_selectedPreset.Model.SkyboxLocation.Value == SkyboxLocation.Embedded)
+                        if ((SkyboxLocation)_selectedPreset.Model.SkyboxLocation.Value == SkyboxLocation.AppDirectory)
                         {
                             // Embedded presets store the resource value, while the skybox list is
                             // keyed by display key, so the key is looked up by value. If nothing
@@ -394,14 +394,14 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         private string GetSkyboxPath()
         {
             string skyboxPath;
-            if ((SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.ByColor)
+            if ((SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.Color)
             {
                 skyboxPath = _envLightSettings.SkyboxResource.Value; 
             }
             else
             {
                 string rootLocation;
-                if ((SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.Embedded)
+                if ((SkyboxLocation)_envLightSettings.SkyboxLocation.Value == SkyboxLocation.AppDirectory)
                 {
                     rootLocation = AppDomain.CurrentDomain.BaseDirectory;
                 }

@@ -67,7 +67,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
                     new(){ ActionType = PivotActions.Reset, Action = new RelayCommand(_ => ResetPivot()) },
                     new(){ ActionType = PivotActions.ToCenterGroup, Action = new RelayCommand(_ => SetPivotToGeometryCenter())}
                 },
-                IsEnabled = RoomManager.CurrentRoomType == Rooms.RealView
+                IsEnabled = RoomManager.CurrentRoomType == Rooms.Scene
             };
             
             model.PositionChanged += Model_PositionChanged;
@@ -308,8 +308,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
             // This is where the active frame is read. Position and Orientation getters and setters
             // depend on this assignment having run.
             _referenceSystem = RoomManager.CurrentRoom.RoomState.ReferenceSystem;
-            bool isRealView = RoomManager.CurrentRoomType == Rooms.RealView;
-            // Geometry is editable only in RealView, for a visible, unlocked model.
+            bool isRealView = RoomManager.CurrentRoomType == Rooms.Scene;
+            // Geometry is editable only in the scene room, for a visible, unlocked model.
             bool isModifyGeometryEnabled = isRealView && Model.IsVisible && !Model.IsLocked;
             GetRefSystemStrings(out string propertyPositionDisplayName, out string propertyOrientationDisplayName);
             properties.AddRange(new[]

@@ -168,13 +168,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
                 Category = Resources.General
             });
 
-            // Direction has no effect on a solid fill, so the row is shown but disabled for Solid.
+            // Direction has no effect on a one-side fill, so the row is shown but disabled for OneSide.
             propertyCollection.Add(new ControlDescription
             {
                 PropertyName = "Direction",
                 DisplayName = Resources.Direction,
                 Control = ControlEnum.ComboBoxEnum,
-                IsEnabled = Model.FillStyle != FillStyles.Solid,
+                IsEnabled = Model.FillStyle != FillStyles.OneSide,
                 ItemSource = Helper.GetEnumValues<InOutDirection>(),
                 Category = Resources.General
             });
@@ -214,9 +214,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
                 Category = Resources.General
             });
 
-            // Rotation appears only for Gradient. Gradient, Solid and Hatch all get the
+            // Rotation appears only for Fan. Fan, OneSide and TwoSides all get the
             // random-angle and Angle rows. Any other fill style gets none of these three rows.
-            if (Model.FillStyle == FillStyles.Gradient)
+            if (Model.FillStyle == FillStyles.Fan)
             {
                 propertyCollection.Add(new ControlDescription
                 {
@@ -252,9 +252,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
             {
                 switch (Model.FillStyle)
                 {
-                    // Solid and Hatch share the angle controls but have no Rotation row.
-                    case FillStyles.Solid:
-                    case FillStyles.Hatch:
+                    // OneSide and TwoSides share the angle controls but have no Rotation row.
+                    case FillStyles.OneSide:
+                    case FillStyles.TwoSides:
                         {
                             propertyCollection.Add(new ControlDescription
                             {

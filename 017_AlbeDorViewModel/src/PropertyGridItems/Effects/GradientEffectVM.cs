@@ -181,7 +181,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
 
             // Only these fill styles add extra rows; any other fill style shows just the common
             // rows above.
-            if (Model.FillStyle == Model.Entities.Playing.Effects.Enums.FillStyles.ByBox)
+            if (Model.FillStyle == AlbeDor.Model.Entities.Playing.Effects.Enums.FillStyles.ByBox)
             {
                 result.AddRange(new[]{
                     new ControlDescription() {
@@ -191,7 +191,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
                     }
                 });
             }
-            else if (Model.FillStyle == Model.Entities.Playing.Effects.Enums.FillStyles.ByAngle || Model.FillStyle == Model.Entities.Playing.Effects.Enums.FillStyles.ByDistance)
+            else if (Model.FillStyle == AlbeDor.Model.Entities.Playing.Effects.Enums.FillStyles.ByAngle || Model.FillStyle == AlbeDor.Model.Entities.Playing.Effects.Enums.FillStyles.ByDistance)
             {
                 result.AddRange(new[]{
                     new ControlDescription() {

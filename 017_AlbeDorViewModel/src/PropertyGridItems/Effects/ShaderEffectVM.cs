@@ -339,8 +339,8 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
             _interactionService.ShowNotification(
                 Resources.ApplicationName,
                 Resources.ProjectNeedSave,
-                action: () => { },
-                type: NotificationType.Error);
+                () => { },
+                NotificationType.Error);
 
             return;
         }
@@ -370,8 +370,8 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
             _interactionService.ShowNotification(
                 Resources.ApplicationName,
                 Resources.ProjectNeedSave,
-                action: () => { },
-                type: NotificationType.Error);
+                () => { },
+                NotificationType.Error);
 
             return;
         }

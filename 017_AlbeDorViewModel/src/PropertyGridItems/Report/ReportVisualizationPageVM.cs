@@ -242,11 +242,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         {
             switch (pageType)
             {
-                case LCReportVisualizationPage.PageTypes.Type1:
+                case LCReportVisualizationPage.PageTypes.Visualization1:
                     return new LCReportVisualizationPage1(_projectManager.GetProjectPath());
-                case LCReportVisualizationPage.PageTypes.Type2:
+                case LCReportVisualizationPage.PageTypes.Visualization2:
                     return new LCReportVisualizationPage2(_projectManager.GetProjectPath());
-                case LCReportVisualizationPage.PageTypes.Type3:
+                case LCReportVisualizationPage.PageTypes.Visualization3:
                     return new LCReportVisualizationPage3(_projectManager.GetProjectPath());
                 // Unknown types fall back to the first layout.
                 default:

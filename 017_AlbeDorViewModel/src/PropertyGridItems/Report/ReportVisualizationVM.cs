@@ -1,4 +1,3 @@
-using Helper = AlbeDor.Global.Helper;
 namespace AlbeDor.ViewModel.PropertyGridItems.Report
 {
     using AlbeDor.CommonEntities.Enums;
@@ -6,13 +5,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
     using AlbeDor.Global;
     using AlbeDor.Model;
     using AlbeDor.Model.Entities.Base;
-    using AlbeDor.Model.Entities.Doc;
     using AlbeDor.Model.Entities.Report;
     using AlbeDor.Model.LT;
     using AlbeDor.Model.Services.CommandBuilder;
     using AlbeDor.Model.Services.ProjectManager;
     using AlbeDor.Model.Settings;
     using AlbeDor.UI.Strings;
+    using Helper = AlbeDor.Global.Helper;
     using AlbeDor.ViewModel.Controls;
     using AlbeDor.ViewModel.DialogWindows;
     using AlbeDor.ViewModel.PropertyGridItems.Base;
@@ -232,7 +231,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
                     Category = Langs.Resources.AddPage, Action = new Action(AddNewPage), ActionTitle = Langs.Resources.Add },
                 new() { PropertyName = nameof(NewImageFileName1), DisplayName = Langs.Resources.Image1, Control = ControlEnum.ComboBoxLoadFile,
                     ItemSource = Images, Category = Langs.Resources.PageProperties,
-                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.OneImage))},
+                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.Visualization1))},
                 new() { PropertyName = nameof(NewImageTitle1), DisplayName = Langs.Resources.Caption, Control = ControlEnum.MultilineTextEdit,
                     Category = Langs.Resources.PageProperties }
                 #endregion
@@ -241,7 +240,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             {
                 collection.Add(new() { PropertyName = nameof(NewImageFileName2), DisplayName = Langs.Resources.Image2, Control = ControlEnum.ComboBoxLoadFile,
                     ItemSource = Images, Category = Langs.Resources.PageProperties,
-                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.TwoImages)) });
+                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.Visualization2)) });
                 collection.Add(new() { PropertyName = nameof(NewImageTitle2), DisplayName = Langs.Resources.Caption, Control = ControlEnum.MultilineTextEdit,
                     Category = Langs.Resources.PageProperties });
             }
@@ -249,7 +248,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             {
                 collection.Add(new() { PropertyName = nameof(NewImageFileName3), DisplayName = Langs.Resources.Image3, Control = ControlEnum.ComboBoxLoadFile,
                     ItemSource = Images, Category = Langs.Resources.PageProperties,
-                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.ThreeImages)) });
+                    Action = new Action(() => SelectImageFile(LCReportVisualizationPage.PageTypes.Visualization3)) });
                 collection.Add(new() { PropertyName = nameof(NewImageTitle3), DisplayName = Langs.Resources.Caption, Control = ControlEnum.MultilineTextEdit,
                     Category = Langs.Resources.PageProperties });
             }
@@ -275,13 +274,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
             switch (pageType)
             {
-                case LCReportVisualizationPage.PageTypes.OneImage:
+                case LCReportVisualizationPage.PageTypes.Visualization1:
                     NewImageFileName1 = path;
                     break;
-                case LCReportVisualizationPage.PageTypes.TwoImages:
+                case LCReportVisualizationPage.PageTypes.Visualization2:
                     NewImageFileName2 = path;
                     break;
-                case LCReportVisualizationPage.PageTypes.ThreeImages:
+                case LCReportVisualizationPage.PageTypes.Visualization3:
                     NewImageFileName3 = path;
                     break;
                 default:
@@ -421,11 +420,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         {
             switch (pageType)
             {
-                case LCReportVisualizationPage.PageTypes.OneImage:
+                case LCReportVisualizationPage.PageTypes.Visualization1:
                     return new LCReportVisualizationPage1(_projectManager.GetProjectPath());
-                case LCReportVisualizationPage.PageTypes.TwoImages:
+                case LCReportVisualizationPage.PageTypes.Visualization2:
                     return new LCReportVisualizationPage2(_projectManager.GetProjectPath());
-                case LCReportVisualizationPage.PageTypes.ThreeImages:
+                case LCReportVisualizationPage.PageTypes.Visualization3:
                     return new LCReportVisualizationPage3(_projectManager.GetProjectPath());
                 default:
                     return new LCReportVisualizationPage1(_projectManager.GetProjectPath());

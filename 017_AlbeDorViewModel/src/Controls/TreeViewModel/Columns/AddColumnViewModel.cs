@@ -1,9 +1,6 @@
 using DevExpress.Mvvm;
-using DevExpress.Xpf.Core.Native;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.LayoutControl.Native;
-using DevExpress.Xpf.WindowsUI.Base;
 using System.Windows;
 
 namespace AlbeDor.ViewModel.Controls.TreeViewModel.Columns
