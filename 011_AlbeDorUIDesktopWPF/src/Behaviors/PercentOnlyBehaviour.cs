@@ -5,6 +5,7 @@ using System.Windows.Input;
 
 namespace AlbeDor.UI.Desktop.WPF.Behaviors
 {
+    using Control = System.Windows.Controls.Control;
     /// <summary>
     /// Attached flag that restricts a control's text to whole numbers 1 to 200, checking typed and
     /// pasted text as it would read after the edit.

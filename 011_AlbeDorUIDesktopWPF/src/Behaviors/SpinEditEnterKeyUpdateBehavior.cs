@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Editors.Internal;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using System.Windows.Input;

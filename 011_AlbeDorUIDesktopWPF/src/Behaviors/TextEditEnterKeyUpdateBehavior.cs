@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Editors.Internal;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32.SafeHandles;
 using Newtonsoft.Json.Bson;

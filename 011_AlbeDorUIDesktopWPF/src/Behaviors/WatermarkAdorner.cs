@@ -7,6 +7,7 @@ using System.Windows.Data;
 
 namespace AlbeDor.UI.Desktop.WPF.Behaviors
 {
+    using Control = System.Windows.Controls.Control;
     class WatermarkAdorner : Adorner
     {
         private readonly ContentPresenter _contentPresenter;

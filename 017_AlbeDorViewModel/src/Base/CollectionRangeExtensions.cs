@@ -11,7 +11,7 @@ namespace AlbeDor.ViewModel
     /// </summary>
     public static class CollectionRangeExtensions
     {
-        public static void AddRange<T>(this Collection<T> collection, IEnumerable<T> items)
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
         {
             foreach (var item in items.ToList())
             {

@@ -15,6 +15,9 @@ namespace DevExpress.Xpf.Core
             get => (bool)GetValue(RoundWindowCornersProperty);
             set => SetValue(RoundWindowCornersProperty, value);
         }
+
+        /// <summary>Kept for the callers; the acrylic backdrop is not drawn.</summary>
+        public bool EnableAcrylic { get; set; }
     }
 
     /// <summary>A plain WPF window.</summary>

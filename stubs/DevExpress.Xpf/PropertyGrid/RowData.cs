@@ -76,7 +76,7 @@ namespace DevExpress.Xpf.PropertyGrid
     public class PropertyGridControl : Control
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object),
-            typeof(PropertyGridControl), new PropertyMetadata(null, (d, e) => ((PropertyGridControl)d).Rebuild()));
+            typeof(PropertyGridControl), new PropertyMetadata(null, (d, e) => ((PropertyGridControl)d).OnSelectedObjectChanged(e.OldValue, e.NewValue)));
         public static readonly DependencyProperty ShowCategoriesProperty = DependencyProperty.Register(nameof(ShowCategories), typeof(bool),
             typeof(PropertyGridControl), new PropertyMetadata(true, (d, e) => ((PropertyGridControl)d).Rebuild()));
         public static readonly DependencyProperty CellTemplateSelectorProperty = DependencyProperty.Register(nameof(CellTemplateSelector),
@@ -106,6 +106,25 @@ namespace DevExpress.Xpf.PropertyGrid
         public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new ObservableCollection<PropertyDefinition>();
 
         private RowData[] _rows = Array.Empty<RowData>();
+
+        /// <summary>
+        /// The grid follows the selected object's notifications: a change of one of its rows updates that
+        /// row (RowData); any other change (its property set, e.g. a type descriptor's) rebuilds the rows.
+        /// </summary>
+        private void OnSelectedObjectChanged(object oldValue, object newValue)
+        {
+            if (oldValue is INotifyPropertyChanged oldNotifier)
+                oldNotifier.PropertyChanged -= OnSelectedObjectPropertyChanged;
+            if (newValue is INotifyPropertyChanged newNotifier)
+                newNotifier.PropertyChanged += OnSelectedObjectPropertyChanged;
+            Rebuild();
+        }
+
+        private void OnSelectedObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName) || _rows.All(r => r.Description.Name != e.PropertyName))
+                Dispatcher.Invoke(Rebuild);
+        }
 
         private void Rebuild()
         {

@@ -19,10 +19,10 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.AddDialogConverters
                 switch (tipe) 
                 { 
                     case CommandAddDialogType.Add:  return ResourceDictionary["Add"];
-                    case CommandAddDialogType.Remove: return ResourceDictionary["Remove"];
-                    case CommandAddDialogType.Import: return ResourceDictionary["Import"];
-                    // The Favourites member maps to the singular "Favourite" key.
-                    case CommandAddDialogType.Favourites: return ResourceDictionary["Favourite"];
+                    case CommandAddDialogType.Delete: return ResourceDictionary["Remove"];
+                    case CommandAddDialogType.Export: return ResourceDictionary["Import"];
+                    // The ToFavourites member maps to the "Favourite" key.
+                    case CommandAddDialogType.ToFavourites: return ResourceDictionary["Favourite"];
                 }
             }
             return null;

@@ -20,9 +20,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PivotActionsConverters
                 {
                     switch(outVal)
                     {
-                        case PivotActions.ResetToDefaultPivot:
+                        case PivotActions.Reset:
                             return Strings.Resources.ResetPivot;
-                        case PivotActions.PivotToBoundingBoxCenter: 
+                        case PivotActions.ToCenterGroup: 
                             return Strings.Resources.PivotToCenter;
                     }
                 }
@@ -30,11 +30,11 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PivotActionsConverters
                 {
                     switch (custom)
                     {
-                        case CustomShaderAction.ResetShaderByDefault:
+                        case CustomShaderAction.Default:
                             return Strings.Resources.Default;
-                        case CustomShaderAction.EditShader:
+                        case CustomShaderAction.OpenInEditor:
                             return Strings.Resources.ShaderOpenEditor; 
-                        case CustomShaderAction.RefreshGeometry:
+                        case CustomShaderAction.Refresh:
                             return Strings.Resources.Refresh;
                     }
                 }

@@ -21,13 +21,13 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PivotActionsConverters
                 {
                     switch (custom)
                     {
-                        case CustomShaderAction.ResetShaderByDefault:
+                        case CustomShaderAction.Default:
                             // Looked up from the main window's resources; no application, no main
                             // window or a missing key gives null.
                             return System.Windows.Application.Current?.MainWindow?.TryFindResource("ByDefault");
-                        case CustomShaderAction.EditShader:
+                        case CustomShaderAction.OpenInEditor:
                             return System.Windows.Application.Current?.MainWindow?.TryFindResource("EditShader");
-                        case CustomShaderAction.RefreshGeometry:
+                        case CustomShaderAction.Refresh:
                             return System.Windows.Application.Current?.MainWindow?.TryFindResource("RefreshGeometry");
                     }
                 }

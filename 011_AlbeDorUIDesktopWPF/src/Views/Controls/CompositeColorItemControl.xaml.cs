@@ -44,12 +44,11 @@ public partial class CompositeColorItemControl
     }
     
     /// <summary>
-    /// FrameworkPropertyMetadata(null) gives the default value null for a Visibility property,
-    /// which WPF rejects when the property is registered.
+    /// The add button is hidden unless a caller shows it.
     /// </summary>
     public static readonly DependencyProperty AddColorVisibilityProperty =DependencyProperty.Register(
         nameof(AddColorVisibility),typeof(Visibility),typeof(CompositeColorItemControl),
-        new FrameworkPropertyMetadata(null)
+        new FrameworkPropertyMetadata(Visibility.Collapsed)
     );  
         
     public Visibility AddColorVisibility

@@ -232,20 +232,20 @@ public class CustomDevExpressTreeView:TreeListControl
         {
             case CollapseTypes.None:
                 break;
-            case CollapseTypes.AllCollapse:
+            case CollapseTypes.All:
                 View.CollapseAllNodes();
                 break;
-            case CollapseTypes.AllExpand:
+            case CollapseTypes.ExpandAll:
                 View.ExpandAllNodes();
                 break;
-            case CollapseTypes.CollapseSelect:
+            case CollapseTypes.Children:
                 var collapseSelectNodes = GetSelectedNodes();
                 foreach (TreeListNode node in collapseSelectNodes)
                 {
                     node.CollapseAll();
                 }
                 break;
-            case CollapseTypes.CollapseSelectParent:
+            case CollapseTypes.ToParent:
                 var collapseSelectParentNodes = GetSelectedNodes();
                 foreach (TreeListNode node in collapseSelectParentNodes)
                 {
@@ -255,7 +255,7 @@ public class CustomDevExpressTreeView:TreeListControl
                         node.CollapseAll();
                 }
                 break;
-            case CollapseTypes.ExpandSelect:
+            case CollapseTypes.ExpandSelected:
                 var expandSelectNodes = GetSelectedNodes();
                 foreach (TreeListNode node in expandSelectNodes)
                 {
@@ -264,7 +264,7 @@ public class CustomDevExpressTreeView:TreeListControl
                 break;
             // Toggles only when exactly one node is selected; zero or several selected nodes do
             // nothing.
-            case CollapseTypes.ExpandOrCollapseSelect:
+            case CollapseTypes.TwoWay:
                 var expandOrCollapseSelectNodes = GetSelectedNodes();
                 if (expandOrCollapseSelectNodes.Length == 1)
                 {
@@ -286,7 +286,7 @@ public class CustomDevExpressTreeView:TreeListControl
     {
         SelectItemsCommand?.Execute(content);
     }
-    public void SetNonSelectableColumnNames(string[] columnNames)
+    public void SetNonSelectableColumnNames(params string[] columnNames)
     {
         if (columnNames != null)
         {

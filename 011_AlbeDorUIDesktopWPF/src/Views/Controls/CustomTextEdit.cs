@@ -2,6 +2,7 @@ using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.Editors;
 using AlbeDor.UI.Desktop.WPF.Behaviors;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls

@@ -2,7 +2,6 @@ using DevExpress.Xpf.Core;
 using AlbeDor.ViewModel.Controls;
 using AlbeDor.ViewModel.Controls.TreeViewModel;
 using AlbeDor.ViewModel.Controls.TreeViewModel.Items;
-using AlbeDor.ViewModel.Controls.TreeViewModel.Reference;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -3,7 +3,6 @@ using DevExpress.Xpf.Grid.DragDrop;
 using DevExpress.Xpf.Grid.TreeList;
 using AlbeDor.ViewModel.Controls.TreeViewModel;
 using AlbeDor.ViewModel.Controls.TreeViewModel.Items;
-using AlbeDor.ViewModel.Controls.TreeViewModel.Reference;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using AlbeDor.ViewModel.Controls.TreeViewModel.Reference;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 {

@@ -1,7 +1,7 @@
 using AlbeDor.CommonEntities.Color;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Nondrawable;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Controls;
 using System;
 using System.Collections.Generic;

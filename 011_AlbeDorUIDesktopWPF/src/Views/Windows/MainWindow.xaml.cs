@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using AlbeDor.CommonEntities.Base;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Input;
 using AlbeDor.CommonEntities.Interfaces;
@@ -542,7 +541,7 @@ public partial class MainWindow : IWindow, IMainWindow
     //Вернуть в первоначальное состояние
     private void dockManager_ShowingMenu(object sender, DevExpress.Xpf.Docking.Base.ShowingMenuEventArgs e)
     {
-        if (Helper.IsDevelopingMode is false)
+        if (Global.Helper.IsDevelopingMode is false)
             e.Show = false;
     }
 

@@ -2,7 +2,6 @@ using DevExpress.Xpf.Core;
 using AlbeDor.Model;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.LT;
-using AlbeDor.Model.Services.LCExplorerService;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.UI.Strings;
 using AlbeDor.ViewModel.Base;
@@ -27,6 +26,7 @@ using System.Windows.Shapes;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls.FakeColorControl
 {
+    using Control = System.Windows.Controls.Control;
     [TemplatePart(Name = "PART_Map", Type = typeof(Canvas))]
     public class FakeColorControl : Control, INotifyPropertyChanged
     {

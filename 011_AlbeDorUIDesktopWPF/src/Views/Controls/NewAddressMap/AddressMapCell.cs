@@ -294,7 +294,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
         /// Items already in the cell are skipped, so adding the same range twice does not duplicate
         /// it.
         /// </summary>
-        public void AddDataToCell(AddressMapData[] data)
+        public void AddDataToCell(params AddressMapData[] data)
         {
             foreach (var addressMapData in data)
             {
@@ -312,7 +312,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
             UpdateIsAllOrAnyStartEndDataItemFields();
         }
 
-        public void RemoveDataFromCell(AddressMapData[] data)
+        public void RemoveDataFromCell(params AddressMapData[] data)
         {
             foreach (var addressMapData in data)
             {

@@ -14,6 +14,7 @@ using AlbeDor.ViewModel.Controls.AddressMap;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
 {
+    using Control = System.Windows.Controls.Control;
     [TemplatePart(Name = "PART_RowsNumbers", Type = typeof(Canvas))]
     [TemplatePart(Name = "PART_ColumnsNumbers", Type = typeof(Canvas))]
     [TemplatePart(Name = "PART_Map", Type = typeof(Canvas))]

@@ -23,12 +23,12 @@ using AlbeDor.ViewModel;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Blocks;
 using AlbeDor.ViewModel.Enums;
-using AlbeDor.ViewModel.Layers;
 using AlbeDor.ViewModel.MenuVM;
 using AlbeDor.ViewModel.Services;
 
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
+	using Control = System.Windows.Controls.Control;
 	
 	/// <summary>
 	/// The template part name declared here differs from the names looked up in OnApplyTemplate
@@ -394,7 +394,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			_draggingDimensionChanged = true;
 			IReadOnlyList<LampProjection> newRady = CurrentRaster.Projection;
 			Redraw(true);
-			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.DragAndDrop);
+			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.Move);
 			_draggingDimensionChanged = false;
 		}
 
@@ -464,7 +464,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			if (Scm.GetLCObjectById(id) is LCLamp lcl) {
 				temp.Add(lcl);
 			}
-			Selection.Update(temp, SelectionOption.Replace);
+			Selection.Update(temp, SelectionOption.New);
 		}
 
 		private void SelectAll() {
@@ -510,7 +510,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 					lamps.Add(lcl);
 				}
 			}
-			Selection.Update(lamps, SelectionOption.Replace);
+			Selection.Update(lamps, SelectionOption.New);
 		}
 
 		/// <summary>
@@ -532,7 +532,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 					temp.Add(lcl);
 				}
 			}
-			Selection.Update(temp, SelectionOption.Replace);
+			Selection.Update(temp, SelectionOption.New);
 		}
 
 		#endregion
@@ -1174,7 +1174,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				CurrentRaster.Projection = CurrentRaster.Projection.Where(proj => !selectedProjections.Contains(proj.LampId)).ToList();
 				IReadOnlyList<LampProjection> newRady = CurrentRaster.Projection;
 				Redraw(true);
-				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.DeleteSelected);
+				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.Delete);
 				_draggingDimensionChanged = false;
 			}
 		}

@@ -2,6 +2,7 @@ using DevExpress.Xpf.Grid;
 using System;
 using System.Globalization;
 using System.Windows.Controls;
+using AlbeDor.ViewModel.Blocks;
 using AlbeDor.ViewModel.Controls.NewSchedulerControls;
 
 namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewScheduleControls
@@ -21,7 +22,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewScheduleControls
         /// </summary>
         private void OnCustomColumnSort(object sender, CustomColumnSortEventArgs e)
         {
-            if (e.Column.FieldName == nameof(LCScheduleRowVM.RealStartTimeAsString))
+            if (e.Column.FieldName == nameof(ScheduleItemVM.RealStartTimeAsString))
             {
                 // When a parse fails the value stays DateTime.MinValue, so unparsable or empty
                 // cells sort first.
@@ -34,6 +35,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewScheduleControls
                 e.Result = scheduleRuntime.CompareTo(scheduleRuntime2);
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// A double-click on a task opens the date dialog for it.
+        /// </summary>
+        private void ScheduleTableView_EditMode_RowDoubleClick(object sender, RowDoubleClickEventArgs e)
+        {
+            (DataContext as LCScheduleItemsControlVM)?.EditCommand.Execute(ScheduleGrid_EditionMode.SelectedItem);
         }
     }
 }

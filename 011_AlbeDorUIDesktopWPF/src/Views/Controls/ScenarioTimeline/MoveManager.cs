@@ -12,7 +12,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline;
 /// </summary>
 internal class MoveManager : IMoveManager
 {
-    private readonly long _minEffectDuration = Helper.MinEffectDuration;
+    private readonly long _minEffectDuration = Global.Helper.MinEffectDuration;
     private readonly long _minTransitionDuration = 100;
     
     private IRuler _ruler;
