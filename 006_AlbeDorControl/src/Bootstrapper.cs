@@ -49,7 +49,7 @@ namespace AlbeDor.Control
 
             // The cast yields null if the main logical tree is not a SceneManager, and that null
             // is handed on to the history command builder.
-            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main) as SceneManager;
+            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Default) as SceneManager;
             IRepositoryItemLoader repositoryItemLoader = _composingRoot.Resolve<IRepositoryItemLoader>();
             IInteractionService interactionService = _composingRoot.Resolve<IInteractionService>();
                
@@ -73,7 +73,7 @@ namespace AlbeDor.Control
             LCApplication.Instance.Init(repositoryItemLoader);
 
             MainWindowViewModel viewModel = _composingRoot.Resolve<MainWindowViewModel>();
-            viewModel.CreateViewModels(blocks, new Rooms[]{ Rooms.Concealment, Rooms.RackArrangement, Rooms.RackLayout });
+            viewModel.CreateViewModels(blocks, new Rooms[]{ Rooms.Start, Rooms.Engineering, Rooms.Player });
             // Show window
             IWindow mainWindow = interactionService.GetMainWindow();
             mainWindow.SetDataContext(viewModel);

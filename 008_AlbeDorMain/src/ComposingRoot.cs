@@ -5,6 +5,7 @@ using AlbeDor.CommonEntities.UniParams;
 using AlbeDor.Core.Services.Importer;
 using AlbeDor.Core.Services.Importer.Converters;
 using AlbeDor.Core.Services.VersionControlEx;
+using AlbeDor.Global.Enums;
 using AlbeDor.Hardware.Equipment;
 using AlbeDor.Hardware.Equipment.Licensing;
 using AlbeDor.Model.BackgroundTasks;
@@ -316,6 +317,26 @@ namespace AlbeDor.Main
 				, made: Made.Of(FactoryMethod.ConstructorWithResolvableArguments)
 				, serviceKey: typeof(AlbeDor.UI.Desktop.WPF.Views.Windows.ChangeEffectWindow.ChangeEffectDialog)
 				);
+			Container.Register<IWindow, HotkeysWindow>(
+				reuse: Reuse.Singleton
+				, made: Made.Of(FactoryMethod.ConstructorWithResolvableArguments)
+				, serviceKey: typeof(HotkeysWindow)
+				);
+			Container.Register<IWindow, ScheduleDateWindow>(
+				reuse: Reuse.Singleton
+				, made: Made.Of(FactoryMethod.ConstructorWithResolvableArguments)
+				, serviceKey: typeof(ScheduleDateWindow)
+				);
+			Container.Register<IWindow, SchedulerListDialog>(
+				reuse: Reuse.Singleton
+				, made: Made.Of(FactoryMethod.ConstructorWithResolvableArguments)
+				, serviceKey: typeof(SchedulerListDialog)
+				);
+			Container.Register<IWindow, SchedulerGroupEditDialog>(
+				reuse: Reuse.Singleton
+				, made: Made.Of(FactoryMethod.ConstructorWithResolvableArguments)
+				, serviceKey: typeof(SchedulerGroupEditDialog)
+				);
 			// Registered under IMessageWindow, not IWindow. It is therefore not returned when
 			// IWindow is resolved by key or through ResolveMany<IWindow>.
 			Container.Register<IMessageWindow, MessageWindow>(reuse: Reuse.Singleton); //NOTE не IWindow
@@ -384,6 +405,7 @@ namespace AlbeDor.Main
 			Container.Register<AlbeDor.Hardware.Equipment.HardwareManager>(reuse: Reuse.Singleton);
 			Container.Register<IAddressingManager, AddressingManager>(reuse: Reuse.Singleton);
 			Container.Register<DocumentationManager, DocumentationManager>(reuse: Reuse.Singleton);
+			Container.Register<ScheduleManager, ScheduleManager>(reuse: Reuse.Singleton);
 			Container.Register<IColorsMap, ColorsMap>(reuse: Reuse.Singleton);
 			Container.Register<IRoomManager, RoomManager>(reuse: Reuse.Singleton);
 			Container.Register<IVersionControlManagerEx, VersionControlManager>(reuse: Reuse.Singleton);
@@ -438,7 +460,6 @@ namespace AlbeDor.Main
 			Container.Register<BaseAddCategoryViewModel, AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories.AddOnSceneCategoryViewModel>(reuse: Reuse.Transient, made: Made.Of(parameters: Parameters.Of.Type<AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Repositories.ICategoryRepositoryViewModel>(serviceKey: "onscene")));
 			Container.Register<BaseAddCategoryViewModel, AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories.AddFavouritesCategoryViewModel>(reuse: Reuse.Transient, made: Made.Of(parameters: Parameters.Of.Type<AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Repositories.ICategoryRepositoryViewModel>(serviceKey: "favourites")));
 			Container.Register<LuminaryViewModel>(reuse: Reuse.Singleton);
-			Container.Register<ChangeEffectViewModel, ChangeEffectViewModel>(reuse: Reuse.Transient);
 			Container.Register<IProjectExporter, ProjectExporter>(reuse: Reuse.Singleton);
 
 			// The updating dialog is transient, so each update run shows a fresh window.
@@ -449,7 +470,7 @@ namespace AlbeDor.Main
 				);
 
 			// Registers the update service last, using the application name from Global.Helper.
-			RegisterCdnUpdateService(Global.Helper.ApplicationName);
+			RegisterCdnUpdateService(AlbeDor.Global.Helper.ApplicationName);
 		}
 
 		/// <summary>

@@ -73,7 +73,10 @@ namespace DryIoc
             }
         }
 
-        /// <summary>Fills the members the rules select whose types have a default registration.</summary>
+        /// <summary>
+        /// Fills the members the rules select whose types have a single default registration; a member
+        /// whose type has none or several is left as it is.
+        /// </summary>
         public void InjectPropertiesAndFields(object instance)
         {
             var selector = _rules.PropertiesAndFields ?? PropertiesAndFields.Auto;
@@ -81,10 +84,10 @@ namespace DryIoc
             {
                 switch (member)
                 {
-                    case PropertyInfo property when HasDefault(property.PropertyType):
+                    case PropertyInfo property when HasSingleDefault(property.PropertyType):
                         property.SetValue(instance, Resolve(property.PropertyType));
                         break;
-                    case FieldInfo field when HasDefault(field.FieldType):
+                    case FieldInfo field when HasSingleDefault(field.FieldType):
                         field.SetValue(instance, Resolve(field.FieldType));
                         break;
                 }
@@ -112,6 +115,14 @@ namespace DryIoc
             lock (_sync)
             {
                 return _registrations.TryGetValue(serviceType, out var list) && list.Any(r => r.ServiceKey == null);
+            }
+        }
+
+        private bool HasSingleDefault(Type serviceType)
+        {
+            lock (_sync)
+            {
+                return _registrations.TryGetValue(serviceType, out var list) && list.Count(r => r.ServiceKey == null) == 1;
             }
         }
 

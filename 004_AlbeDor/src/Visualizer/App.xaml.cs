@@ -20,6 +20,7 @@ using NLog;
 using NLog.Config;
 using NLog.Targets;
 using Velopack;
+using Helper = AlbeDor.Global.Helper;
 
 namespace AlbeDor.Visualizer;
 

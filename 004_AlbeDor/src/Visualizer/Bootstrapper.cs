@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows;
 using AlbeDor.ViewModel.Services;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.Model.LT.LogicalTrees;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Tools;
 using AlbeDor.ViewModel.Base;
@@ -47,7 +46,7 @@ namespace AlbeDor.Visualizer {
             var layerManager = _composingRoot.Resolve<ILayerManager>();
             var effectFactory = _composingRoot.Resolve<IEffectFactory>();
             var roomManager = _composingRoot.Resolve<IRoomManager>();
-            var sceneManager = logicalTree.GetLogicalTree(LogicalTreeType.Active);
+            var sceneManager = logicalTree.GetLogicalTree(LogicalTreeType.Main3DViewSingleton);
             var repoLoader = _composingRoot.Resolve<IRepositoryItemLoader>();
             var interactionService = _composingRoot.Resolve<IInteractionService>();
 
@@ -66,7 +65,7 @@ namespace AlbeDor.Visualizer {
             // Resolved only after the singletons above are initialised, so its construction can
             // rely on them.
             var viewModel = _composingRoot.Resolve<MainWindowViewModel>();
-            viewModel.CreateViewModels(blocks, [Rooms.StartRoom, Rooms.TestRoom]);
+            viewModel.CreateViewModels(blocks, [Rooms.Start, Rooms.Player]);
             var mainWindow = interactionService.GetMainWindow();
             mainWindow.SetDataContext(viewModel);
             mainWindow.Show();

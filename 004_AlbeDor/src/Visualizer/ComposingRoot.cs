@@ -132,9 +132,9 @@ namespace AlbeDor.Visualizer
             Container.Register<IInteractionService, InteractionService>(Reuse.Singleton);
             Container.Register<IRepositoryItemLoader, RepositoryItemLoader>(Reuse.Transient);
             Container.Register<IBackgroundTaskManager, BackgroundTaskManager>(Reuse.Singleton);
-            // IVideoMaker maps to FakeVideoMaker and IProjectManager to the visualizer's own
-            // ProjectManager, whose members have empty bodies.
-            Container.Register<IVideoMaker, Services.FakeVideoMaker>(Reuse.Singleton);
+            // IVideoMaker maps to FakeVideoMaker (the visualizer renders no video, like Control) and
+            // IProjectManager to the visualizer's own ProjectManager.
+            Container.Register<IVideoMaker, Control.Services.FakeVideoMaker>(Reuse.Singleton);
             Container.Register<IProjectManager, Services.ProjectManager>(Reuse.Singleton);
             Container.Register<ISerializationManager, JsonSerializationManager>(Reuse.Singleton);
             Container.Register<ILayerManager, LayerManager>(Reuse.Singleton);
@@ -158,7 +158,7 @@ namespace AlbeDor.Visualizer
             Container.Register<IImportSceneObject, GraphicConverter>(Reuse.Singleton);
             Container.Register<ILuminaryConverter, LuminariesConverter>(Reuse.Singleton);
             Container.Register<IPivotPointEditor, PivotPointEditor>(Reuse.Singleton);
-            Container.Register<ILicenseController, Licensing.LicenseController>(Reuse.Singleton);
+            Container.Register<ILicenseController, Model.Licensing.LicenseController>(Reuse.Singleton);
             // AssimpConverter is created through its parameterless constructor, bypassing the
             // container's constructor selection.
             Container.Register<IConverter, AssimpConverter>(Made.Of(() => new AssimpConverter()), Reuse.Singleton);

@@ -13,7 +13,6 @@ using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Tools;
-using AlbeDor.Model.UndoRedo;
 using AlbeDor.Serialization;
 
 #endregion
@@ -61,7 +60,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
 
     public override Rooms GetStartingRoom()
     {
-        return Rooms.LightDesign;
+        return Rooms.Player;
     }
 
     protected override void Save(string path, string settingsPath, bool saveAs)
@@ -88,11 +87,11 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
                 // Scenario names are captured before scenarios are saved so the project file lists
                 // exactly the enabled ones.
                 CurrentProject.ScenarioNames = ScenarioManager.EnabledScenarios;
-                SceneManager.SaveSceneObjects(path);
+                SceneManager.SaveSceneObjects(path, false);
                 SaveProjectRepository(SceneManager.GetPrimitives<LCSceneEntity>().ToArray(), path);
                 RasterManager.Save(path, CurrentProject.Name);
                 ScenarioManager.SaveScenarios(path, CurrentProject.Name);
-                _documentationManager.Save(path, CurrentProject.Name);
+                _documentationManager.Save(path, CurrentProject.Name, false);
                 SaveProjectSettings(settingsPath);
 
                 // Recent-projects entry points at the .lcdz file named after the project, e.g.
@@ -135,7 +134,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
                 LoadFunction = () => RasterManager.Load(ProjectPath, isNewProjectFormat),
                 ManagerName = "Raster Manager",
                 SetResult = (r, b) => r.RasterManager = b,
-                LoadProjectStage = LoadProjectStage.RasterManager
+                LoadProjectStage = LoadProjectStage.Raster
             },
             new LoadManagerFuncItem
             {
@@ -145,7 +144,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
                     isNewProjectFormat),
                 ManagerName = "Scenario Manager",
                 SetResult = (r, b) => r.ScenarioManager = b,
-                LoadProjectStage = LoadProjectStage.ScenarioManager
+                LoadProjectStage = LoadProjectStage.Scenario
 
             },
             new LoadManagerFuncItem
@@ -153,7 +152,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
                 LoadFunction = () => _scheduleManager.Load(ProjectPath, CurrentProject),
                 ManagerName = "Scheduler Manager",
                 SetResult = (r, b) => r.SchedulerManager = b,
-                LoadProjectStage = LoadProjectStage.SchedulerManager
+                LoadProjectStage = LoadProjectStage.Scheduler
             },
             new LoadManagerFuncItem
             {
@@ -162,7 +161,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
                         isNewProjectFormat),
                 ManagerName = "Addressing Manager",
                 SetResult = (r, b) => r.AddressingManager = b,
-                LoadProjectStage = LoadProjectStage.AddressingManager
+                LoadProjectStage = LoadProjectStage.Addressing
             }
         ];
     }

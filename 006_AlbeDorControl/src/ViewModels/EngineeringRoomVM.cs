@@ -12,7 +12,6 @@ using AlbeDor.ViewModel.Rooms;
 using AlbeDor.ViewModel.Services;
 using System;
 using System.Collections.Generic;
-using AlbeDor.ViewModel.Sundry;
 using AlbeDor.UI.Desktop.WPF.Themes;
 
 namespace AlbeDor.Control.ViewModels;

@@ -40,9 +40,8 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         _modbusReceiver = modbusReceiver;
         _multiPlayer = multiPlayer;
         ScheduleManager = scheduleManager;
-        // Only the external circuits and schedule blocks are active in the scheduled playback
-        // room.
-        _activeBlocksAtRoom[Rooms.SchedulePlayer] = [BlockNames.CircuitsExternal, BlockNames.Schedule];
+        // Only the graphic view and schedule blocks are active in the scheduled playback room.
+        _activeBlocksAtRoom[Rooms.Player] = [BlockNames.Graphic, BlockNames.Schedule];
 
         // A missing section leaves _restSettings null, and InitializeRestApi below would then
         // throw.
@@ -105,8 +104,8 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         // before this method.
         var scheduleVm = BlocksVMs[BlockNames.Schedule] as ScheduleGroupViewModel;
         var isSfx = Global.CommandParameters.IsSfx;
-        RoomDict.Add(Rooms.SchedulePlayer, new SchedulerRoomVM(GetRoom(Rooms.SchedulePlayer),
-            GetRoomBlockLayouts(Rooms.SchedulePlayer), Selection,
+        RoomDict.Add(Rooms.Player, new SchedulerRoomVM(GetRoom(Rooms.Player),
+            GetRoomBlockLayouts(Rooms.Player), Selection,
             TrySave, ProjectManager, LayerManager, SceneManager, ScenarioManager, ScheduleManager, RoomManager, scheduleVm,
             ScenarioPlayer, _multiPlayer, SettingsService, InteractionService, _modbusReceiver, _restRequestReceiver, _updatingService));
     }

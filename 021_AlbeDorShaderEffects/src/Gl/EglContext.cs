@@ -40,7 +40,6 @@ namespace AlbeDor.ShaderEffects.Gl
         [DllImport(Library)] private static extern bool eglMakeCurrent(IntPtr display, IntPtr draw, IntPtr read, IntPtr context);
         [DllImport(Library)] private static extern bool eglDestroyContext(IntPtr display, IntPtr context);
         [DllImport(Library)] private static extern bool eglDestroySurface(IntPtr display, IntPtr surface);
-        [DllImport(Library)] private static extern bool eglTerminate(IntPtr display);
         [DllImport(Library)] private static extern int eglGetError();
 
         private readonly IntPtr _display;
@@ -83,8 +82,9 @@ namespace AlbeDor.ShaderEffects.Gl
             ReleaseCurrent();
             if (_surface != IntPtr.Zero)
                 eglDestroySurface(_display, _surface);
+            // The display is the process's one display, shared by every other context: it stays
+            // initialized (terminating it pulls it from under the contexts of other GL services).
             eglDestroyContext(_display, _context);
-            eglTerminate(_display);
         }
 
         private static IntPtr OpenDisplay()

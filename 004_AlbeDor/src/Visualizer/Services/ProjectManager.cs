@@ -3,10 +3,11 @@ using AlbeDor.Core.Services.Importer.Converters;
 using AlbeDor.Model;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Rooms;
-using AlbeDor.Model.Services.DataCache;
 using AlbeDor.Model.Services.ProjectManager;
+using AlbeDor.Model.Entities.Base;
+using AlbeDor.Model.Entities.Nondrawable;
+using AlbeDor.Serialization;
 using AlbeDor.Model.Services.Repository;
-using AlbeDor.Model.Services.Repository.Entities;
 using AlbeDor.Model.Tools;
 using AlbeDor.CommonEntities;
 using AlbeDor.CommonEntities.Interfaces;
@@ -22,10 +23,10 @@ using AlbeDor.Core.Services.Importer;
 namespace AlbeDor.Visualizer.Services
 {
     /// <summary>
-    /// IProjectManager implementation whose members do nothing; it only keeps references to the
-    /// room's managers and stores FilePath and Item.
+    /// The model's project manager for the visualizer; the members added here do nothing, they
+    /// only keep references to the managers and store FilePath and Item.
     /// </summary>
-    public class ProjectManager : IProjectManager
+    public class ProjectManager : Model.Services.ProjectManager.ProjectManager
     {
 
         LayerManager _layerManager;
@@ -34,16 +35,14 @@ namespace AlbeDor.Visualizer.Services
 
 
 
-        /// <summary>
-        /// roomManager.GameRoom must already be set, because both managers are read from it here.
-        /// </summary>
-        public ProjectManager(RoomManager roomManager)
+        public ProjectManager(ISerializationManager serializationManager, ILogicalTreeService logicalTreeService, ScenarioManager scenarioManager, IScenarioPlayer scenarioPlayer, RasterManager rasterManager, IAddressingManager addressingManager, DocumentationManager documentationManager, ILayerManager layerManager, IRoomManager roomManager, ISettingsService settingsService)
+            : base(serializationManager, logicalTreeService, scenarioManager, scenarioPlayer, rasterManager, addressingManager, documentationManager, layerManager, roomManager, settingsService)
         {
-            _roomManager = roomManager;
-            // The as casts leave the field null when the room holds a different ILayerManager or
-            // ScenarioManager implementation.
-            _layerManager = _roomManager.GameRoom.LayerManager as LayerManager;
-            _scenarioManager = _roomManager.GameRoom.ScenarioManager as ScenarioManager;
+            // The as casts leave the field null when a different IRoomManager or ILayerManager
+            // implementation is given.
+            _roomManager = roomManager as RoomManager;
+            _layerManager = layerManager as LayerManager;
+            _scenarioManager = scenarioManager;
         }
 
         public string FilePath { get; set; }
@@ -73,12 +72,12 @@ namespace AlbeDor.Visualizer.Services
 
         }
 
-        public void SelectEntity(SceneObject entity, bool selectInFloor = false, bool selectInScene = false)
+        public void SelectEntity(LCSceneObject entity, bool selectInFloor = false, bool selectInScene = false)
         {
 
         }
 
-        public void SetLayerVisibility(LayerEntity layerEntity)
+        public void SetLayerVisibility(Layer layerEntity)
         {
 
         }

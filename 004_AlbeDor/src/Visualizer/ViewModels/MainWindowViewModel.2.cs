@@ -40,8 +40,8 @@ namespace AlbeDor.Visualizer.ViewModels
                    layerManager, roomManager, pivotPointEditor, gizmoProcessor, interactionService,
                    contextMenuService, saveLoadMeshService, updatingService)
         {
-            // The player room shows only the LED block.
-            _activeBlocksAtRoom[Rooms.Player] = [BlockNames.Led];
+            // The player room shows only the graphic block, the scene with its LED lamps.
+            _activeBlocksAtRoom[Rooms.Player] = [BlockNames.Graphic];
             _colorsMap = colorsMap;
             _updatingService = updatingService;
         }

@@ -17,7 +17,7 @@ using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Services.Providers;
 using AlbeDor.Model.Services.Updating;
 using AlbeDor.UI.Strings;
-using AlbeDor.ViewModel.Annotations;
+using JetBrains.Annotations;
 using AlbeDor.ViewModel.Base;
 using AlbeDor.ViewModel.Blocks;
 using AlbeDor.ViewModel.Commands;
@@ -60,8 +60,8 @@ public class VisualizerRoomVM : RoomVM
         _playerControl = new ScenarioPlayerMenuItemTemplate(Resources.Player, scenarioPlayer);
         _playerControl.PropertyChanged += OnPlayerChanged;
         _scenariosList = new ComboBoxVM(Resources.Scenarios, new List<object>());
-        _toolbarTemplatesDict[ToolbarCmds.SCENARIO_LIST] = new RootButtonVM(Resources.Scenarios, [_scenariosList], false);
-        _toolbarTemplatesDict[ToolbarCmds.SCENARIO_PLAYER] = new RootButtonVM(Resources.Player, [_playerControl], false);
+        _toolbarTemplatesDict[ToolbarCmds.Scenarios] = new RootButtonVM(Resources.Scenarios, [_scenariosList], false);
+        _toolbarTemplatesDict[ToolbarCmds.ScenarioPlayer] = new RootButtonVM(Resources.Player, [_playerControl], false);
         // The SFX build omits the Open and Export to SFX entries from the file menu.
         BarButtonVM openMenu = ConstructFileMenu(Global.CommandParameters.IsSfx
             ? [Resources.Menu_ProjectInfo, Resources.Menu_Configuration, Resources.Exit]
@@ -71,25 +71,25 @@ public class VisualizerRoomVM : RoomVM
         // In SFX mode sending to devices is forced off. Otherwise the current setting is kept.
         RoomManager.SendCommandsToDevices = !Global.CommandParameters.IsSfx && RoomManager.SendCommandsToDevices;
         SendCommandsToDevicesButtonVm sendCommandsToDevice = new SendCommandsToDevicesButtonVm(RoomManager);
-        _toolbarTemplatesDict[ToolbarCmds.ENGINEERING] = new RootButtonVM(Resources.Engineering,
+        _toolbarTemplatesDict[ToolbarCmds.Device] = new RootButtonVM(Resources.Engineering,
         [
             sendCommandsToDevice,
         ], false);
-        _toolbarTemplatesDict[ToolbarCmds.ARCHITECTURE].SubItems.Add(new LightButtonVM(RoomManager));
-        _toolbarTemplatesDict[ToolbarCmds.ARCHITECTURE].SubItems.Add(_presetsComboBox);
-        _toolbarTemplatesDict[ToolbarCmds.ARCHITECTURE].SubItems.Add(_camerasComboBox);
-        _toolbarTemplatesDict[ToolbarCmds.ARCHITECTURE].SubItems.Add(new RtRenderingMenuItemTemplate(Resources.RealtimeRendering, MainToolbarIcons.SmallRenderIcon, settingsService));
-        _toolbarTemplatesDict[ToolbarCmds.MAKE_SCREENSHOT] = new RootButtonVM(Resources.Visualization, [
-            new ButtonVM(Resources.MakeScreenshot, MainToolbarIcons.Screenshot,
-                new CaptureSceneEngineCmd(_projectManager, _interactionService, _settingsService))
+        _toolbarTemplatesDict[ToolbarCmds.GraphicMode].SubItems.Add(new LightButtonVM(RoomManager));
+        _toolbarTemplatesDict[ToolbarCmds.GraphicMode].SubItems.Add(_presetsComboBox);
+        _toolbarTemplatesDict[ToolbarCmds.GraphicMode].SubItems.Add(_camerasComboBox);
+        _toolbarTemplatesDict[ToolbarCmds.GraphicMode].SubItems.Add(new RtRenderingMenuItemTemplate(Resources.RealtimeRendering, MainToolbarIcons.RealtimeSettings, settingsService));
+        _toolbarTemplatesDict[ToolbarCmds.Visualization] = new RootButtonVM(Resources.Visualization, [
+            new ButtonVM(Resources.MakeScreenshot, MainToolbarIcons.ScreenshotLC,
+                new CaptureSceneEngineCmd(_projectManager, mw, _settingsService))
         ], false);
         _toolbarTemplate = new RootButtonVM("",
         [
-            _toolbarTemplatesDict[ToolbarCmds.SCENARIO_LIST],
-            _toolbarTemplatesDict[ToolbarCmds.SCENARIO_PLAYER],
-            _toolbarTemplatesDict[ToolbarCmds.ARCHITECTURE],
-            _toolbarTemplatesDict[ToolbarCmds.ENGINEERING],
-            _toolbarTemplatesDict[ToolbarCmds.MAKE_SCREENSHOT],
+            _toolbarTemplatesDict[ToolbarCmds.Scenarios],
+            _toolbarTemplatesDict[ToolbarCmds.ScenarioPlayer],
+            _toolbarTemplatesDict[ToolbarCmds.GraphicMode],
+            _toolbarTemplatesDict[ToolbarCmds.Device],
+            _toolbarTemplatesDict[ToolbarCmds.Visualization],
         ], false);
 
         _scenarioPlayer.ElapsedTicksChanged += OnElapsedTickChanged;
@@ -137,7 +137,7 @@ public class VisualizerRoomVM : RoomVM
         // The universe-to-lamps map is rebuilt from scratch for every loaded project.
         _dmxMap.Clear();
         var addresses = _addressingManager.GetPrimitives<LCObject>();
-        var lamps = _sceneManager.GetPrimitives<LCLamp>();
+        var lamps = mv.GetPrimitives<LCLamp>();
         var addressToUniverse = new Dictionary<int, int>();
         foreach (var addressDevice in addresses.OfType<LCAddressDevice>())
         {
@@ -403,26 +403,19 @@ public class VisualizerRoomVM : RoomVM
     public override Visibility HardwareSignalVisibility { get; } = Visibility.Visible;
     public override void OpenSettingDialog()
     {
-        SettingsDialogVM settingsDialogVm = new SettingsDialogVM(_settingsService, _interactionService, _selection, Global.CommandParameters.IsSfx, true);
-        _interactionService.ShowDialog(settingsDialogVm);
+        SettingsDialogVM settingsDialogVm = new SettingsDialogVM(_settingsService, mw, _selection, Global.CommandParameters.IsSfx, true);
+        mw.ShowDialog(settingsDialogVm);
     }
     private void AddNumberHotKeys()
     {
-        // The control-point toggle hotkey is not offered in SFX mode.
+        // The Open hotkey is not offered in SFX mode, as its file menu leaves Open out.
         if (!Global.CommandParameters.IsSfx)
-            _hotKeyItems.Add(_baseHotKeys[Operation.ToggleControlPoint]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.Copy]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.Cut]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.GoToTheBeginningOfLogicalTree]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.Paste]);
+            _hotKeyItems.Add(_baseHotKeys[Operation.OpenProject]);
+        _hotKeyItems.Add(_baseHotKeys[Operation.ResetCamera]);
         _hotKeyItems.Add(_baseHotKeys[Operation.Undo]);
         _hotKeyItems.Add(_baseHotKeys[Operation.Redo]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.FlipX]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.FlipY]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.FlipZ]);
-        _hotKeyItems.Add(_baseHotKeys[Operation.Pointer]);
         // ALT+K captures the scene through the same command as the screenshot toolbar button.
-        _hotKeyItems.Add(new HotKeyAccordance("ALT+K", new CaptureSceneEngineCmd(_projectManager, _interactionService, _settingsService), Resources.MakeScreenshot,
+        _hotKeyItems.Add(new HotKeyAccordance("ALT+K", new CaptureSceneEngineCmd(_projectManager, mw, _settingsService), Resources.MakeScreenshot,
             Visibility.Visible));
     }
     protected override bool IsWithUpdates => !Global.CommandParameters.IsSfx;
