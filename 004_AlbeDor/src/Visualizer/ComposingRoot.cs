@@ -9,6 +9,7 @@ using AlbeDor.Core.Services.DrawingDataCache;
 using AlbeDor.Core.Services.Importer;
 using AlbeDor.Core.Services.Importer.Converters;
 using AlbeDor.Core.Services.VersionControlEx;
+using AlbeDor.Global.Enums;
 using AlbeDor.Hardware.Equipment.Licensing;
 using AlbeDor.Hardware.Equipment.Models.Modbus;
 using AlbeDor.Model.BackgroundTasks;

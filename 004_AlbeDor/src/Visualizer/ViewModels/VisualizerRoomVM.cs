@@ -206,13 +206,13 @@ public class VisualizerRoomVM : RoomVM
                         var offset = lamp.AddressData.LampAddress;
                         var count = lamp.AddressData.PixelsCount;
                         var colors = new List<Vector4>();
+                        // The pixels follow one another from LampAddress, as the addressing lays
+                        // them out: each takes one channel per descriptor color, in descriptor
+                        // order.
+                        var offsetDmx = 0;
                         for (var i = 0; i < count; i++)
                         {
                             byte r = 0, g = 0, b = 0, ww = 0, w = 0;
-                            // The channel index restarts at zero for every pixel. Channels are
-                            // taken one per descriptor color, in descriptor order, from
-                            // LampAddress.
-                            var offsetDmx = 0;
                             foreach (var color in lamp.LampDescriptor.Colors)
                             {
                                 switch (color.ColorCode)
