@@ -41,6 +41,7 @@ namespace AlbeDor.Model.Licensing
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             IsDemoFinished = true;
+            IsDemoStarted = false;
             DemoModeExpired?.Invoke();
         }
     }

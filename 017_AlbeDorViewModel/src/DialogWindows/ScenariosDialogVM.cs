@@ -63,8 +63,8 @@ namespace AlbeDor.ViewModel.DialogWindows
         public Tuple<IEnumerable<string>, IEnumerable<string>> NewOldEnabledScenarios { get; set; }
 
         /// <summary>
-        /// Must run before the dialog is shown; until then ScenarioItems is null and the OK command
-        /// stays disabled.
+        /// Runs from Activate each time the dialog is shown; until then ScenarioItems is null and
+        /// the OK command stays disabled.
         /// </summary>
         public void LoadScenarioItems() {
             ScenarioItems = new List<EnableDisableScenarioItem>();
@@ -83,6 +83,12 @@ namespace AlbeDor.ViewModel.DialogWindows
             // Run once after loading so the lock on a sole enabled item and the OK state match the
             // initial selection.
             EnableDisableScenarioItem_IsEnabledChanged();
+        }
+
+        public override void Activate()
+        {
+            base.Activate();
+            LoadScenarioItems();
         }
 
         /// <summary>

@@ -86,39 +86,21 @@ namespace AlbeDor.Model.Entities.Playing
         public long RiseTime
         {
             get => _riseTime;
-            set
-            {
-                if (_riseTime == value) return;
-                _riseTime = value;
-                RequestPreviewUpdate();
-                RiseTimeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _riseTime, value, RiseTimeChanged);
         }
 
         [SaveLoad]
         public long FadeTime
         {
             get => _fadeTime;
-            set
-            {
-                if (_fadeTime == value) return;
-                _fadeTime = value;
-                RequestPreviewUpdate();
-                FadeTimeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _fadeTime, value, FadeTimeChanged);
         }
 
         [SaveLoad]
         public float DimmingLevel
         {
             get => _dimmingLevel;
-            set
-            {
-                if (_dimmingLevel == value) return;
-                _dimmingLevel = value;
-                RequestPreviewUpdate();
-                DimmingLevelChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _dimmingLevel, value, DimmingLevelChanged);
         }
         #endregion
 
@@ -167,6 +149,20 @@ namespace AlbeDor.Model.Entities.Playing
         {
             RequestPreviewUpdate();
             TotalTicksChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The setter of a setting that changes the picture: a value that differs is stored, update
+        /// (what follows from it) runs, a new preview is asked for and changed is raised. The same
+        /// value again does nothing.
+        /// </summary>
+        protected void SetAndRaise<T>(ref T field, T value, EventHandler changed, Action update = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return;
+            field = value;
+            update?.Invoke();
+            RequestPreviewUpdate();
+            changed?.Invoke(this, EventArgs.Empty);
         }
         #endregion
 

@@ -39,40 +39,21 @@ namespace AlbeDor.Model.Entities.Playing
         public Raster Raster
         {
             get => UseParentRaster && Parent is PlayingEntityWithRaster parent ? parent.Raster : _raster;
-            set
-            {
-                if (_raster == value) return;
-                _raster = value;
-                _rasterId = value?.Id ?? 0;
-                RequestPreviewUpdate();
-                RasterChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _raster, value, RasterChanged, () => _rasterId = value?.Id ?? 0);
         }
 
         [SaveLoad]
         public bool UseParentRaster
         {
             get => _useParentRaster;
-            set
-            {
-                if (_useParentRaster == value) return;
-                _useParentRaster = value;
-                RequestPreviewUpdate();
-                UseParentRasterChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _useParentRaster, value, UseParentRasterChanged);
         }
 
         [SaveLoad]
         public bool IsEnabled
         {
             get => _isEnabled;
-            set
-            {
-                if (_isEnabled == value) return;
-                _isEnabled = value;
-                RequestPreviewUpdate();
-                IsEnabledChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isEnabled, value, IsEnabledChanged);
         }
         #endregion
 
@@ -97,63 +78,22 @@ namespace AlbeDor.Model.Entities.Playing
         }
 
         /// <summary>
-        /// The frame of a time line at tick: a child playing at tick gets the tick counted from its
-        /// own start (both ends of a child count). Where two children overlap and a transition
-        /// leads from the first to the second, the transition mixes their frames over the overlap;
-        /// without one the earlier child is shown.
-        /// </summary>
-        protected bool TryGetSequenceFrame<T>(IReadOnlyDictionary<long, T> startToEntity, IEnumerable<Transition> transitions,
-            long tick, out ScenarioFrame frame, bool calculateDefaultImage, float riseOrFadeLevel) where T : PlayingEntity
-        {
-            frame = null;
-            var current = startToEntity
-                .Where(x => tick >= x.Key && tick <= x.Key + x.Value.TotalTicks && IsPlayable(x.Value))
-                .Take(2)
-                .ToList();
-            if (current.Count == 0)
-            {
-                return false;
-            }
-
-            var level = riseOrFadeLevel * GetLevelByRiseAndFade(tick);
-            var (firstStart, first) = current[0];
-            if (!first.TryGetFrame(tick - firstStart, out var firstFrame, calculateDefaultImage, level))
-            {
-                firstFrame = null;
-            }
-            if (current.Count == 1)
-            {
-                frame = firstFrame;
-                return frame != null;
-            }
-
-            var (secondStart, second) = current[1];
-            if (!second.TryGetFrame(tick - secondStart, out var secondFrame, calculateDefaultImage, level))
-            {
-                secondFrame = null;
-            }
-            var transition = transitions.FirstOrDefault(x => x.GetFirstItemId() == first.Id && x.GetSecondItemId() == second.Id);
-            if (transition != null)
-            {
-                // Example: the first runs 0..1000 and the second starts at 800, so the overlap is
-                // 200; at tick 900 the transition is half way.
-                var overlap = first.TotalTicks - (secondStart - firstStart);
-                var rel = overlap > 0 ? (float)(tick - secondStart) / overlap : 1f;
-                frame = transition.Merge(firstFrame, secondFrame, rel);
-            }
-            else
-            {
-                frame = firstFrame ?? secondFrame;
-            }
-            return frame != null;
-        }
-
-        /// <summary>
         /// True for children that play: anything but a disabled entity with a raster.
         /// </summary>
         protected static bool IsPlayable(PlayingEntity entity)
         {
             return entity is not PlayingEntityWithRaster { IsEnabled: false };
+        }
+
+        /// <summary>
+        /// The frame of a child that plays from the container's own start, at level; false while
+        /// it is disabled, tick lies outside it or it gives no frame.
+        /// </summary>
+        protected static bool TryGetChildFrame(PlayingEntity child, long tick, out ScenarioFrame frame, bool calculateDefaultImage, float level)
+        {
+            frame = null;
+            return IsPlayable(child) && tick >= 0 && tick <= child.TotalTicks
+                && child.TryGetFrame(tick, out frame, calculateDefaultImage, level) && frame != null;
         }
         #endregion
     }

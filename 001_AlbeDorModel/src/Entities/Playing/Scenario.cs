@@ -134,11 +134,7 @@ namespace AlbeDor.Model.Entities.Playing
             var level = riseOrFadeLevel * GetLevelByRiseAndFade(tick);
             foreach (var task in _scenarioTasks)
             {
-                if (!IsPlayable(task) || tick < 0 || tick > task.TotalTicks)
-                {
-                    continue;
-                }
-                if (!task.TryGetFrame(tick, out var taskFrame, calculateDefaultImage, level) || taskFrame == null)
+                if (!TryGetChildFrame(task, tick, out var taskFrame, calculateDefaultImage, level))
                 {
                     continue;
                 }

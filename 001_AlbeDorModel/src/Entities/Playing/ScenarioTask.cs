@@ -1,4 +1,3 @@
-using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.LT;
@@ -11,11 +10,6 @@ namespace AlbeDor.Model.Entities.Playing
     /// </summary>
     public class ScenarioTask : Sequence<Unit>
     {
-        public override bool TryGetFrame(long tick, out ScenarioFrame frame, bool calculateDefaultImage, float riseOrFadeLevel)
-        {
-            return TryGetSequenceFrame(StartToEntityDictionary, Transitions, tick, out frame, calculateDefaultImage, riseOrFadeLevel);
-        }
-
         /// <summary>
         /// Copies the task with copies of its units at the same starts.
         /// </summary>

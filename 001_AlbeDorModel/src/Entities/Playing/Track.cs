@@ -1,5 +1,4 @@
 using AlbeDor.CommonEntities.Attributes;
-using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.Interfaces;
@@ -25,18 +24,7 @@ namespace AlbeDor.Model.Entities.Playing
         public float Opacity
         {
             get => _opacity;
-            set
-            {
-                if (_opacity == value) return;
-                _opacity = value;
-                RequestPreviewUpdate();
-                OpacityChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public override bool TryGetFrame(long tick, out ScenarioFrame frame, bool calculateDefaultImage, float riseOrFadeLevel)
-        {
-            return TryGetSequenceFrame(StartToEntityDictionary, Transitions, tick, out frame, calculateDefaultImage, riseOrFadeLevel);
+            set => SetAndRaise(ref _opacity, value, OpacityChanged);
         }
 
         /// <summary>

@@ -64,13 +64,7 @@ namespace AlbeDor.Model.Entities.Playing
         public TransitionType TransitionType
         {
             get => _transitionType;
-            set
-            {
-                if (_transitionType == value) return;
-                _transitionType = value;
-                RequestPreviewUpdate();
-                TransitionTypeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _transitionType, value, TransitionTypeChanged);
         }
 
         /// <summary>

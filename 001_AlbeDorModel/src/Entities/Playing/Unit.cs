@@ -174,11 +174,7 @@ namespace AlbeDor.Model.Entities.Playing
             var mixing = Mixing.Normal;
             foreach (var track in _tracks)
             {
-                if (!IsPlayable(track) || tick < 0 || tick > track.TotalTicks)
-                {
-                    continue;
-                }
-                if (!track.TryGetFrame(tick, out var trackFrame, calculateDefaultImage, level) || trackFrame == null)
+                if (!TryGetChildFrame(track, tick, out var trackFrame, calculateDefaultImage, level))
                 {
                     continue;
                 }

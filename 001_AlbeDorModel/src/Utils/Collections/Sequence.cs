@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AlbeDor.CommonEntities.Attributes;
 using AlbeDor.CommonEntities.Interfaces;
+using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.Interfaces;
@@ -208,6 +209,59 @@ namespace AlbeDor.Model.Utils.Collections
             }
             result.AddRange(_transitions.OfType<TChild>());
             return result;
+        }
+        #endregion
+
+        #region Frames
+        /// <summary>
+        /// The frame of a time line at tick: a child playing at tick gets the tick counted from its
+        /// own start (both ends of a child count). Where two children overlap and a transition
+        /// leads from the first to the second, the transition mixes their frames over the overlap;
+        /// without one the earlier child is shown.
+        /// </summary>
+        public override bool TryGetFrame(long tick, out ScenarioFrame frame, bool calculateDefaultImage, float riseOrFadeLevel)
+        {
+            frame = null;
+            var current = _startToEntity
+                .Where(x => tick >= x.Key && tick <= x.Key + x.Value.TotalTicks && IsPlayable(x.Value))
+                .Take(2)
+                .ToList();
+            if (current.Count == 0)
+            {
+                return false;
+            }
+
+            var level = riseOrFadeLevel * GetLevelByRiseAndFade(tick);
+            var (firstStart, first) = current[0];
+            if (!first.TryGetFrame(tick - firstStart, out var firstFrame, calculateDefaultImage, level))
+            {
+                firstFrame = null;
+            }
+            if (current.Count == 1)
+            {
+                frame = firstFrame;
+                return frame != null;
+            }
+
+            var (secondStart, second) = current[1];
+            if (!second.TryGetFrame(tick - secondStart, out var secondFrame, calculateDefaultImage, level))
+            {
+                secondFrame = null;
+            }
+            var transition = _transitions.FirstOrDefault(x => x.GetFirstItemId() == first.Id && x.GetSecondItemId() == second.Id);
+            if (transition != null)
+            {
+                // Example: the first runs 0..1000 and the second starts at 800, so the overlap is
+                // 200; at tick 900 the transition is half way.
+                var overlap = first.TotalTicks - (secondStart - firstStart);
+                var rel = overlap > 0 ? (float)(tick - secondStart) / overlap : 1f;
+                frame = transition.Merge(firstFrame, secondFrame, rel);
+            }
+            else
+            {
+                frame = firstFrame ?? secondFrame;
+            }
+            return frame != null;
         }
         #endregion
 

@@ -37,15 +37,15 @@ namespace AlbeDor.Engine3D.Renderer.Core
         #endregion
 
         /// <summary>
-        /// Creates one RenderTask for every ShaderId, so GetRenderTask throws only for values
-        /// outside the enum.
+        /// Creates one RenderTask for every ShaderId value (other names of a value share its task),
+        /// so GetRenderTask throws only for values outside the enum.
         /// </summary>
         public RenderFrame()
         {
             RenderTasks = [];
             foreach (var id in Enum.GetValues(typeof(ShaderId)))
             {
-                RenderTasks.Add((ShaderId)id, new RenderTask());
+                RenderTasks.TryAdd((ShaderId)id, new RenderTask());
             }
         }
 

@@ -60,6 +60,8 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
             set
             {
                 _scheduleItems = value;
+                foreach (var scheduleItemVm in _scheduleItems)
+                    scheduleItemVm.Changed += ScheduleItemVmOnChanged;
                 // Replacing the collection always reselects its first item, or null when it is
                 // empty, and adds that item to the multi-selection.
                 SelectedScheduleItem = _scheduleItems.FirstOrDefault();

@@ -1,7 +1,5 @@
 using System.Net;
-using System.Numerics;
 using AlbeDor.CommonEntities;
-using AlbeDor.CommonEntities.Color;
 using AlbeDor.Core.Services.VersionControlEx;
 using AlbeDor.Hardware.Data.LCContainers;
 using AlbeDor.Hardware.Equipment;
@@ -159,24 +157,5 @@ public class AddressingManagerTests : IDisposable
             (100, 100, 0, 0), (101, 100, 1, 0));
 
         Assert.Throws<AutoAddressingException>(() => _manager.AutoAddressing(_universe, creationParams));
-    }
-
-    private sealed class RecordingColorsMap : IColorsMap
-    {
-        public event Action<byte[]> OnColorsInBytesChange;
-        public LCAddressRegisteredMap RegisteredMap { get; set; }
-        public void SetBrightnessToLamp(IReadOnlyDictionary<LCLamp, float> lampToBrightness) { }
-        public void SetColors(IReadOnlyDictionary<int, CompositeColor[]> lampIdToColor, bool clear) { }
-        public void SetColors(IReadOnlyDictionary<int, List<Vector4>> lampIdToColor, bool clear) { }
-        public void Refresh() => OnColorsInBytesChange?.Invoke([]);
-        public void Clear() { }
-        public void LampColorsToDefault() { }
-        public void SwitchOnLampsOnScene(params LCLamp[] lamps) { }
-        public void SwitchOffLampsOnScene(params LCLamp[] lamps) { }
-        public void SwitchOffAllLampsDevices() { }
-        public void UpdateDefaultLampColor(params LCLamp[] lamps) { }
-        public void SwitchOffAllLampsOnScreen() { }
-        public void UpdateIndexes(IEnumerable<LCLamp> lamps = null) { }
-        public void UpdateLampColorId() { }
     }
 }

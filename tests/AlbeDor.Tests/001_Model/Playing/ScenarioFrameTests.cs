@@ -34,7 +34,7 @@ public class ScenarioFrameTests
         return effect;
     }
 
-    private static (Scenario scenario, Track track) BuildScenario(params (Effect effect, long start)[] effects)
+    internal static (Scenario scenario, Track track) BuildScenario(params (Effect effect, long start)[] effects)
     {
         var scenario = new Scenario { Id = 1, Name = "Scenario_1" };
         var task = new ScenarioTask { Id = 2, Name = "_1" };

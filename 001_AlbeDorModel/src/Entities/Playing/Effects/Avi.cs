@@ -48,13 +48,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int FromFrame
         {
             get => _fromFrame;
-            set
-            {
-                if (_fromFrame == value) return;
-                _fromFrame = value;
-                RequestPreviewUpdate();
-                FromFrameChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _fromFrame, value, FromFrameChanged);
         }
 
         /// <summary>
@@ -64,13 +58,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int ToFrame
         {
             get => _toFrame;
-            set
-            {
-                if (_toFrame == value) return;
-                _toFrame = value;
-                RequestPreviewUpdate();
-                ToFrameChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _toFrame, value, ToFrameChanged);
         }
 
         [SaveLoad]
@@ -231,17 +219,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 }
                 _nextFrame = index + 1;
 
-                byte[,,] data;
-                if (mat.Width != size.X || mat.Height != size.Y)
-                {
-                    using var resized = new Mat();
-                    CvInvoke.Resize(mat, resized, new System.Drawing.Size(size.X, size.Y), 0, 0, Inter.Linear);
-                    data = resized.GetData() as byte[,,];
-                }
-                else
-                {
-                    data = mat.GetData() as byte[,,];
-                }
+                var data = GetScaledPixels(mat, size.X, size.Y);
                 if (data == null || data.GetLength(2) != 3)
                 {
                     return null;

@@ -22,39 +22,21 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int Repeat
         {
             get => _repeat;
-            set
-            {
-                if (_repeat == value) return;
-                _repeat = value;
-                RequestPreviewUpdate();
-                RepeatChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _repeat, value, RepeatChanged);
         }
 
         [SaveLoad]
         public long CyclicRiseTime
         {
             get => _cyclicRiseTime;
-            set
-            {
-                if (_cyclicRiseTime == value) return;
-                _cyclicRiseTime = value;
-                RequestPreviewUpdate();
-                CyclicRiseTimeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _cyclicRiseTime, value, CyclicRiseTimeChanged);
         }
 
         [SaveLoad]
         public long CyclicFadeTime
         {
             get => _cyclicFadeTime;
-            set
-            {
-                if (_cyclicFadeTime == value) return;
-                _cyclicFadeTime = value;
-                RequestPreviewUpdate();
-                CyclicFadeTimeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _cyclicFadeTime, value, CyclicFadeTimeChanged);
         }
 
         /// <summary>

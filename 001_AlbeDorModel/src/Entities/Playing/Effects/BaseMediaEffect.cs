@@ -1,6 +1,8 @@
 using AlbeDor.CommonEntities.Attributes;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Global;
+using Emgu.CV;
+using Emgu.CV.CvEnum;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,15 +24,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public string FileName
         {
             get => _fileName;
-            set
-            {
-                value ??= string.Empty;
-                if (_fileName == value) return;
-                _fileName = value;
-                OnFileChanged();
-                RequestPreviewUpdate();
-                FileNameChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _fileName, value ?? string.Empty, FileNameChanged, OnFileChanged);
         }
 
         /// <summary>
@@ -82,6 +76,20 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         {
             base.Load(primitives, indexInPrimitives, projectFolderPath);
             SetResourcesPath(LCFileManager.GetScenariosFolderPath(projectFolderPath));
+        }
+
+        /// <summary>
+        /// The BGR pixels of a picture, scaled to width x height where its size differs.
+        /// </summary>
+        protected static byte[,,] GetScaledPixels(Mat picture, int width, int height)
+        {
+            if (picture.Width == width && picture.Height == height)
+            {
+                return picture.GetData() as byte[,,];
+            }
+            using var resized = new Mat();
+            CvInvoke.Resize(picture, resized, new System.Drawing.Size(width, height), 0, 0, Inter.Linear);
+            return resized.GetData() as byte[,,];
         }
 
         protected void CopyMediaParams(BaseMediaEffect target)

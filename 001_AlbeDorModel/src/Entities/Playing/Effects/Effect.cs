@@ -50,38 +50,20 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public virtual IntPoint CanvasSize
         {
             get => _useRasterSizeForCanvas && Raster != null ? Raster.Size : _canvasSize;
-            set
-            {
-                if (_canvasSize == value) return;
-                _canvasSize = value;
-                RequestPreviewUpdate();
-                CanvasSizeChangedInvoke();
-            }
+            set => SetAndRaise(ref _canvasSize, value, CanvasSizeChanged);
         }
 
         public virtual IntPoint CanvasOffset
         {
             get => _canvasOffset;
-            set
-            {
-                if (_canvasOffset == value) return;
-                _canvasOffset = value;
-                RequestPreviewUpdate();
-                CanvasOffsetChangedInvoke();
-            }
+            set => SetAndRaise(ref _canvasOffset, value, CanvasOffsetChanged);
         }
 
         [SaveLoad]
         public bool UseRasterSizeForCanvas
         {
             get => _useRasterSizeForCanvas;
-            set
-            {
-                if (_useRasterSizeForCanvas == value) return;
-                _useRasterSizeForCanvas = value;
-                RequestPreviewUpdate();
-                UseRasterSizeChangedInvoke();
-            }
+            set => SetAndRaise(ref _useRasterSizeForCanvas, value, UseRasterSizeChanged);
         }
 
         /// <summary>

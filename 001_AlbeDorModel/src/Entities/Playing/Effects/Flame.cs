@@ -46,52 +46,28 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int Height
         {
             get => _height;
-            set
-            {
-                if (_height == value) return;
-                _height = value;
-                RequestPreviewUpdate();
-                HeightChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _height, value, HeightChanged);
         }
 
         [SaveLoad]
         public int Speed
         {
             get => _speed;
-            set
-            {
-                if (_speed == value) return;
-                _speed = value;
-                RequestPreviewUpdate();
-                SpeedChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _speed, value, SpeedChanged);
         }
 
         [SaveLoad]
         public int Stability
         {
             get => _stability;
-            set
-            {
-                if (_stability == value) return;
-                _stability = value;
-                RequestPreviewUpdate();
-                StabilityChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _stability, value, StabilityChanged);
         }
 
         [SaveLoad]
         public bool Floating
         {
             get => _floating;
-            set
-            {
-                if (_floating == value) return;
-                _floating = value;
-                RequestPreviewUpdate();
-                FloatingChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _floating, value, FloatingChanged);
         }
 
         [SaveLoad]

@@ -33,39 +33,21 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public CompositeColor BackgroundColor
         {
             get => _backgroundColor;
-            set
-            {
-                if (_backgroundColor == value) return;
-                _backgroundColor = value;
-                RequestPreviewUpdate();
-                BackgroundColorChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _backgroundColor, value, BackgroundColorChanged);
         }
 
         [SaveLoad]
         public CompositeColor CompColor
         {
             get => _compColor;
-            set
-            {
-                if (_compColor == value) return;
-                _compColor = value;
-                RequestPreviewUpdate();
-                CompColorChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _compColor, value, CompColorChanged);
         }
 
         [SaveLoad]
         public bool IsRandomColor
         {
             get => _isRandomColor;
-            set
-            {
-                if (_isRandomColor == value) return;
-                _isRandomColor = value;
-                RequestPreviewUpdate();
-                IsRandomColorChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isRandomColor, value, IsRandomColorChanged);
         }
 
         protected override bool TryFillFrame(long ticks, float level, bool isPreview, out ScenarioFrame frame)

@@ -58,108 +58,56 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public FillStyles FillStyle
         {
             get => _fillStyle;
-            set
-            {
-                if (_fillStyle == value) return;
-                _fillStyle = value;
-                RequestPreviewUpdate();
-                FillStyleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _fillStyle, value, FillStyleChanged);
         }
 
         [SaveLoad]
         public InOutDirection Direction
         {
             get => _direction;
-            set
-            {
-                if (_direction == value) return;
-                _direction = value;
-                UpdateIsInside();
-                RequestPreviewUpdate();
-                DirectionChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _direction, value, DirectionChanged, UpdateIsInside);
         }
 
         [SaveLoad]
         public Rotation Rotation
         {
             get => _rotation;
-            set
-            {
-                if (_rotation == value) return;
-                _rotation = value;
-                UpdateCompositeClockwise();
-                RequestPreviewUpdate();
-                RotationChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _rotation, value, RotationChanged, UpdateCompositeClockwise);
         }
 
         [SaveLoad]
         public int Angle
         {
             get => _angle;
-            set
-            {
-                if (_angle == value) return;
-                _angle = value;
-                UpdateCompositeAngle();
-                RequestPreviewUpdate();
-                AngleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _angle, value, AngleChanged, UpdateCompositeAngle);
         }
 
         [SaveLoad]
         public bool IsRandomAngle
         {
             get => _isRandomAngle;
-            set
-            {
-                if (_isRandomAngle == value) return;
-                _isRandomAngle = value;
-                UpdateCompositeAngle();
-                RequestPreviewUpdate();
-                IsRandomAngleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isRandomAngle, value, IsRandomAngleChanged, UpdateCompositeAngle);
         }
 
         [SaveLoad]
         public List<CompositeColor> ColorsPalette
         {
             get => _colorsPalette;
-            set
-            {
-                if (_colorsPalette == value) return;
-                _colorsPalette = value ?? [];
-                RequestPreviewUpdate();
-                ColorStackChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _colorsPalette, value ?? [], ColorStackChanged);
         }
 
         [SaveLoad]
         public float Scale
         {
             get => _scale;
-            set
-            {
-                if (_scale == value) return;
-                _scale = value;
-                RequestPreviewUpdate();
-                ScaleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _scale, value, ScaleChanged);
         }
 
         [SaveLoad]
         public int Speed
         {
             get => _speed;
-            set
-            {
-                if (_speed == value) return;
-                _speed = value;
-                RequestPreviewUpdate();
-                SpeedChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _speed, value, SpeedChanged);
         }
         #endregion
 

@@ -42,26 +42,14 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public CompositeColor Background
         {
             get => _background;
-            set
-            {
-                if (_background == value) return;
-                _background = value;
-                RequestPreviewUpdate();
-                BackgroundChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _background, value, BackgroundChanged);
         }
 
         [SaveLoad]
         public List<CompositeColor> ColorStack
         {
             get => _colorStack;
-            set
-            {
-                if (_colorStack == value) return;
-                _colorStack = value ?? [];
-                RequestPreviewUpdate();
-                ColorStackChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _colorStack, value ?? [], ColorStackChanged);
         }
 
         /// <summary>
@@ -71,13 +59,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int Filling
         {
             get => _filling;
-            set
-            {
-                if (_filling == value) return;
-                _filling = value;
-                RequestPreviewUpdate();
-                FillingChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _filling, value, FillingChanged);
         }
 
         /// <summary>
@@ -87,39 +69,21 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int LifeTime
         {
             get => _lifeTime;
-            set
-            {
-                if (_lifeTime == value) return;
-                _lifeTime = value;
-                RequestPreviewUpdate();
-                LifeTimeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _lifeTime, value, LifeTimeChanged);
         }
 
         [SaveLoad]
         public bool Modulation
         {
             get => _modulation;
-            set
-            {
-                if (_modulation == value) return;
-                _modulation = value;
-                RequestPreviewUpdate();
-                ModulationChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _modulation, value, ModulationChanged);
         }
 
         [SaveLoad]
         public bool IsColorMix
         {
             get => _isColorMix;
-            set
-            {
-                if (_isColorMix == value) return;
-                _isColorMix = value;
-                RequestPreviewUpdate();
-                IsColorMixChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isColorMix, value, IsColorMixChanged);
         }
 
         protected override bool TryFillFrame(long ticks, float level, bool isPreview, out ScenarioFrame frame)

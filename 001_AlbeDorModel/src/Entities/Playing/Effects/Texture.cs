@@ -39,52 +39,28 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public int Angle
         {
             get => _angle;
-            set
-            {
-                if (_angle == value) return;
-                _angle = value;
-                RequestPreviewUpdate();
-                AngleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _angle, value, AngleChanged);
         }
 
         [SaveLoad]
         public int Speed
         {
             get => _speed;
-            set
-            {
-                if (_speed == value) return;
-                _speed = value;
-                RequestPreviewUpdate();
-                SpeedChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _speed, value, SpeedChanged);
         }
 
         [SaveLoad]
         public bool IsFloatingAngle
         {
             get => _isFloatingAngle;
-            set
-            {
-                if (_isFloatingAngle == value) return;
-                _isFloatingAngle = value;
-                RequestPreviewUpdate();
-                IsFloatingAngleChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isFloatingAngle, value, IsFloatingAngleChanged);
         }
 
         [SaveLoad]
         public bool IsStretched
         {
             get => _isStretched;
-            set
-            {
-                if (_isStretched == value) return;
-                _isStretched = value;
-                RequestPreviewUpdate();
-                IsStretchedChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _isStretched, value, IsStretchedChanged);
         }
 
         protected override void OnFileChanged()
@@ -143,16 +119,9 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             }
 
             using var img = CvInvoke.Imread(path, ImreadModes.Color);
-            if (_isStretched && canvasWidth > 0 && canvasHeight > 0)
-            {
-                using var resized = new Mat();
-                CvInvoke.Resize(img, resized, new System.Drawing.Size(canvasWidth, canvasHeight), 0, 0, Inter.Linear);
-                _pixels = resized.GetData() as byte[,,];
-            }
-            else
-            {
-                _pixels = img.GetData() as byte[,,];
-            }
+            _pixels = _isStretched && canvasWidth > 0 && canvasHeight > 0
+                ? GetScaledPixels(img, canvasWidth, canvasHeight)
+                : img.GetData() as byte[,,];
             if (_pixels != null && (_pixels.GetLength(2) != 3 || _pixels.GetLength(0) == 0 || _pixels.GetLength(1) == 0))
             {
                 _pixels = null;

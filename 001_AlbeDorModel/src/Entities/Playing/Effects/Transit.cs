@@ -31,39 +31,21 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         public List<CompositeColor> ColorStack
         {
             get => _colorStack;
-            set
-            {
-                if (_colorStack == value) return;
-                _colorStack = value ?? [];
-                RequestPreviewUpdate();
-                ColorStackChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _colorStack, value ?? [], ColorStackChanged);
         }
 
         [SaveLoad]
         public int Speed
         {
             get => _speed;
-            set
-            {
-                if (_speed == value) return;
-                _speed = value;
-                RequestPreviewUpdate();
-                SpeedChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _speed, value, SpeedChanged);
         }
 
         [SaveLoad]
         public int Repeat
         {
             get => _repeat;
-            set
-            {
-                if (_repeat == value) return;
-                _repeat = value;
-                RequestPreviewUpdate();
-                RepeatChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set => SetAndRaise(ref _repeat, value, RepeatChanged);
         }
 
         protected override bool TryFillFrame(long ticks, float level, bool isPreview, out ScenarioFrame frame)

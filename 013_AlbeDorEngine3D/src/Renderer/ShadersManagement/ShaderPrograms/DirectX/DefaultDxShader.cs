@@ -5,8 +5,8 @@ using SharpDX.Mathematics.Interop;
 namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
 {
     /// <summary>
-    /// Shared by the Default, WeightBlended and PointMeshDecor ids in ShaderStorage, so a layout
-    /// change here affects all three.
+    /// Shared by the Default, WeightBlended, PointMeshDecor and Shader3DEntity ids in ShaderStorage,
+    /// so a layout change here affects all four.
     /// </summary>
     public class DefaultDxShader : DxShaderProgram
     {
