@@ -95,16 +95,7 @@ namespace AlbeDor.Model.Entities.Playing
 
         public override List<T> GetAllChildren<T>()
         {
-            var result = new List<T>();
-            foreach (var task in _scenarioTasks)
-            {
-                if (task is T item)
-                {
-                    result.Add(item);
-                }
-                result.AddRange(task.GetAllChildren<T>());
-            }
-            return result;
+            return _scenarioTasks.SelectMany(x => x.GetAllLCObjects<T>()).ToList();
         }
 
         private void AddTask(int index, ScenarioTask task)

@@ -131,16 +131,7 @@ namespace AlbeDor.Model.Entities.Playing
 
         public override List<T> GetAllChildren<T>()
         {
-            var result = new List<T>();
-            foreach (var track in _tracks)
-            {
-                if (track is T item)
-                {
-                    result.Add(item);
-                }
-                result.AddRange(track.GetAllChildren<T>());
-            }
-            return result;
+            return _tracks.SelectMany(x => x.GetAllLCObjects<T>()).ToList();
         }
 
         private void OnTracksChanged()

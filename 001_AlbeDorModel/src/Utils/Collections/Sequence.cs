@@ -198,15 +198,7 @@ namespace AlbeDor.Model.Utils.Collections
         /// </summary>
         public override List<TChild> GetAllChildren<TChild>()
         {
-            var result = new List<TChild>();
-            foreach (var child in _entities)
-            {
-                if (child is TChild item)
-                {
-                    result.Add(item);
-                }
-                result.AddRange(child.GetAllChildren<TChild>());
-            }
+            var result = _entities.SelectMany(x => x.GetAllLCObjects<TChild>()).ToList();
             result.AddRange(_transitions.OfType<TChild>());
             return result;
         }
