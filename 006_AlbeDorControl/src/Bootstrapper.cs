@@ -49,7 +49,7 @@ namespace AlbeDor.Control
 
             // The cast yields null if the main logical tree is not a SceneManager, and that null
             // is handed on to the history command builder.
-            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Default) as SceneManager;
+            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main3DViewSingleton) as SceneManager;
             IRepositoryItemLoader repositoryItemLoader = _composingRoot.Resolve<IRepositoryItemLoader>();
             IInteractionService interactionService = _composingRoot.Resolve<IInteractionService>();
                

@@ -56,15 +56,15 @@ namespace AlbeDor.Main
             var appSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
             SetLocale(appSettings.SelectedLocale);
 
-            Global.CommandParameters = CommandParameters.Create(e.Args);
+            var commandParameters = CommandParameters.Create(e.Args);
 
             // A positive start timeout blocks the UI thread for that many seconds before logging
             // or the splash exist.
-            if (Global.CommandParameters.AppStartTimeout > 0)
+            if (commandParameters.AppStartTimeout > 0)
             {
-                Thread.Sleep(TimeSpan.FromSeconds(Global.CommandParameters.AppStartTimeout));
+                Thread.Sleep(TimeSpan.FromSeconds(commandParameters.AppStartTimeout));
             }
-            AlbeDor.Global.Helper.IsDevelopingMode = Global.CommandParameters.IsDevMode;
+            Global.Helper.IsDevelopingMode = commandParameters.IsDevMode;
 
             var nlogConfig = new LoggingConfiguration();
             // One log file per day, named from the startup date, e.g. 2024.05.17.log.
@@ -98,7 +98,7 @@ namespace AlbeDor.Main
 
             try
             {
-                var bootstrapper = new Bootstrapper(composingRoot, Global.CommandParameters.LoadFilePath);
+                var bootstrapper = new Bootstrapper(composingRoot, commandParameters.LoadFilePath);
                 bootstrapper.Load();
                 _mainWindow = bootstrapper.MainWindow;
             }

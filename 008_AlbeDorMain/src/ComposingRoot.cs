@@ -470,7 +470,7 @@ namespace AlbeDor.Main
 				);
 
 			// Registers the update service last, using the application name from Global.Helper.
-			RegisterCdnUpdateService(AlbeDor.Global.Helper.ApplicationName);
+			RegisterCdnUpdateService(Global.Helper.ApplicationName);
 		}
 
 		/// <summary>

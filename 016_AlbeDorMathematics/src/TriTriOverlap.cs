@@ -11,8 +11,6 @@ namespace AlbeDor.Mathematics
     /// </summary>
     public static class TriTriOverlap
     {
-        private const float Epsilon = 1e-6f;
-
         public static bool TriTriIntersect(Vector3 v0, Vector3 v1, Vector3 v2, Vector3 u0, Vector3 u1, Vector3 u2)
         {
             // Plane of the first triangle: n1·x + d1 = 0.
@@ -76,7 +74,7 @@ namespace AlbeDor.Mathematics
 
         private static float SnapToZero(float value)
         {
-            return MathF.Abs(value) < Epsilon ? 0f : value;
+            return MathF.Abs(value) < Utilities.Epsilon ? 0f : value;
         }
 
         private static int LargestAxis(Vector3 v)

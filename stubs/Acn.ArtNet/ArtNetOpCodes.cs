@@ -7,7 +7,6 @@ namespace Acn.ArtNet
     /// </summary>
     public enum ArtNetOpCodes : ushort
     {
-        None = 0x0000,
         Dmx = 0x5000,
         Sync = 0x5200
     }

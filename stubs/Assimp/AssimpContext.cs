@@ -16,11 +16,6 @@ namespace Assimp
             _configs[config.Name] = config;
         }
 
-        public Scene ImportFile(string file)
-        {
-            return ImportFile(file, PostProcessSteps.None);
-        }
-
         public Scene ImportFile(string file, PostProcessSteps postProcessFlags)
         {
             if (!File.Exists(file))

@@ -127,7 +127,7 @@ namespace Assimp
             scene.Materials.AddRange(_materials);
             foreach (var obj in objects)
             {
-                var node = new Node(obj.Name, scene.RootNode);
+                var node = new Node(obj.Name);
                 scene.RootNode.Children.Add(node);
                 foreach (var objMesh in obj.Meshes)
                 {
@@ -372,7 +372,7 @@ namespace Assimp
         /// </summary>
         private static void AddTexture(Material material, TextureType type, string[] tokens)
         {
-            material.AddMaterialTexture(new TextureSlot(tokens[^1], type, material.GetMaterialTextureCount(type)));
+            material.AddMaterialTexture(new TextureSlot(tokens[^1], type));
         }
 
         private static Color4D ParseColor(string[] tokens)

@@ -13,19 +13,10 @@ namespace Assimp
 
     public enum TextureType
     {
-        None = 0,
         Diffuse = 1,
         Specular = 2,
-        Ambient = 3,
-        Emissive = 4,
         Height = 5,
-        Normals = 6,
-        Shininess = 7,
-        Opacity = 8,
-        Displacement = 9,
-        Lightmap = 10,
-        Reflection = 11,
-        Unknown = 12
+        Opacity = 8
     }
 
     public class Scene
@@ -33,9 +24,6 @@ namespace Assimp
         public Node RootNode { get; set; }
         public List<Mesh> Meshes { get; } = new List<Mesh>();
         public List<Material> Materials { get; } = new List<Material>();
-        public int MeshCount => Meshes.Count;
-        public int MaterialCount => Materials.Count;
-        public bool HasMeshes => Meshes.Count > 0;
 
         public void Clear()
         {
@@ -47,19 +35,16 @@ namespace Assimp
 
     public class Node
     {
-        public Node(string name, Node parent = null)
+        public Node(string name)
         {
             Name = name;
-            Parent = parent;
         }
 
         public string Name { get; set; }
-        public Node Parent { get; }
         public Matrix4x4 Transform { get; set; } = Matrix4x4.Identity;
         public List<Node> Children { get; } = new List<Node>();
         public int ChildCount => Children.Count;
         public List<int> MeshIndices { get; } = new List<int>();
-        public int MeshCount => MeshIndices.Count;
         public bool HasMeshes => MeshIndices.Count > 0;
     }
 
@@ -71,7 +56,6 @@ namespace Assimp
         }
 
         public List<int> Indices { get; }
-        public int IndexCount => Indices.Count;
     }
 
     public class Mesh
@@ -100,7 +84,6 @@ namespace Assimp
         public List<Color4D>[] VertexColorChannels { get; } = new List<Color4D>[8];
         public List<Face> Faces { get; } = new List<Face>();
         public int VertexCount => Vertices.Count;
-        public int FaceCount => Faces.Count;
         public bool HasNormals => Normals.Count > 0;
         public bool HasVertexColors(int channel) => channel >= 0 && channel < VertexColorChannels.Length && VertexColorChannels[channel].Count > 0;
         public bool HasTextureCoords(int channel) => channel >= 0 && channel < TextureCoordinateChannels.Length && TextureCoordinateChannels[channel].Count > 0;
@@ -113,16 +96,14 @@ namespace Assimp
 
     public struct TextureSlot
     {
-        public TextureSlot(string filePath, TextureType textureType, int textureIndex)
+        public TextureSlot(string filePath, TextureType textureType)
         {
             FilePath = filePath;
             TextureType = textureType;
-            TextureIndex = textureIndex;
         }
 
         public string FilePath { get; }
         public TextureType TextureType { get; }
-        public int TextureIndex { get; }
     }
 
     /// <summary>

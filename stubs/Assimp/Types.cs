@@ -12,8 +12,6 @@ namespace Assimp
             Y = y;
             Z = z;
         }
-
-        public override string ToString() => $"{X}, {Y}, {Z}";
     }
 
     public struct Color4D

@@ -10,38 +10,19 @@ namespace DevExpress.XtraPrinting
     public enum ImageSizeMode
     {
         Normal,
-        StretchImage,
-        AutoSize,
-        CenterImage,
-        ZoomImage,
         Squeeze
     }
 
     public enum ImageAlignment
     {
         Default,
-        TopLeft,
-        TopCenter,
-        TopRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        BottomLeft,
-        BottomCenter,
-        BottomRight
+        MiddleCenter
     }
 
     public enum TextAlignment
     {
         TopLeft,
-        TopCenter,
-        TopRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        BottomLeft,
-        BottomCenter,
-        BottomRight
+        MiddleCenter
     }
 
     public class BookmarkNode

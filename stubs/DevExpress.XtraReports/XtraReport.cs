@@ -16,11 +16,8 @@ namespace DevExpress.XtraReports.UI
     {
         TopMargin,
         ReportHeader,
-        PageHeader,
         GroupHeader,
         Detail,
-        GroupFooter,
-        PageFooter,
         ReportFooter,
         BottomMargin
     }
@@ -35,8 +32,6 @@ namespace DevExpress.XtraReports.UI
     public enum ReportUnit
     {
         HundredthsOfAnInch,
-        TenthsOfAMillimeter,
-        Pixels,
         WpfPixels
     }
 
@@ -190,11 +185,6 @@ namespace DevExpress.XtraReports.UI
         public ReportHeaderBand() : base(BandKind.ReportHeader) { }
     }
 
-    public class PageHeaderBand : Band
-    {
-        public PageHeaderBand() : base(BandKind.PageHeader) { }
-    }
-
     public class GroupHeaderBand : Band
     {
         public GroupHeaderBand() : base(BandKind.GroupHeader) { }
@@ -203,16 +193,6 @@ namespace DevExpress.XtraReports.UI
     public class DetailBand : Band
     {
         public DetailBand() : base(BandKind.Detail) { }
-    }
-
-    public class GroupFooterBand : Band
-    {
-        public GroupFooterBand() : base(BandKind.GroupFooter) { }
-    }
-
-    public class PageFooterBand : Band
-    {
-        public PageFooterBand() : base(BandKind.PageFooter) { }
     }
 
     public class ReportFooterBand : Band

@@ -70,7 +70,7 @@ public class DialogHost : ContentControl
         return _result.Task;
     }
 
-    public void Close(object? parameter)
+    private void Close(object? parameter)
     {
         var result = _result;
         _result = null;

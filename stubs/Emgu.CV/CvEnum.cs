@@ -19,8 +19,6 @@ namespace Emgu.CV.CvEnum
     /// </summary>
     public enum ImreadModes
     {
-        Unchanged = -1,
-        Grayscale = 0,
         Color = 1
     }
 
@@ -29,9 +27,6 @@ namespace Emgu.CV.CvEnum
     /// </summary>
     public enum Inter
     {
-        Nearest = 0,
-        Linear = 1,
-        Cubic = 2,
-        Area = 3
+        Linear = 1
     }
 }

@@ -25,10 +25,6 @@ namespace Emgu.CV
             _mat = mat;
         }
 
-        public int Width => _mat.Cols;
-
-        public int Height => _mat.Rows;
-
         public void Dispose()
         {
             _mat.Dispose();

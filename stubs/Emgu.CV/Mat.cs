@@ -23,7 +23,7 @@ namespace Emgu.CV
     /// </summary>
     public class Mat : IOutputArray, IDisposable
     {
-        internal OpenCvSharp.Mat CvMat { get; private set; }
+        internal OpenCvSharp.Mat CvMat { get; }
 
         public Mat()
         {
@@ -38,8 +38,6 @@ namespace Emgu.CV
         public int Width => CvMat.Cols;
 
         public int Height => CvMat.Rows;
-
-        public int NumberOfChannels => CvMat.Channels();
 
         public void CopyTo(IOutputArray dst)
         {

@@ -3,11 +3,10 @@
 namespace Emgu.CV.Structure
 {
     /// <summary>
-    /// A colour type of an Image: the number of channels it takes.
+    /// A colour type of an Image.
     /// </summary>
     public interface IColor
     {
-        int Dimension { get; }
     }
 
     /// <summary>
@@ -15,17 +14,5 @@ namespace Emgu.CV.Structure
     /// </summary>
     public struct Bgr : IColor
     {
-        public Bgr(double blue, double green, double red)
-        {
-            Blue = blue;
-            Green = green;
-            Red = red;
-        }
-
-        public double Blue { get; set; }
-        public double Green { get; set; }
-        public double Red { get; set; }
-
-        public int Dimension => 3;
     }
 }

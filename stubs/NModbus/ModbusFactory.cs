@@ -7,9 +7,9 @@ namespace NModbus
 {
     public class ModbusFactory
     {
-        public IModbusSlave CreateSlave(byte unitId, SlaveDataStore? dataStore = null)
+        public IModbusSlave CreateSlave(byte unitId, SlaveDataStore dataStore)
         {
-            return new ModbusSlave(unitId, dataStore ?? new SlaveDataStore());
+            return new ModbusSlave(unitId, dataStore);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using netDxf.Blocks;
 using netDxf.Entities;
-using netDxf.Tables;
 
 namespace netDxf
 {
@@ -165,7 +164,6 @@ namespace netDxf
                 var entity = CreateEntity(type, group, pairs, ref i);
                 if (entity != null)
                 {
-                    entity.Layer = new Layer(GetString(group, 8, "0"));
                     add(entity);
                 }
             }
@@ -313,7 +311,6 @@ namespace netDxf
         {
             var spline = new Spline
             {
-                IsClosed = (GetInt(group, 70) & 1) != 0,
                 Degree = (short)GetInt(group, 71, 3),
                 Knots = group.Where(x => x.Code == 40).Select(x => ParseDouble(x.Value)).ToArray()
             };

@@ -15,8 +15,6 @@ namespace netDxf
 
         public double X { get; set; }
         public double Y { get; set; }
-
-        public override string ToString() => $"{X}, {Y}";
     }
 
     public struct Vector3
@@ -31,7 +29,5 @@ namespace netDxf
         public double X { get; set; }
         public double Y { get; set; }
         public double Z { get; set; }
-
-        public override string ToString() => $"{X}, {Y}, {Z}";
     }
 }

@@ -55,11 +55,6 @@ namespace AlbeDor.CommonEntities.Color
                 LerpChannel(a.White, b.White, t));
         }
 
-        public static void Lerp(ref CompositeColor result, CompositeColor a, CompositeColor b, float t)
-        {
-            result = Lerp(a, b, t);
-        }
-
         public CompositeColor LerpToBlack(float t) => Lerp(this, BlackColor, t);
 
         public CompositeColor LerpFromBlack(float t) => Lerp(BlackColor, this, t);

@@ -1,23 +1,10 @@
-using AlbeDor.Hardware.Data.LCContainers;
-
 namespace AlbeDor.Hardware.Equipment
 {
     /// <summary>
-    /// DMX output to the hardware, gated by the licence.
+    /// DMX output to the hardware, gated by the licence. The visualizer's main view model holds
+    /// the manager under this type and calls nothing on it.
     /// </summary>
     public interface IHardwareManager
     {
-        event Action? LicenseChanged;
-
-        void SetMap(LCMap lcmap, int totalFootprint);
-
-        void SendFrame(byte[] frame);
-
-        uint GetLicensedChannelsCount { get; }
-        uint GetLicensedDmxCount { get; }
-        bool LicenseKeyChanged { get; }
-        bool IsDemoModeFinished { get; }
-        bool IsDemoModeStarted { get; }
-        void ActivateDemoMode();
     }
 }

@@ -3,8 +3,8 @@
 namespace Acn.ArtNet.Packets
 {
     /// <summary>
-    /// ArtDmx (opcode 0x5000): protocol version, sequence, physical port, 15-bit port-address
-    /// (little-endian), data length (big-endian, even, 2..512), then the DMX slots.
+    /// ArtDmx (opcode 0x5000): protocol version, sequence (0: no reordering), physical port (0),
+    /// 15-bit port-address (little-endian), data length (big-endian, even, 2..512), then the DMX slots.
     /// </summary>
     public class ArtNetDmxPacket : ArtNetPacket
     {
@@ -13,11 +13,6 @@ namespace Acn.ArtNet.Packets
         public ArtNetDmxPacket() : base(ArtNetOpCodes.Dmx)
         {
         }
-
-        /// <summary>0 means the receiver does not reorder by sequence.</summary>
-        public byte Sequence { get; set; }
-
-        public byte Physical { get; set; }
 
         public short Universe { get; set; }
 
@@ -29,8 +24,8 @@ namespace Acn.ArtNet.Packets
             var length = Math.Min(DmxData.Length + (DmxData.Length & 1), 512);
             stream.WriteByte(ProtocolVersion >> 8);
             stream.WriteByte(ProtocolVersion & 0xFF);
-            stream.WriteByte(Sequence);
-            stream.WriteByte(Physical);
+            stream.WriteByte(0);
+            stream.WriteByte(0);
             stream.WriteByte((byte)(Universe & 0xFF));
             stream.WriteByte((byte)((Universe >> 8) & 0x7F));
             stream.WriteByte((byte)(length >> 8));
@@ -48,8 +43,6 @@ namespace Acn.ArtNet.Packets
             var dataLength = Math.Min((data[16] << 8) | data[17], length - BodyStart);
             return new ArtNetDmxPacket
             {
-                Sequence = data[12],
-                Physical = data[13],
                 Universe = (short)((data[14] | (data[15] << 8)) & 0x7FFF),
                 DmxData = data.AsSpan(BodyStart, dataLength).ToArray()
             };

@@ -9,7 +9,7 @@ namespace Acn.ArtNet.Packets
     /// </summary>
     public abstract class ArtNetPacket
     {
-        public const int HeaderLength = 10;
+        private const int HeaderLength = 10;
         /// <summary>Art-Net protocol revision 14, sent big-endian.</summary>
         public const ushort ProtocolVersion = 14;
         private static readonly byte[] Id = Encoding.ASCII.GetBytes("Art-Net\0");

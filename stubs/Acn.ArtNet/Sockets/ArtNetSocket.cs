@@ -14,16 +14,14 @@ namespace Acn.ArtNet.Sockets
     public class ArtNetSocket : Socket
     {
         private CancellationTokenSource? _receiveCancel;
+        private IPAddress _localIp = IPAddress.Any;
+        private IPAddress _localSubnetMask = IPAddress.None;
 
         public ArtNetSocket() : base(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
         {
         }
 
         public event EventHandler<NewPacketEventArgs<ArtNetPacket>>? NewPacket;
-
-        public IPAddress LocalIP { get; private set; } = IPAddress.Any;
-
-        public IPAddress LocalSubnetMask { get; private set; } = IPAddress.None;
 
         /// <summary>
         /// The local address with every host bit (those clear in the mask) set.
@@ -32,8 +30,8 @@ namespace Acn.ArtNet.Sockets
         {
             get
             {
-                var address = LocalIP.GetAddressBytes();
-                var mask = LocalSubnetMask.GetAddressBytes();
+                var address = _localIp.GetAddressBytes();
+                var mask = _localSubnetMask.GetAddressBytes();
                 for (var i = 0; i < address.Length; i++)
                 {
                     address[i] |= (byte)~mask[i];
@@ -42,20 +40,17 @@ namespace Acn.ArtNet.Sockets
             }
         }
 
-        public bool PortOpen { get; private set; }
-
         /// <summary>
         /// Binds to localIp:port (shared with other Art-Net sockets on the machine) with broadcast
         /// allowed; with receive set, reads packets in the background until the socket is closed.
         /// </summary>
         public void Open(IPAddress localIp, IPAddress localSubnetMask, int port, bool receive)
         {
-            LocalIP = localIp;
-            LocalSubnetMask = localSubnetMask;
+            _localIp = localIp;
+            _localSubnetMask = localSubnetMask;
             SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             EnableBroadcast = true;
             Bind(new IPEndPoint(localIp, port));
-            PortOpen = true;
 
             if (receive)
             {
@@ -105,7 +100,6 @@ namespace Acn.ArtNet.Sockets
             if (disposing)
             {
                 _receiveCancel?.Cancel();
-                PortOpen = false;
             }
             base.Dispose(disposing);
         }

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Mvvm (not served by any registry): EventToCommand of DevExpress.Mvvm.UI,
-// written from this project's callers (the event-argument converters and the view models' event
-// commands, such as the report preview's page, zoom and load commands).
+// written from this project's callers (the view models' event commands, such as the report
+// preview's page, zoom and load commands).
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
@@ -9,20 +9,13 @@ using DevExpress.Mvvm.UI.Interactivity;
 namespace DevExpress.Mvvm.UI
 {
     /// <summary>
-    /// Runs Command when the element raises the event named EventName. The parameter is the
-    /// converted event (EventArgsConverter), else the event arguments (PassEventArgsToCommand),
-    /// else CommandParameter.
+    /// Runs Command when the element raises the event named EventName, with the event arguments
+    /// as its parameter when PassEventArgsToCommand is set.
     /// </summary>
     public class EventToCommand : Behavior<FrameworkElement>
     {
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
             nameof(Command), typeof(ICommand), typeof(EventToCommand));
-
-        public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
-            nameof(CommandParameter), typeof(object), typeof(EventToCommand));
-
-        public static readonly DependencyProperty EventArgsConverterProperty = DependencyProperty.Register(
-            nameof(EventArgsConverter), typeof(IEventArgsConverter), typeof(EventToCommand));
 
         public static readonly DependencyProperty PassEventArgsToCommandProperty = DependencyProperty.Register(
             nameof(PassEventArgsToCommand), typeof(bool), typeof(EventToCommand));
@@ -36,18 +29,6 @@ namespace DevExpress.Mvvm.UI
         {
             get => (ICommand)GetValue(CommandProperty);
             set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
-        }
-
-        public IEventArgsConverter EventArgsConverter
-        {
-            get => (IEventArgsConverter)GetValue(EventArgsConverterProperty);
-            set => SetValue(EventArgsConverterProperty, value);
         }
 
         public bool PassEventArgsToCommand
@@ -75,9 +56,7 @@ namespace DevExpress.Mvvm.UI
 
         private void OnEvent(object sender, EventArgs args)
         {
-            var parameter = EventArgsConverter is not null ? EventArgsConverter.Convert(sender, args)
-                : PassEventArgsToCommand ? args
-                : CommandParameter;
+            var parameter = PassEventArgsToCommand ? args : null;
             if (Command?.CanExecute(parameter) == true)
                 Command.Execute(parameter);
         }

@@ -3,7 +3,7 @@
 namespace DevExpress.Mvvm.UI
 {
     /// <summary>
-    /// Turns an event's sender and arguments into the parameter EventToCommand hands its command.
+    /// Turns an event's sender and arguments into a command parameter.
     /// </summary>
     public interface IEventArgsConverter
     {

@@ -1,6 +1,6 @@
 // Plain stand-in for the DevExpress.Xpf.Docking layout items (not served by any registry): thin WPF
 // types that let the project's code compile and run; no vendor code. A group lays its open items out
-// side by side (Orientation) with splitters, sized by ItemWidth/ItemHeight, or as tabs; a panel
+// side by side with splitters, in equal shares; a panel
 // shows its caption, a close button and its content.
 using System;
 using System.Collections.ObjectModel;
@@ -17,8 +17,6 @@ namespace DevExpress.Xpf.Docking
     public abstract class BaseLayoutItem : Control
     {
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(nameof(Caption), typeof(object), typeof(BaseLayoutItem));
-        public static readonly DependencyProperty ItemWidthProperty = RegisterSize(nameof(ItemWidth));
-        public static readonly DependencyProperty ItemHeightProperty = RegisterSize(nameof(ItemHeight));
         public static readonly DependencyProperty ClosedProperty = DependencyProperty.Register(nameof(Closed), typeof(bool), typeof(BaseLayoutItem),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BaseLayoutItem)d).OnClosedChanged((bool)e.NewValue)));
         public static readonly DependencyProperty AllowCloseProperty = RegisterFlag(nameof(AllowClose), true);
@@ -27,18 +25,12 @@ namespace DevExpress.Xpf.Docking
         public static readonly DependencyProperty AllowDragProperty = RegisterFlag(nameof(AllowDrag), true);
         public static readonly DependencyProperty AllowFloatProperty = RegisterFlag(nameof(AllowFloat), true);
 
-        private static DependencyProperty RegisterSize(string name) =>
-            DependencyProperty.Register(name, typeof(GridLength), typeof(BaseLayoutItem),
-                new PropertyMetadata(new GridLength(1, GridUnitType.Star), (d, e) => ((BaseLayoutItem)d).ParentGroup?.RebuildHost()));
-
         private static DependencyProperty RegisterFlag(string name, bool defaultValue) =>
             DependencyProperty.Register(name, typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(defaultValue));
 
         private DockLayoutManager _manager;
 
         public object Caption { get => GetValue(CaptionProperty); set => SetValue(CaptionProperty, value); }
-        public GridLength ItemWidth { get => (GridLength)GetValue(ItemWidthProperty); set => SetValue(ItemWidthProperty, value); }
-        public GridLength ItemHeight { get => (GridLength)GetValue(ItemHeightProperty); set => SetValue(ItemHeightProperty, value); }
 
         /// <summary>Closing moves the item to the manager's ClosedPanels; clearing it brings the item back.</summary>
         public bool Closed { get => (bool)GetValue(ClosedProperty); set => SetValue(ClosedProperty, value); }
@@ -133,27 +125,13 @@ namespace DevExpress.Xpf.Docking
         }
     }
 
-    public enum GroupBorderStyle
-    {
-        NoBorder,
-        Group,
-        GroupBox,
-        Tabbed
-    }
-
     /// <summary>A group of layout items (Items); closed items stay out of the layout until restored.</summary>
     [ContentProperty(nameof(Items))]
     public class LayoutGroup : BaseLayoutItem
     {
-        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation),
-            typeof(LayoutGroup), new PropertyMetadata(Orientation.Horizontal, (d, e) => ((LayoutGroup)d).RebuildHost()));
-        public static readonly DependencyProperty GroupBorderStyleProperty = DependencyProperty.Register(nameof(GroupBorderStyle), typeof(GroupBorderStyle),
-            typeof(LayoutGroup), new PropertyMetadata(GroupBorderStyle.NoBorder, (d, e) => ((LayoutGroup)d).RebuildHost()));
         public static readonly DependencyProperty DestroyOnClosingChildrenProperty = DependencyProperty.Register(nameof(DestroyOnClosingChildren),
             typeof(bool), typeof(LayoutGroup), new PropertyMetadata(true));
         private static readonly DependencyProperty HostProperty = DependencyProperty.Register("Host", typeof(FrameworkElement), typeof(LayoutGroup));
-
-        private BaseLayoutItem _selectedItem;
 
         static LayoutGroup()
         {
@@ -170,20 +148,12 @@ namespace DevExpress.Xpf.Docking
         }
 
         public ObservableCollection<BaseLayoutItem> Items { get; }
-        public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-        public GroupBorderStyle GroupBorderStyle { get => (GroupBorderStyle)GetValue(GroupBorderStyleProperty); set => SetValue(GroupBorderStyleProperty, value); }
 
         /// <summary>Stored only; an emptied group stays in the layout here.</summary>
         public bool DestroyOnClosingChildren { get => (bool)GetValue(DestroyOnClosingChildrenProperty); set => SetValue(DestroyOnClosingChildrenProperty, value); }
 
-        /// <summary>The item of the selected tab in a tabbed group.</summary>
-        public BaseLayoutItem SelectedItem => _selectedItem;
-
         /// <summary>Raised when items are added, removed, closed or restored in this group or a group inside it.</summary>
         public event EventHandler LayoutChanged;
-
-        /// <summary>Raised when another tab of a tabbed group is selected.</summary>
-        public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public void Add(BaseLayoutItem item) => Items.Add(item);
 
@@ -211,110 +181,40 @@ namespace DevExpress.Xpf.Docking
             RaiseLayoutChanged();
         }
 
-        /// <summary>Lays the items out again: as tabs, or in a row or column with splitters.</summary>
-        internal void RebuildHost()
+        /// <summary>Lays the items out again in a row with splitters.</summary>
+        private void RebuildHost()
         {
             if (GetValue(HostProperty) is Panel oldPanel)
                 oldPanel.Children.Clear();
-            if (GetValue(HostProperty) is TabControl oldTabs)
-                foreach (TabItem tab in oldTabs.Items)
-                    tab.Content = null;
-            SetValue(HostProperty, GroupBorderStyle == GroupBorderStyle.Tabbed ? CreateTabs() : CreateGrid());
-        }
-
-        private FrameworkElement CreateTabs()
-        {
-            var tabs = new TabControl();
-            foreach (var item in Items)
-            {
-                var tab = new TabItem { Content = item, Tag = item };
-                tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding(nameof(Caption)) { Source = item });
-                tabs.Items.Add(tab);
-            }
-            tabs.SelectionChanged += (s, e) =>
-            {
-                if (e.OriginalSource != tabs)
-                    return;
-                var old = _selectedItem;
-                _selectedItem = (tabs.SelectedItem as TabItem)?.Tag as BaseLayoutItem;
-                if (old != _selectedItem)
-                    SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(_selectedItem, old));
-            };
-            tabs.SelectedIndex = tabs.Items.Count > 0 ? 0 : -1;
-            return tabs;
-        }
-
-        private FrameworkElement CreateGrid()
-        {
             var grid = new System.Windows.Controls.Grid();
-            var horizontal = Orientation == Orientation.Horizontal;
-            var index = 0;
             foreach (var item in Items)
             {
-                if (index > 0)
+                if (grid.Children.Count > 0)
                 {
-                    AddDefinition(grid, horizontal, GridLength.Auto);
-                    var splitter = new GridSplitter
-                    {
-                        ResizeBehavior = GridResizeBehavior.PreviousAndNext,
-                        HorizontalAlignment = HorizontalAlignment.Stretch,
-                        VerticalAlignment = VerticalAlignment.Stretch,
-                        Width = horizontal ? 4 : double.NaN,
-                        Height = horizontal ? double.NaN : 4
-                    };
-                    Place(splitter, horizontal, index++);
+                    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                    var splitter = new GridSplitter { ResizeBehavior = GridResizeBehavior.PreviousAndNext, Width = 4 };
+                    System.Windows.Controls.Grid.SetColumn(splitter, grid.Children.Count);
                     grid.Children.Add(splitter);
                 }
-                AddDefinition(grid, horizontal, horizontal ? item.ItemWidth : item.ItemHeight);
-                Place(item, horizontal, index++);
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                System.Windows.Controls.Grid.SetColumn(item, grid.Children.Count);
                 grid.Children.Add(item);
             }
-            return grid;
-        }
-
-        private static void AddDefinition(System.Windows.Controls.Grid grid, bool horizontal, GridLength length)
-        {
-            if (horizontal)
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = length });
-            else
-                grid.RowDefinitions.Add(new RowDefinition { Height = length });
-        }
-
-        private static void Place(UIElement element, bool horizontal, int index)
-        {
-            if (horizontal)
-                System.Windows.Controls.Grid.SetColumn(element, index);
-            else
-                System.Windows.Controls.Grid.SetRow(element, index);
-        }
-    }
-
-    /// <summary>A group that shows its items as tabs.</summary>
-    public class TabbedGroup : LayoutGroup
-    {
-        public TabbedGroup()
-        {
-            GroupBorderStyle = GroupBorderStyle.Tabbed;
+            SetValue(HostProperty, grid);
         }
     }
 }
 
 namespace DevExpress.Xpf.Docking.Base
 {
-    public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
-
     public delegate void ShowingMenuEventHandler(object sender, ShowingMenuEventArgs e);
 
+    /// <summary>The item a group selected (the project's TabCaptionConverter reads its caption).</summary>
     public class SelectedItemChangedEventArgs : EventArgs
     {
-        public SelectedItemChangedEventArgs(BaseLayoutItem item, BaseLayoutItem oldItem)
-        {
-            Item = item;
-            OldItem = oldItem;
-        }
+        public SelectedItemChangedEventArgs(BaseLayoutItem item) => Item = item;
 
         public BaseLayoutItem Item { get; }
-        public BaseLayoutItem OldItem { get; }
     }
 
     /// <summary>Raised before an item's menu opens; clearing Show keeps it closed.</summary>

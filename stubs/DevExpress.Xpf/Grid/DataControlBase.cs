@@ -20,9 +20,7 @@ namespace DevExpress.Xpf.Grid
     public enum MultiSelectMode
     {
         None,
-        Row,
-        MultipleRow,
-        Cell
+        Row
     }
 
     public abstract class DataControlBase : Control
@@ -54,9 +52,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty ColumnsSourceProperty = DependencyProperty.Register(nameof(ColumnsSource), typeof(IEnumerable),
             typeof(DataControlBase), new PropertyMetadata(null, (d, e) => ((DataControlBase)d).OnColumnsSourceChanged(e.OldValue, e.NewValue)));
 
-        public static readonly DependencyProperty ColumnGeneratorTemplateProperty = DependencyProperty.Register(nameof(ColumnGeneratorTemplate),
-            typeof(DataTemplate), typeof(DataControlBase), new PropertyMetadata(null, (d, e) => ((DataControlBase)d).GenerateColumns()));
-
         public static readonly DependencyProperty ColumnGeneratorTemplateSelectorProperty = DependencyProperty.Register(
             nameof(ColumnGeneratorTemplateSelector), typeof(DataTemplateSelector), typeof(DataControlBase),
             new PropertyMetadata(null, (d, e) => ((DataControlBase)d).GenerateColumns()));
@@ -86,7 +81,6 @@ namespace DevExpress.Xpf.Grid
         public MultiSelectMode SelectionMode { get => (MultiSelectMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public string FilterString { get => (string)GetValue(FilterStringProperty); set => SetValue(FilterStringProperty, value); }
         public IEnumerable ColumnsSource { get => (IEnumerable)GetValue(ColumnsSourceProperty); set => SetValue(ColumnsSourceProperty, value); }
-        public DataTemplate ColumnGeneratorTemplate { get => (DataTemplate)GetValue(ColumnGeneratorTemplateProperty); set => SetValue(ColumnGeneratorTemplateProperty, value); }
         public DataTemplateSelector ColumnGeneratorTemplateSelector
         {
             get => (DataTemplateSelector)GetValue(ColumnGeneratorTemplateSelectorProperty);
@@ -98,9 +92,6 @@ namespace DevExpress.Xpf.Grid
 
         /// <summary>Grids have no group rows here.</summary>
         public bool IsGroupRowHandle(int rowHandle) => false;
-
-        /// <summary>The row object at a row handle (the index among the shown rows), or null.</summary>
-        public object GetRow(int rowHandle) => ViewCore?.GetRowObject(rowHandle);
 
         /// <summary>Sorts the rows by the field, ascending unless told otherwise.</summary>
         public void SortBy(string fieldName, ColumnSortOrder sortOrder = ColumnSortOrder.Ascending)
@@ -172,7 +163,9 @@ namespace DevExpress.Xpf.Grid
             return SelectedItem == null ? Enumerable.Empty<object>() : new[] { SelectedItem };
         }
 
-        protected abstract void RaiseSelectionChanged();
+        protected virtual void RaiseSelectionChanged()
+        {
+        }
 
         protected internal void ColumnsChanged() => ViewCore?.RefreshLayoutLater();
 
@@ -249,7 +242,7 @@ namespace DevExpress.Xpf.Grid
             {
                 foreach (var item in ColumnsSource)
                 {
-                    var template = ColumnGeneratorTemplateSelector?.SelectTemplate(item, this) ?? ColumnGeneratorTemplate;
+                    var template = ColumnGeneratorTemplateSelector?.SelectTemplate(item, this);
                     var content = template?.LoadContent();
                     var column = content as ColumnBase;
                     if (column == null && content is ContentControl host && host.Content is ColumnBase hosted)
@@ -305,27 +298,17 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void CustomColumnSortEventHandler(object sender, CustomColumnSortEventArgs e);
 
-    public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);
-
-    public class GridSelectionChangedEventArgs : EventArgs
-    {
-    }
-
     /// <summary>Asks for the order of two rows; set Result (negative, 0, positive) and Handled.</summary>
     public class CustomColumnSortEventArgs : EventArgs
     {
-        public CustomColumnSortEventArgs(ColumnBase column, object row1, object row2, object value1, object value2)
+        public CustomColumnSortEventArgs(ColumnBase column, object value1, object value2)
         {
             Column = column;
-            Row1 = row1;
-            Row2 = row2;
             Value1 = value1;
             Value2 = value2;
         }
 
         public ColumnBase Column { get; }
-        public object Row1 { get; }
-        public object Row2 { get; }
         public object Value1 { get; }
         public object Value2 { get; }
         public int Result { get; set; }
@@ -364,11 +347,7 @@ namespace DevExpress.Xpf.Grid
 
         public event CustomColumnSortEventHandler CustomColumnSort;
 
-        public event GridSelectionChangedEventHandler SelectionChanged;
-
         internal override IEnumerable<ColumnBase> DeclaredColumns => Columns;
-
-        protected override void RaiseSelectionChanged() => SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
 
         internal bool RaiseCustomColumnSort(CustomColumnSortEventArgs e)
         {

@@ -27,9 +27,6 @@ namespace DevExpress.Xpf.Grid
     public abstract class DataViewBase : Control
     {
         public static readonly DependencyProperty AllowEditingProperty = Register(nameof(AllowEditing), typeof(bool), true);
-        public static readonly DependencyProperty ShowColumnHeadersProperty = Register(nameof(ShowColumnHeaders), typeof(bool), true);
-        public static readonly DependencyProperty ShowHorizontalLinesProperty = Register(nameof(ShowHorizontalLines), typeof(bool), true);
-        public static readonly DependencyProperty ShowVerticalLinesProperty = Register(nameof(ShowVerticalLines), typeof(bool), true);
         public static readonly DependencyProperty ShowTotalSummaryProperty = Register(nameof(ShowTotalSummary), typeof(bool), false);
         public static readonly DependencyProperty RowMinHeightProperty = Register(nameof(RowMinHeight), typeof(double), 20.0);
         public static readonly DependencyProperty RowDoubleClickCommandProperty = DependencyProperty.Register(nameof(RowDoubleClickCommand),
@@ -65,9 +62,6 @@ namespace DevExpress.Xpf.Grid
         public DataControlBase DataControl { get; private set; }
 
         public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
-        public bool ShowColumnHeaders { get => (bool)GetValue(ShowColumnHeadersProperty); set => SetValue(ShowColumnHeadersProperty, value); }
-        public bool ShowHorizontalLines { get => (bool)GetValue(ShowHorizontalLinesProperty); set => SetValue(ShowHorizontalLinesProperty, value); }
-        public bool ShowVerticalLines { get => (bool)GetValue(ShowVerticalLinesProperty); set => SetValue(ShowVerticalLinesProperty, value); }
         public bool ShowTotalSummary { get => (bool)GetValue(ShowTotalSummaryProperty); set => SetValue(ShowTotalSummaryProperty, value); }
         public double RowMinHeight { get => (double)GetValue(RowMinHeightProperty); set => SetValue(RowMinHeightProperty, value); }
 
@@ -199,10 +193,7 @@ namespace DevExpress.Xpf.Grid
             }
             Grid.AutoGenerateColumns = !IsTree && _columns.Count == 0;
             Grid.SelectionMode = DataControl.SelectionMode == MultiSelectMode.None ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
-            Grid.HeadersVisibility = ShowColumnHeaders ? DataGridHeadersVisibility.Column : DataGridHeadersVisibility.None;
-            Grid.GridLinesVisibility = ShowHorizontalLines
-                ? ShowVerticalLines ? DataGridGridLinesVisibility.All : DataGridGridLinesVisibility.Horizontal
-                : ShowVerticalLines ? DataGridGridLinesVisibility.Vertical : DataGridGridLinesVisibility.None;
+            Grid.HeadersVisibility = DataGridHeadersVisibility.Column;
             Grid.IsReadOnly = !AllowEditing;
             Grid.MinRowHeight = RowMinHeight;
             RefreshRows();
@@ -311,11 +302,8 @@ namespace DevExpress.Xpf.Grid
             var gridColumn = cell?.Column ?? header?.Column;
             var column = gridColumn != null && _columns.TryGetValue(gridColumn, out var found) ? found : null;
             var rowHandle = row == null ? DataControlBase.InvalidRowHandle : Grid.ItemContainerGenerator.IndexFromContainer(row);
-            return CreateHitInfo(column, rowHandle, row != null, header != null, inGrid && row == null && header == null && !inScrollBar);
+            return new GridViewHitInfoBase(column, rowHandle, row != null, header != null, inGrid && row == null && header == null && !inScrollBar);
         }
-
-        protected virtual GridViewHitInfoBase CreateHitInfo(ColumnBase column, int rowHandle, bool inRow, bool inColumnHeader, bool isDataArea) =>
-            new TableViewHitInfo(column, rowHandle, inRow, inColumnHeader, isDataArea);
 
         /// <summary>Sorts siblings or rows: the CustomColumnSort answer for custom columns, else the values' order.</summary>
         protected IEnumerable<T> Sort<T>(IEnumerable<T> rows, Func<T, object> rowObject, Func<ColumnBase, T, T, object, object, int?> custom)
@@ -578,12 +566,6 @@ namespace DevExpress.Xpf.Grid
 
     public class TableView : DataViewBase
     {
-        public static readonly DependencyProperty ShowGroupPanelProperty = DependencyProperty.Register(nameof(ShowGroupPanel), typeof(bool),
-            typeof(TableView), new PropertyMetadata(true));
-
-        /// <summary>Grouping is not shown by this stand-in.</summary>
-        public bool ShowGroupPanel { get => (bool)GetValue(ShowGroupPanelProperty); set => SetValue(ShowGroupPanelProperty, value); }
-
         protected override IList BuildRows()
         {
             if (DataControl?.ItemsSource is not IEnumerable source)
@@ -593,7 +575,7 @@ namespace DevExpress.Xpf.Grid
             var grid = DataControl as GridControl;
             return Sort(rows, r => r, (column, a, b, v1, v2) =>
             {
-                var e = new CustomColumnSortEventArgs(column, a, b, v1, v2);
+                var e = new CustomColumnSortEventArgs(column, v1, v2);
                 return grid != null && grid.RaiseCustomColumnSort(e) ? e.Result : null;
             }).ToList();
         }
@@ -602,9 +584,7 @@ namespace DevExpress.Xpf.Grid
     public enum GridMenuType
     {
         Column,
-        RowCell,
-        TotalSummary,
-        GroupPanel
+        RowCell
     }
 
     public delegate void RowDoubleClickEventHandler(object sender, RowDoubleClickEventArgs e);
@@ -664,13 +644,5 @@ namespace DevExpress.Xpf.Grid
 
         /// <summary>True over the empty part of the rows area (no row, no header).</summary>
         public bool IsDataArea { get; }
-    }
-
-    public class TableViewHitInfo : GridViewHitInfoBase
-    {
-        public TableViewHitInfo(ColumnBase column, int rowHandle, bool inRow, bool inColumnHeader, bool isDataArea)
-            : base(column, rowHandle, inRow, inColumnHeader, isDataArea)
-        {
-        }
     }
 }

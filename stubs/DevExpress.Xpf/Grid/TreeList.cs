@@ -1,6 +1,6 @@
 // Plain stand-in for the DevExpress.Xpf.Grid tree list (not served by any registry): thin WPF types
 // that let the project's code compile and run; no vendor code. The tree is built from the rows by
-// KeyFieldName/ParentFieldName (or ChildNodesPath); the expanded nodes are shown as DataGrid rows.
+// KeyFieldName/ParentFieldName; the expanded nodes are shown as DataGrid rows.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,8 +51,6 @@ namespace DevExpress.Xpf.Grid
     {
         public static readonly DependencyProperty KeyFieldNameProperty = RegisterTree(nameof(KeyFieldName), typeof(string), null);
         public static readonly DependencyProperty ParentFieldNameProperty = RegisterTree(nameof(ParentFieldName), typeof(string), null);
-        public static readonly DependencyProperty ChildNodesPathProperty = RegisterTree(nameof(ChildNodesPath), typeof(string), null);
-        public static readonly DependencyProperty AutoExpandAllNodesProperty = RegisterTree(nameof(AutoExpandAllNodes), typeof(bool), false);
         public static readonly DependencyProperty ShowNodeImagesProperty = DependencyProperty.Register(nameof(ShowNodeImages), typeof(bool),
             typeof(TreeListView), new PropertyMetadata(false));
 
@@ -71,8 +69,6 @@ namespace DevExpress.Xpf.Grid
 
         public string KeyFieldName { get => (string)GetValue(KeyFieldNameProperty); set => SetValue(KeyFieldNameProperty, value); }
         public string ParentFieldName { get => (string)GetValue(ParentFieldNameProperty); set => SetValue(ParentFieldNameProperty, value); }
-        public string ChildNodesPath { get => (string)GetValue(ChildNodesPathProperty); set => SetValue(ChildNodesPathProperty, value); }
-        public bool AutoExpandAllNodes { get => (bool)GetValue(AutoExpandAllNodesProperty); set => SetValue(AutoExpandAllNodesProperty, value); }
 
         /// <summary>Stored only; this stand-in shows no node images.</summary>
         public bool ShowNodeImages { get => (bool)GetValue(ShowNodeImagesProperty); set => SetValue(ShowNodeImagesProperty, value); }
@@ -98,14 +94,11 @@ namespace DevExpress.Xpf.Grid
         internal TreeListNode[] GetSelectedNodes() => Grid?.SelectedItems.OfType<TreeListNode>().ToArray() ?? Array.Empty<TreeListNode>();
 
         internal override bool IsStructuralProperty(string propertyName) =>
-            base.IsStructuralProperty(propertyName) || propertyName == KeyFieldName || propertyName == ParentFieldName || propertyName == ChildNodesPath;
+            base.IsStructuralProperty(propertyName) || propertyName == KeyFieldName || propertyName == ParentFieldName;
 
         protected internal override object GetRowObjectOf(object gridItem) => (gridItem as TreeListNode)?.Content;
 
         protected override object GetGridItemOf(object rowObject) => GetNodeByContent(rowObject);
-
-        protected override GridViewHitInfoBase CreateHitInfo(ColumnBase column, int rowHandle, bool inRow, bool inColumnHeader, bool isDataArea) =>
-            new TreeListViewHitInfo(column, rowHandle, inRow, inColumnHeader, isDataArea);
 
         /// <summary>Builds the nodes from the rows, sorts the siblings and lists the expanded ones that pass the filter.</summary>
         protected override IList BuildRows()
@@ -115,17 +108,12 @@ namespace DevExpress.Xpf.Grid
             _nodesByRow.Clear();
             Nodes.Clear();
             var rows = (DataControl?.ItemsSource as IEnumerable)?.Cast<object>().Where(r => r != null).ToList() ?? new List<object>();
-            if (!string.IsNullOrEmpty(ChildNodesPath))
-            {
-                foreach (var row in rows)
-                    Nodes.Add(CreateNodeWithChildren(row, null));
-            }
-            else if (!string.IsNullOrEmpty(KeyFieldName) && !string.IsNullOrEmpty(ParentFieldName))
+            if (!string.IsNullOrEmpty(KeyFieldName) && !string.IsNullOrEmpty(ParentFieldName))
             {
                 var byKey = new Dictionary<object, TreeListNode>();
                 foreach (var row in rows)
                 {
-                    var node = CreateNode(row, null);
+                    var node = CreateNode(row);
                     var key = GetFieldValue(row, KeyFieldName);
                     if (key != null)
                         byKey[key] = node;
@@ -148,7 +136,7 @@ namespace DevExpress.Xpf.Grid
             else
             {
                 foreach (var row in rows)
-                    Nodes.Add(CreateNode(row, null));
+                    Nodes.Add(CreateNode(row));
             }
             SortNodes(Nodes);
             return ListVisibleNodes();
@@ -215,20 +203,11 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        private TreeListNode CreateNode(object row, TreeListNode parent)
+        private TreeListNode CreateNode(object row)
         {
-            var node = new TreeListNode(this, row) { ParentNode = parent };
-            node.SetExpandedSilently(_expanded.TryGetValue(KeyOf(row), out var expanded) ? expanded : AutoExpandAllNodes);
+            var node = new TreeListNode(this, row);
+            node.SetExpandedSilently(_expanded.TryGetValue(KeyOf(row), out var expanded) && expanded);
             _nodesByRow[row] = node;
-            return node;
-        }
-
-        private TreeListNode CreateNodeWithChildren(object row, TreeListNode parent)
-        {
-            var node = CreateNode(row, parent);
-            if (GetFieldValue(row, ChildNodesPath) is IEnumerable children)
-                foreach (var child in children.Cast<object>().Where(c => c != null && !_nodesByRow.ContainsKey(c)))
-                    node.Nodes.Add(CreateNodeWithChildren(child, node));
             return node;
         }
 
@@ -304,14 +283,6 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListNodeCollection : System.Collections.ObjectModel.Collection<TreeListNode>
     {
-    }
-
-    public class TreeListViewHitInfo : GridViewHitInfoBase
-    {
-        public TreeListViewHitInfo(ColumnBase column, int rowHandle, bool inRow, bool inColumnHeader, bool isDataArea)
-            : base(column, rowHandle, inRow, inColumnHeader, isDataArea)
-        {
-        }
     }
 
     public delegate void TreeListSelectionChangedEventHandler(object sender, TreeListSelectionChangedEventArgs e);

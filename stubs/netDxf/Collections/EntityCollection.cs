@@ -12,8 +12,6 @@ namespace netDxf.Collections
     {
         private readonly List<EntityObject> _entities = new List<EntityObject>();
 
-        public int Count => _entities.Count;
-
         internal void Add(EntityObject entity) => _entities.Add(entity);
 
         public IEnumerator<EntityObject> GetEnumerator() => _entities.GetEnumerator();

@@ -1,7 +1,6 @@
 // Stand-in for the netDxf library (not served by any registry): a small reader of ASCII DXF drawings,
 // written from this project's callers and the public DXF reference.
 using netDxf.Blocks;
-using netDxf.Tables;
 
 namespace netDxf.Entities
 {
@@ -10,7 +9,6 @@ namespace netDxf.Entities
     /// </summary>
     public abstract class EntityObject
     {
-        public Layer Layer { get; set; } = new Layer("0");
     }
 
     public class Line : EntityObject
@@ -119,7 +117,6 @@ namespace netDxf.Entities
         public List<Vector3> FitPoints { get; } = new List<Vector3>();
         public double[] Knots { get; set; } = Array.Empty<double>();
         public short Degree { get; set; } = 3;
-        public bool IsClosed { get; set; }
 
         /// <summary>
         /// Points along the curve, evenly spaced in the knot range; a spline given only by fit

@@ -3,17 +3,9 @@
 namespace netDxf.Tables
 {
     /// <summary>
-    /// The layer an entity is drawn on (group code 8); "0" when the drawing names none.
+    /// Nothing reads layers; the type keeps the namespace that FakeColorControl names in a using.
     /// </summary>
     public class Layer
     {
-        public Layer(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
-        public override string ToString() => Name;
     }
 }

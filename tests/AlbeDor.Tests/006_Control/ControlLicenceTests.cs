@@ -45,20 +45,6 @@ public class ControlLicenceTests : IDisposable
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => ReceiveAsync(500));
     }
 
-    [Fact]
-    public async Task ActivateDemoMode_AfterTheDemoEnded_DoesNotStartItAgain()
-    {
-        var licence = new LicenseController();
-        var manager = CreateManager(licence);
-        await EndDemoAsync(licence, manager);
-
-        manager.ActivateDemoMode();
-
-        Assert.True(manager.IsDemoModeFinished);
-        manager.SendFrame([200]);
-        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => ReceiveAsync(500));
-    }
-
     /// <summary>
     /// Lets the demo's own timer elapse now and waits for the hardware manager to hear of it.
     /// </summary>

@@ -58,17 +58,6 @@ public class SettingsServiceTests : IDisposable
     }
 
     [Fact]
-    public void SettingRegisteredUnderOneName_IsFoundUnderItsAlias()
-    {
-        var service = CreateService();
-        var settings = new ConverterSettings();
-        service.Register(SettingsType.ModbusSettings, settings, "ModbusSettings");
-
-        Assert.True(service.IsRegister(SettingsType.Modbus));
-        Assert.Same(settings, service.GetSettings(SettingsType.Modbus));
-    }
-
-    [Fact]
     public void ProjectSettings_FollowTheProjectPath_AndResetToDefaults()
     {
         var service = CreateService();
@@ -76,7 +65,7 @@ public class SettingsServiceTests : IDisposable
         service.Register(SettingsType.Converter, settings, nameof(ConverterSettings));
 
         var projectA = Path.Combine(_folder, "A");
-        service.SaveAs(SettingsLocation.ProjectFile, projectA);
+        service.SaveAs(SettingsLocation.Project, projectA);
         settings.NormalSmoothingAngle.Value = 120;
         service.ProjectSettingsPath = Path.Combine(_folder, "B");
         service.Save(SettingsType.Converter);

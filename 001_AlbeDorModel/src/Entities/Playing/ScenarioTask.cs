@@ -22,7 +22,7 @@ namespace AlbeDor.Model.Entities.Playing
                 Parent = parent as IPlayingEntity,
             };
             CopyRasterParams(clone);
-            Track.CloneSequence(this, clone, lcObjectsManager);
+            CloneSequence(clone, lcObjectsManager);
             return clone;
         }
     }

@@ -5,8 +5,6 @@ using AlbeDor.Model.Interfaces;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Utils.Collections;
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace AlbeDor.Model.Entities.Playing
 {
@@ -41,40 +39,8 @@ namespace AlbeDor.Model.Entities.Playing
                 _opacity = _opacity,
             };
             CopyRasterParams(clone);
-            CloneSequence(this, clone, lcObjectsManager);
+            CloneSequence(clone, lcObjectsManager);
             return clone;
-        }
-
-        /// <summary>
-        /// Fills target with copies of the children of source, at the same starts, and with copies
-        /// of the transitions joining them.
-        /// </summary>
-        internal static void CloneSequence<T>(Sequence<T> source, Sequence<T> target, BaseLCObjectsManager lcObjectsManager) where T : PlayingEntity
-        {
-            var clones = new Dictionary<int, T>();
-            var children = new List<KeyValuePair<T, long>>();
-            foreach (var (start, child) in source.StartToEntityDictionary)
-            {
-                var childClone = (T)child.Clone(lcObjectsManager, target);
-                clones[child.Id] = childClone;
-                children.Add(new KeyValuePair<T, long>(childClone, start));
-            }
-            var transitions = new List<Transition>();
-            foreach (var transition in source.Transitions)
-            {
-                if (clones.TryGetValue(transition.GetFirstItemId(), out var first)
-                    && clones.TryGetValue(transition.GetSecondItemId(), out var second))
-                {
-                    var transitionClone = new Transition(first, second, transition.IntersectionPoint)
-                    {
-                        Id = lcObjectsManager.GetNewCurrentId(),
-                        Name = transition.Name,
-                        TransitionType = transition.TransitionType,
-                    };
-                    transitions.Add(transitionClone);
-                }
-            }
-            target.ChangeSequence(children, null, transitions);
         }
     }
 }

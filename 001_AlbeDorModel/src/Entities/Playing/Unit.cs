@@ -19,7 +19,6 @@ namespace AlbeDor.Model.Entities.Playing
     public class Unit : PlayingEntityWithRaster
     {
         public event EventHandler TracksChanged;
-        public event EventHandler AutoSizeChanged;
 
         private readonly List<Track> _tracks = new();
         private readonly Dictionary<Track, Mixing> _trackToMixing = new();
@@ -48,7 +47,6 @@ namespace AlbeDor.Model.Entities.Playing
             {
                 if (_autoSize == value) return;
                 _autoSize = value;
-                AutoSizeChanged?.Invoke(this, EventArgs.Empty);
                 RaiseTotalTicksChanged();
             }
         }

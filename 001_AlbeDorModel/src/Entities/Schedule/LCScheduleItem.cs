@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.Enums;
 using Newtonsoft.Json;
@@ -53,12 +54,7 @@ namespace AlbeDor.Model.Entities.Schedule
         public WeekDays SelectedWeekDays
         {
             get => _selectedWeekDays;
-            set
-            {
-                if (_selectedWeekDays == value) return;
-                _selectedWeekDays = value;
-                OnChanged(nameof(SelectedWeekDays));
-            }
+            set => Set(ref _selectedWeekDays, value);
         }
 
         /// <summary>
@@ -67,12 +63,7 @@ namespace AlbeDor.Model.Entities.Schedule
         public DateTime SpecifiedDateTime
         {
             get => _specifiedDateTime;
-            set
-            {
-                if (_specifiedDateTime == value) return;
-                _specifiedDateTime = value;
-                OnChanged(nameof(SpecifiedDateTime));
-            }
+            set => Set(ref _specifiedDateTime, value);
         }
 
         /// <summary>
@@ -91,34 +82,19 @@ namespace AlbeDor.Model.Entities.Schedule
         public DateTime SpecifiedDateTimeFinish
         {
             get => _specifiedDateTimeFinish;
-            set
-            {
-                if (_specifiedDateTimeFinish == value) return;
-                _specifiedDateTimeFinish = value;
-                OnChanged(nameof(SpecifiedDateTimeFinish));
-            }
+            set => Set(ref _specifiedDateTimeFinish, value);
         }
 
         public StartTimeType TimeType
         {
             get => _timeType;
-            set
-            {
-                if (_timeType == value) return;
-                _timeType = value;
-                OnChanged(nameof(TimeType));
-            }
+            set => Set(ref _timeType, value);
         }
 
         public FinishTimeType FinishTimeType
         {
             get => _finishTimeType;
-            set
-            {
-                if (_finishTimeType == value) return;
-                _finishTimeType = value;
-                OnChanged(nameof(FinishTimeType));
-            }
+            set => Set(ref _finishTimeType, value);
         }
 
         /// <summary>
@@ -127,45 +103,25 @@ namespace AlbeDor.Model.Entities.Schedule
         public int Minutes
         {
             get => _minutes;
-            set
-            {
-                if (_minutes == value) return;
-                _minutes = value;
-                OnChanged(nameof(Minutes));
-            }
+            set => Set(ref _minutes, value);
         }
 
         public int MinutesFinish
         {
             get => _minutesFinish;
-            set
-            {
-                if (_minutesFinish == value) return;
-                _minutesFinish = value;
-                OnChanged(nameof(MinutesFinish));
-            }
+            set => Set(ref _minutesFinish, value);
         }
 
         public bool IsLooped
         {
             get => _isLooped;
-            set
-            {
-                if (_isLooped == value) return;
-                _isLooped = value;
-                OnChanged(nameof(IsLooped));
-            }
+            set => Set(ref _isLooped, value);
         }
 
         public bool IsFinishEnabled
         {
             get => _isFinishEnabled;
-            set
-            {
-                if (_isFinishEnabled == value) return;
-                _isFinishEnabled = value;
-                OnChanged(nameof(IsFinishEnabled));
-            }
+            set => Set(ref _isFinishEnabled, value);
         }
 
         /// <summary>
@@ -174,12 +130,7 @@ namespace AlbeDor.Model.Entities.Schedule
         public int DimmingLevel
         {
             get => _dimmingLevel;
-            set
-            {
-                if (_dimmingLevel == value) return;
-                _dimmingLevel = value;
-                OnChanged(nameof(DimmingLevel));
-            }
+            set => Set(ref _dimmingLevel, value);
         }
 
         /// <summary>
@@ -189,12 +140,7 @@ namespace AlbeDor.Model.Entities.Schedule
         public DateTime NextStartTime
         {
             get => _nextStartTime;
-            set
-            {
-                if (_nextStartTime == value) return;
-                _nextStartTime = value;
-                OnChanged(nameof(NextStartTime));
-            }
+            set => Set(ref _nextStartTime, value);
         }
 
         /// <summary>
@@ -205,12 +151,7 @@ namespace AlbeDor.Model.Entities.Schedule
         public DateTime RealStartTime
         {
             get => _realStartTime;
-            set
-            {
-                if (_realStartTime == value) return;
-                _realStartTime = value;
-                OnChanged(nameof(RealStartTime));
-            }
+            set => Set(ref _realStartTime, value);
         }
 
         /// <summary>
@@ -266,6 +207,16 @@ namespace AlbeDor.Model.Entities.Schedule
             return TimeType == StartTimeType.Time
                 ? SpecifiedDateTime.TimeOfDay.CompareTo(other.SpecifiedDateTime.TimeOfDay)
                 : Minutes.CompareTo(other.Minutes);
+        }
+
+        /// <summary>
+        /// Stores a value that differs and reports the change by the property's name.
+        /// </summary>
+        private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return;
+            field = value;
+            OnChanged(propertyName);
         }
 
         private void OnChanged(string propertyName)

@@ -7,6 +7,7 @@ using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Base;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.Interfaces;
+using AlbeDor.Model.LT;
 using AlbeDor.Model.Utils.CustomEventArgs;
 
 namespace AlbeDor.Model.Utils.Collections
@@ -254,6 +255,40 @@ namespace AlbeDor.Model.Utils.Collections
                 frame = firstFrame ?? secondFrame;
             }
             return frame != null;
+        }
+        #endregion
+
+        #region Clone
+        /// <summary>
+        /// Fills target with copies of the children of this sequence, at the same starts, and with
+        /// copies of the transitions joining them.
+        /// </summary>
+        protected void CloneSequence(Sequence<T> target, BaseLCObjectsManager lcObjectsManager)
+        {
+            var clones = new Dictionary<int, T>();
+            var children = new List<KeyValuePair<T, long>>();
+            foreach (var (start, child) in _startToEntity)
+            {
+                var childClone = (T)child.Clone(lcObjectsManager, target);
+                clones[child.Id] = childClone;
+                children.Add(new KeyValuePair<T, long>(childClone, start));
+            }
+            var transitions = new List<Transition>();
+            foreach (var transition in _transitions)
+            {
+                if (clones.TryGetValue(transition.GetFirstItemId(), out var first)
+                    && clones.TryGetValue(transition.GetSecondItemId(), out var second))
+                {
+                    var transitionClone = new Transition(first, second, transition.IntersectionPoint)
+                    {
+                        Id = lcObjectsManager.GetNewCurrentId(),
+                        Name = transition.Name,
+                        TransitionType = transition.TransitionType,
+                    };
+                    transitions.Add(transitionClone);
+                }
+            }
+            target.ChangeSequence(children, null, transitions);
         }
         #endregion
 

@@ -13,7 +13,5 @@ namespace AlbeDor.Hardware.Data.LCContainers
         }
 
         public IPEndPoint IpEndPoint { get; }
-
-        public override string ToString() => $"Art-Net {IpEndPoint}";
     }
 }

@@ -127,7 +127,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
 
         #region Clone
         /// <summary>
-        /// The effect's own settings, copied under parent.
+        /// The effect's name, length and own settings, copied under parent.
         /// </summary>
         protected abstract Effect Clone(IPlayingEntity parent);
 
@@ -135,8 +135,6 @@ namespace AlbeDor.Model.Entities.Playing.Effects
         {
             var clone = Clone(parent as IPlayingEntity);
             clone.Id = lcObjectsManager.GetNewCurrentId();
-            clone.Name = Name;
-            clone.TotalTicks = TotalTicks;
             CopyPlayingParams(clone);
             clone._canvasSize = _canvasSize;
             clone._canvasOffset = _canvasOffset;

@@ -19,14 +19,6 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ZoomAndPanControl
             DependencyProperty.Register(nameof(ContentScale), typeof(double), typeof(ZoomAndPanControl),
                 new FrameworkPropertyMetadata(1.0, OnContentScaleChanged, CoerceContentScale));
 
-        public static readonly DependencyProperty MinContentScaleProperty =
-            DependencyProperty.Register(nameof(MinContentScale), typeof(double), typeof(ZoomAndPanControl),
-                new FrameworkPropertyMetadata(0.05, OnScaleLimitChanged));
-
-        public static readonly DependencyProperty MaxContentScaleProperty =
-            DependencyProperty.Register(nameof(MaxContentScale), typeof(double), typeof(ZoomAndPanControl),
-                new FrameworkPropertyMetadata(10.0, OnScaleLimitChanged));
-
         public static readonly DependencyProperty ContentOffsetXProperty =
             DependencyProperty.Register(nameof(ContentOffsetX), typeof(double), typeof(ZoomAndPanControl),
                 new FrameworkPropertyMetadata(0.0, OnContentOffsetChanged, CoerceContentOffsetX));
@@ -39,6 +31,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ZoomAndPanControl
         /// One line of the scroll bar arrows, in view pixels.
         /// </summary>
         private const double LineSize = 16;
+
+        /// <summary>
+        /// The range ContentScale is kept in.
+        /// </summary>
+        private const double MinContentScale = 0.05;
+        private const double MaxContentScale = 10;
 
         private readonly ScaleTransform _scaleTransform = new ScaleTransform();
         private readonly TranslateTransform _translateTransform = new TranslateTransform();
@@ -55,18 +53,6 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ZoomAndPanControl
         {
             get => (double)GetValue(ContentScaleProperty);
             set => SetValue(ContentScaleProperty, value);
-        }
-
-        public double MinContentScale
-        {
-            get => (double)GetValue(MinContentScaleProperty);
-            set => SetValue(MinContentScaleProperty, value);
-        }
-
-        public double MaxContentScale
-        {
-            get => (double)GetValue(MaxContentScaleProperty);
-            set => SetValue(MaxContentScaleProperty, value);
         }
 
         public double ContentOffsetX
@@ -185,15 +171,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ZoomAndPanControl
             control.ScrollOwner?.InvalidateScrollInfo();
         }
 
-        private static void OnScaleLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            d.CoerceValue(ContentScaleProperty);
-        }
-
         private static object CoerceContentScale(DependencyObject d, object baseValue)
         {
-            var control = (ZoomAndPanControl)d;
-            return Math.Min(Math.Max((double)baseValue, control.MinContentScale), control.MaxContentScale);
+            return Math.Min(Math.Max((double)baseValue, MinContentScale), MaxContentScale);
         }
 
         private static void OnContentOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

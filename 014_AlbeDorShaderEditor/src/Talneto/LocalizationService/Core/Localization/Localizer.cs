@@ -27,8 +27,6 @@ namespace Talneto.LocalizationService.Core.Localization
 
         public event PropertyChangedEventHandler? PropertyChanged;
 
-        public string Language { get; private set; } = string.Empty;
-
         public string this[string key] => _strings.TryGetValue(key, out var value) ? value : key;
 
         public void SwitchLanguage(string language)
@@ -36,7 +34,6 @@ namespace Talneto.LocalizationService.Core.Localization
             using var stream = AssetLoader.Open(new Uri($"avares://{_assemblyName}/Assets/Localization/{language}.json"));
             _strings = JsonSerializer.Deserialize(stream, LocalizerJsonContext.Default.ConcurrentDictionaryStringString)
                        ?? new ConcurrentDictionary<string, string>();
-            Language = language;
 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(IndexerName));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(IndexerArrayName));
