@@ -36,8 +36,9 @@ namespace Assimp
         }
 
         /// <summary>
-        /// Without a hint the content decides the format. Material libraries cannot be found from a
-        /// stream, so its meshes get the default material.
+        /// Unless the hint is obj the content decides the format, as Assimp does for an extension none
+        /// of its readers takes. Material libraries cannot be found from a stream, so its meshes get
+        /// the default material.
         /// </summary>
         public Scene ImportFileFromStream(Stream stream, PostProcessSteps postProcessFlags, string formatHint = null)
         {
@@ -47,7 +48,7 @@ namespace Assimp
                 text = reader.ReadToEnd();
             }
             var hint = formatHint?.TrimStart('.');
-            bool isObj = string.IsNullOrEmpty(hint) ? ObjReader.LooksLikeObj(text) : string.Equals(hint, ObjFormat, StringComparison.OrdinalIgnoreCase);
+            bool isObj = string.Equals(hint, ObjFormat, StringComparison.OrdinalIgnoreCase) || ObjReader.LooksLikeObj(text);
             if (!isObj)
             {
                 throw new AssimpException("Error importing file: No suitable reader found for the file format of file \"$$$___magic___$$$." + hint + "\".");

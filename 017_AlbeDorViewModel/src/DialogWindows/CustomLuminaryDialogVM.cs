@@ -531,7 +531,7 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void ChangeIesFile(LCLamp lamp, double rotation)
         {
-            try { lamp.Luminary = _luminaryConverter.ImportFile(_repositoryLampVM.IesFilePath); lamp.IesRelativeFilePath = _repositoryLampVM.IesFilePath; }
+            try { lamp.Luminary = _luminaryConverter.ImportFile(_repositoryLampVM.IesFilePath) ?? throw new InvalidDataException(_repositoryLampVM.IesFilePath); lamp.IesRelativeFilePath = _repositoryLampVM.IesFilePath; }
             catch (Exception ex) { LogManager.GetCurrentClassLogger().Info(ex); _interactionService.ShowErrorBox(Resources.IesParseException, Resources.Error); _repositoryLampVM.IesFilePath = string.Empty; VisualiserVM = null; return; }
             VisualiserVM = new LumVisualiserViewModel(lamp.Luminary, rotation);
         }

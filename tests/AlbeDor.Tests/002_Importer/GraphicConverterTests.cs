@@ -1,8 +1,10 @@
 using System.Numerics;
 using System.Text;
+using AlbeDor.CommonEntities.Enums;
 using AlbeDor.Core.Services.Importer;
 using AlbeDor.Core.Services.Importer.Converters;
 using AlbeDor.Core.Services.Importer.Exceptions;
+using AlbeDor.UI.ResourcesEmbedded;
 using Xunit;
 
 namespace AlbeDor.Tests.Importer;
@@ -132,6 +134,23 @@ public class GraphicConverterTests : IDisposable
         Assert.Equal(1f, mesh.Lods[0].Positions.Max(p => p.X));
         Assert.Equal(2f, mesh.Lods[1].Positions.Max(p => p.X));
         Assert.Equal("Chair", Assert.Single(data.RootNode.Children).Name);
+    }
+
+    /// <summary>
+    /// The luminaire windows read the built-in models from the embedded resources with the fbx hint.
+    /// </summary>
+    [Theory]
+    [InlineData("CornellBox.fbx", "CornellBox:10")]
+    [InlineData("custom_lamp.fbx", "lc_body:10 lc_lightmesh:2")]
+    [InlineData("custom_lamp_cyl.fbx", "lc_body:46 lc_lightmesh:14")]
+    public void BuiltInModelStream_IsImportedAsTriangleMeshes(string name, string trianglesPerMesh)
+    {
+        using var stream = ResourceHelper.GetResource(name);
+
+        var data = _converter.ImportStream(stream, ".fbx");
+
+        Assert.All(data.Meshes, m => Assert.Equal(PrimitiveTypes.TriangleList, m.Lods[0].PrimitiveType));
+        Assert.Equal(trianglesPerMesh, string.Join(" ", data.Meshes.Select(m => $"{m.Name}:{m.Lods[0].Indices.Length / 3}")));
     }
 
     [Fact]
