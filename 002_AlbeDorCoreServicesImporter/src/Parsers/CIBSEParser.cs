@@ -19,10 +19,10 @@ namespace AlbeDor.Core.Services.Importer.Parsers
         const int MetersToMillies = 1000;
 
         /// <summary>
-        /// Static, so the dictionary is built once per process; later AddDictionary calls return
+        /// Per instance, so the dictionary is built once per parser; later AddDictionary calls return
         /// null and the base class must keep the first table.
         /// </summary>
-        static bool _isDictionaryLoaded = false;
+        bool _isDictionaryLoaded = false;
         public override LumDescriptor Load(string[] lines)
         {
             ParserName = CIBSEString;

@@ -17,7 +17,7 @@ public class IESParser : LumParser
     public IESParser() { }
     public static readonly string[] ValidExtensions = {".ies"};
 
-    private static bool _isDictionaryLoaded;
+    private bool _isDictionaryLoaded;
     private string _lastParameter = string.Empty;
     private readonly char[] _splitSeparator = new char[] { ' ', ',', '\t' };
 
@@ -43,8 +43,8 @@ public class IESParser : LumParser
 
     internal override Dictionary<string, Action<LumDescriptor, string>> AddDictionary()
     {
-        // The flag is static, so only the first parser instance in the process builds the keyword
-        // table. Every later call returns null.
+        // Only the first call on this instance builds its keyword table. Every later call returns
+        // null.
         if (_isDictionaryLoaded) return null;
         var dict = new Dictionary<string, Action<LumDescriptor, string>>();
         dict.Add("TEST", (ld, x) => {ld.Definition.Test += x;}); // test report number

@@ -90,10 +90,10 @@ namespace AlbeDor.Core.Services.Importer.Parsers
 
         private const string LDTString = "Eulumdat";
         /// <summary>
-        /// Static, so the dictionary is built once per process and later parsers get null from
+        /// Per instance, so the dictionary is built once per parser and later calls get null from
         /// AddDictionary.
         /// </summary>
-        private static bool _isDictionaryLoaded = false;
+        private bool _isDictionaryLoaded = false;
 
         public override LumDescriptor Load(string[] lines)
         {
@@ -104,7 +104,7 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             // Sized from the enum span: 41 - 32 + 1 = 10 entries.
             descriptor.Photometry.DirectRatios = new float[(int)StringNumbers.LastDirectRatio - (int)StringNumbers.FirstDirectRatio + 1];
 
-            // Must run before the header loop, because ParseMeta looks up setters in the shared
+            // Must run before the header loop, because ParseMeta looks up setters in the parser's
             // dictionary.
             InitDictionary();
 
@@ -312,6 +312,13 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                     break;
 
                 case (byte)Symmetry.VerticalSymmetry:
+                    for (int i = 1; i < ld.Photometry.AzimutCount; i++)
+                    {
+                        for (int j = 0; j < ld.Photometry.PolarCount; j++)
+                        {
+                            ld.Photometry.Candels[i, j] = ld.Photometry.Candels[0, j];
+                        }
+                    }
                     break;
 
                 case (byte)Symmetry.Symmetry0To180:
@@ -345,8 +352,8 @@ namespace AlbeDor.Core.Services.Importer.Parsers
         }
 
         /// <summary>
-        /// Works in quarters of the azimuth count: with 24 rows, rows 6..11 mirror rows 5..0 and
-        /// rows 12..17 copy rows 23..18. Integer division drops any remainder rows.
+        /// Works in quarters of the azimuth count: with 24 rows, rows 7..12 mirror rows 5..0 and
+        /// rows 13..18 copy rows 23..18. Integer division drops any remainder rows.
         /// </summary>
         private void Azimut270Symmetry(ref LumDescriptor ld)
         {
@@ -354,8 +361,8 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             {
                 for (int j = 0; j < ld.Photometry.PolarCount; j++)
                 {
-                    ld.Photometry.Candels[ld.Photometry.AzimutCount / 4 + i, j] = ld.Photometry.Candels[ld.Photometry.AzimutCount / 4 - i - 1, j];
-                    ld.Photometry.Candels[ld.Photometry.AzimutCount / 2 + i, j] = ld.Photometry.Candels[ld.Photometry.AzimutCount - i - 1, j];
+                    ld.Photometry.Candels[ld.Photometry.AzimutCount / 4 + i + 1, j] = ld.Photometry.Candels[ld.Photometry.AzimutCount / 4 - i - 1, j];
+                    ld.Photometry.Candels[ld.Photometry.AzimutCount / 2 + i + 1, j] = ld.Photometry.Candels[ld.Photometry.AzimutCount - i - 1, j];
                 }
             }
         }

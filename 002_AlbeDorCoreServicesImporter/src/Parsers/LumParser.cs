@@ -10,10 +10,10 @@ namespace AlbeDor.Core.Services.Importer.Parsers
     public abstract class LumParser
     {
         /// <summary>
-        /// Static and shared by every parser type; a key added first wins, later duplicates are
-        /// ignored.
+        /// One per parser instance, so its setters act on that instance; a key added first wins,
+        /// later duplicates are ignored.
         /// </summary>
-        private static readonly Dictionary<string, Action<LumDescriptor, string>> ParserDict = new Dictionary<string, Action<LumDescriptor, string>>(); //Всем парсерам нужен этот словарь одинакового типа, поэтому содержится тут
+        private readonly Dictionary<string, Action<LumDescriptor, string>> ParserDict = new Dictionary<string, Action<LumDescriptor, string>>(); //Всем парсерам нужен этот словарь одинакового типа, поэтому содержится тут
         public abstract LumDescriptor Load(string[] lines);
         internal abstract Dictionary<string, Action<LumDescriptor, string>> AddDictionary();
 

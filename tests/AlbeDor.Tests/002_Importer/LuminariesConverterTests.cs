@@ -31,11 +31,12 @@ public class LuminariesConverterTests : IDisposable
 
     /// <summary>
     /// Three polar and two azimuth angles; the candela multiplier is 2 and the units are given by
-    /// unitsCode (2 meters, 1 feet).
+    /// unitsCode (2 meters, 1 feet). Keyword lines go after the manufacturer.
     /// </summary>
-    private static string[] Ies(string unitsCode = "2", bool withTilt = true, bool allCandelas = true)
+    private static string[] Ies(string unitsCode = "2", bool withTilt = true, bool allCandelas = true, params string[] keywords)
     {
         var lines = new List<string> { "IESNA:LM-63-2002", "[TEST] T-1", "[MANUFAC] Acme" };
+        lines.AddRange(keywords);
         if (withTilt)
             lines.Add("TILT=NONE");
         lines.Add($"1 1000 2 3 2 1 {unitsCode} 0.5 0.6 0.1");
@@ -50,20 +51,21 @@ public class LuminariesConverterTests : IDisposable
 
     /// <summary>
     /// EULUMDAT: 42 header lines, then 2 azimuths, 3 polar angles and 6 intensities, one value per
-    /// line, no symmetry.
+    /// line, no symmetry; or the given symmetry, azimuths and intensities.
     /// </summary>
-    private static string[] Ldt(string lampCount = "1")
+    private static string[] Ldt(string lampCount = "1", string isym = "0", string[]? azimuths = null, string[]? candelas = null)
     {
+        azimuths ??= new[] { "0", "180" };
         var lines = new List<string>
         {
-            "Acme", "1", "0", "2", "180", "3", "45", "R-1", "Panel", "P-1", "panel.ldt", "2024-01-01",
+            "Acme", "1", isym, azimuths.Length.ToString(), "180", "3", "45", "R-1", "Panel", "P-1", "panel.ldt", "2024-01-01",
             "600", "300", "50", "580", "280", "0", "0", "0", "0", "100", "80", "1", "0", "1",
             lampCount, "LED", "3000", "4000", "80", "30"
         };
         lines.AddRange(Enumerable.Repeat("0.5", 10));
-        lines.AddRange(new[] { "0", "180" });
+        lines.AddRange(azimuths);
         lines.AddRange(new[] { "0", "45", "90" });
-        lines.AddRange(new[] { "300", "250", "100", "280", "230", "90" });
+        lines.AddRange(candelas ?? new[] { "300", "250", "100", "280", "230", "90" });
         return lines.ToArray();
     }
 
@@ -114,6 +116,48 @@ public class LuminariesConverterTests : IDisposable
 
         Assert.Equal(1500f, lum.LightFlux);
         Assert.Equal(new float[,] { { 600, 500, 200 }, { 560, 460, 180 } }, lum.Photometry.Candels);
+    }
+
+    [Fact]
+    public void IesMoreLine_ContinuesItsOwnKeyword_AlsoInTheSecondFileRead()
+    {
+        var converter = new LuminariesConverter();
+        string[] Wallwasher(string lamp) => Ies(keywords: new[] { "[LUMINAIRE] Wallwasher", "[MORE] asymmetric", "[LAMP] " + lamp });
+        converter.ImportFile(Write("first.ies", Wallwasher("LED-1")));
+
+        var second = converter.ImportFile(Write("second.ies", Wallwasher("LED-2")));
+
+        Assert.EndsWith("asymmetric", second.Definition.Luminaire);
+        Assert.Equal("LED-2", second.Definition.Lamp.Trim());
+    }
+
+    [Fact]
+    public void EulumdatSymmetry_FillsEveryCPlaneFromTheGivenOnes()
+    {
+        var converter = new LuminariesConverter();
+
+        // Isym 1: the one C0 plane stands for all.
+        var round = converter.ImportFile(Write("round.ldt", Ldt(isym: "1", azimuths: new[] { "0", "90", "180", "270" }, candelas: new[] { "300", "250", "100" })));
+        Assert.Equal(new float[,] { { 300, 250, 100 }, { 300, 250, 100 }, { 300, 250, 100 }, { 300, 250, 100 } }, round.Photometry.Candels);
+
+        // Isym 4: C0..C90 given; C90+x = C90-x and C180+x = C180-x.
+        var azimuths = Enumerable.Range(0, 8).Select(i => (i * 45).ToString()).ToArray();
+        var quad = converter.ImportFile(Write("quad.ldt", Ldt(isym: "4", azimuths: azimuths, candelas: new[] { "10", "11", "12", "20", "21", "22", "30", "31", "32" })));
+        Assert.Equal(new float[,] { { 10, 11, 12 }, { 20, 21, 22 }, { 30, 31, 32 }, { 20, 21, 22 }, { 10, 11, 12 }, { 20, 21, 22 }, { 30, 31, 32 }, { 20, 21, 22 } }, quad.Photometry.Candels);
+    }
+
+    [Fact]
+    public void CibseAfterEulumdat_KeepsItsLuminousAreas()
+    {
+        var converter = new LuminariesConverter();
+        converter.ImportFile(Write("first.ldt", Ldt()));
+
+        // TM14: header and counts on lines 1-12, then angles and intensities, shape and areas last.
+        var lum = converter.ImportFile(Write("spot.cib", "CIBSE TM14", "T-9 Lab", "CAT-1", "Spot", "LED", "", "", "",
+            "1 1 0.1 0.2 0.05", "1 12 12", "", "3 2", "0 45 90", "0 90", "100 80 20", "90 70 10", "1 0.01 0.02 0.03"));
+
+        Assert.Equal(0.03f, lum.Geometry.LumAreaEnd);
+        Assert.Empty(lum.Photometry.ColorConstant);
     }
 
     public static IEnumerable<object[]> MalformedFiles => new[]
