@@ -379,7 +379,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             string fileName = $"{_repositoryLampVM.Model.Id}.lcn";
             string fullPath = Path.Combine(primitiveDataPath, fileName);
             _saveLoadSceneObject.SaveSceneObject(geometryObjects.ToArray(), primitiveDataPath, fullPath, false);
-            _repositoryLampVM.Model.PrimitiveDataPath = LCFileManager.MakeRelativePath(primitiveDataPath, fullPath);
+            _repositoryLampVM.Model.PrimitiveDataPath = LCFileManager.MakeRelativePath(LCFileManager.UserRepositoryFolderPath, fullPath);
             // Both the scene object's own materials and those loaded into the preview cache are
             // saved next to the meshes.
             List<LCMaterial> materials = SceneObjectToAdd.Materials.ToList();

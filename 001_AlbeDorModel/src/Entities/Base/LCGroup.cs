@@ -87,7 +87,7 @@ namespace AlbeDor.Model.Entities.Base
 
             Change(entities, Array.Empty<T>());
         }
-        public void Save(string projectFolderPath) { }
+        public void Save(string projectFolderPath) { _savedEntities = _entities.Select(x => x.Id).ToArray(); }
         #endregion
     }
 }

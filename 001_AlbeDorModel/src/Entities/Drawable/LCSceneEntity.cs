@@ -389,6 +389,14 @@ namespace AlbeDor.Model.Entities.Drawable
             }
         }
 
+        public override void Save(string projectFolderPath)
+        {
+            base.Save(projectFolderPath);
+            _resourceInstanceIds = ResourceDataList.Select(x => x.InstanceId).ToArray();
+            _resourceLocatorIds = ResourceDataList.Select(x => x.MeshId).ToArray();
+            _resourceMaterialIds = ResourceDataList.Select(x => x.MaterialId).ToArray();
+        }
+
         public override void Load(List<ISaveLoad> primitives,
                                   int indexInPrimitives,
                                   string projectFolderPath)
