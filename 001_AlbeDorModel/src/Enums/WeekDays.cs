@@ -18,12 +18,19 @@ namespace AlbeDor.Model.Enums
         SpecifiedDate = NONE,
         Never = NONE,
 
+        [Description("Mon")]
         MON = 1 << 0,
+        [Description("Tue")]
         TUE = 1 << 1,
+        [Description("Wed")]
         WED = 1 << 2,
+        [Description("Thu")]
         THU = 1 << 3,
+        [Description("Fri")]
         FRI = 1 << 4,
+        [Description("Sat")]
         SAT = 1 << 5,
+        [Description("Sun")]
         SUN = 1 << 6,
 
         Mon = MON,

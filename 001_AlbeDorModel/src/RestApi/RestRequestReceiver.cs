@@ -113,7 +113,7 @@ public class RestRequestReceiver
                     answer = new JObject()
                     {
                         ["running"] = _scheduleManager.IsSchedulerRunning,
-                        ["time"] = DateTime.Now.ToString("hh:mm:ss dd.MM.yyyy"),
+                        ["time"] = DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"),
                         ["project_name"] = _projectManager.CurrentProject?.Name ?? string.Empty
                     };
 
@@ -141,10 +141,11 @@ public class RestRequestReceiver
                             if (schedule.IsCurrent == true)
                             {
                                 groupObj["current_schedule_id"] = schedule.Index + 1;
-                                groupObj["current_scenario"] = schedule.NextScheduleItem?.Scenario.ScenarioDispName;
-                                groupObj["current_scenario_start"] = schedule.NextScheduleItem?.RealStartTime.ToString("hh:mm:ss dd.MM.yyyy");
+                                groupObj["current_scenario"] = schedule.CurrentScheduleItem?.Scenario.ScenarioDispName;
+                                groupObj["current_scenario_start"] = schedule.CurrentScheduleItem?.RealStartTime.ToString("HH:mm:ss dd.MM.yyyy");
                                 groupObj["next_scenario"] = schedule.NextScheduleItem?.Scenario.ScenarioDispName;
-                                groupObj["next_scenario_start"] = schedule.NextScheduleItem?.NextStartTime.ToString("hh:mm:ss dd.MM.yyyy");
+                                // The next task's coming start is its NextStartTime only when it is the current task too.
+                                groupObj["next_scenario_start"] = (schedule.NextScheduleItem == schedule.CurrentScheduleItem ? schedule.NextScheduleItem?.NextStartTime : schedule.NextScheduleItem?.RealStartTime)?.ToString("HH:mm:ss dd.MM.yyyy");
                             }
 
                             schedulesArray.Add(schedObj);

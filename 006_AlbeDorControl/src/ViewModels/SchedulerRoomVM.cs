@@ -167,7 +167,7 @@ namespace AlbeDor.Control.ViewModels {
 
         private Double _latitude;
         private Double _longitude;
-        private TimeSpan _utcOffset = TimeSpan.Zero;
+        private TimeZoneInfo _timeZone = TimeZoneInfo.Utc;
         /// <summary>
         /// The four caches are keyed by calendar date, and each is filled once per date until
         /// UpdateCelestial clears it.
@@ -186,7 +186,7 @@ namespace AlbeDor.Control.ViewModels {
             var task = GeoTimeZone.TimeZoneLookup.GetTimeZone(_latitude, _longitude);
             // Waits on the lookup result synchronously, on the thread that starts the scheduler.
             var timeZoneInfo = TimeZoneConverter.TZConvert.GetTimeZoneInfo(task.Result);
-            _utcOffset = timeZoneInfo.BaseUtcOffset;
+            _timeZone = timeZoneInfo;
             
             _nextSunriseCache.Clear();
             _lastSunriseCache.Clear();
@@ -214,15 +214,20 @@ namespace AlbeDor.Control.ViewModels {
                     nextCelestialTime = GetLastSunrise(dateTime);
             }
 
-            // The sunrise and sunset times are shifted by the zone's base UTC offset only;
-            // daylight saving time is not added.
-            return nextCelestialTime + _utcOffset;
+            return nextCelestialTime;
         }
+
+        /// <summary>
+        /// The sun time found from the start of the date's day in the project's time zone (the
+        /// Celestial methods count in UTC), as the time of day in that zone, summer time included.
+        /// </summary>
+        private TimeSpan GetLocalTime(Func<double, double, DateTime, DateTime> getSunTime, DateTime dateTime) =>
+            TimeZoneInfo.ConvertTimeFromUtc(getSunTime(_latitude, _longitude, dateTime.Date - _timeZone.GetUtcOffset(dateTime.Date)), _timeZone).TimeOfDay;
 
         private TimeSpan GetLastSunrise(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_lastSunriseCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Last_SunRise(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Last_SunRise, dateTime);
                 _lastSunriseCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -231,7 +236,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetNextSunrise(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_nextSunriseCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Next_SunRise(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Next_SunRise, dateTime);
                 _nextSunriseCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -240,7 +245,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetLastSunset(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_lastSunsetCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Last_SunSet(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Last_SunSet, dateTime);
                 _lastSunsetCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -249,7 +254,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetNextSunset(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_nextSunsetCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Next_SunSet(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Next_SunSet, dateTime);
                 _nextSunsetCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -425,8 +430,10 @@ namespace AlbeDor.Control.ViewModels {
             var values = _modbusReceiver.GetHoldingRegister(startAddress, numberOfPoints);
             _changed = false;
             // A write that starts at register 0 is taken as start or stop only, and no other
-            // values in it are read.
+            // values in it are read. A value that matches the running state is skipped, as is the
+            // program's own write of it in SchedulerBlock_IsPlayChanged.
             if (startAddress == 0) {
+                if (IsRunning == (values[0] != 0)) return;
                 if (values[0] == 0) {
                     Application.Current.Dispatcher.Invoke(() => SchedulerBlock_IsPlayChanged(false));
                     NLog.LogManager.GetCurrentClassLogger().Debug($"MODBUS: Stoping scheduler");

@@ -38,7 +38,7 @@ public class ScheduleItemVMTests
     }
 
     [Fact]
-    public void PickedDates_AreShownAsRunsOfConsecutiveDays()
+    public void PickedDates_AreShownAsRunsOfConsecutiveDays_AndPickedWeekDaysByTheirShortNames()
     {
         var item = new LCScheduleItem { SelectedWeekDays = WeekDays.SpecifiedDate };
         var row = new ScheduleItemVM(item);
@@ -46,5 +46,10 @@ public class ScheduleItemVMTests
         item.SpecifiedDateTimes = [new(2024, 3, 1), new(2024, 3, 2), new(2024, 3, 3), new(2024, 3, 10), new(2024, 3, 12), new(2024, 3, 13)];
 
         Assert.Equal("01.03.24-03.03.24, 10.03.24, 12.03.24-13.03.24", row.DatesAsString);
+
+        item.SpecifiedDateTimes = [];
+        item.SelectedWeekDays = WeekDays.WorkDays;
+
+        Assert.Equal("Mon Tue Wed Thu Fri ", row.DatesAsString);
     }
 }
