@@ -1,7 +1,7 @@
 // Stand-in for the GeoTimeZone library (not served by any registry): the IANA time zone of a place. It
 // takes the zone of the nearest place listed in the tz database's zone.tab (each zone's main city, with
 // its latitude and longitude, as NodaTime ships it), by great-circle distance. Near a border the nearest
-// listed city may lie across it; the Control scheduler uses only the zone's base UTC offset.
+// listed city may lie across it.
 using NodaTime.TimeZones;
 
 namespace GeoTimeZone

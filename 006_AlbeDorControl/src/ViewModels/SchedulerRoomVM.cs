@@ -430,10 +430,8 @@ namespace AlbeDor.Control.ViewModels {
             var values = _modbusReceiver.GetHoldingRegister(startAddress, numberOfPoints);
             _changed = false;
             // A write that starts at register 0 is taken as start or stop only, and no other
-            // values in it are read. A value that matches the running state is skipped, as is the
-            // program's own write of it in SchedulerBlock_IsPlayChanged.
+            // values in it are read.
             if (startAddress == 0) {
-                if (IsRunning == (values[0] != 0)) return;
                 if (values[0] == 0) {
                     Application.Current.Dispatcher.Invoke(() => SchedulerBlock_IsPlayChanged(false));
                     NLog.LogManager.GetCurrentClassLogger().Debug($"MODBUS: Stoping scheduler");
@@ -579,6 +577,9 @@ namespace AlbeDor.Control.ViewModels {
         }
 
         private void SchedulerBlock_IsPlayChanged(bool isPlay) {
+            // A start while running or a stop while stopped does nothing, so the program's own write
+            // of register 0 and change of IsPlay below, which both come back here, end at once.
+            if (IsRunning == isPlay) return;
             if (isPlay) {
                 UpdateCelestial();
                 _multiPlayer.Start();
