@@ -167,7 +167,7 @@ namespace AlbeDor.Control.ViewModels {
 
         private Double _latitude;
         private Double _longitude;
-        private TimeSpan _utcOffset = TimeSpan.Zero;
+        private TimeZoneInfo _timeZone = TimeZoneInfo.Utc;
         /// <summary>
         /// The four caches are keyed by calendar date, and each is filled once per date until
         /// UpdateCelestial clears it.
@@ -186,7 +186,7 @@ namespace AlbeDor.Control.ViewModels {
             var task = GeoTimeZone.TimeZoneLookup.GetTimeZone(_latitude, _longitude);
             // Waits on the lookup result synchronously, on the thread that starts the scheduler.
             var timeZoneInfo = TimeZoneConverter.TZConvert.GetTimeZoneInfo(task.Result);
-            _utcOffset = timeZoneInfo.BaseUtcOffset;
+            _timeZone = timeZoneInfo;
             
             _nextSunriseCache.Clear();
             _lastSunriseCache.Clear();
@@ -214,15 +214,20 @@ namespace AlbeDor.Control.ViewModels {
                     nextCelestialTime = GetLastSunrise(dateTime);
             }
 
-            // The sunrise and sunset times are shifted by the zone's base UTC offset only;
-            // daylight saving time is not added.
-            return nextCelestialTime + _utcOffset;
+            return nextCelestialTime;
         }
+
+        /// <summary>
+        /// The sun time found from the start of the date's day in the project's time zone (the
+        /// Celestial methods count in UTC), as the time of day in that zone, summer time included.
+        /// </summary>
+        private TimeSpan GetLocalTime(Func<double, double, DateTime, DateTime> getSunTime, DateTime dateTime) =>
+            TimeZoneInfo.ConvertTimeFromUtc(getSunTime(_latitude, _longitude, dateTime.Date - _timeZone.GetUtcOffset(dateTime.Date)), _timeZone).TimeOfDay;
 
         private TimeSpan GetLastSunrise(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_lastSunriseCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Last_SunRise(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Last_SunRise, dateTime);
                 _lastSunriseCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -231,7 +236,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetNextSunrise(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_nextSunriseCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Next_SunRise(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Next_SunRise, dateTime);
                 _nextSunriseCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -240,7 +245,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetLastSunset(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_lastSunsetCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Last_SunSet(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Last_SunSet, dateTime);
                 _lastSunsetCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -249,7 +254,7 @@ namespace AlbeDor.Control.ViewModels {
         private TimeSpan GetNextSunset(DateTime dateTime) {
             var key = dateTime.Date;
             if (!_nextSunsetCache.TryGetValue(key, out var timeSpan)) {
-                timeSpan = Celestial.Get_Next_SunSet(_latitude, _longitude, dateTime.Date).TimeOfDay;
+                timeSpan = GetLocalTime(Celestial.Get_Next_SunSet, dateTime);
                 _nextSunsetCache.Add(key, timeSpan);
             }
             return timeSpan;
@@ -572,6 +577,9 @@ namespace AlbeDor.Control.ViewModels {
         }
 
         private void SchedulerBlock_IsPlayChanged(bool isPlay) {
+            // A start while running or a stop while stopped does nothing, so the program's own write
+            // of register 0 and change of IsPlay below, which both come back here, end at once.
+            if (IsRunning == isPlay) return;
             if (isPlay) {
                 UpdateCelestial();
                 _multiPlayer.Start();
