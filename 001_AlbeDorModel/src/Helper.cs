@@ -23,13 +23,13 @@ namespace AlbeDor.Model
         /// </summary>
         public static readonly Dictionary<MeasureUnits, double> UnitsToDouble = new Dictionary<MeasureUnits, double>
         {
-            { CommonEntities.Enums.MeasureUnits.Meter, 1},
-            { CommonEntities.Enums.MeasureUnits.Millimeter, 0.001},
-            { CommonEntities.Enums.MeasureUnits.Centimeter, 0.01},
+            { CommonEntities.Enums.MeasureUnits.Meters, 1},
+            { CommonEntities.Enums.MeasureUnits.Millimeters, 0.001},
+            { CommonEntities.Enums.MeasureUnits.Centimeters, 0.01},
 
-            {CommonEntities.Enums.MeasureUnits.Kilometer, 1000},
-            { CommonEntities.Enums.MeasureUnits.Foot, 0.3048 },
-            { CommonEntities.Enums.MeasureUnits.Inch, 0.0254 },
+            {CommonEntities.Enums.MeasureUnits.Kilometers, 1000},
+            { CommonEntities.Enums.MeasureUnits.Feet, 0.3048 },
+            { CommonEntities.Enums.MeasureUnits.Inches, 0.0254 },
         };
 
         /// <summary>

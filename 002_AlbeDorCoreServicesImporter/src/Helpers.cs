@@ -36,9 +36,9 @@ namespace AlbeDor.Core.Services.Importer
         {
             switch (type)
             {
-                case Assimp.PrimitiveType.Point: return PrimitiveTypes.Point;
-                case Assimp.PrimitiveType.Line: return PrimitiveTypes.Line;
-                case Assimp.PrimitiveType.Triangle: return PrimitiveTypes.Triangle;
+                case Assimp.PrimitiveType.Point: return PrimitiveTypes.PointList;
+                case Assimp.PrimitiveType.Line: return PrimitiveTypes.LineList;
+                case Assimp.PrimitiveType.Triangle: return PrimitiveTypes.TriangleList;
 
                 default:
                     throw new Exception($"Model::AddVertexData(): Unknown primitive type");

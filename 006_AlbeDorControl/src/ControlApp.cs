@@ -47,9 +47,9 @@ public class ControlApp : Application
         var settingsService = composingRoot.Resolve<ISettingsService>();
         var applicationSettings = new ApplicationSettings();
         settingsService.Register(SettingsType.Application, applicationSettings, "Application");
-        settingsService.Register(SettingsType.HardwareSettings, new HardwareSettings { MonitorUsbPorts = true }, "HardwareSettings");
-        settingsService.Register(SettingsType.ModbusSettings, new ModbusSettings(), "ModbusSettings");
-        settingsService.Register(SettingsType.RESTSettings, new RESTSettings(), "RESTSettings");
+        settingsService.Register(SettingsType.Hardware, new HardwareSettings { MonitorUsbPorts = true }, "HardwareSettings");
+        settingsService.Register(SettingsType.Modbus, new ModbusSettings(), "ModbusSettings");
+        settingsService.Register(SettingsType.REST, new RESTSettings(), "RESTSettings");
 
         var appSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
         var locale = appSettings.SelectedLocale;

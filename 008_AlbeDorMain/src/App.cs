@@ -49,7 +49,7 @@ namespace AlbeDor.Main
             var settingsService = composingRoot.Resolve<ISettingsService>();
             var applicationSettings = new ApplicationSettings();
             settingsService.Register(SettingsType.Application, applicationSettings, "Application");
-            settingsService.Register(SettingsType.HardwareSettings, new HardwareSettings { MonitorUsbPorts = true }, "HardwareSettings");
+            settingsService.Register(SettingsType.Hardware, new HardwareSettings { MonitorUsbPorts = true }, "HardwareSettings");
             settingsService.Register(SettingsType.Modbus, new ModbusSettings(), "ModbusSettings");
             settingsService.Register(SettingsType.REST, new RESTSettings(), "RESTSettings");
 

@@ -73,15 +73,15 @@ namespace AlbeDor.Core.Services.RepositoryManager
 			return new RepositoryLamp()
 			{
 				Id=Guid.NewGuid(),
-				ApplicationType = LampApplicationTypes.室外,
+				ApplicationType = LampApplicationTypes.Outdoor,
 				Colors = "R G B",
-				ControlType = ControlTypes.线性控制,
-				MountingType = MountingTypes.嵌顶,
-				LampKind = LampKinds.直管灯,
+				ControlType = ControlTypes.Analog1_10v,
+				MountingType = MountingTypes.Recessed,
+				LampKind = LampKinds.Luminescent,
 				LightSurface = LightSurfaces.平面,
 				PixelCount = 1,
 				Power = 10,
-				Shape = LampShape.圆柱,
+				Shape = LampShape.Round,
 				Vmin = 220,Vmax= 220,
 				Length=0.1f,Width=0.1f,Height=0.1f,Weight=1f,
 				DateAdded=DateTime.Now
@@ -128,7 +128,7 @@ namespace AlbeDor.Core.Services.RepositoryManager
 						// would accept them.
 						Shape = Enum.IsDefined(typeof(LampShape),strValue)
 							? (LampShape)Enum.Parse(typeof(LampShape), strValue, true)
-							:LampShape.方形;
+							:LampShape.Square;
 					}
 					else if (paramName.Equals("GlassTypeId", StringComparison.CurrentCultureIgnoreCase))
 					{

@@ -14,7 +14,7 @@ namespace AlbeDor.CommonEntities
         {
             {BackgroundTaskType.Render, "Render"},
             {BackgroundTaskType.AutoSave, Resources.BackgroundTasks_AutoSaveTaskName},
-            {BackgroundTaskType.BakingLight, Resources.BackgroundTasks_BakingTaskName}
+            {BackgroundTaskType.Baking, Resources.BackgroundTasks_BakingTaskName}
         };
         private readonly Task _task;
         public readonly BackgroundTaskType TaskType;

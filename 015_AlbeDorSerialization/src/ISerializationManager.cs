@@ -8,7 +8,5 @@ public interface ISerializationManager {
 
 public enum SerializerSettingsVersions {
     Version1,
-    Version2,
-    // The plain Newtonsoft settings of Version1, without the vector converters.
-    Newtonsoft = Version1
+    Version2
 }

@@ -18,12 +18,6 @@ namespace AlbeDor.Mathematics
         /// <summary>
         /// yz-plane.
         /// </summary>
-        Yz = 5,
-
-        // Other names the engine uses for the same planes.
-        XY = Xy,
-        XZ = Xz,
-        OXZ = Xz,
-        YZ = Yz
+        Yz = 5
     }
 }

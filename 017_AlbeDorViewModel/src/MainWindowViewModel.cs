@@ -728,7 +728,7 @@ namespace AlbeDor.ViewModel
             InputEvent inputEvent = (InputEvent)obj;
             var graphicViewModel = (GraphicViewModel)BlocksVMs[BlockNames.Graphic];
             graphicViewModel.CtrlAltShift(inputEvent);
-            if (inputEvent.Type == InputEventType.Control)
+            if (inputEvent.Type == InputEventType.Ctrl)
                 Selection.IsCtrlHold = inputEvent.Down;
             if (inputEvent.Type == InputEventType.Shift)
                 Selection.IsShiftHold = inputEvent.Down;

@@ -107,12 +107,12 @@ public class Project : LCObject, ISaveLoad //项目类型对象，存储项目�
         // Relies on SettingsPath from UpdatePaths, so call UpdatePaths first.
         LCFileManager.CreateIfNotExist(SettingsPath, FileAttributes.Directory);
         settingsService.ProjectSettingsPath = SettingsPath;//设置服务器的路径
-        settingsService.Register(SettingsType.ProjectSettings, new ProjectSettings(), "ProjectSettings");
-        settingsService.Register(SettingsType.SchedulerSettings, new SchedulerSettings(), "SchedulerSettings");//在这里需要注册一下
+        settingsService.Register(SettingsType.Project, new ProjectSettings(), "ProjectSettings");
+        settingsService.Register(SettingsType.Scheduler, new SchedulerSettings(), "SchedulerSettings");//在这里需要注册一下
         // The old settings are disposed before the new ones are fetched; if the service returns
         // another type, ProjectSettings becomes null and scene sizes fall back to 1000.
         ProjectSettings?.Dispose();//释放原始注册和载入的设置
-        ProjectSettings = settingsService.GetSettings(SettingsType.ProjectSettings) as ProjectSettings;
+        ProjectSettings = settingsService.GetSettings(SettingsType.Project) as ProjectSettings;
     }
 
     public ProjectSettings ProjectSettings { get; private set; }

@@ -10,9 +10,6 @@ namespace AlbeDor.Model.Enums
     {
         [Description("Dmx512")]
         Dmx512 = 512,
-        DMX512 = Dmx512,
-        Size512 = Dmx512,
-        Universe512 = Dmx512,
 
         [Description("Dmx1024")]
         Dmx1024 = 1024,

@@ -7,9 +7,6 @@ namespace AlbeDor.Model.Enums
     {
         Time,    //point
         Sunrize, //relative to time interval
-        Sunset,  //relative to time interval
-        TIME = Time,
-        SUNRISE = Sunrize,
-        SUNSET = Sunset,
+        Sunset   //relative to time interval
     }
 }

@@ -10,7 +10,6 @@ namespace AlbeDor.Model.Enums
     {
         [Description("ArtNet")]
         ArtNet,
-        Artnet = ArtNet,
 
         [Description("sACN")]
         SAcn

@@ -7,11 +7,6 @@ namespace AlbeDor.Model.Enums
     {
         Time,    //point
         Sunrize, //relative to time interval
-        Sunset,  //relative to time interval
-        TIME = Time,
-        SUNRISE = Sunrize,
-        SUNSET = Sunset,
-        Absolute = Time,
-        Sunrise = Sunrize,
+        Sunset   //relative to time interval
     }
 }

@@ -409,7 +409,7 @@ namespace AlbeDor.Model.LT {
 			ViewPort viewPort = Engine.CurrentViewPort;
 			var boundingBox = bb;
 			// With no box given in Sector mode the whole scene is framed instead.
-			if (positioningType == PositioningTypes.Sector && bb == BoundingBox.Zero) {
+			if (positioningType == PositioningTypes.Positioning && bb == BoundingBox.Zero) {
 				boundingBox = Engine.GetSceneBounds();
 				// A scene-bounds size of exactly 1000 on every axis is replaced with a 4-unit cube
 				// centred on the origin.

@@ -33,14 +33,14 @@ namespace AlbeDor.Model.Rooms
         {
             set
             {
-                ((ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings)).ActiveViewPort.Value = (int)value;
+                ((ProjectSettings)_settingsService.GetSettings(SettingsType.Project)).ActiveViewPort.Value = (int)value;
                 OnRoomStateChanged();
                 ViewPortChanged?.Invoke();
             }
             get
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
-                if(settings == null) return ViewportsLayoutType.One;
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
+                if(settings == null) return ViewportsLayoutType.OnePane;
                 // Stored as int but read back through byte, so only values from 0 to 255 come back
                 // unchanged.
                 return (ViewportsLayoutType)(byte)settings.ActiveViewPort.Value;
@@ -54,13 +54,13 @@ namespace AlbeDor.Model.Rooms
         {
             set
             {
-                ((ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings)).AmbientAndDirectionalLightOnOff.Value = value;
+                ((ProjectSettings)_settingsService.GetSettings(SettingsType.Project)).AmbientAndDirectionalLightOnOff.Value = value;
                 OnRoomStateChanged();
                 AmbientAndDirectionalLightOnOffChanged?.Invoke();
             }
             get
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
                 if(settings == null) return AmbientAndDirectionalLight.Off;
                 return (AmbientAndDirectionalLight)settings.AmbientAndDirectionalLightOnOff.Value;
             }
@@ -73,7 +73,7 @@ namespace AlbeDor.Model.Rooms
         {
             set
             {
-                ((ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings)).LightOnOff.Value = value;
+                ((ProjectSettings)_settingsService.GetSettings(SettingsType.Project)).LightOnOff.Value = value;
                 // Turning lights on always turns fake colors off; turning them off leaves fake
                 // colors as they are.
                 if (value == Light.On)
@@ -85,7 +85,7 @@ namespace AlbeDor.Model.Rooms
             }
             get
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
                 if (settings == null) return Light.Off;
                 return (Light)settings.LightOnOff.Value;
             }
@@ -98,7 +98,7 @@ namespace AlbeDor.Model.Rooms
         {
             set
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
                 // Quietly ignored without project settings; unlike the other settings, this does
                 // not refresh engine behaviors.
                 if (settings == null || settings.SignalLevel == null) return;
@@ -107,7 +107,7 @@ namespace AlbeDor.Model.Rooms
             }
             get
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
                 if (settings == null) return 1.0f;
                 // Cast from the setting object itself, not from its Value as the other getters do.
                 return (float)settings.SignalLevel;
@@ -168,13 +168,13 @@ namespace AlbeDor.Model.Rooms
         {
             set
             {
-                ((ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings)).Grid3DVisibility.Value = value;
+                ((ProjectSettings)_settingsService.GetSettings(SettingsType.Project)).Grid3DVisibility.Value = value;
                 OnRoomStateChanged();
                 Grid3DVisibilityChanged?.Invoke();
             }
             get
             {
-                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+                var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
                 if (settings == null) return true;
                 return settings.Grid3DVisibility.Value;
             }
@@ -233,7 +233,7 @@ namespace AlbeDor.Model.Rooms
 
             RoomChanged?.Invoke(CurrentRoom);
 
-            var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.ProjectSettings);
+            var settings = (ProjectSettings)_settingsService.GetSettings(SettingsType.Project);
             // Only the main application keeps the room in project settings, so other hosts do not
             // overwrite it.
             if (settings != null && Helper.ApplicationName == "AlbeDor") // храним мод комнаты в настройках только для основного приложения.

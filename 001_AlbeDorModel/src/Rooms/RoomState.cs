@@ -20,7 +20,7 @@ public class RoomState {
 
     private LightZoneVisibility _lightZoneVisibility;
 	private bool _isolate;
-	private PositioningTypes _positioningType = PositioningTypes.Relative;
+	private PositioningTypes _positioningType = PositioningTypes.Positioning;
 	private ReferenceSystems _referenceSystem;
 	private TransformationCenterTypes _transformationCenter;
 	private bool _isPivotSelected;
@@ -40,129 +40,129 @@ public class RoomState {
 	public RoomState() {
 
 		// Nothing
-		_manipulationTypeTransitions[0, 0] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
+		_manipulationTypeTransitions[0, 0] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
 		// Row and column 5 get no entries anywhere in the table.
-		_manipulationTypeTransitions[0, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[0, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[0, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[0, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[0, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[0, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[0, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[0, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[0, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[0, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[0, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[0, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[0, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[0, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[0, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[0, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[0, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[0, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// Apply level
-		_manipulationTypeTransitions[1, 1] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
+		_manipulationTypeTransitions[1, 1] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
 		// Every row has an allowed move to column 0 (Nothing), which is what ResetGizmo relies on
 		// to leave any mode.
-		_manipulationTypeTransitions[1, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[1, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[1, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[1, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[1, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[1, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[1, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[1, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[1, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[1, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[1, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[1, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[1, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[1, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[1, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[1, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[1, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[1, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipAll
-		_manipulationTypeTransitions[2, 2] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[2, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[2, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[2, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[2, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[2, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[2, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[2, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[2, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[2, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[2, 2] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[2, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[2, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[2, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[2, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[2, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[2, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[2, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[2, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[2, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipMoveOrRail
-		_manipulationTypeTransitions[3, 3] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[3, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[3, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[3, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[3, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[3, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[3, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[3, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[3, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[3, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[3, 3] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[3, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[3, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[3, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[3, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[3, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[3, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[3, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[3, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[3, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipMoveInRail
-		_manipulationTypeTransitions[4, 4] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[4, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[4, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[4, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[4, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[4, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[4, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[4, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[4, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[4, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[4, 4] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[4, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[4, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[4, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[4, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[4, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[4, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[4, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[4, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[4, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipRotate
-		_manipulationTypeTransitions[6, 6] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[6, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[6, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[6, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[6, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[6, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[6, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[6, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[6, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[6, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[6, 6] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[6, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[6, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[6, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[6, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[6, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[6, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[6, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[6, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[6, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipSizeClusters
-		_manipulationTypeTransitions[7, 7] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[7, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[7, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[7, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[7, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[7, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[7, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[7, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[7, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[7, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[7, 7] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[7, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[7, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[7, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[7, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[7, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[7, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[7, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[7, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[7, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipPivot
-		_manipulationTypeTransitions[8, 8] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[8, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[8, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[8, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[8, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[8, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[8, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[8, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[8, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
-		_manipulationTypeTransitions[8, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[8, 8] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[8, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[8, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[8, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[8, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[8, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[8, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[8, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[8, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
+		_manipulationTypeTransitions[8, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipStart
-		_manipulationTypeTransitions[9, 9] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[9, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[9, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[9, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[9, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[9, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[9, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[9, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[9, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[9, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipEnd);
+		_manipulationTypeTransitions[9, 9] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
+		_manipulationTypeTransitions[9, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[9, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[9, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[9, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[9, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[9, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[9, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[9, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[9, 10] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Ruler);
 
 		// ManipEnd
-		_manipulationTypeTransitions[10, 10] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.Nothing);
+		_manipulationTypeTransitions[10, 10] = new Tuple<bool, ManipulationTypes>(false, ManipulationTypes.None);
 		// ManipEnd is not terminal. It can move to any other filled mode, the same as the other
 		// rows.
-		_manipulationTypeTransitions[10, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Nothing);
-		_manipulationTypeTransitions[10, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ApplySelLevel);
-		_manipulationTypeTransitions[10, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipAll);
-		_manipulationTypeTransitions[10, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveOrRail);
-		_manipulationTypeTransitions[10, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipMoveInRail);
-		_manipulationTypeTransitions[10, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipRotate);
-		_manipulationTypeTransitions[10, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipSizeClusters);
-		_manipulationTypeTransitions[10, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipPivot);
-		_manipulationTypeTransitions[10, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ManipStart);
+		_manipulationTypeTransitions[10, 0] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.None);
+		_manipulationTypeTransitions[10, 1] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Translate);
+		_manipulationTypeTransitions[10, 2] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Rotate);
+		_manipulationTypeTransitions[10, 3] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterDimension);
+		_manipulationTypeTransitions[10, 4] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterScale);
+		_manipulationTypeTransitions[10, 6] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.ClusterAngle);
+		_manipulationTypeTransitions[10, 7] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AttachToSurface);
+		_manipulationTypeTransitions[10, 8] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.AimingPoint);
+		_manipulationTypeTransitions[10, 9] = new Tuple<bool, ManipulationTypes>(true, ManipulationTypes.Scale);
 	}
 
 	/// <summary>
@@ -241,8 +241,8 @@ public class RoomState {
 	/// True for the move, in-rail move, rotate and ManipSize modes. ManipAll, ManipSizeClusters and
 	/// ManipPivot are not counted.
 	/// </summary>
-	public bool IsManipulationTypeCluster => ManipulationType == ManipulationTypes.ManipMoveOrRail || ManipulationType == ManipulationTypes.ManipMoveInRail 
-		|| ManipulationType == ManipulationTypes.ManipRotate || ManipulationType == ManipulationTypes.ManipSize;
+	public bool IsManipulationTypeCluster => ManipulationType == ManipulationTypes.ClusterDimension || ManipulationType == ManipulationTypes.ClusterScale 
+		|| ManipulationType == ManipulationTypes.ClusterAngle || ManipulationType == ManipulationTypes.ClusterRadius;
 	
 	
 	/// <summary>
@@ -272,9 +272,9 @@ public class RoomState {
     /// Nothing it returns early, without notifying and without clearing the pivot.
     /// </summary>
     public void ResetGizmo() {
-        if(ManipulationType == ManipulationTypes.Nothing)
+        if(ManipulationType == ManipulationTypes.None)
             return;
-        var eventArgs = SetValues(ManipulationTypes.Nothing, false);
+        var eventArgs = SetValues(ManipulationTypes.None, false);
         Notify(eventArgs);
     }
 

@@ -6,14 +6,14 @@ using AlbeDor.CommonEntities.UniParams;
 namespace AlbeDor.Model.Settings;
 
 /// <summary>
-/// Application-wide preferences, kept at SettingsLocation.AnyWhere rather than inside a project.
+/// Application-wide preferences, kept at SettingsLocation.Application rather than inside a project.
 /// Every param is built in the constructor, registered in List and then given its default.
 /// </summary>
 public class ApplicationSettings : BaseSetting
 {
     public ApplicationSettings()
     {
-        Location = SettingsLocation.AnyWhere;
+        Location = SettingsLocation.Application;
         // The recent-files list is capped at 20 entries, while the luminary and shader lists below
         // allow 100.
         Recent = new ListStringParam(AlbeDor.UI.Strings.Resources.Recent, nameof(Recent))
@@ -56,7 +56,7 @@ public class ApplicationSettings : BaseSetting
             // Bounds 0..360 span one full turn. The step defaults to 0 with RotateStepEnabled set
             // to false.
             RotateStep = new FloatParam(AlbeDor.UI.Strings.Resources.Settings_ObjectRotateStep, nameof(RotateStep),
-                ControlParamEnum.Percent)
+                ControlParamEnum.Slider)
             {
                 Maximum = 360,
                 Minimum = 0,
@@ -64,7 +64,7 @@ public class ApplicationSettings : BaseSetting
             TranslateStepEnabled = new BoolParam("TranslateStepEnabled", nameof(TranslateStepEnabled));
             // Bounded 0..100 and, like the rotate step, defaults to 0 with its enabled flag off.
             TranslateStep = new FloatParam(AlbeDor.UI.Strings.Resources.Settings_ObjectTranslateStep, nameof(TranslateStep),
-                ControlParamEnum.Percent)
+                ControlParamEnum.Slider)
             {
                 Maximum = 100,
                 Minimum = 0,
@@ -165,7 +165,7 @@ public class ApplicationSettings : BaseSetting
     {
         SelectedLocale.Value = "en";
         AutoSavePriod.Value = 300;
-        DefaultViewPortLayout.Value = ViewportsLayoutType.Left;
+        DefaultViewPortLayout.Value = ViewportsLayoutType.OnePane;
         Preview3DObjectsEnabled.Value = true;
         ProjectsFolderPath.Value = AlbeDor.Global.LCFileManager.DefaultProjectsPath;
         // The last-opened folder starts at the samples projects path, not at ProjectsFolderPath.

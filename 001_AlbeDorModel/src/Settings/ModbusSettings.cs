@@ -11,7 +11,7 @@ public class ModbusSettings : BaseSetting
 {
     public ModbusSettings()
     {
-        Location = SettingsLocation.AnyWhere;
+        Location = SettingsLocation.Application;
         Enabled = new BoolParam(AlbeDor.UI.Strings.Resources.Enabled, nameof(Enabled));
         // 0..247 is the Modbus unit address range, where 0 is the broadcast address. The default
         // is 1.

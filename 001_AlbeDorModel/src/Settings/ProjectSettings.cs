@@ -7,23 +7,23 @@ namespace AlbeDor.Model.Settings;
 
 /// <summary>
 /// Per-project scene and lighting options, stored inside the project
-/// (SettingsLocation.ProjectInternal) rather than with the application preferences.
+/// (SettingsLocation.Project) rather than with the application preferences.
 /// </summary>
 public class ProjectSettings : BaseSetting
 {
     public const string Name = "ProjectSettings";
     public ProjectSettings()
     {
-        Location = SettingsLocation.ProjectInternal;
+        Location = SettingsLocation.Project;
         // Width and length share the range 10..50000, and both default to 10000.
         SceneWidth = new IntParam(AlbeDor.UI.Strings.Resources.Settings_SceneWidth, nameof(SceneWidth),
-            ControlParamEnum.Percent)
+            ControlParamEnum.Slider)
         {
             Maximum = 50000,
             Minimum = 10,
         };
         SceneLength = new IntParam(AlbeDor.UI.Strings.Resources.Settings_SceneLength, nameof(SceneLength),
-            ControlParamEnum.Percent)
+            ControlParamEnum.Slider)
         {
             Maximum = 50000,
             Minimum = 10,

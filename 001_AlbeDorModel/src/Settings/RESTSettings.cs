@@ -12,7 +12,7 @@ public class RESTSettings : BaseSetting
 {
     public RESTSettings()
     {
-        Location = SettingsLocation.AnyWhere;
+        Location = SettingsLocation.Application;
         Enabled = new BoolParam(AlbeDor.UI.Strings.Resources.Enabled, nameof(Enabled));
         IpAddress = new StringParam(AlbeDor.UI.Strings.Resources.IpAddress, nameof(IpAddress));
         // Port must be within 1..65535, so 0 is rejected.

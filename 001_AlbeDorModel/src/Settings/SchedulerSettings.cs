@@ -14,7 +14,7 @@ public class SchedulerSettings : BaseSetting
 
     public SchedulerSettings()
     {
-        Location = SettingsLocation.ProjectInternal;
+        Location = SettingsLocation.Project;
         Started = new BoolParam(nameof(Started), nameof(Started));
         SchedulerFile = new StringParam(nameof(SchedulerFile), nameof(SchedulerFile));
         ScheduleFiles = new ListStringParam(nameof(ScheduleFiles), nameof(ScheduleFiles));

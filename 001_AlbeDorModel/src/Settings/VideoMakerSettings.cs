@@ -15,7 +15,7 @@ public class VideoMakerSettings : BaseSetting
     {
         // Stored under the key "VideoFps" rather than nameof(Fps), so it does not share a key with
         // ApplicationSettings.Fps.
-        Fps = new IntParam(AlbeDor.UI.Strings.Resources.VideoMaker_VideoFps, "VideoFps", ControlParamEnum.StringEdit);
+        Fps = new IntParam(AlbeDor.UI.Strings.Resources.VideoMaker_VideoFps, "VideoFps", ControlParamEnum.TextEdit);
         Resolution = new EnumParam(AlbeDor.UI.Strings.Resources.RenderToolParamName_Resolution, nameof(Resolution), typeof(RenderResolution));
 
         List.AddRange(new UniParam[]

@@ -98,7 +98,7 @@ public class ColorsMap : IColorsMap
     {
         // Returning to normal lighting restores only lamps flagged as lit; unlit ones keep
         // whatever the scene has.
-        if (_roomManager?.LightOnOff == Light.Normal)
+        if (_roomManager?.LightOnOff == Light.On)
         {
             SwitchOnLampsOnScene([.. _lamps.Where(x => x.IsLightOn)]);
         }

@@ -26,12 +26,12 @@ namespace AlbeDor.Model.Tools
 			_funcDict = new();
 			_funcDict[ManipulationTypes.Translate] = new();
 			_funcDict[ManipulationTypes.Rotate] = new();
-			_funcDict[ManipulationTypes.Universal] = new();
+			_funcDict[ManipulationTypes.TranslationWithRotation] = new();
 			_funcDict[ManipulationTypes.Scale] = new();
-			_funcDict[ManipulationTypes.Dimensions] = new();
-			_funcDict[ManipulationTypes.Size] = new();
-			_funcDict[ManipulationTypes.Radius] = new();
-			_funcDict[ManipulationTypes.Angle] = new();
+			_funcDict[ManipulationTypes.ClusterDimension] = new();
+			_funcDict[ManipulationTypes.ClusterScale] = new();
+			_funcDict[ManipulationTypes.ClusterRadius] = new();
+			_funcDict[ManipulationTypes.ClusterAngle] = new();
 
 			_funcDict[ManipulationTypes.Translate][ReferenceSystems.Local] = LocalTranslate;
 			_funcDict[ManipulationTypes.Translate][ReferenceSystems.Parent] = ParentTranslate;
@@ -49,21 +49,21 @@ namespace AlbeDor.Model.Tools
 
 			// Dimensions, Size, Radius and Angle likewise ignore the reference system and always
 			// use the local variant.
-			_funcDict[ManipulationTypes.Dimensions][ReferenceSystems.Local] = DimensionsLocal;
-			_funcDict[ManipulationTypes.Dimensions][ReferenceSystems.Parent] = DimensionsLocal;
-			_funcDict[ManipulationTypes.Dimensions][ReferenceSystems.World] = DimensionsLocal;
+			_funcDict[ManipulationTypes.ClusterDimension][ReferenceSystems.Local] = DimensionsLocal;
+			_funcDict[ManipulationTypes.ClusterDimension][ReferenceSystems.Parent] = DimensionsLocal;
+			_funcDict[ManipulationTypes.ClusterDimension][ReferenceSystems.World] = DimensionsLocal;
 
-			_funcDict[ManipulationTypes.Size][ReferenceSystems.Local] = SizeLocal;
-			_funcDict[ManipulationTypes.Size][ReferenceSystems.Parent] = SizeLocal;
-			_funcDict[ManipulationTypes.Size][ReferenceSystems.World] = SizeLocal;
+			_funcDict[ManipulationTypes.ClusterScale][ReferenceSystems.Local] = SizeLocal;
+			_funcDict[ManipulationTypes.ClusterScale][ReferenceSystems.Parent] = SizeLocal;
+			_funcDict[ManipulationTypes.ClusterScale][ReferenceSystems.World] = SizeLocal;
 
-			_funcDict[ManipulationTypes.Radius][ReferenceSystems.Local] = RadiusLocal;
-			_funcDict[ManipulationTypes.Radius][ReferenceSystems.Parent] = RadiusLocal;
-			_funcDict[ManipulationTypes.Radius][ReferenceSystems.World] = RadiusLocal;
+			_funcDict[ManipulationTypes.ClusterRadius][ReferenceSystems.Local] = RadiusLocal;
+			_funcDict[ManipulationTypes.ClusterRadius][ReferenceSystems.Parent] = RadiusLocal;
+			_funcDict[ManipulationTypes.ClusterRadius][ReferenceSystems.World] = RadiusLocal;
 
-			_funcDict[ManipulationTypes.Angle][ReferenceSystems.Local] = AngleLocal;
-			_funcDict[ManipulationTypes.Angle][ReferenceSystems.Parent] = AngleLocal;
-			_funcDict[ManipulationTypes.Angle][ReferenceSystems.World] = AngleLocal;
+			_funcDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Local] = AngleLocal;
+			_funcDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Parent] = AngleLocal;
+			_funcDict[ManipulationTypes.ClusterAngle][ReferenceSystems.World] = AngleLocal;
 		}
 
 		public GizmoArgs GetParameters(ManipulationTypes gt, LCSceneObject? sceneObjectUnderGizmo)
@@ -86,7 +86,7 @@ namespace AlbeDor.Model.Tools
 			Transforms transforms;
 			// The model centre is used only while the pivot itself is not selected; in every other
 			// case the gizmo sits on the pivot.
-			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.ModelCenter && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
+			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.CenterSelection && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
 			{
 				transforms = _sceneObjectUnderGizmo.GetSelectionTransforms();
 			}
@@ -105,7 +105,7 @@ namespace AlbeDor.Model.Tools
 			// the world axes.
 			var parentOrientation = _sceneObjectUnderGizmo.Parent?.GetPivotGlobalTransforms().Orientation ?? Quaternion.Identity;
 			Vector3 position;
-			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.ModelCenter && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
+			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.CenterSelection && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
 			{
 				position = _sceneObjectUnderGizmo.GetSelectionTransforms().Position;
 			}
@@ -118,7 +118,7 @@ namespace AlbeDor.Model.Tools
 
 		private GizmoArgs WorldTranslate()
 		{
-			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.ModelCenter && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
+			if (_roomManager.CurrentRoom.RoomState.TransformationCenter == TransformationCenterTypes.CenterSelection && !_roomManager.CurrentRoom.RoomState.IsPivotSelected)
 			{
 				// In world mode the model centre is the centre of the whole selection, not of the
 				// object under the gizmo.

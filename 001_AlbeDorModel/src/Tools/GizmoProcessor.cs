@@ -52,23 +52,23 @@ namespace AlbeDor.Model.Tools
             this._logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.Main3DViewSingleton);
 
             _actDict = new Dictionary<ManipulationTypes, Dictionary<ReferenceSystems, Action<ManipulationArgs>>>();
-            _actDict[ManipulationTypes.Dimensions] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
-            _actDict[ManipulationTypes.ClusterResize] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
+            _actDict[ManipulationTypes.ClusterDimension] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
+            _actDict[ManipulationTypes.ClusterScale] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
             _actDict[ManipulationTypes.RoomSizeChange] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
-            _actDict[ManipulationTypes.ChangeAngels] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
-            _actDict[ManipulationTypes.Rotation] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
-            _actDict[ManipulationTypes.Translation] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
+            _actDict[ManipulationTypes.ClusterAngle] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
+            _actDict[ManipulationTypes.Rotate] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
+            _actDict[ManipulationTypes.Translate] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
             _actDict[ManipulationTypes.Scale] = new Dictionary<ReferenceSystems, Action<ManipulationArgs>>();
 
             // Dimensions
-            _actDict[ManipulationTypes.Dimensions][ReferenceSystems.Local] = LocalDimension;
-            _actDict[ManipulationTypes.Dimensions][ReferenceSystems.World] = LocalDimension;
-            _actDict[ManipulationTypes.Dimensions][ReferenceSystems.Parent] = LocalDimension;
+            _actDict[ManipulationTypes.ClusterDimension][ReferenceSystems.Local] = LocalDimension;
+            _actDict[ManipulationTypes.ClusterDimension][ReferenceSystems.World] = LocalDimension;
+            _actDict[ManipulationTypes.ClusterDimension][ReferenceSystems.Parent] = LocalDimension;
 
             // Cluster Resize
-            _actDict[ManipulationTypes.ClusterResize][ReferenceSystems.Local] = LocalSizeChange;
-            _actDict[ManipulationTypes.ClusterResize][ReferenceSystems.World] = LocalSizeChange;
-            _actDict[ManipulationTypes.ClusterResize][ReferenceSystems.Parent] = LocalSizeChange;
+            _actDict[ManipulationTypes.ClusterScale][ReferenceSystems.Local] = LocalSizeChange;
+            _actDict[ManipulationTypes.ClusterScale][ReferenceSystems.World] = LocalSizeChange;
+            _actDict[ManipulationTypes.ClusterScale][ReferenceSystems.Parent] = LocalSizeChange;
 
             // Room Size Change
             _actDict[ManipulationTypes.RoomSizeChange][ReferenceSystems.Local] = LocalSizeChange;
@@ -76,14 +76,14 @@ namespace AlbeDor.Model.Tools
             _actDict[ManipulationTypes.RoomSizeChange][ReferenceSystems.Parent] = LocalSizeChange;
 
             // Cluster Angels Change
-            _actDict[ManipulationTypes.ChangeAngels][ReferenceSystems.Local] = AngelsChange;
-            _actDict[ManipulationTypes.ChangeAngels][ReferenceSystems.World] = AngelsChange;
-            _actDict[ManipulationTypes.ChangeAngels][ReferenceSystems.Parent] = AngelsChange;
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Local] = AngelsChange;
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.World] = AngelsChange;
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Parent] = AngelsChange;
 
             // Move Translation
-            _actDict[ManipulationTypes.Translation][ReferenceSystems.Local] = LocalTranslate;
-            _actDict[ManipulationTypes.Translation][ReferenceSystems.World] = WorldTranslate;
-            _actDict[ManipulationTypes.Translation][ReferenceSystems.Parent] = ParentTranslate;
+            _actDict[ManipulationTypes.Translate][ReferenceSystems.Local] = LocalTranslate;
+            _actDict[ManipulationTypes.Translate][ReferenceSystems.World] = WorldTranslate;
+            _actDict[ManipulationTypes.Translate][ReferenceSystems.Parent] = ParentTranslate;
 
             // Scale
             _actDict[ManipulationTypes.Scale][ReferenceSystems.Local] = LocalScale;
@@ -91,9 +91,9 @@ namespace AlbeDor.Model.Tools
             _actDict[ManipulationTypes.Scale][ReferenceSystems.Parent] = LocalScale;
 
             // Rotation
-            _actDict[ManipulationTypes.Rotation][ReferenceSystems.Local] = LocalRotate;
-            _actDict[ManipulationTypes.Rotation][ReferenceSystems.World] = WorldRotate;
-            _actDict[ManipulationTypes.Rotation][ReferenceSystems.Parent] = ParentRotate;
+            _actDict[ManipulationTypes.Rotate][ReferenceSystems.Local] = LocalRotate;
+            _actDict[ManipulationTypes.Rotate][ReferenceSystems.World] = WorldRotate;
+            _actDict[ManipulationTypes.Rotate][ReferenceSystems.Parent] = ParentRotate;
         }
 
         public void ProcessGizmoOut(ManipulationTypes manipulationType, ManipulationArgs args)
@@ -196,7 +196,7 @@ namespace AlbeDor.Model.Tools
 
             switch (_roomManager.CurrentRoom.RoomState.TransformationCenter)
             {
-                case TransformationCenterTypes.PivotPointSelected:
+                case TransformationCenterTypes.CenterPivot:
                     LocalObjectTranslateByCenterSelection(args);
                     break;
                 default:
@@ -349,7 +349,7 @@ namespace AlbeDor.Model.Tools
 
             switch (_roomManager.CurrentRoom.RoomState.TransformationCenter)
             {
-                case TransformationCenterTypes.PivotPointSelected:
+                case TransformationCenterTypes.CenterPivot:
                     {
                         WorldObjectRotateByCenterPivot(args);
                         break;
@@ -473,7 +473,7 @@ namespace AlbeDor.Model.Tools
 
             switch (_roomManager.CurrentRoom.RoomState.TransformationCenter)
             {
-                case TransformationCenterTypes.PivotPointSelected:
+                case TransformationCenterTypes.CenterPivot:
                     LocalObjectRotateByCenterPivot(args);
                     break;
                 default:
@@ -575,7 +575,7 @@ namespace AlbeDor.Model.Tools
 
             switch (_roomManager.CurrentRoom.RoomState.TransformationCenter)
             {
-                case TransformationCenterTypes.PivotPointSelected:
+                case TransformationCenterTypes.CenterPivot:
                     {
                         ParentObjectRotateByCenterPivot(args);
                         break;

@@ -33,7 +33,7 @@ public class MultiPlayer
 
     public MultiPlayer(IColorsMap colorsMap, ISettingsService settingsService)
     {
-        var applicationSettings = (ApplicationSettings?)settingsService.GetSettings(SettingsType.ApplicationSettings);
+        var applicationSettings = (ApplicationSettings?)settingsService.GetSettings(SettingsType.Application);
         _colorsMap = colorsMap ?? throw new ArgumentNullException(nameof(colorsMap));
         // Period in milliseconds, e.g. 25 fps gives 1000 / 25 = 40; without settings it defaults
         // to 40.

@@ -103,7 +103,7 @@ namespace AlbeDor.Model.Tools
 
         public ScenarioPlayer(IColorsMap colorsMap, ISettingsService settingsService)
         {
-            var applicationSettings = (ApplicationSettings?)settingsService.GetSettings(CommonEntities.Enums.SettingsType.ApplicationSettings);
+            var applicationSettings = (ApplicationSettings?)settingsService.GetSettings(CommonEntities.Enums.SettingsType.Application);
 
             UpdateFrame = true;
             _colorsMap = colorsMap ?? throw new ArgumentNullException(nameof(colorsMap));

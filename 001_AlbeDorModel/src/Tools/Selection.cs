@@ -99,7 +99,7 @@ namespace AlbeDor.Model.Tools
             var objects = objs.ToArray();
             if (objects.Length == 0 || !objects.All(x => x is LCRadialCluster))
             {
-                return ClusterTypes.Surface;
+                return ClusterTypes.Rectangular;
             }
             return ClusterTypes.Radial;
         }

@@ -109,7 +109,7 @@ namespace AlbeDor.Model.Utils
         /// </summary>
         private bool OnPreviewEmptySelection()
         {
-            return _manipulationType == ManipulationTypes.ClusterGizmo;
+            return _manipulationType == ManipulationTypes.ClusterDimension;
         }
 
         private bool OnPreviewClusterSelect()
@@ -205,10 +205,10 @@ namespace AlbeDor.Model.Utils
                 {
                     [ManipulationTypes.Translate] = trans,
                     [ManipulationTypes.Rotate] = rot,
-                    [ManipulationTypes.ClusterGizmo] = clusterDimension,
-                    [ManipulationTypes.ClusterScaleGizmo] = clusterScale,
-                    [ManipulationTypes.Attach] = attach,
-                    [ManipulationTypes.Angle] = angle,
+                    [ManipulationTypes.ClusterDimension] = clusterDimension,
+                    [ManipulationTypes.ClusterScale] = clusterScale,
+                    [ManipulationTypes.AttachToSurface] = attach,
+                    [ManipulationTypes.ClusterAngle] = angle,
                     [ManipulationTypes.AimingPoint] = aimingPoint,
                     [ManipulationTypes.Scale] = scale,
                     [ManipulationTypes.Ruler] = ruler

@@ -46,9 +46,9 @@ namespace AlbeDor.Model.VideoMaker
             _settings = new VideoMakerSettings();
             // Registers defaults, then reads back what the settings service holds. Resolution and
             // Fps change only when settings come back.
-            settingsService.Register(SettingsType.VideoMakerSettings, _settings, "VideoMakerSettings");
+            settingsService.Register(SettingsType.VideoMaker, _settings, "VideoMakerSettings");
 
-            _settings = (VideoMakerSettings)_settingsService.GetSettings(SettingsType.VideoMakerSettings);
+            _settings = (VideoMakerSettings)_settingsService.GetSettings(SettingsType.VideoMaker);
             if (_settings != null)
             {
                 Resolution = (RenderResolution)_settings.Resolution.Value;

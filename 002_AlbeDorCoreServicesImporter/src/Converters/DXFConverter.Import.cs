@@ -279,7 +279,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
 
             var mesh = new LCMesh(name, LCMeshDescription.Default);
             mesh.InsertTo(0, new LCMeshLod(Array.Empty<Vector3>(), null, null, null, null, Array.Empty<int>(),
-                PrimitiveTypes.Triangle, default(CullMode?), false, 0, mesh.Id, mesh.Name));
+                PrimitiveTypes.TriangleList, default(CullMode?), false, 0, mesh.Id, mesh.Name));
             mesh.AddRectangles(0, DefaultVertexColor, rectangles.ToArray());
             return mesh;
         }

@@ -347,12 +347,12 @@ public class IESParser : LumParser
         const float EPS = 0.000001f;
         // ReSharper restore InconsistentNaming
         
-        ld.Geometry.Shape = LumShapes.Rectangle;
+        ld.Geometry.Shape = LumShapes.RectangularBox;
 
         // if all dimensions are equal to 0 shape is undefined
         if (Math.Abs(ld.Geometry.Width) < EPS && Math.Abs(ld.Geometry.Length) < EPS && Math.Abs(ld.Geometry.Height) < EPS)
         {
-            ld.Geometry.Shape = LumShapes.Undefined;
+            ld.Geometry.Shape = LumShapes.Unknown;
             return;
         }
         
@@ -372,17 +372,17 @@ public class IESParser : LumParser
             if (ld.Geometry.Width < -EPS && Math.Abs(ld.Geometry.Length) < EPS)
             {
                 // Negative width, zero length and negative height describe a vertical cylinder.
-                ld.Geometry.Shape = LumShapes.BulbCylinder;
+                ld.Geometry.Shape = LumShapes.VerticalCylinder;
             }
             // when 1st or 2nd is equal to 0
             else if (Math.Abs(ld.Geometry.Width) < EPS || Math.Abs(ld.Geometry.Length) < EPS)
             {
-                ld.Geometry.Shape = LumShapes.BulbSphere;
+                ld.Geometry.Shape = LumShapes.Sphere;
             }
             // default case
             else
             {
-                ld.Geometry.Shape = LumShapes.BulbBox;
+                ld.Geometry.Shape = LumShapes.RectangularBox;
             }
         }
         // if dimm-3 > 0 then shape type defines exactly
@@ -396,7 +396,7 @@ public class IESParser : LumParser
             {
                 // Positive height with a negative width or length gives an ellipse. Otherwise the
                 // rectangle set earlier stays.
-                ld.Geometry.Shape = LumShapes.Ellipse;
+                ld.Geometry.Shape = LumShapes.EllipticDisk;
             }
         }
 

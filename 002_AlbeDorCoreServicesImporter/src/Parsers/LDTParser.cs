@@ -228,9 +228,9 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                         // the shape undefined.
                         if (number == 1 || number == 3)
                         {
-                            geometry.Shape = LumShapes.RectBase; //Т.е. 1 это эллипсоид или прямоугольник, в нашем случае - прямоугольник...
+                            geometry.Shape = LumShapes.RectangularBox; //Т.е. 1 это эллипсоид или прямоугольник, в нашем случае - прямоугольник...
                         }
-                        else geometry.Shape = LumShapes.Undefined;
+                        else geometry.Shape = LumShapes.Unknown;
                     }
                 }
             };

@@ -42,7 +42,7 @@ public class ViApp : Application
         var settingsService = root.Resolve<ISettingsService>();
         var appSettings = new ApplicationSettings();
         settingsService.Register(SettingsType.Application, appSettings, "Application");
-        settingsService.Register(SettingsType.HardwareSettings, new HardwareSettings() { MonitorUsbPorts = true },
+        settingsService.Register(SettingsType.Hardware, new HardwareSettings() { MonitorUsbPorts = true },
             "HardwareSettings");
         settingsService.Register(SettingsType.Modbus, new ModbusSettings(), "ModbusSettings");
         settingsService.Register(SettingsType.REST, new RESTSettings(), "RESTSettings");

@@ -168,6 +168,6 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
 
     protected override bool IsProjectSettingsChanged()
     {
-        return SettingsService.GetSettings(SettingsType.ProjectSettings).IsChanged;
+        return SettingsService.GetSettings(SettingsType.Project).IsChanged;
     }
 }

@@ -45,7 +45,7 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
 
         // A missing section leaves _restSettings null, and InitializeRestApi below would then
         // throw.
-        var restSettings = SettingsService.GetSettings(SettingsType.RESTSettings) as RESTSettings;
+        var restSettings = SettingsService.GetSettings(SettingsType.REST) as RESTSettings;
         if (restSettings != null)
         {
             // This handler runs on every setting change, not only on the enabled flag.

@@ -179,7 +179,7 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
         public void Save()
         {
             var cachedItems = GetCache();
-            var bytes = _serializationManager.Serialize(cachedItems, SerializerSettingsVersions.Newtonsoft);
+            var bytes = _serializationManager.Serialize(cachedItems, SerializerSettingsVersions.Version1);
 
             File.WriteAllBytes(DbFilePath, bytes);
         }

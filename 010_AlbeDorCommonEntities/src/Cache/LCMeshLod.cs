@@ -111,7 +111,7 @@ namespace AlbeDor.CommonEntities.Cache
 
         /// <summary>
         /// Перем. Векторные массивы, соответствующие вершинам примитивов в модели.
-        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.Tangents"/></para>
+        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.Tangent"/></para>
         /// Каждый элемент векторного массива <see cref="Tangents"/>, соответствует одной вершине модели <see cref="Positions"/>.
         /// </summary>
         [SaveLoad]
@@ -119,7 +119,7 @@ namespace AlbeDor.CommonEntities.Cache
 
         /// <summary>
         /// Перем. Векторные массивы, соответствующие вершинам примитивов в модели.
-        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.Bitangents"/></para>
+        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.Bitangent"/></para>
         /// Каждый элемент векторного массива <see cref="Bitangents"/>, соответствует одной вершине модели <see cref="Positions"/>.
         /// </summary>
         [SaveLoad]
@@ -127,7 +127,7 @@ namespace AlbeDor.CommonEntities.Cache
 
         /// <summary>
         /// Перем. Векторные массивы, соответствующие вершинам примитивов в модели.
-        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.TextureCoordinates"/></para>
+        /// <para> Используется если парарметр <see cref="VertexFormat"/> содержит <see cref="VertexFormatItem.TextureCoordinate"/></para>
         /// Каждый элемент векторного массива <see cref="TextureCoordinates"/>, соответствует одной вершине модели <see cref="Positions"/>.
         /// </summary>
         [SaveLoad]
@@ -286,11 +286,11 @@ namespace AlbeDor.CommonEntities.Cache
             if (Normals.Length != 0)
 				VertexFormat.Add(VertexFormatItem.Normal);
             if (Tangents.Length != 0)
-				VertexFormat.Add(VertexFormatItem.Tangents);
+				VertexFormat.Add(VertexFormatItem.Tangent);
             if (Bitangents.Length != 0)
-				VertexFormat.Add(VertexFormatItem.Bitangents);
+				VertexFormat.Add(VertexFormatItem.Bitangent);
             if (TextureCoordinates.Length != 0) 
-				VertexFormat.Add(VertexFormatItem.TextureCoordinates);
+				VertexFormat.Add(VertexFormatItem.TextureCoordinate);
             if (ColorIndices.Length != 0)
 				VertexFormat.Add(VertexFormatItem.ColorIndex);
         }

@@ -30,21 +30,21 @@ internal static class MeshHelper
 	{
 		List<VertexFormatItem> VertexFormat = new(20);
 		if (mesh.Positions.Length != 0)
-			VertexFormat.Add(VertexFormatItem.POSITION);
+			VertexFormat.Add(VertexFormatItem.Position);
 		if (mesh.Colors.Length != 0)
-			VertexFormat.Add(VertexFormatItem.COLOR);
+			VertexFormat.Add(VertexFormatItem.Color);
 
 		if (mesh.Normals.Length != 0)
-			VertexFormat.Add(VertexFormatItem.NORMAL);
+			VertexFormat.Add(VertexFormatItem.Normal);
 		if (mesh.Tangents.Length != 0)
-			VertexFormat.Add(VertexFormatItem.TANGENT);
+			VertexFormat.Add(VertexFormatItem.Tangent);
 		if (mesh.Bitangents.Length != 0)
-			VertexFormat.Add(VertexFormatItem.BITANGENT);
+			VertexFormat.Add(VertexFormatItem.Bitangent);
 
 		if (mesh.TextureCoordinates.Length != 0)
-			VertexFormat.Add(VertexFormatItem.TEXCOORD);
+			VertexFormat.Add(VertexFormatItem.TextureCoordinate);
 		if (mesh.ColorIndices.Length != 0)
-			VertexFormat.Add(VertexFormatItem.CIRCINDEX);
+			VertexFormat.Add(VertexFormatItem.ColorIndex);
 
 		return VertexFormat;
 	}

@@ -60,18 +60,6 @@ namespace AlbeDor.CommonEntities.Color
         ByAci = 13,
         ByBlock = 14,
         ByLayer = 15,
-        R = Red,
-        G = Green,
-        B = Blue,
-        C = Cian,
-        WW = White3000,
-        WarmWhite = White3000,
-        W = White4000,
-        White = White4000,
-        ColdWhite = White5000,
-        _3000K = White3000,
-        _4000K = White4000,
-        _5000K = White5000,
     }
 
     /// <summary>

@@ -13,9 +13,10 @@ namespace AlbeDor.CommonEntities.Color
         }
 
         /// <summary>
-        /// The code before '_' is a ColorCodes name in any case ("R", "Green", "WW", "_3000K") or
-        /// "A" for amber; "W_3000", "W_4000", "W_5000" name the whites by temperature. A code that
-        /// names no channel gives a ColorCode that matches none (-1).
+        /// The code before '_' is, in any case, a short code as GetCode writes it ("R", "WW",
+        /// "_5000K"), a ColorCodes name ("Green") or "A" for amber; "W_3000", "W_4000", "W_5000" name
+        /// the whites by temperature. A code that names no channel gives a ColorCode that matches
+        /// none (-1).
         /// </summary>
         public LampColor(string band)
         {
@@ -32,6 +33,8 @@ namespace AlbeDor.CommonEntities.Color
                 ColorCode = ColorCodes.White4000;
             else if (code.Equals("W", StringComparison.OrdinalIgnoreCase) && suffix == "5000")
                 ColorCode = ColorCodes.White5000;
+            else if (Enum.GetValues<ColorCodes>().Where(c => GetCode(c).Equals(code, StringComparison.OrdinalIgnoreCase)).ToList() is [var shortCode])
+                ColorCode = shortCode;
             else if (Enum.TryParse<ColorCodes>(code, true, out var colorCode) && Enum.IsDefined(colorCode))
                 ColorCode = colorCode;
             else
@@ -51,7 +54,7 @@ namespace AlbeDor.CommonEntities.Color
             code is ColorCodes.White3000 or ColorCodes.White4000 or ColorCodes.White5000;
 
         /// <summary>
-        /// One fixed name per code, since the aliased ColorCodes names would make ToString vary.
+        /// One fixed short code per channel, read back by the band constructor.
         /// </summary>
         private static string GetCode(ColorCodes code) => code switch
         {

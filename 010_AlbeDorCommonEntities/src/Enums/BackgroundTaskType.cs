@@ -9,5 +9,4 @@ public enum BackgroundTaskType : byte
     AutoSave,
     Baking,
     VoxelGridRebuild,
-    BakingLight = Baking,
 }

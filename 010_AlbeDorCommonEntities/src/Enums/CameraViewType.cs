@@ -22,16 +22,6 @@ namespace AlbeDor.CommonEntities.Enums
         [Description(nameof(UiStrings.CameraViewType_Left))]
         Left,
         [Description(nameof(UiStrings.CameraViewType_Right))]
-        Right,
-        Camera3D = Free,
-        Perspective = Free,
-        Axes = Free,
-        PlanTop = Top,
-        PlanBottom = Bottom,
-        Down = Bottom,
-        PlanFront = Front,
-        PlanBack = Back,
-        PlanLeft = Left,
-        PlanRight = Right,
+        Right
     }
 }

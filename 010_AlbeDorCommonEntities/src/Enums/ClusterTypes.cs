@@ -8,6 +8,5 @@ namespace AlbeDor.CommonEntities.Enums
         Rectangular,
         Radial,
         Linear,
-        Surface = Rectangular,
     }
 }

@@ -11,18 +11,6 @@ namespace AlbeDor.CommonEntities.Enums
         GameMode,
         OverVcl,
         CapturedVcl,
-        Hide,
-        Default = None,
-        NothingUnderCursor = Idle,
-        LampUnderCursor = Pick,
-        MoveOver = Pick,
-        FirstPerson = GameMode,
-        MoveCamera = GameMode,
-        GameMode0 = Hide,
-        MoveObjectAxis = Hide,
-        HotSpot = OverVcl,
-        DontMoveObject = OverVcl,
-        Picked = CapturedVcl,
-        MoveObject = CapturedVcl,
+        Hide
     }
 }

@@ -11,8 +11,5 @@ public enum FaceTypes : byte
 	Right,
 	Left,
 	Top,
-	Bottom,
-	Forward = Front,
-	Backward = Back,
-	Rear = Back,
+	Bottom
 }

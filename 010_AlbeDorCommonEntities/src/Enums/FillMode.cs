@@ -15,6 +15,4 @@ public enum FillMode : byte
 	SolidAndWireframe,
 	HiddenLine,
 	Textured,
-	WireFrame = Wireframe,
-	SolidAndWireFrame = SolidAndWireframe,
 }

@@ -17,14 +17,5 @@ public enum KeyHold : byte
 	MiddleButton = 0x10,
 	RightButton = 0x20,
 	XButton1 = 0x40
-    , XButton2 = 0x80,
-    AltKey = Alt,
-    Control = Ctrl,
-    CtrlDown = Ctrl,
-    ControlAlt = Ctrl | Alt,
-    LeftMouse = LeftButton,
-    MiddleButtonDown = MiddleButton,
-    LookAround = MiddleButton,
-    HandZooming = Ctrl | MiddleButton,
-    Accelerate = Shift | MiddleButton,
+    , XButton2 = 0x80
 }

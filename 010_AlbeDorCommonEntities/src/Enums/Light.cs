@@ -8,9 +8,5 @@ namespace AlbeDor.CommonEntities.Enums
         On,
         Off,
         NotDefined,
-        Normal = On,
-        Push = On,
-        None = Off,
-        MovingHead = Off,
     }
 }

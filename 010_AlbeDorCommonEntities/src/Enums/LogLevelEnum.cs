@@ -10,5 +10,4 @@ public enum LogLevelEnum
 	Trace = 0,
 	Disabled = 6,
 	Info = 2,
-	Off = Disabled,
 }

@@ -23,14 +23,6 @@ namespace AlbeDor.CommonEntities.Enums
 		/// onwards free.
 		/// </summary>
 		OtherShape = 99,
-		Unknown = 100,
-		Rectangle = RectangularBox,
-		RectBase = RectangularBox,
-		BulbBox = RectangularBox,
-		BulbSphere = Sphere,
-		BulbCylinder = VerticalCylinder,
-		Ellipse = EllipticDisk,
-		Other = OtherShape,
-		Undefined = Unknown,
+		Unknown = 100
 	}
 }

@@ -50,10 +50,5 @@ namespace AlbeDor.CommonEntities.Enums
 		Lum_Selection_1,
 		Lum_Selection_2,
 		Lum_Selection_3,
-		Lum_Default = None,
-		Point = Dot,
-		Panel = Tile,
-		TabletWindow = Tile,
-		Plane = Frame,
 	}
 }

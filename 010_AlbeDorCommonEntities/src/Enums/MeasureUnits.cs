@@ -19,11 +19,5 @@ public enum MeasureUnits : byte
         [Description("Inches")]
         Inches,
         [Description("Feet")]
-        Feet,
-        Millimeter = Millimeters,
-        Centimeter = Centimeters,
-        Meter = Meters,
-        Kilometer = Kilometers,
-        Inch = Inches,
-        Foot = Feet,
+        Feet
 	}

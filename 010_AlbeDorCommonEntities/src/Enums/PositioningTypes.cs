@@ -6,14 +6,5 @@ namespace AlbeDor.CommonEntities.Enums;
 public enum PositioningTypes : byte
 {
 	Positioning,
-	Magnification,
-	Relative = Positioning,
-	Top = Positioning,
-	View = Positioning,
-	Solid = Positioning,
-	Sector = Positioning,
-	LightingEntity = Positioning,
-	FixedDistanceFromWall = Positioning,
-	FixedIntervalBetweenBorders = Magnification,
-	ToRight = Magnification,
+	Magnification
 }

@@ -9,8 +9,5 @@ public enum PrimitiveTypes : byte
 	PointList,
 	LineList,
 	TriangleList,
-	TriangleStrip,
-	Point = PointList,
-	Line = LineList,
-	Triangle = TriangleList,
+	TriangleStrip
 }

@@ -6,7 +6,6 @@ namespace AlbeDor.CommonEntities.Enums
     public enum ProjectionTypes : byte
     {
         Projection,
-        Regular,
-        NonRegular = Projection,
+        Regular
     }
 }

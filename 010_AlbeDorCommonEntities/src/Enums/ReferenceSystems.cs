@@ -13,6 +13,5 @@ public enum ReferenceSystems : byte
 	[Description(nameof(UiStrings.ReferenceSystem_Parent))]
 	Parent,
 	[Description(nameof(UiStrings.ReferenceSystem_Local))]
-	Local,
-	Axis = World,
+	Local
 }

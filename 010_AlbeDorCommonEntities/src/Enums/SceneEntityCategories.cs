@@ -10,7 +10,5 @@ public enum SceneEntityCategories : byte
 	Interior,
 	Technics,
 	Infrastructure,
-	Vegetation,
-	Other = Others,
-	Interier = Interior,
+	Vegetation
 }

@@ -3,7 +3,7 @@ namespace AlbeDor.CommonEntities.Enums
 	/// <summary>
 	/// 112 values, None 0 through SelectionThickness 53 and the engine's shaders after it up to
 	/// WithCustomZBias 111, within the byte limit of 256; inserting one renumbers everything after
-	/// it. The names after WithCustomZBias are other names of values above.
+	/// it.
 	/// </summary>
 	public enum ShaderId : byte
 	{
@@ -122,27 +122,6 @@ namespace AlbeDor.CommonEntities.Enums
 		TransparentTransformed,
 		WeightBlended,
 		WireframeOfNotIlluminateObjectsDecrementing,
-		WithCustomZBias,
-		// Other names the engine's code uses for the programs above.
-		CompositingOfOutliningTextureFromTransitionalRenderTarget = OutliningCompositing,
-		FinalShader = Final,
-		LumObjectRenderingWithBlackEnvLighting = ObjectNoLight,
-		LumObjectRenderingWithEnvLighting = ObjectEnvironmentLightOnly,
-		LuminarySurfaceTransformed = TransformedLumSurface,
-		NoShader = None,
-		ObjectRenderingAsFakeColors = ObjectIlluminableFakeColors,
-		ObjectRenderingWithBlackEnvironmentalLighting = ObjectSpotLightOnly,
-		ObjectRenderingWithEnvironmentalLighting = ObjectEnvironmentAndSpotLight,
-		ObjectRenderingWithPhongIlluminationModel = ObjectIlluminable,
-		Opaque = ObjectIlluminableForward,
-		OpaqueGBuffer = ObjectIlluminable,
-		OpaqueTransformed = TransformedSceneObject,
-		SelectedObject = Selection,
-		Transformed = TransformedSceneObject,
-		TransformedColor = TransformedLumSurface,
-		TransformedTextured = TransformedEquipmentHousing,
-		TransparentHit = TransparentObjectIlluminable,
-		Wireframe = ObjectWireframe,
-		WireframeOfNotIlluminateObjects = ObjectWireframe,
+		WithCustomZBias
 	}
 }

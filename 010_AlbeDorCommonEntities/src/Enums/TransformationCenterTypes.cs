@@ -6,9 +6,5 @@ namespace AlbeDor.CommonEntities.Enums;
 public enum TransformationCenterTypes
 {
 	CenterPivot,
-	CenterSelection,
-	PivotPoint = CenterPivot,
-	PivotPointSelected = CenterPivot,
-	GeometricCenter = CenterSelection,
-	ModelCenter = CenterSelection,
+	CenterSelection
 }

@@ -1,7 +1,7 @@
 namespace AlbeDor.CommonEntities.Enums;
 
 /// <summary>
-/// Fourteen layouts, 0 to 13, the rest being other names of these; OnePane is the default.
+/// Fourteen layouts, 0 to 13; OnePane is the default.
 /// </summary>
 public enum ViewportsLayoutType : byte
 {
@@ -19,20 +19,4 @@ public enum ViewportsLayoutType : byte
 	FourPanes3Right,
 	SingleScene2D,
 	SingleInformationAndMesh,
-	One = OnePane,
-	OnePerspective = OnePane,
-	SingleMaximized = OnePane,
-	Left = OnePane,
-	Four = FourPanes,
-	fourViews = FourPanes,
-	TwoHorisontal = TwoPanesHorizontal,
-	two2DScene1HorizontalSplit = TwoPanesHorizontal,
-	TwoVertical = TwoPanesVertical,
-	two2DScene1VerticalSplit = TwoPanesVertical,
-	threeViewsRotated = TreePanes2Top,
-	threeViewsLeftRotatedSplit = TreePanes2Left,
-	threeViewsRightRotatedSplit = TreePanes2Right,
-	multiView2D3DHorizontalSplit = FourPanes3Top,
-	multiView2D3DVerticalSplit = FourPanes3Left,
-	MultiView2D = FourPanes3Bottom,
 }

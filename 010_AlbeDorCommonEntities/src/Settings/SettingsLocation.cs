@@ -8,12 +8,5 @@ namespace AlbeDor.CommonEntities.Settings
         Application,
         Project,
         Local,
-        AnyWhere = Application,
-        Global = Application,
-        OnlyProgram = Application,
-        ProjectInternal = Project,
-        ProjectFile = Project,
-        OnlyProject = Project,
-        Viewer = Local,
     }
 }

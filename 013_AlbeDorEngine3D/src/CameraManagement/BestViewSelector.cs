@@ -27,10 +27,10 @@ public static class BestViewSelector
 
         switch (camera.Type)
         {
-            case CameraTypes.Pespective:
+            case CameraTypes.Camera3DCrystalBall:
                 newLook = GetBestLook3D(in box, camera, diagonalLength);
                 break;
-            case CameraTypes.Orthogonal:
+            case CameraTypes.Camera2D:
                 newLook = GetBestLook2D(in box, camera, positioningType);
                 break;
             default:

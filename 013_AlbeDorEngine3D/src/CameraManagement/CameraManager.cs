@@ -18,48 +18,48 @@ namespace AlbeDor.Engine3D.CameraManagement
     {
         private readonly Camera3DFps _camera3DFps = new Camera3DFps(
             CameraProjectionType.Perspective,
-            CameraViewType.Camera3D,
+            CameraViewType.Free,
             CameraSettings.Default3DLook, new CameraConfig()
         );
 
         private readonly Camera3DCrystalBall _camera3DCrystalBall = new Camera3DCrystalBall(
             CameraProjectionType.Perspective,
-            CameraViewType.Camera3D,
+            CameraViewType.Free,
             CameraSettings.Default3DLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DTop = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Top,
             CameraSettings.Default2DTopLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DBottom = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Bottom,
             CameraSettings.Default2DBottomLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DLeft = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Left,
             CameraSettings.Default2DLeftLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DRight = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Right,
             CameraSettings.Default2DRightLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DFront = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Front,
             CameraSettings.Default2DFrontLook, new CameraConfig()
         );
 
         private readonly Camera2D _camera2DBack = new Camera2D(
-            CameraProjectionType.Orthographic,
+            CameraProjectionType.Ortho,
             CameraViewType.Back,
             CameraSettings.Default2DBackLook, new CameraConfig()
         );
@@ -222,23 +222,23 @@ namespace AlbeDor.Engine3D.CameraManagement
 
             // A press with mouse move or wheel while in CrystalBall mode makes the camera fall
             // back to FPS, unless the signal asks to keep CrystalBall.
-            var isMyStartConditionAsCrystalBallMode = _currentCamera.Type == CameraTypes.CrystalBall &&
+            var isMyStartConditionAsCrystalBallMode = _currentCamera.Type == CameraTypes.Camera3DCrystalBall &&
              !inputSignal.UseCrystalBallCameraTypeOnly &&
               args.Down && (args.Type == InputEventType.MouseMove || args.Type == InputEventType.MouseWheel);
 
-            if (_currentCamera.ViewType == CameraViewType.Camera3D)
+            if (_currentCamera.ViewType == CameraViewType.Free)
                 isMyStartConditionAsCrystalBallMode |= GameModeController.IsMyStartCondition(args);
 
             // The switch happens before the event is forwarded, so the FPS camera handles this
             // same event.
-            if (isMyStartConditionAsCrystalBallMode && _currentCamera.Type != CameraTypes.FPS)
-                SetCameraType(CameraTypes.FPS);
+            if (isMyStartConditionAsCrystalBallMode && _currentCamera.Type != CameraTypes.Camera3DFps)
+                SetCameraType(CameraTypes.Camera3DFps);
 
             // Reset on every event, so game mode is on only while the controller keeps reporting
             // it for a 3D view.
             IsGameModeOn = false;
 
-            if (_currentCamera.ViewType == CameraViewType.Camera3D)
+            if (_currentCamera.ViewType == CameraViewType.Free)
                 IsGameModeOn = _gameModeController.OnInputEvent(inputSignal); 
 
             _currentCamera.OnInputEvent(inputSignal, IsGameModeOn);
@@ -352,11 +352,11 @@ namespace AlbeDor.Engine3D.CameraManagement
         private void SetupMagnificatorDestinationLook(Look look) =>
             _magnificator.SetDestinationLook(look);
 
-        private void SetupMagnificatorPositioningType(PositioningTypes positioningType = PositioningTypes.View) 
+        private void SetupMagnificatorPositioningType(PositioningTypes positioningType = PositioningTypes.Positioning) 
         {
             // Crystal2D cameras always use View positioning, whatever the caller asks for.
-            if (_currentCamera.Type == CameraTypes.Crystal2D)
-                positioningType = PositioningTypes.View;
+            if (_currentCamera.Type == CameraTypes.Camera2D)
+                positioningType = PositioningTypes.Positioning;
 
             _magnificator.SetPositioningType(positioningType);
         }
@@ -376,15 +376,15 @@ namespace AlbeDor.Engine3D.CameraManagement
             // After zooming, the orbit target follows the point the view ended on.
             SetTarget(_currentCamera.CurrentLook.To);
             
-            if (_currentCamera.Type == CameraTypes.Crystal2D) 
+            if (_currentCamera.Type == CameraTypes.Camera2D) 
                 return;
 
-            if (_currentCamera.Type == CameraTypes.CrystalBall)
+            if (_currentCamera.Type == CameraTypes.Camera3DCrystalBall)
                 return;
 
             // A finished zoom in FPS mode hands control to CrystalBall, so the next drag orbits
             // around the new target.
-            SetCameraType(CameraTypes.CrystalBall);
+            SetCameraType(CameraTypes.Camera3DCrystalBall);
         }
 
         private void Camera3DFpsToCamera3DCrystalBall()
@@ -454,14 +454,14 @@ namespace AlbeDor.Engine3D.CameraManagement
         {
             switch (oldType)
             {
-                case CameraTypes.FPS:
+                case CameraTypes.Camera3DFps:
                     switch (newType)
                     {
-                        case CameraTypes.CrystalBall:
+                        case CameraTypes.Camera3DCrystalBall:
                             Camera3DFpsToCamera3DCrystalBall();
                             break;
 
-                        case CameraTypes.Crystal2D:
+                        case CameraTypes.Camera2D:
                             Camera3DFpsToCamera2D();
                             break;
 
@@ -470,14 +470,14 @@ namespace AlbeDor.Engine3D.CameraManagement
                     }
                     break;
 
-                case CameraTypes.CrystalBall:
+                case CameraTypes.Camera3DCrystalBall:
                     switch (newType)
                     {
-                        case CameraTypes.FPS:
+                        case CameraTypes.Camera3DFps:
                             Camera3DCrystalBallToCamera3DFps();
                             break;
 
-                        case CameraTypes.Crystal2D:
+                        case CameraTypes.Camera2D:
                             Camera3DCrystalBallToCamera2D();
                             break;
 
@@ -486,14 +486,14 @@ namespace AlbeDor.Engine3D.CameraManagement
                     }
                     break;
 
-                case CameraTypes.Crystal2D:
+                case CameraTypes.Camera2D:
                     switch (newType)
                     {
-                        case CameraTypes.FPS:
+                        case CameraTypes.Camera3DFps:
                             Camera2DToCamera3DFps();
                             break;
 
-                        case CameraTypes.CrystalBall:
+                        case CameraTypes.Camera3DCrystalBall:
                             Camera2DToCamera3DCrystalBall();
                             break;
 
@@ -518,7 +518,7 @@ namespace AlbeDor.Engine3D.CameraManagement
 
             switch (viewType)
             {
-                case CameraViewType.Camera3D: // Default 3D
+                case CameraViewType.Free: // Default 3D
                     _currentCamera = _camera3DFps;
                     break;
 

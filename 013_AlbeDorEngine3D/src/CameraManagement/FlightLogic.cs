@@ -19,7 +19,6 @@ public enum CameraFeatures
 {
         Full,
         Restricted,
-        Base = Restricted,
 }
 
 /// <summary>

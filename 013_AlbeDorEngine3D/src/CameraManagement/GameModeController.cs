@@ -68,7 +68,7 @@ internal class GameModeController
             return false;
         }
 
-        if (args.Type == InputEventType.KeyboardInput)
+        if (args.Type == InputEventType.Key)
         {
             KeysProceed(inputSignal);
         }

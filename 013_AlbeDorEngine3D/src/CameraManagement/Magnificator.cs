@@ -35,7 +35,7 @@ internal class Magnificator
     {
         SetCamera(camera);
         SetDestinationLook(camera.DefaultLook);
-        SetPositioningType(PositioningTypes.ToRight);
+        SetPositioningType(PositioningTypes.Magnification);
 
         // Runs at about 60 Hz; Start assumes this rate when it turns MagnificationTime into a tick
         // count.
@@ -68,7 +68,7 @@ internal class Magnificator
 
         // ToRight moves the eye to the destination; any other positioning type keeps the current
         // eye and only re-aims the center and clip size.
-        newEye = positioningType == PositioningTypes.ToRight ? endLook.From : currentCamera.CurrentLook.From;
+        newEye = positioningType == PositioningTypes.Magnification ? endLook.From : currentCamera.CurrentLook.From;
         newCenter = endLook.To;
         newClipSize = endLook.ClipSize;
 

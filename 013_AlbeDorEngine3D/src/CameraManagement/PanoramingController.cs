@@ -96,9 +96,9 @@ public class PanoramingController
         Vector3 transformedTarget = Vector3.Transform(target, view);
         // Measured in view space. The vertical value is target minus intersection, reversing its
         // sign compared with the horizontal value.
-        float delta = direction == Direction.Horizontal
+        float delta = direction == Direction.X
             ? transformedIntersectionPoint.X - transformedTarget.X
-            : direction == Direction.Vertical
+            : direction == Direction.Y
                 ? transformedTarget.Y - transformedIntersectionPoint.Y
                 : 0;
         // NaN can arise when the ray does not meet the plane; it is replaced with zero so no

@@ -71,8 +71,8 @@ public class ViewPort
     };
     private readonly Dictionary<FillMode, string> fillModeNames = new()
     {
-        {FillMode.WireFrame, Resources.FillMode_Wireframe },
-        {FillMode.SolidAndWireFrame, Resources.FillMode_SolidAndWireframe },
+        {FillMode.Wireframe, Resources.FillMode_Wireframe },
+        {FillMode.SolidAndWireframe, Resources.FillMode_SolidAndWireframe },
         {FillMode.Solid, Resources.FillMode_Solid }
     };
     private readonly Dictionary<CameraViewType, string> cameraViewTypeNames = new()

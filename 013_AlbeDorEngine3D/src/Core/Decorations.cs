@@ -26,7 +26,7 @@ namespace AlbeDor.Engine3D.Core
             _axes = new Axes3D();
             _centroids = new Centroids3D();
             // The grid lies in the XZ plane at offset 0, so it acts as the ground plane.
-            _gridXZ = new Grid3D(GridSettings.GridStep, GridSettings.GridWidthInCells, 0, CoordinatePlane.OXZ, ColorSettings.Primary3DGridColor);
+            _gridXZ = new Grid3D(GridSettings.GridStep, GridSettings.GridWidthInCells, 0, CoordinatePlane.Xz, ColorSettings.Primary3DGridColor);
 
             // Registered before the visibility flags are set; the grid keeps the visibility it was
             // built with until GridVisible is assigned.

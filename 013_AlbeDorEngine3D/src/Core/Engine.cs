@@ -109,7 +109,7 @@ namespace AlbeDor.Engine3D.Core
 
 			_sceneSpatialIndex = engineConfiguration.UsePicking ? new SceneSpatialIndex() : null;
 
-			var cameraFeatures = engineConfiguration.UseFullCameraFeatures ? CameraFeatures.Full : CameraFeatures.Base;
+			var cameraFeatures = engineConfiguration.UseFullCameraFeatures ? CameraFeatures.Full : CameraFeatures.Restricted;
 			_viewportsManager = new ViewportsManager(cameraFeatures, _vclManager, settingsService);
 			_viewportsManager.VisualStateChanged += (_, e) =>
 			{
@@ -193,7 +193,7 @@ namespace AlbeDor.Engine3D.Core
 
 			if (_engineConfiguration.UseCrystalBallCameraTypeOnly)
 			{
-				ActiveViewPort.SetCameraType(CameraTypes.CrystalBall);
+				ActiveViewPort.SetCameraType(CameraTypes.Camera3DCrystalBall);
 			}
 
 			_renderer.AddBlackRectangle();
@@ -213,7 +213,7 @@ namespace AlbeDor.Engine3D.Core
 
 			// Game mode
 			_gameModeSettings = new GameModeSettings();
-			settingsService.Register(SettingsType.GameMode, _gameModeSettings, "GameModeSettings");
+			settingsService.Register(SettingsType.GameModeSettings, _gameModeSettings, "GameModeSettings");
 			_gameModeSettings.SettingChanged += GameModeSettings_Changed;
 		}
 
@@ -248,7 +248,7 @@ namespace AlbeDor.Engine3D.Core
 		/// </summary>
 		public string GetPickedLightIntensity()
 		{
-			if (_cursorState != CursorState.LampUnderCursor)
+			if (_cursorState != CursorState.Pick)
 			{
 				return string.Empty;
 			}
@@ -793,8 +793,8 @@ namespace AlbeDor.Engine3D.Core
 			// Colour sampling and the picker shot happen only on these events, so the picking and
 			// intensity readout later in CursorProceed use the position from the last such event.
 			// The && binds tighter than ||, so key-down applies only to the zoom key codes.
-			if (args.Type == InputEventType.LeftMouseClick ||
-				args.Type == InputEventType.RightMouseDown ||
+			if (args.Type == InputEventType.LeftButton ||
+				args.Type == InputEventType.RightButton ||
 				args.Type == InputEventType.MouseHoverStart ||
 				args.Down && _gameModeZoomKeys.Contains(args.KeyCode))
 			{
@@ -1014,7 +1014,7 @@ namespace AlbeDor.Engine3D.Core
 			// behaviour.
 			if (!Enum.IsDefined(typeof(ViewportsLayoutType), viewportsLayoutType))
 			{
-				viewportsLayoutType = ViewportsLayoutType.SingleMaximized;
+				viewportsLayoutType = ViewportsLayoutType.OnePane;
 			}
 			_engineBehavior.ViewportsLayoutType = viewportsLayoutType;
 
@@ -1124,13 +1124,13 @@ namespace AlbeDor.Engine3D.Core
 				int id = GetPickedInstanceId();
 				// Only a positive id counts as a lamp. Zero and the -1 returned when there is no
 				// picker both give NothingUnderCursor.
-				_cursorState = (id > 0) ? CursorState.LampUnderCursor : CursorState.NothingUnderCursor;
+				_cursorState = (id > 0) ? CursorState.Pick : CursorState.Idle;
 			}
 			else if (_cursorState == CursorState.GameMode)
 			{
 				if (_gameModeNumber == 0)
 				{
-					_cursorState = CursorState.GameMode0;
+					_cursorState = CursorState.Hide;
 				}
 				else
 				{

@@ -43,16 +43,16 @@ namespace AlbeDor.Engine3D.Core
             {
                 // Reuses an already registered settings object so all engines share one instance
                 // and see each other's changes.
-                if (settingsService.IsRegister(SettingsType.EnvironmentLightSettings))
+                if (settingsService.IsRegister(SettingsType.LightSettings))
                 {
                     _settings =
                         (EnvironmentLightSettings)settingsService.GetSettings(SettingsType
-                            .EnvironmentLightSettings);
+                            .LightSettings);
                 }
                 else
                 {
                     _settings = new EnvironmentLightSettings();
-                    settingsService.Register(SettingsType.EnvironmentLightSettings,
+                    settingsService.Register(SettingsType.LightSettings,
                         _settings, "EnvironmentLightSettings");
                 }
                 // _skyboxResource must be set before Skybox is created and before Apply, because

@@ -18,7 +18,7 @@ namespace AlbeDor.Engine3D.Entities
     public class EngineDrawingData
     {
         private static readonly List<VertexFormatItem> PositionColorFormat = [VertexFormatItem.Position, VertexFormatItem.Color];
-        private static readonly List<VertexFormatItem> PositionColorTextureFormat = [VertexFormatItem.Position, VertexFormatItem.Color, VertexFormatItem.TextureCoordinates];
+        private static readonly List<VertexFormatItem> PositionColorTextureFormat = [VertexFormatItem.Position, VertexFormatItem.Color, VertexFormatItem.TextureCoordinate];
 
         /// <summary>
         /// Floats per vertex for each format: 4 position + 4 colour, and 2 more for uv.

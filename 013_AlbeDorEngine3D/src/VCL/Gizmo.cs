@@ -51,10 +51,10 @@ namespace AlbeDor.Engine3D.VCL {
                 {ManipulationTypes.Translate, new TranslateGizmo() },
                 {ManipulationTypes.Rotate, new RotateGizmo() },
                 { ManipulationTypes.Scale,new ClusterScaleGizmo(0.5f) },
-                {ManipulationTypes.Dimensions,new ClusterDimensionsGizmo(0.5f) },
-                {ManipulationTypes.Redius,new RadiusGizmo(0.5f) },
-                {ManipulationTypes.Angle,new AngleGizmo() },
-                {ManipulationTypes.ObjectScale, new ObjectScaleGizmo() }
+                {ManipulationTypes.ClusterDimension,new ClusterDimensionsGizmo(0.5f) },
+                {ManipulationTypes.ClusterRadius,new RadiusGizmo(0.5f) },
+                {ManipulationTypes.ClusterAngle,new AngleGizmo() },
+                {ManipulationTypes.Scale, new ObjectScaleGizmo() }
             };
             // Sets _type and makes Translate current; the line below repeats the assignment, which
             // the ReferenceEquals guard turns into a no-op.
@@ -115,14 +115,14 @@ namespace AlbeDor.Engine3D.VCL {
                 }
                 // Reports the current gizmo's own Type, not _type, so a skipped value such as
                 // DualRotate is still stored but never read back.
-                return ManipulationTypes.NaN;
+                return ManipulationTypes.None;
             }
 
             set {
                 _type = value;
                 // These three types have no entry in _gizmos; returning early keeps the previous
                 // gizmo current and avoids a KeyNotFoundException.
-                if (value == ManipulationTypes.NaN
+                if (value == ManipulationTypes.None
                     || value == ManipulationTypes.DualRotate
                     || value == ManipulationTypes.UpOperate)
                     return;

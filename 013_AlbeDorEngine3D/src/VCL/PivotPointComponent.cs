@@ -99,12 +99,12 @@ namespace AlbeDor.Engine3D.VCL {
                 if (CurrentGizmo != null) {
                     return CurrentGizmo.Type;
                 }
-                return ManipulationTypes.NaN;
+                return ManipulationTypes.None;
             }
 
             set {
                 _type = value; 
-                if (value == ManipulationTypes.NaN) 
+                if (value == ManipulationTypes.None) 
                     return;
                 // Changing Type does not update visibility; the pivot's Rotate-only display is
                 // applied only on the next SetVisible call.

@@ -163,7 +163,7 @@ public class RotateBox : VclComponent
             case FaceTypes.Right:
                 return width * length;
             case FaceTypes.Front:
-            case FaceTypes.Rear:
+            case FaceTypes.Back:
                 return width * height;
             case FaceTypes.Top:
             case FaceTypes.Bottom:

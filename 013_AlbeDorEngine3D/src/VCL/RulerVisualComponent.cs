@@ -267,7 +267,7 @@ public class RulerVisualComponent : VCLRuler, IRulerProvider
         switch (Viewport.GetViewType())
         {
             case CameraViewType.Top:
-            case CameraViewType.Down:
+            case CameraViewType.Bottom:
                 {
                     Vector3 v1 = _pointA;
                     v1.Y = 0;
@@ -319,7 +319,7 @@ public class RulerVisualComponent : VCLRuler, IRulerProvider
                                                                         $"dy = {dY:0.000}m\n" +
                                                                         $"dz = {dZ:0.000}m";
                 }
-            case CameraViewType.Axes:
+            case CameraViewType.Free:
             default:
                 {
                     // Free views measure the full 3D distance with all three deltas.

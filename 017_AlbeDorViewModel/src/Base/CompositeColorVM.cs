@@ -61,8 +61,8 @@ namespace AlbeDor.ViewModel.Base
 		{
 			// The first flag is true when W, C or V is available and the second when R is; with no
 			// list, both are true.
-			_interactionService.ShowSetColorDialog(this.Model, _enabledColors == null || _enabledColors.Any(x=>x.ColorCode == ColorCodes.W || x.ColorCode == ColorCodes.C || x.ColorCode == ColorCodes.V),
-				_enabledColors == null || _enabledColors.Any(x=>x.ColorCode == ColorCodes.R), OnColorChanged);
+			_interactionService.ShowSetColorDialog(this.Model, _enabledColors == null || _enabledColors.Any(x=>x.ColorCode == ColorCodes.White4000 || x.ColorCode == ColorCodes.Cian || x.ColorCode == ColorCodes.V),
+				_enabledColors == null || _enabledColors.Any(x=>x.ColorCode == ColorCodes.Red), OnColorChanged);
 		}
 
 		private void OnColorChanged(CompositeColor newColor)

@@ -152,7 +152,7 @@ namespace AlbeDor.ViewModel.Blocks
                 GroupIndex = 1,
                 SeparatorId = 1
             };
-            _projectionBtn = new CheckButtonVM(Resources.RasterProp_Projection, ToolbarIcons.ProjectionRaster, _ => SetProjectionType(ProjectionTypes.NonRegular), _ => CanCreateProjection())
+            _projectionBtn = new CheckButtonVM(Resources.RasterProp_Projection, ToolbarIcons.ProjectionRaster, _ => SetProjectionType(ProjectionTypes.Projection), _ => CanCreateProjection())
             {
                 GroupIndex = 1,
                 SeparatorId = 1
@@ -320,7 +320,7 @@ namespace AlbeDor.ViewModel.Blocks
             Subscribe();
             switch (_type)
             {
-                case ProjectionTypes.NonRegular:
+                case ProjectionTypes.Projection:
                     StartProjectioning(true);
                     break;
                 case ProjectionTypes.Regular:
@@ -358,7 +358,7 @@ namespace AlbeDor.ViewModel.Blocks
 
             // Only the free projection raised StartProjection, so only that mode raises the
             // matching StopProjection.
-            if (_type == ProjectionTypes.NonRegular)
+            if (_type == ProjectionTypes.Projection)
             {
                 StopProjectioning();
             }
@@ -552,7 +552,7 @@ namespace AlbeDor.ViewModel.Blocks
             // The check button and _type are set together so that Start, which reads both, sees a
             // consistent state.
             _projectionBtn.IsChecked = true;
-            _type = ProjectionTypes.NonRegular;
+            _type = ProjectionTypes.Projection;
         }
     }
 }

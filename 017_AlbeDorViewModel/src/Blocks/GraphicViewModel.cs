@@ -338,7 +338,7 @@ namespace AlbeDor.ViewModel.Blocks
 
             // Any key press resets the room's gizmo state once the engine and the components have
             // handled the key.
-            if (iEvent.Type == InputEventType.KeyDown)
+            if (iEvent.Type == InputEventType.Key)
             {
                 _roomManager.CurrentRoom.RoomState.ResetGizmo();
             }
@@ -439,11 +439,11 @@ namespace AlbeDor.ViewModel.Blocks
                 return;
             }
 
-            if (mEvent.EventType == InputEventType.Mouse)
+            if (mEvent.EventType == InputEventType.LeftButton)
             {
                 _isLeftMouseButtonDown = mEvent.Down;
             }
-            if (mEvent.EventType == InputEventType.KeyUpDown)
+            if (mEvent.EventType == InputEventType.Key)
             {
                 _inputEventArgs.FromKey(mEvent.EventType, mEvent.KeyCode, mEvent.Down);
             }
@@ -536,7 +536,7 @@ namespace AlbeDor.ViewModel.Blocks
             // flag.
             _disableSelection = _currentRoom.Type == Rooms.Start
                 || _currentRoom.Type == Rooms.Documentation
-                || _manipType == ManipulationTypes.AttachObject
+                || _manipType == ManipulationTypes.AttachToSurface
                 || _manipType == ManipulationTypes.SelectLightRectangle;
         }
         private void OnInputEvent(InputEventsArgs args)
@@ -551,7 +551,7 @@ namespace AlbeDor.ViewModel.Blocks
                 OnMouseStateChanged(args.Down);
             }
             
-            if (args.Type == InputEventType.Mouse)
+            if (args.Type == InputEventType.LeftButton)
             {
                 if (args.Down)
                 {
@@ -604,7 +604,7 @@ namespace AlbeDor.ViewModel.Blocks
             {
                 //mouseMove event must be reset after rotating camera => but not on all components,
                 //because attaching component must track mouse positions
-                if (args.Type == InputEventType.Mouse && args.Down == false)
+                if (args.Type == InputEventType.LeftButton && args.Down == false)
                 {
                     // Even when the engine took the event, the add-attach component still gets the
                     // button release, so it keeps tracking the pointer after a camera move.
@@ -622,7 +622,7 @@ namespace AlbeDor.ViewModel.Blocks
                 }
             }
 
-            if (args.Type == InputEventType.Mouse)
+            if (args.Type == InputEventType.LeftButton)
             {
                 if (args.Down)
                 {
@@ -653,7 +653,7 @@ namespace AlbeDor.ViewModel.Blocks
             {
                 HistoryCommandBuilder.Current.SelectObjects(Array.Empty<LCObject>(), true);
             }
-            else if (_manipType != ManipulationTypes.AttachObject &&
+            else if (_manipType != ManipulationTypes.AttachToSurface &&
                 _manipType != ManipulationTypes.SelectLightRectangle && !_disableSelection)
             {
                 HistoryCommandBuilder.Current.SelectObjects(new[] { _sceneManager.LastInstanceUnderCursor }, true);
@@ -663,7 +663,7 @@ namespace AlbeDor.ViewModel.Blocks
         {
             if (_sceneManager.LastInstanceUnderCursor != null
                 && _roomManager.CurrentRoom.IsAvailable(_sceneManager.LastInstanceUnderCursor)
-                && _manipType == ManipulationTypes.AttachObject)
+                && _manipType == ManipulationTypes.AttachToSurface)
             {
                 AttachObjectToSurface(_sceneManager.LastInstanceUnderCursor);
             }
@@ -868,27 +868,27 @@ namespace AlbeDor.ViewModel.Blocks
         {
             switch (e.CursorState)
             {
-                case CursorState.MoveObject:
-                case CursorState.DontMoveObject:
+                case CursorState.CapturedVcl:
+                case CursorState.OverVcl:
                     switch(_currentRoom.RoomState.ManipulationType)
                     {
-                        case ManipulationTypes.Move:
+                        case ManipulationTypes.Translate:
                         case ManipulationTypes.AxisMove:
                         case ManipulationTypes.PlaneMove:
-                            CustomCursor = e.CursorState == CursorState.DontMoveObject ? _cursors[CursorTypes.MoveSmall] : _cursors[CursorTypes.Move];
+                            CustomCursor = e.CursorState == CursorState.OverVcl ? _cursors[CursorTypes.MoveSmall] : _cursors[CursorTypes.Move];
                             break;
-                        case ManipulationTypes.Aiming:
+                        case ManipulationTypes.AimingPoint:
                             CustomCursor = _cursors[CursorTypes.Pick];
                             break;
                         case ManipulationTypes.Scale:
                             CustomCursor = _cursors[CursorTypes.Scale];
                             break;
                         default:
-                            CustomCursor = e.CursorState == CursorState.DontMoveObject ? _cursors[CursorTypes.RotateSmall] : _cursors[CursorTypes.Rotate];
+                            CustomCursor = e.CursorState == CursorState.OverVcl ? _cursors[CursorTypes.RotateSmall] : _cursors[CursorTypes.Rotate];
                             break;
                     }                      
                     break;
-                case CursorState.MoveOver:
+                case CursorState.Pick:
                     // The engine reports hover through this event, so _lastPickedInstanceId and
                     // LastInstanceUnderCursor are recomputed here only when the picked id changes.
                     // An id of zero or less means nothing is under the pointer.
@@ -921,7 +921,7 @@ namespace AlbeDor.ViewModel.Blocks
                         if (objectIsPickedAndInSelection)
                         {
                             var mt = _currentRoom.RoomState.ManipulationType;
-                            if (mt == ManipulationTypes.Move || mt == ManipulationTypes.AxisMove || mt == ManipulationTypes.PlaneMove)
+                            if (mt == ManipulationTypes.Translate || mt == ManipulationTypes.AxisMove || mt == ManipulationTypes.PlaneMove)
                             {
                                 CustomCursor = _isLeftMouseButtonDown ?
                                     _cursors[CursorTypes.MoveSmall] : _cursors[CursorTypes.Move];
@@ -938,7 +938,7 @@ namespace AlbeDor.ViewModel.Blocks
                             break;
                         }
                     }
-                    if (_cmpAimingPoint.IsVisible && _currentRoom.RoomState.ManipulationType == ManipulationTypes.Aiming)
+                    if (_cmpAimingPoint.IsVisible && _currentRoom.RoomState.ManipulationType == ManipulationTypes.AimingPoint)
                     {
                         // Пока что разрешена ориентация только на лампы, поэтому строчка ниже справедлива
                         CustomCursor = _sceneManager.LastInstanceUnderCursor is LCLamp ? _cursors[CursorTypes.Pick] : _cursors[CursorTypes.Arrow];
@@ -948,10 +948,10 @@ namespace AlbeDor.ViewModel.Blocks
                         CustomCursor = _cursors[CursorTypes.Pick];
                     }
                     break;
-                case CursorState.MoveCamera:
+                case CursorState.GameMode:
                     CustomCursor = _cursors[CursorTypes.Game];
                     break;
-                case CursorState.MoveObjectAxis:
+                case CursorState.Hide:
                     CustomCursor = _cursors[CursorTypes.Hide];
                     break;
                 default:

@@ -99,7 +99,7 @@ namespace AlbeDor.ViewModel.Blocks
                 }
                 // The mode switch is sent through the history command builder, which takes the
                 // current room's mode analyzer and state.
-                HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.Pivot, _roomManager.CurrentRoom.ModeAnalyzer, _roomManager.CurrentRoom.RoomState);
+                HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.AimingPoint, _roomManager.CurrentRoom.ModeAnalyzer, _roomManager.CurrentRoom.RoomState);
             }
             else
             {
@@ -109,7 +109,7 @@ namespace AlbeDor.ViewModel.Blocks
                 {
                     pivotComponent.Visible = false;
                 }
-                HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.Std, _roomManager.CurrentRoom.ModeAnalyzer, _roomManager.CurrentRoom.RoomState);
+                HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.None, _roomManager.CurrentRoom.ModeAnalyzer, _roomManager.CurrentRoom.RoomState);
             }
             
         }

@@ -262,8 +262,8 @@ namespace AlbeDor.ViewModel.Blocks
             TimeAsString =
                 Model.TimeType switch
                 {
-                    StartTimeType.Absolute => Time.ToString(),
-                    StartTimeType.Sunrise => Model.Minutes switch
+                    StartTimeType.Time => Time.ToString(),
+                    StartTimeType.Sunrize => Model.Minutes switch
                     {
                         0 => Resources.Sunrize ?? "",
                         > 0 => $"{Resources.Sunrize} [+{Model.Minutes} {Resources.min}]",

@@ -49,7 +49,7 @@ namespace AlbeDor.ViewModel.Commands
             List<LCAddressObject> newDevices = new List<LCAddressObject>();
             switch (addAddressDeviceVM.ProtocolType)
             {
-                case Model.Enums.ProtocolType.Artnet:
+                case Model.Enums.ProtocolType.ArtNet:
                     {
                         newDevices = GetArtNetOrIlcsDevices(addAddressDeviceVM, id, parentId);
                         break;
@@ -70,7 +70,7 @@ namespace AlbeDor.ViewModel.Commands
             // Port numbers start at 1 unless Art-Net starting from zero is chosen, e.g. 4 ports
             // give 1..4 or 0..3.
             int portShift = 1;
-            if (deviceParams.ProtocolType == Model.Enums.ProtocolType.Artnet && deviceParams.BeginFromZero)
+            if (deviceParams.ProtocolType == Model.Enums.ProtocolType.ArtNet && deviceParams.BeginFromZero)
             {
                 portShift = 0;
             }
@@ -86,7 +86,7 @@ namespace AlbeDor.ViewModel.Commands
             LCAddressObject device = null;
             switch (deviceParams.ProtocolType)
             {
-                case Model.Enums.ProtocolType.Artnet:
+                case Model.Enums.ProtocolType.ArtNet:
                     {
                         device = new LCArtNetAddressDevice(id, parentId, ports)
                         {

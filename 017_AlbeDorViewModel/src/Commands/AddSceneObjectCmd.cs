@@ -85,7 +85,7 @@ namespace AlbeDor.ViewModel.Commands
                 {
                     HistoryCommandBuilder.Current.OpenContainer();
                     HistoryCommandBuilder.Current.ClearSelection();
-                    HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.ToSurface, _modeAnalyzer, _roomState);
+                    HistoryCommandBuilder.Current.ChangeManipulationType(ManipulationTypes.AttachToSurface, _modeAnalyzer, _roomState);
                     HistoryCommandBuilder.Current.CloseContainer();
 
                     _logicalTree.AddObjects(lcScene);

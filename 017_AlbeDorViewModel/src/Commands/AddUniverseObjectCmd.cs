@@ -37,7 +37,7 @@ namespace AlbeDor.ViewModel.Commands
         private void AddUniverse(int parentId)
         {
             // The dialog is prefilled with the next universe number and a 512-slot size.
-            AddUniverseVM parameters = _interactionService.ShowAddUniverseDialog(_addressingManager, _addressingManager.GetNextUniverse(), DmxSizeTypes.Universe512);
+            AddUniverseVM parameters = _interactionService.ShowAddUniverseDialog(_addressingManager, _addressingManager.GetNextUniverse(), DmxSizeTypes.Dmx512);
             // A cancelled dialog or an already used universe id adds nothing, silently.
             if (parameters == null || _addressingManager.UniverseUidExists(parameters.UId)) return;
 

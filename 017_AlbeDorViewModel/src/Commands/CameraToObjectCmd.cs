@@ -45,7 +45,7 @@ namespace AlbeDor.ViewModel.Commands
             }
 
             // Without a room manager the camera uses top positioning.
-            var positioningType = _roomManager?.CurrentRoom.RoomState.PositioningType ?? PositioningTypes.Top;
+            var positioningType = _roomManager?.CurrentRoom.RoomState.PositioningType ?? PositioningTypes.Positioning;
 
             _logicalTree.CameraToBoundingBox(bounds, positioningType);
         }

@@ -30,7 +30,7 @@ public class CaptureSceneEngineCmd : CustomCommand
         _projectManager = projectManager;
         _interactionService = interactionService;
 
-        _renderingSettingsProject = settingsService.GetSettings(CommonEntities.Enums.SettingsType.Rendering) as RenderingSettings_Project;
+        _renderingSettingsProject = settingsService.GetSettings(CommonEntities.Enums.SettingsType.RenderingSettings_Project) as RenderingSettings_Project;
     }
 
     public override async void Execute(object parameter)

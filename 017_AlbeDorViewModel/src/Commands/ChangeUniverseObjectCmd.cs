@@ -50,7 +50,7 @@ internal class ChangeUniverseObjectCmd : CustomCommand
     /// </summary>
     private void AddUniverse(int parentId)
     {
-        var dialog = _interactionService.ShowAddUniverseDialog(_addressingManager, _addressingManager.GetNextUniverse(), DmxSizeTypes.Size512);
+        var dialog = _interactionService.ShowAddUniverseDialog(_addressingManager, _addressingManager.GetNextUniverse(), DmxSizeTypes.Dmx512);
         if (dialog == null || _addressingManager.UniverseUidExists(dialog.UId)) return;
         var lcAddressUniverse = new LCAddressUniverse(parentId, dialog.UId)
         {

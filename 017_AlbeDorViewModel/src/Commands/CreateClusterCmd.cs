@@ -54,7 +54,7 @@ internal class CreateClusterCmd : CustomCommand
         var dimensions = _sceneEntity.GetSize();
         // The current size of the entity is used both as the initial size and as the default step.
         _interactionService.ShowAddClusterDialog(clusterName, dimensions, dimensions, Vector3.One,
-            false, true, true, CommonEntities.Enums.ManipulationTypes.Default, (a) => OnAddCluster(a, a.Name), null);
+            false, true, true, CommonEntities.Enums.ManipulationTypes.None, (a) => OnAddCluster(a, a.Name), null);
     }
 
     private void OnAddCluster(AddClusterDialogVM clusterDialogVM, string name)

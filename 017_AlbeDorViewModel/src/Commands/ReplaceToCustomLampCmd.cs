@@ -87,8 +87,8 @@ public class ReplaceToCustomLampCmd : CustomCommand
       Optical optical = new Optical
       {
         GlassType = CommonEntities.Enums.GlassTypes.Clear,
-        LightSurface = LightSurfaces.Lower,
-        EmissionType = EmissionTypes.Diffused
+        LightSurface = LightSurfaces.UnderObjectOnly,
+        EmissionType = EmissionTypes.DirectView
       };
       ((LCLamp)lamp).LampDescriptor.Optical = optical;
     }
@@ -213,9 +213,9 @@ public class ReplaceToCustomLampCmd : CustomCommand
     foreach (var mesh in modelData.Meshes)
     {
       if (mesh.Name.Equals("lc_lightmesh", StringComparison.InvariantCultureIgnoreCase))
-        mesh.SetDescription(new CommonEntities.Cache.LCMeshDescription(CommonEntities.Enums.RenderType.GLOW, CommonEntities.Enums.LumSurfaceSubType.TabletWindow));
+        mesh.SetDescription(new CommonEntities.Cache.LCMeshDescription(CommonEntities.Enums.RenderType.LumSurface, CommonEntities.Enums.LumSurfaceSubType.Tile));
       else
-        mesh.SetDescription(new CommonEntities.Cache.LCMeshDescription(CommonEntities.Enums.RenderType.Base, mesh.Description.LumSurfaceSubType));
+        mesh.SetDescription(new CommonEntities.Cache.LCMeshDescription(CommonEntities.Enums.RenderType.EquipmentHousing, mesh.Description.LumSurfaceSubType));
     }
     _logicalTree.AddResources(modelData);
 

@@ -125,7 +125,7 @@ internal class ReplaceToLumSurfaceCmd : CustomCommand
         // The shift is the mesh bounds center offset by the child's pivot position.
         shift = bounds.GetCenter() + child.PivotPoint.Position;
 
-        var description = new LCMeshDescription(CommonEntities.Enums.RenderType.GLOW, CommonEntities.Enums.LumSurfaceSubType.Plane);
+        var description = new LCMeshDescription(CommonEntities.Enums.RenderType.LumSurface, CommonEntities.Enums.LumSurfaceSubType.Frame);
         mesh.SetDescription(description);
         mesh.SetName("lc_lightmesh");
         resData.MeshId = mesh.Id;

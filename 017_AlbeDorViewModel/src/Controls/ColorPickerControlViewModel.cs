@@ -439,7 +439,7 @@ namespace AlbeDor.ViewModel.Controls
 
         private void InitSavedColorsList()
         {
-            var settings = _settingsService.GetSettings(SettingsType.Document) as ProjectSettings;
+            var settings = _settingsService.GetSettings(SettingsType.Project) as ProjectSettings;
             if (settings == null) return;
             var list = settings.SavedColors;
             for (int i = 0; i < SavedColorsCount; i++)
@@ -543,7 +543,7 @@ namespace AlbeDor.ViewModel.Controls
             // The slot always takes the working colour. It is written to settings only when
             // ProjectSettings are available.
             rgbaItemVm.Color = _workingColor;
-            if (!(_settingsService.GetSettings(SettingsType.Document) is ProjectSettings settings)) return;
+            if (!(_settingsService.GetSettings(SettingsType.Project) is ProjectSettings settings)) return;
             // The index is found by reference, so the slot's position in SavedColors matches its
             // index in the settings list. The list must hold at least twelve entries for this to
             // work.
@@ -552,7 +552,7 @@ namespace AlbeDor.ViewModel.Controls
 
         private void OnClearSavedColors()
         {
-            if (!(_settingsService.GetSettings(SettingsType.Document) is ProjectSettings settings)) return;
+            if (!(_settingsService.GetSettings(SettingsType.Project) is ProjectSettings settings)) return;
             // Nothing is cleared unless the user answers Yes.
             if (_interactionService.ShowMessageBox(Resources.ClearAll, Resources.ApplicationName, MessageWindowButtons.YesNo, MessageWindowIcons.Question) == MessageWindowResult.Yes)
             {

@@ -59,7 +59,7 @@ namespace AlbeDor.ViewModel.Controls
             {
                 _attachComponentVM.OnMouseEvent(args);
             }
-            else if (args.Type == InputEventType.Left && args.Down)
+            else if (args.Type == InputEventType.LeftButton && args.Down)
             {
                 LeftMouseClick?.Invoke(this, EventArgs.Empty);
             }

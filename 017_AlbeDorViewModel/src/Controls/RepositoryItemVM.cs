@@ -28,9 +28,9 @@ namespace AlbeDor.ViewModel.Controls
         static RepositoryItemVM()
         {
             _categories = new Dictionary<SceneEntityCategories, string>();
-            _categories[SceneEntityCategories.Other] = Resources.Enum_ObjectCategory_Other;
+            _categories[SceneEntityCategories.Others] = Resources.Enum_ObjectCategory_Other;
             _categories[SceneEntityCategories.Buildings] = Resources.Enum_ObjectCategory_Buildings;
-            _categories[SceneEntityCategories.Interier] = Resources.Enum_ObjectCategory_Interior;
+            _categories[SceneEntityCategories.Interior] = Resources.Enum_ObjectCategory_Interior;
             _categories[SceneEntityCategories.Technics] = Resources.Enum_ObjectCategory_Technics;
             _categories[SceneEntityCategories.Infrastructure] = Resources.Enum_ObjectCategory_Infrastructure;
             _categories[SceneEntityCategories.Vegetation] = Resources.Enum_ObjectCategory_Vegetation;
@@ -51,7 +51,7 @@ namespace AlbeDor.ViewModel.Controls
             _shapes[LampShape.Square] = Resources.Square;
             _shapes[LampShape.Dot] = Resources.Dot;
             _shapes[LampShape.Tube] = Resources.Tube;
-            _shapes[LampShape._3DModel] = Resources._3DModel;
+            _shapes[LampShape.Model3D] = Resources._3DModel;
 
             _emissionTypes = new Dictionary<EmissionTypes, string>();
             _emissionTypes[EmissionTypes.Spotlight] = Resources.Spotlight;
@@ -59,7 +59,7 @@ namespace AlbeDor.ViewModel.Controls
 
             _lightSurfaces = new Dictionary<LightSurfaces, string>();
             // Surface is shown with the Tube text.
-            _lightSurfaces[LightSurfaces.Surface] = Resources.Tube;
+            _lightSurfaces[LightSurfaces.Tube] = Resources.Tube;
             _lightSurfaces[LightSurfaces.Line] = Resources.Line;
             _lightSurfaces[LightSurfaces.Point] = Resources.Point;
 
@@ -87,7 +87,7 @@ namespace AlbeDor.ViewModel.Controls
                 // Non-scene items fall back to the Other label.
                 if(Model is RepositorySceneObject sceneObject)
                     return _categories[sceneObject.Category];
-                return _categories[SceneEntityCategories.Other];
+                return _categories[SceneEntityCategories.Others];
             }
         }
         public string ApplicationType

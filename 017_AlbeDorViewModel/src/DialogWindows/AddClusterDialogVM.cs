@@ -425,7 +425,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             // Mirror is offered only when exactly two interval components are zero, meaning the
             // interval lies on one axis, and the gizmo is in translate-rotate mode.
             bool collapsedCondition = (new[]{interval.X, interval.Y, interval.Z}).Count(x=> x.IsZero()) == 2;
-            _mirrorVisibility = collapsedCondition && gizmoManipulationType == ManipulationTypes.EntitiesTranslateRotate;
+            _mirrorVisibility = collapsedCondition && gizmoManipulationType == ManipulationTypes.Translate;
 
             CartesianClusterCommandVisibility = isCartesianClusterAvailable ? Visibility.Visible : Visibility.Collapsed;
             RadialClusterCommandVisibility = isRadialClusterAvailable ? Visibility.Visible : Visibility.Collapsed;

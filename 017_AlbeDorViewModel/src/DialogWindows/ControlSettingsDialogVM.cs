@@ -22,7 +22,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             IsModbusAndRemoteControlSettingsEnabled = isModbusAndRemoteControlSettingsEnabled;
             StreamingSettingsVm = new StreamingSettingsVM(settingsService.GetSettings(SettingsTypes.Hardware) as HardwareSettings);
             ModbusSettingsVm = new ModbusSettingsVM(settingsService.GetSettings(SettingsTypes.Modbus) as ModbusSettings);
-            RestSettings = new RESTSettingsControlVM(settingsService.GetSettings(SettingsTypes.RemoteControl) as RESTSettings);
+            RestSettings = new RESTSettingsControlVM(settingsService.GetSettings(SettingsTypes.REST) as RESTSettings);
         }
 
         public bool IsModbusAndRemoteControlSettingsEnabled { get; }
@@ -44,7 +44,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             ModbusSettingsVm.Save();
             _settingsService.Save(SettingsTypes.Modbus);
             RestSettings.Save();
-            _settingsService.Save(SettingsTypes.RemoteControl);
+            _settingsService.Save(SettingsTypes.REST);
 
         }
     }

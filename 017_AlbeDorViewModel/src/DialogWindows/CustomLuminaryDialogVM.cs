@@ -524,7 +524,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             // under-object-only emission. Repository properties override these afterwards.
             var desc = new LCLampDescriptor { AddressMapInfo = { LogicalPixelsCount = 1 } };
             desc.Colors.Add(new LampColor("R_650")); desc.Colors.Add(new LampColor("G_525")); desc.Colors.Add(new LampColor("B_460"));
-            var opt = new Optical { GlassType = GlassTypes.Matte, LightSurface = LightSurfaces.UnderObjectOnly, EmissionType = EmissionTypes.Colors };
+            var opt = new Optical { GlassType = GlassTypes.Matte, LightSurface = LightSurfaces.UnderObjectOnly, EmissionType = EmissionTypes.DirectView };
             desc.Optical = opt; customLamp.LampDescriptor = desc;
             return customLamp;
         }
@@ -544,8 +544,8 @@ namespace AlbeDor.ViewModel.DialogWindows
                 string standardLuminaryName;
                 // Self-glow uses the line mesh. Otherwise the shape chooses between the cylinder
                 // mesh and the box mesh.
-                if (_repositoryLampVM.LightSurface == LightSurfaces.SelfGlow) standardLuminaryName = "custom_line_lamp.fbx";
-                else standardLuminaryName = _repositoryLampVM.Shape == LampShape.Cylinder ? "custom_lamp_cyl.fbx" : "custom_lamp.fbx";
+                if (_repositoryLampVM.LightSurface == LightSurfaces.Line) standardLuminaryName = "custom_line_lamp.fbx";
+                else standardLuminaryName = _repositoryLampVM.Shape == LampShape.Round ? "custom_lamp_cyl.fbx" : "custom_lamp.fbx";
                 using (var lampStream = UI.ResourcesEmbedded.ResourceHelper.GetResource(standardLuminaryName)) { lampModelData = _sceneObjectImporter.ImportStream(lampStream, ".fbx"); }
             }
             else lampModelData = _sceneObjectImporter.ImportFile(modelFilePath);

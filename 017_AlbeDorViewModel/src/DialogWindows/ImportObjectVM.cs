@@ -201,18 +201,18 @@ namespace AlbeDor.ViewModel.DialogWindows
 
                         Camera camera = new()
                         {
-                            CameraViewType = CameraViewType.Perspective,
+                            CameraViewType = CameraViewType.Free,
                             FillMode = FillMode.Solid,
                             From = new Vector3(10, 10, 10),
                             To = Vector3.Zero,
-                            Type = CameraTypes.Perspective
+                            Type = CameraTypes.Camera3DCrystalBall
                         };
 
                         // Обновляем камеру в LogicalTree
                         _logicalTree.UpdateCamera(camera);
 
                         // Приближаем камеру к объекту
-                        _logicalTree.CameraToObject(clone, PositioningTypes.Solid);
+                        _logicalTree.CameraToObject(clone, PositioningTypes.Positioning);
                     }
                 }
 
@@ -417,7 +417,7 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void InitSettings(ISettingsService settingsService)
         {
-            Environment = new(SettingsType.Environment, settingsService);
+            Environment = new(SettingsType.LightSettings, settingsService);
             // Converter settings are registered with defaults the first time only.
             if (!settingsService.IsRegister(SettingsType.Converter))
                 settingsService.Register(SettingsType.Converter, new ConverterSettings(), nameof(ConverterSettings));

@@ -135,7 +135,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             this._treeVmFactory = treeVmFactory ?? throw new ArgumentNullException(nameof(treeVmFactory));
             this._sceneObjectImporter = sceneObjectImporter ?? throw new ArgumentNullException(nameof(sceneObjectImporter));
             _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.LuminaryWindow);
-            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.ApplicationSettings);
+            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
             _saveLoadMeshService = saveLoadMeshService;
             _interactionService = interactionService;
 

@@ -40,7 +40,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             ISettingsService settingsService)
         {
             _treeVmFactory = treeVmFactory ?? throw new ArgumentNullException(nameof(treeVmFactory));
-            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.ApplicationSettings);
+            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
             _logicalTree = logicalTreeService.GetLogicalTree(LogicalTreeType.ObjectWindow);
 
             ObjectViewModel = new PrimitiveGraphicViewModel(_logicalTree);
@@ -229,14 +229,14 @@ namespace AlbeDor.ViewModel.DialogWindows
                     // CameraToObject then repositions the camera to fit the object.
                     var camera = new Camera
                     {
-                        CameraViewType = CameraViewType.Perspective,
+                        CameraViewType = CameraViewType.Free,
                         FillMode = FillMode.Solid,
                         From = new Vector3(10, 10, 10), //only for correct setup Near and Far Clip Plane
                         To = Vector3.Zero,
-                        Type = CameraTypes.Target
+                        Type = CameraTypes.Camera3DCrystalBall
                     };
                     _logicalTree.UpdateCamera(camera);
-                    _logicalTree.CameraToObject(obj, PositioningTypes.Solid, true);
+                    _logicalTree.CameraToObject(obj, PositioningTypes.Positioning, true);
                 }
             }
 

@@ -182,13 +182,13 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             get
             {
-                return TimeType == StartTimeType.TIME;
+                return TimeType == StartTimeType.Time;
             }
             set
             {
                 // Setting false leaves the type unchanged. Unchecking one radio button does not
                 // reset the choice; the button checked next sets it.
-                TimeType = value ? StartTimeType.TIME : TimeType;
+                TimeType = value ? StartTimeType.Time : TimeType;
             }
         }
 
@@ -198,7 +198,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 return TimeType switch
                 {
-                    StartTimeType.SUNSET or StartTimeType.SUNRISE => true,
+                    StartTimeType.Sunset or StartTimeType.Sunrize => true,
                     _ => false
                 };
             }
@@ -206,7 +206,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 // Choosing the astronomic option starts from SUNRISE. The sunset radio then
                 // narrows it.
-                TimeType = value ? StartTimeType.SUNRISE : TimeType;
+                TimeType = value ? StartTimeType.Sunrize : TimeType;
             }
         }
 
@@ -214,11 +214,11 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             get
             {
-                return TimeType == StartTimeType.SUNSET;
+                return TimeType == StartTimeType.Sunset;
             }
             set
             {
-                TimeType = value ? StartTimeType.SUNSET : TimeType;
+                TimeType = value ? StartTimeType.Sunset : TimeType;
             }
         }
 
@@ -228,13 +228,13 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 return TimeType switch
                 {
-                    StartTimeType.TIME or StartTimeType.SUNRISE => true,
+                    StartTimeType.Time or StartTimeType.Sunrize => true,
                     _ => false
                 };
             }
             set
             {
-                TimeType = value ? StartTimeType.SUNRISE : TimeType;
+                TimeType = value ? StartTimeType.Sunrize : TimeType;
             }
         }
 
@@ -242,11 +242,11 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             get
             {
-                return FinishTimeType == FinishTimeType.TIME;
+                return FinishTimeType == FinishTimeType.Time;
             }
             set
             {
-                FinishTimeType = value ? FinishTimeType.TIME : FinishTimeType;
+                FinishTimeType = value ? FinishTimeType.Time : FinishTimeType;
             }
         }
 
@@ -256,14 +256,14 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 return FinishTimeType switch
                 {
-                    FinishTimeType.SUNSET or FinishTimeType.SUNRISE => true,
+                    FinishTimeType.Sunset or FinishTimeType.Sunrize => true,
                     _ => false
                 };
             }
             set
             {
                 // Same rule as the start time: an astronomic finish starts from SUNRISE.
-                FinishTimeType = value ? FinishTimeType.SUNRISE : FinishTimeType;
+                FinishTimeType = value ? FinishTimeType.Sunrize : FinishTimeType;
             }
         }
 
@@ -271,11 +271,11 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             get
             {
-                return FinishTimeType == FinishTimeType.SUNSET;
+                return FinishTimeType == FinishTimeType.Sunset;
             }
             set
             {
-                FinishTimeType = value ? FinishTimeType.SUNSET : FinishTimeType;
+                FinishTimeType = value ? FinishTimeType.Sunset : FinishTimeType;
             }
         }
 
@@ -285,13 +285,13 @@ namespace AlbeDor.ViewModel.DialogWindows
             {
                 return FinishTimeType switch
                 {
-                    FinishTimeType.TIME or FinishTimeType.SUNRISE => true,
+                    FinishTimeType.Time or FinishTimeType.Sunrize => true,
                     _ => false
                 };
             }
             set
             {
-                FinishTimeType = value ? FinishTimeType.SUNRISE : FinishTimeType;
+                FinishTimeType = value ? FinishTimeType.Sunrize : FinishTimeType;
             }
         }
 

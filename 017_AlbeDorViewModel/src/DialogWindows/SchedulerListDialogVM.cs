@@ -172,7 +172,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 return;
             }
 
-            var schedulerSettings = (SchedulerSettings)_settingsService.GetSettings(SettingsType.Сontrollers );
+            var schedulerSettings = (SchedulerSettings)_settingsService.GetSettings(SettingsType.Scheduler );
 
             schedulerSettings.ScheduleFiles.Value.Add(fileName);
 
@@ -186,7 +186,7 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void OnSchedulerSettingsChanged(object sender, EventArgs e)
         {
-            var schedulerSettings = (SchedulerSettings)_settingsService.GetSettings(SettingsType.Сontrollers);
+            var schedulerSettings = (SchedulerSettings)_settingsService.GetSettings(SettingsType.Scheduler);
             ListItems = new ObservableCollection<ScheduleItem>(schedulerSettings.ScheduleFiles.Value.Select(x => new ScheduleItem(LCFileManager.GetScheduleFolderPath(_scheduleManager.GetProjectPath()), x, schedulerSettings)));
             SelectedItem = ListItems.Where(f => f.Value == schedulerSettings.SchedulerFile.Value).First();
         }

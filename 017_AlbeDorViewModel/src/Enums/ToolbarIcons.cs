@@ -9,10 +9,6 @@ namespace AlbeDor.ViewModel.Enums;
 public enum ToolbarIcons
 {
     None,
-    /// <summary>
-    /// No icon: toolbars show the caption instead (CustomToolbar).
-    /// </summary>
-    Default = None,
     Sensor,
     Lamp,
     Cluster,

@@ -32,7 +32,7 @@ namespace AlbeDor.ViewModel.MenuVM
             _settingsService = settingsService;
             // The cast yields null if the service returns another settings type, and the event
             // subscriptions that follow would then throw.
-            _environmentLightSettings = settingsService.GetSettings(SettingsType.EnvironmentLight) as EnvironmentLightSettings;
+            _environmentLightSettings = settingsService.GetSettings(SettingsType.LightSettings) as EnvironmentLightSettings;
             _environmentLightSettings.PresetsMapChanged += OnPresetsMapChanged;
             _environmentLightSettings.SelectedPresetChanged += OnSelectedPresetChanged;
             _interactionService = interactionService;

@@ -19,8 +19,8 @@ namespace AlbeDor.ViewModel.MenuVM
 
             Command = new RelayCommand(LightChanged, _ => 
             {
-                // Enabled only while the room's LightOnOff is Light.None.
-                return _roomManager.LightOnOff == Light.None;
+                // Enabled only while the room's LightOnOff is Light.Off.
+                return _roomManager.LightOnOff == Light.Off;
             });
 
             // Set from the room manager before subscribing, so the button starts in the current

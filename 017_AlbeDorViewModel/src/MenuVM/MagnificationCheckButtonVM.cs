@@ -30,7 +30,7 @@ namespace AlbeDor.ViewModel.MenuVM
 
         private void UpdateIsChecked()
         {
-            IsChecked = _state.PositioningType == PositioningTypes.FixedIntervalBetweenBorders;
+            IsChecked = _state.PositioningType == PositioningTypes.Magnification;
         }
 
         private void OnPositioningTypeChanged(object sender, EventArgs e)
@@ -41,7 +41,7 @@ namespace AlbeDor.ViewModel.MenuVM
         private void PositioningTypeChanged(object obj)
         {
             // Any state other than true, including null, maps to fixed distance from wall.
-            _state.PositioningType = IsChecked == true ? PositioningTypes.FixedIntervalBetweenBorders : PositioningTypes.FixedDistanceFromWall;
+            _state.PositioningType = IsChecked == true ? PositioningTypes.Magnification : PositioningTypes.Positioning;
         }
     }
 }

@@ -83,7 +83,7 @@ namespace AlbeDor.ViewModel.MenuVM
         {
             // With no selection, Axis is assumed.
             if (_selectItem is null)
-                return ReferenceSystems.Axis;
+                return ReferenceSystems.World;
 
             return (ReferenceSystems)((ComboEnumItemVM)_selectItem).Value;
         }

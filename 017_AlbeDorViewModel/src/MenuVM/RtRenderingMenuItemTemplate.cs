@@ -13,8 +13,8 @@ namespace AlbeDor.ViewModel.MenuVM
     {
         public RtRenderingMenuItemTemplate(string caption, MainToolbarIcons icon, ISettingsService settingsService) : base(caption, icon)
         {
-            RenderingSettingsProject = new BaseSettingsVM(SettingsType.Rendering, settingsService);
-            GameModeSettings = new BaseSettingsVM(SettingsType.GameModeSpecial, settingsService);
+            RenderingSettingsProject = new BaseSettingsVM(SettingsType.RenderingSettings_Project, settingsService);
+            GameModeSettings = new BaseSettingsVM(SettingsType.GameModeSettings, settingsService);
 
             // Only the rendering settings are saved when the popup closes; game mode settings are
             // not saved here.

@@ -23,18 +23,18 @@ namespace AlbeDor.ViewModel.MenuVM
         /// </summary>
         private Dictionary<int, ViewportsLayoutType> _layoutTypes = new()
         {
-            {0 , ViewportsLayoutType.SingleMaximized},
+            {0 , ViewportsLayoutType.OnePane},
             {1 , ViewportsLayoutType.SingleScene2D},
             {2 , ViewportsLayoutType.SingleInformationAndMesh},
-            {3 , ViewportsLayoutType.two2DScene1HorizontalSplit},
-            {4 , ViewportsLayoutType.two2DScene1VerticalSplit},
-            {5 , ViewportsLayoutType.threeViewsRightRotatedSplit },
-            {6 , ViewportsLayoutType.threeViewsRotated },
-            {7 , ViewportsLayoutType.threeViewsLeftRotatedSplit },
-            {8 , ViewportsLayoutType.fourViews },
-            {9 , ViewportsLayoutType.multiView2D3DHorizontalSplit},
-            {10, ViewportsLayoutType.multiView2D3DVerticalSplit },
-            {11, ViewportsLayoutType.MultiView2D               }
+            {3 , ViewportsLayoutType.TwoPanesHorizontal},
+            {4 , ViewportsLayoutType.TwoPanesVertical},
+            {5 , ViewportsLayoutType.TreePanes2Right },
+            {6 , ViewportsLayoutType.TreePanes2Top },
+            {7 , ViewportsLayoutType.TreePanes2Left },
+            {8 , ViewportsLayoutType.FourPanes },
+            {9 , ViewportsLayoutType.FourPanes3Top},
+            {10, ViewportsLayoutType.FourPanes3Left },
+            {11, ViewportsLayoutType.FourPanes3Bottom               }
         };
 
         public ViewPortButtonVM(string caption, IRoomManager roomManager) : base(caption, MainToolbarIcons.None)

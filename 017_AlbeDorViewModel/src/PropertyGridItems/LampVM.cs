@@ -205,7 +205,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                         return UIStrings.Resources.EllipticDisk;
                     case LumShapes.HorizontalCylinder:
                         return UIStrings.Resources.HorizontalCylinder;
-                    case LumShapes.Other:
+                    case LumShapes.OtherShape:
                         return UIStrings.Resources.OtherShape;
                     case LumShapes.Point:
                         return UIStrings.Resources.Point;
@@ -270,7 +270,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 {
                     case ControlTypes.PWM:
                         return UIStrings.Resources.PWM;
-                    case ControlTypes.Analog_0_10v:
+                    case ControlTypes.Analog1_10v:
                         return UIStrings.Resources.Analog1_10v;
                     case ControlTypes.DMX:
                         return UIStrings.Resources.DMX;

@@ -60,9 +60,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 new(ColorCodes.Green, Resources.Green),
                 new(ColorCodes.Blue, Resources.Blue),
                 new(ColorCodes.Amber, Resources.Amber),
-                new(ColorCodes._3000K, Resources.White + " 3000K"),
-                new(ColorCodes._4000K, Resources.White + " 4000K"),
-                new(ColorCodes._5000K, Resources.White + " 5000K")
+                new(ColorCodes.White3000, Resources.White + " 3000K"),
+                new(ColorCodes.White4000, Resources.White + " 4000K"),
+                new(ColorCodes.White5000, Resources.White + " 5000K")
             };
             // New lamps start with the first three palette entries selected. This list is not
             // written to Model.Colors until SetLampColors runs.
@@ -202,9 +202,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 switch (value)
                 {
                     case LightSurfaces.Point:
-                        EmissionType = EmissionTypes.DowlightLamp;
+                        EmissionType = EmissionTypes.Spotlight;
                         break;
-                    case LightSurfaces.Linear:
+                    case LightSurfaces.Line:
                         break;
                     default:
                         PixelCount = 1;
@@ -476,7 +476,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             });
 
             // The 3D model row, and the scale and units rows below, exist only for FBX shapes.
-            if (Shape == LampShape.FBX)
+            if (Shape == LampShape.Model3D)
             {
                 collection.Add(new ControlDescription
                 {
@@ -527,7 +527,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
 				Category = Resources.Parameters
 			});
 
-            if (Shape == LampShape.FBX)
+            if (Shape == LampShape.Model3D)
             {
                 collection.Add(new ControlDescription
                 {
@@ -791,7 +791,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// </summary>
         private bool IsPixelCountEnabled()
         {
-	        return LightSurface == LightSurfaces.Linear || LightSurface == LightSurfaces.Point;
+	        return LightSurface == LightSurfaces.Line || LightSurface == LightSurfaces.Point;
         }
 
 

@@ -476,7 +476,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         private void SetPosition(Vector3 newPosition)
         {
             Transforms initGizmoValue = _selection.GetTransforms;
-            ManipulationTypes menType = ManipulationTypes.Moving;
+            ManipulationTypes menType = ManipulationTypes.Translate;
 
             ManipulationArgs rec = new()
             {
@@ -493,7 +493,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         private void SetOrientation(Quaternion newOrientation)
         {
             Transforms initGizmoValue = _selection.GetTransforms;
-            ManipulationTypes menType = ManipulationTypes.Rotation;
+            ManipulationTypes menType = ManipulationTypes.Rotate;
 
             ManipulationArgs rec = new()
             {

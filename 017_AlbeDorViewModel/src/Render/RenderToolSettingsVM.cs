@@ -19,7 +19,7 @@ namespace AlbeDor.ViewModel.Render
         /// The settings type passed to the base selects which stored settings this view model
         /// edits.
         /// </summary>
-        public RenderToolSettingsVM(ISettingsService settingsService, IInteractionService interactionService) : base(SettingsType.RenderExternalTool, settingsService)
+        public RenderToolSettingsVM(ISettingsService settingsService, IInteractionService interactionService) : base(SettingsType.RenderTool, settingsService)
         {
             _settingsService = settingsService?? throw new ArgumentNullException(nameof(settingsService));
             _interactionService = interactionService ?? throw new ArgumentNullException(nameof(interactionService));

@@ -287,8 +287,8 @@ public abstract class RoomVM : BaseViewModel<Room>
 
         var systemTransformationCmbItems = new List<object>
         {
-            new ComboEnumItemVM(TransformationCenterTypes.PivotPoint, true) { Glyph = MainToolbarIcons.CenterPivot},
-            new ComboEnumItemVM(TransformationCenterTypes.GeometricCenter, true) { Glyph = MainToolbarIcons.CenterSelection}
+            new ComboEnumItemVM(TransformationCenterTypes.CenterPivot, true) { Glyph = MainToolbarIcons.CenterPivot},
+            new ComboEnumItemVM(TransformationCenterTypes.CenterSelection, true) { Glyph = MainToolbarIcons.CenterSelection}
         };
         var systemTransformationCmb = new ComboBoxVM(UI.TransformationCenter, systemTransformationCmbItems)
         {
@@ -645,7 +645,7 @@ public abstract class RoomVM : BaseViewModel<Room>
         _baseHotKeys.Add(Operation.Grid, new Providers.HotKeyAccordance(
             "G", new Command(() => RoomManager.Grid3DVisibility = !RoomManager.Grid3DVisibility), UI.Primary3DGridVisible, Visibility.Visible));
         _baseHotKeys.Add(Operation.Light, new Providers.HotKeyAccordance(
-            "L", new Command(() => RoomManager.LightOnOff = RoomManager.LightOnOff == CommonEntities.Enums.Light.Push ? CommonEntities.Enums.Light.MovingHead : CommonEntities.Enums.Light.Push), UI.Light, Visibility.Visible));
+            "L", new Command(() => RoomManager.LightOnOff = RoomManager.LightOnOff == CommonEntities.Enums.Light.On ? CommonEntities.Enums.Light.Off : CommonEntities.Enums.Light.On), UI.Light, Visibility.Visible));
         _baseHotKeys.Add(Operation.FakeColors, new Providers.HotKeyAccordance(
             "F", new Command(() => RoomManager.UseFakeColors = !RoomManager.UseFakeColors), UI.FakeColors, Visibility.Visible));
         // Pushes every lamp's light sources to the engine again and rebuilds the voxels.
@@ -716,7 +716,7 @@ public abstract class RoomVM : BaseViewModel<Room>
     {
         RecentProjects.Clear();
 
-        var apSet = (ApplicationSettings)_settingsService.GetSettings(CommonEntities.Enums.SettingsType.AlbeDor);
+        var apSet = (ApplicationSettings)_settingsService.GetSettings(CommonEntities.Enums.SettingsType.Application);
         // No settings or an empty recent list leaves RecentProjects empty, because it was cleared
         // above.
         if (apSet == null || !apSet.Recent.Any())

@@ -84,8 +84,8 @@ namespace AlbeDor.ViewModel.Rooms
             _translateGizmoBtn = new GizmoCheckButtonVM(Model, Resources.Move, MainToolbarIcons.Move, ManipulationTypes.Translate);
             _rotateGizmoBtn = new GizmoCheckButtonVM(Model, Resources.Rotate, MainToolbarIcons.Rotate, ManipulationTypes.Rotate);
             _scaleGizmoBtn = new GizmoCheckButtonVM(Model, Resources.Scale, MainToolbarIcons.Scale, ManipulationTypes.Scale);
-            _aimingPointGizmoBtn = new GizmoCheckButtonVM(Model, Resources.LightAimingPoint, MainToolbarIcons.LightTarget, ManipulationTypes.LightAimingPoint);
-            _attachGizmoBtn = new GizmoCheckButtonVM(Model, Resources.AttachToSurface, MainToolbarIcons.Attach, ManipulationTypes.Attach);
+            _aimingPointGizmoBtn = new GizmoCheckButtonVM(Model, Resources.LightAimingPoint, MainToolbarIcons.LightTarget, ManipulationTypes.AimingPoint);
+            _attachGizmoBtn = new GizmoCheckButtonVM(Model, Resources.AttachToSurface, MainToolbarIcons.Attach, ManipulationTypes.AttachToSurface);
             // The cluster gizmo buttons are also given the selection, unlike the plain gizmo
             // buttons above.
             _clusterDimensionGizmoBtn = new ClusterGizmoCheckButtonVM(selection, Model, Resources.Dimensions, MainToolbarIcons.Dimension, ManipulationTypes.ClusterDimension);
@@ -202,9 +202,9 @@ namespace AlbeDor.ViewModel.Rooms
                  new CreateClusterCmd(_layerManager, mv, mw, _selection, RoomState)));
             _toolbarTemplatesDict[ToolbarCmds.ClusterSelectionLevel].SubItems.Add(_clusterDimensionGizmoBtn);
             _toolbarTemplatesDict[ToolbarCmds.ClusterSelectionLevel].SubItems.Add(new ClusterGizmoCheckButtonVM(_selection, Model,
-                Resources.Step, MainToolbarIcons.Step, ManipulationTypes.ClusterStep));
+                Resources.Step, MainToolbarIcons.Step, ManipulationTypes.ClusterDimension));
             _toolbarTemplatesDict[ToolbarCmds.ClusterSelectionLevel].SubItems.Add(new ClusterGizmoCheckButtonVM(_selection, Model,
-                Resources.ChangeAngle, MainToolbarIcons.RadialAngle, ManipulationTypes.ClusterRadial));
+                Resources.ChangeAngle, MainToolbarIcons.RadialAngle, ManipulationTypes.ClusterAngle));
 
             _toolbarTemplatesDict[ToolbarCmds.Tools] = new RootButtonVM(Resources.Tools,
                 new List<BaseButtonVM>
@@ -368,7 +368,7 @@ namespace AlbeDor.ViewModel.Rooms
         /// </summary>
         private void OnOffGizmo(ManipulationTypes type)
         {
-            var newValue = RoomState.ManipulationType == type ? ManipulationTypes.Normal : type;
+            var newValue = RoomState.ManipulationType == type ? ManipulationTypes.None : type;
             // The change goes through the history command builder rather than being set on
             // RoomState directly.
             HistoryCommandBuilder.Current.ChangeManipulationType(newValue, Model.ModeAnalyzer, Model.RoomState);

@@ -49,7 +49,7 @@ public interface IInteractionService
     /// <summary>
     /// Universe dialog; the DMX size defaults to 512 channels per universe.
     /// </summary>
-    AddUniverseVM ShowAddUniverseDialog(IAddressingManager addressingManager, int universeId, DmxSizeTypes dmxSizeType = DmxSizeTypes.Size512);
+    AddUniverseVM ShowAddUniverseDialog(IAddressingManager addressingManager, int universeId, DmxSizeTypes dmxSizeType = DmxSizeTypes.Dmx512);
     AddAddressDeviceVM ShowAddAddressDevice();
 
     /// <summary>

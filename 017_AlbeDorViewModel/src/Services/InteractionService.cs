@@ -280,7 +280,7 @@ namespace AlbeDor.ViewModel.Services
         }
         public void ShowControlGuideWindow()
         {
-            var controlsGuideWindowViewModel = new ControlsGuideWindowViewModel((ApplicationSettings)_settingsService.GetSettings(SettingsType.Main)!);
+            var controlsGuideWindowViewModel = new ControlsGuideWindowViewModel((ApplicationSettings)_settingsService.GetSettings(SettingsType.Application)!);
             ShowDialog(controlsGuideWindowViewModel);
         }
         /// <summary>
@@ -306,7 +306,7 @@ namespace AlbeDor.ViewModel.Services
 
             return currentName;
         }
-        public AddUniverseVM? ShowAddUniverseDialog(IAddressingManager addressingManager, int universeId, DmxSizeTypes dmxSizeType = DmxSizeTypes.DMX512)
+        public AddUniverseVM? ShowAddUniverseDialog(IAddressingManager addressingManager, int universeId, DmxSizeTypes dmxSizeType = DmxSizeTypes.Dmx512)
         {
             var addUniverseDialog = new AddUniverseVM(addressingManager, this)
             {
@@ -327,7 +327,7 @@ namespace AlbeDor.ViewModel.Services
         }
         public AddAddressDeviceVM? ShowAddAddressDevice()
         {
-            var addAddressDeviceDialog = new AddAddressDeviceVM {IpAddress = "192.168.0.1", DmxSize = DmxSizeTypes.DMX512, PortsCount = 2};
+            var addAddressDeviceDialog = new AddAddressDeviceVM {IpAddress = "192.168.0.1", DmxSize = DmxSizeTypes.Dmx512, PortsCount = 2};
 
             ShowDialog(addAddressDeviceDialog);
 
@@ -368,7 +368,7 @@ namespace AlbeDor.ViewModel.Services
         /// </summary>
         public async void ShowNewSaveWindow(bool saveAsync)
         {
-            var settings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.Main)!;
+            var settings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.Application)!;
             using var sfd = new SaveFileDialog();
             
             sfd.Filter = Resources.FileDialog_project_filter;

@@ -80,7 +80,7 @@ public class LuminariesConverterTests : IDisposable
         Assert.Equal(1000f, lum.LightFlux);
         Assert.Equal(50f, lum.Power);
         Assert.Equal(0.5f, lum.Geometry.Width, 4);
-        Assert.Equal(LumShapes.Rectangle, lum.Geometry.Shape);
+        Assert.Equal(LumShapes.RectangularBox, lum.Geometry.Shape);
     }
 
     [Fact]
@@ -95,7 +95,7 @@ public class LuminariesConverterTests : IDisposable
         Assert.Equal(3000f, lum.LightFlux);
         Assert.Equal(30f, lum.Power);
         Assert.Equal(300f, lum.Geometry.Width);
-        Assert.Equal(LumShapes.RectBase, lum.Geometry.Shape);
+        Assert.Equal(LumShapes.RectangularBox, lum.Geometry.Shape);
     }
 
     [Fact]

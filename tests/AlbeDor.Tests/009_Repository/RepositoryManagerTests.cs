@@ -115,7 +115,7 @@ public class RepositoryManagerTests : IDisposable
         Assert.Equal(new[] { "a", "", "b" }, lamp.Images);
 
         lamp.FromXml(new XElement("RepositoryLamp", Param("Shape", "2")));
-        Assert.Equal(LampShape.方形, lamp.Shape);
+        Assert.Equal(LampShape.Square, lamp.Shape);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class LCCustomDirectViewLamp : LCLamp
             {
                 GlassType = GlassTypes.Clear,
                 LightSurface = LightSurfaces.Emitter,
-                EmissionType = EmissionTypes.Wide
+                EmissionType = EmissionTypes.DirectView
             }
         };
         // Replaces the LumDescriptor made by the base constructor, so the default flux of 47.5

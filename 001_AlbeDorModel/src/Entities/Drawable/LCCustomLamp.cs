@@ -86,7 +86,7 @@ public class LCCustomLamp : LCLamp
         {
             GlassType = GlassTypes.Clear,
             LightSurface = lightSurface,
-            EmissionType = EmissionTypes.Wide
+            EmissionType = EmissionTypes.DirectView
         };
         
         LightSourceShift = lightSourceShift;
@@ -121,7 +121,7 @@ public class LCCustomLamp : LCLamp
             {
                 GlassType = GlassTypes.Clear,
                 LightSurface = LightSurfaces.Emitter,
-                EmissionType = EmissionTypes.Wide
+                EmissionType = EmissionTypes.DirectView
             }
         };
     }

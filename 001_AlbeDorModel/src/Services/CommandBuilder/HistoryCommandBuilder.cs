@@ -1365,7 +1365,7 @@ public class HistoryCommandBuilder
         if (analyzer.BreakManipulationType(
             selectionType, clusterType, isPivotSelected))
         {
-            manipulationType = ManipulationTypes.DoNotPaint;
+            manipulationType = ManipulationTypes.None;
         }
         //Обработка результата
         if (_isCommandsContainerOpened)
@@ -1451,7 +1451,7 @@ public class HistoryCommandBuilder
         // A room with no mode analyzer leaves the manipulation type unchanged.
         if (room.ModeAnalyzer?.BreakManipulationType(selectionType, clusterType, room.RoomState.IsPivotSelected) ?? false)
         {
-            manipulationType = ManipulationTypes.DoNotPaint;
+            manipulationType = ManipulationTypes.None;
         }
 
         if (_isCommandsContainerOpened)
@@ -1482,7 +1482,7 @@ public class HistoryCommandBuilder
         SelectObjects(objects, useSceneSelectionOption: false);
         // Bounds are read after the selection command has run, so the camera frames the new
         // selection.
-        _sceneManager.CameraToBoundingBox(_selection.GetBounds(), PositioningTypes.LightingEntity);
+        _sceneManager.CameraToBoundingBox(_selection.GetBounds(), PositioningTypes.Positioning);
     }
 
     public void ClearSelection()

@@ -57,7 +57,7 @@ public static class ProjectExporterExtensions
                 AlbeDor.CommonEntities.Color.ColorCodes.Green => color.Green,
                 AlbeDor.CommonEntities.Color.ColorCodes.Blue => color.Blue,
                 AlbeDor.CommonEntities.Color.ColorCodes.Amber => color.Amber,
-                AlbeDor.CommonEntities.Color.ColorCodes.White or AlbeDor.CommonEntities.Color.ColorCodes.WarmWhite or AlbeDor.CommonEntities.Color.ColorCodes.ColdWhite => color.White,
+                AlbeDor.CommonEntities.Color.ColorCodes.White4000 or AlbeDor.CommonEntities.Color.ColorCodes.White3000 or AlbeDor.CommonEntities.Color.ColorCodes.White5000 => color.White,
                 _ => 0
             };
         }
@@ -100,9 +100,9 @@ public static class ProjectExporterExtensions
             AlbeDor.CommonEntities.Color.ColorCodes.Green => ColorCodes.Green,
             AlbeDor.CommonEntities.Color.ColorCodes.Blue => ColorCodes.Blue,
             AlbeDor.CommonEntities.Color.ColorCodes.Amber => ColorCodes.Amber,
-            AlbeDor.CommonEntities.Color.ColorCodes.White => ColorCodes.White,
-            AlbeDor.CommonEntities.Color.ColorCodes.WarmWhite => ColorCodes.WarmWhite,
-            AlbeDor.CommonEntities.Color.ColorCodes.ColdWhite => ColorCodes.ColdWhite,
+            AlbeDor.CommonEntities.Color.ColorCodes.White4000 => ColorCodes.White,
+            AlbeDor.CommonEntities.Color.ColorCodes.White3000 => ColorCodes.WarmWhite,
+            AlbeDor.CommonEntities.Color.ColorCodes.White5000 => ColorCodes.ColdWhite,
             _ => (ColorCodes)(-1)
         };
     }

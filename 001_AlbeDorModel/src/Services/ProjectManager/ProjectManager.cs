@@ -117,9 +117,9 @@ using Helper = AlbeDor.Global.Helper;
 
         protected virtual bool IsProjectSettingsChanged()
         {
-            return SettingsService.GetSettings(SettingsType.ProjectPreferences).IsChanged ||
-                   SettingsService.GetSettings(SettingsType.Scenario).IsChanged ||
-                   SettingsService.GetSettings(SettingsType.Rendering).IsChanged;
+            return SettingsService.GetSettings(SettingsType.Project).IsChanged ||
+                   SettingsService.GetSettings(SettingsType.Scheduler).IsChanged ||
+                   SettingsService.GetSettings(SettingsType.RenderingSettings_Project).IsChanged;
         }
 
         /// <inheritdoc />
@@ -195,7 +195,7 @@ using Helper = AlbeDor.Global.Helper;
             SceneManager.StartTransformation();
             try
             {
-                ProjectSettings projectSettings = (ProjectSettings)SettingsService.GetSettings(SettingsType.ProjectPreferences);
+                ProjectSettings projectSettings = (ProjectSettings)SettingsService.GetSettings(SettingsType.Project);
                  SettingsService.ResetAllProjectSettings();
 
                  _roomManager.ViewPort = (CommonEntities.Enums.ViewportsLayoutType)_applicationSettings!.DefaultViewPortLayout.Value;
@@ -326,7 +326,7 @@ using Helper = AlbeDor.Global.Helper;
         /// </summary>
         public bool MakeAndSaveScreenCapture(string fileName, int imageWidth, int imageHeight)
         {
-            RenderingSettings_Project? s = SettingsService.GetSettings(SettingsType.Rendering) as RenderingSettings_Project;
+            RenderingSettings_Project? s = SettingsService.GetSettings(SettingsType.RenderingSettings_Project) as RenderingSettings_Project;
             if (s == null)
             {
                 return false;
@@ -600,7 +600,7 @@ using Helper = AlbeDor.Global.Helper;
                 settingsFolderPath = ProjectSettingsPath;
             }
 
-            SettingsService.SaveAs(SettingsLocation.ProjectFile, settingsFolderPath!);
+            SettingsService.SaveAs(SettingsLocation.Project, settingsFolderPath!);
         }
         protected void LoadProjectSettings()
         {

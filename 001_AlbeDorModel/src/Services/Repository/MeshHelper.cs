@@ -18,24 +18,24 @@ namespace AlbeDor.Model.Services.Repository
                 if (lightSurface == LightSurfaces.Tube) {
                     CreateTubeMesh(node, modelData, mesh, currentSurface, lampShape, pixelCount);
                 } else {
-                    mesh.SetDescription(new LCMeshDescription(RenderType.Line, currentSurface));
+                    mesh.SetDescription(new LCMeshDescription(RenderType.LumSurface, currentSurface));
                 }
             } else {
-                mesh.SetDescription(new LCMeshDescription(RenderType.Mesh, mesh.Description.LumSurfaceSubType));
+                mesh.SetDescription(new LCMeshDescription(RenderType.SceneObject, mesh.Description.LumSurfaceSubType));
             }
         }
 
         private static void CreateTubeMesh(LCDrawingDataNode node, LCModelData modelData,
             LCMesh mesh, LumSurfaceSubType lumSurfaceSubType, LampShape lampShape, int pixelCount) {
             // Hex lamps get 4 faces around the tube, all other shapes 16.
-            int anglesCount = lampShape == LampShape.Hex ? 4 : 16;
+            int anglesCount = lampShape == LampShape.Square ? 4 : 16;
 
             //recalculate and set new position for light point
             node.Position = RecalculatePivot(node.DrawingData);
 
             //generate and set new description
             LCMesh newMesh = LightTube.GenerateLCMesh(mesh.GetBounds(), pixelCount, anglesCount);
-            var description = new LCMeshDescription(RenderType.Line, lumSurfaceSubType);
+            var description = new LCMeshDescription(RenderType.LumSurface, lumSurfaceSubType);
             newMesh.SetDescription(description);
             //replace mesh
             modelData.Meshes.Remove(node.DrawingData.Mesh);
@@ -47,11 +47,11 @@ namespace AlbeDor.Model.Services.Repository
             LightSurfaces lightForm) {
             // Anything that is not optical, or optical without a point or tube form, falls back to
             // Panel.
-            LumSurfaceSubType lumSurfaceSubType = LumSurfaceSubType.Panel;
+            LumSurfaceSubType lumSurfaceSubType = LumSurfaceSubType.Tile;
 
-            if (lightType == EmissionTypes.Optical) {
+            if (lightType == EmissionTypes.Spotlight) {
                 if (lightForm == LightSurfaces.Point) {
-                    lumSurfaceSubType = LumSurfaceSubType.Point;
+                    lumSurfaceSubType = LumSurfaceSubType.Dot;
                 }
                 else if (lightForm == LightSurfaces.Tube) {
                     lumSurfaceSubType = LumSurfaceSubType.Tube;

@@ -217,16 +217,16 @@ public class VisualizerRoomVM : RoomVM
                             {
                                 switch (color.ColorCode)
                                 {
-                                    case ColorCodes.R:
+                                    case ColorCodes.Red:
                                         r = ReadChannel(packet.DmxData, offset + offsetDmx++);
                                         break;
-                                    case ColorCodes.G:
+                                    case ColorCodes.Green:
                                         g = ReadChannel(packet.DmxData, offset + offsetDmx++);
                                         break;
-                                    case ColorCodes.B:
+                                    case ColorCodes.Blue:
                                         b = ReadChannel(packet.DmxData, offset + offsetDmx++);
                                         break;
-                                    case ColorCodes.WW:
+                                    case ColorCodes.White3000:
                                         ww = ReadChannel(packet.DmxData, offset + offsetDmx++);
                                         break;
                                     // Any color code other than R, G, B or WW is read into the w

@@ -19,7 +19,5 @@ public enum ControlTypes
 
 	PLC,
 
-	Wireless,
-	Analog_0_10v = Analog1_10v,
-	线性控制 = Analog1_10v,
+	Wireless
 }

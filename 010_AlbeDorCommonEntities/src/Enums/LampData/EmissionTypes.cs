@@ -12,10 +12,4 @@ public enum EmissionTypes : byte
 
     [Description("DirectView")]
     DirectView,
-    Photometric = Spotlight,
-    Optical = Spotlight,
-    DowlightLamp = Spotlight,
-    Wide = DirectView,
-    Diffused = DirectView,
-    Colors = DirectView,
 }

@@ -8,6 +8,5 @@ public enum LampApplicationTypes
 	Indoor,
 
 	[Description("Outdoor")]
-	Outdoor,
-	室外 = Outdoor,
+	Outdoor
 }

@@ -33,7 +33,6 @@ namespace AlbeDor.CommonEntities.Enums.LampData
         Mercury,
 
 		[Description("Projector")]
-        Projector,
-        直管灯 = Luminescent,
+        Projector
     }
 }

@@ -42,12 +42,6 @@ namespace AlbeDor.CommonEntities.Enums.LampData
 		/// Display this value in combo box
 		/// </summary>
 		[Description("ImportModel")]
-		Model3D,
-		Cylinder = Round,
-		圆柱 = Round,
-		Hex = Square,
-		方形 = Square,
-		FBX = Model3D,
-		_3DModel = Model3D,
+		Model3D
 	}
 }

@@ -18,11 +18,6 @@ namespace AlbeDor.CommonEntities.Enums.LampData
 	    Reflector,
 	    Side,
 	    UnderObjectOnly,
-	    Lower = UnderObjectOnly,
-	    Linear = Line,
-	    SelfGlow = Line,
-	    Surface = Tube,
-	    Rectangular = Tube,
-	    平面 = Tube,
+	    平面,
     }
 }

@@ -17,5 +17,4 @@ public enum MountingTypes
 	Pendant,
 	[Description(nameof(UiStrings.Ground))]
 	Ground,
-	嵌顶 = Recessed,
 }

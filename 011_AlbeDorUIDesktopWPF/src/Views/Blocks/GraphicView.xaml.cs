@@ -332,13 +332,13 @@ public partial class GraphicView : UserControl, IBlock
         switch (e.Button)
         {
             case MouseButtons.Left:
-                inputEventType = InputEventType.LMouseDown;
+                inputEventType = InputEventType.LeftButton;
                 break;
             case MouseButtons.Right:
-                inputEventType = InputEventType.RMouseDown;
+                inputEventType = InputEventType.RightButton;
                 break;
             case MouseButtons.Middle:
-                inputEventType = InputEventType.MMouseDown;
+                inputEventType = InputEventType.MiddleButton;
                 break;
             default:
                 return;
@@ -369,7 +369,7 @@ public partial class GraphicView : UserControl, IBlock
     
     private void SendMouseEventCommand(bool down, int keyCode)
     {
-        var parameters = new MouseEventParameters() { EventType = InputEventType.MouseKeyEvent, Down = down, KeyCode = keyCode };
+        var parameters = new MouseEventParameters() { EventType = InputEventType.Key, Down = down, KeyCode = keyCode };
         MouseEventCommand?.Execute(parameters);
     }
     

@@ -165,7 +165,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             b.Width = ButtonSize.Width;
             b.Height = ButtonSize.Height;
             // Without a glyph the caption is shown as text; the caption is always the tooltip.
-            if (a.SmallGlyph is not ToolbarIcons.Default)
+            if (a.SmallGlyph is not ToolbarIcons.None)
             {
                 //资源中的图标
                 var path = GetPath(a.SmallGlyph);
@@ -208,7 +208,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             // must be defined on the control itself.
             root.Style = this.Resources["Menu"] as Style;
             var root1 = new MenuItem(); //root
-            if (source.SmallGlyph is not ToolbarIcons.Default)
+            if (source.SmallGlyph is not ToolbarIcons.None)
             {
                 var path1 = GetPath(source.SmallGlyph);
                 root1.Header = path1;
@@ -236,7 +236,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             // or the path draws nothing.
             if (!this.Resources.Contains(key))
             {
-                key = ToolbarIcons.Default.ToString();
+                key = ToolbarIcons.None.ToString();
             }
             var path = new Path()
             {

@@ -19,7 +19,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                 nameof(Icon),
                 typeof(ToolbarIcons),
                 typeof(FilterCheckBox),
-                new FrameworkPropertyMetadata(ToolbarIcons.Default));
+                new FrameworkPropertyMetadata(ToolbarIcons.None));
 
 
         /// <summary>

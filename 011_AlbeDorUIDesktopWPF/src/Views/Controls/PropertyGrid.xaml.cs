@@ -74,7 +74,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                 //根据参数的类型，创建不同的控件
                 switch (param.Type)
                 {
-                    case ControlParamEnum.TextField://文本编辑框
+                    case ControlParamEnum.TextEdit://文本编辑框
                         if (param is IntParamVM@int)
                         {
                             //属性名称和属性控件
@@ -118,7 +118,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         // A Slider parameter that is neither int nor float is skipped in the same
                         // way.
                         break;
-                    case ControlParamEnum.IndexSlider://指数滑动条
+                    case ControlParamEnum.ExpSlider://指数滑动条
                         // The 'as' cast yields null for a parameter that is not an ExpParamVM. The
                         // DisplayName access on the next line then throws, so IndexSlider must
                         // only be used with ExpParamVM.
@@ -127,7 +127,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         ListDispalayName.Items.Add(CreateTextBlock(paramIndex.DisplayName));
                         ListControl.Items.Add(CreateExpSlider(paramIndex));
                         break;
-                    case ControlParamEnum.Menu://下拉列表
+                    case ControlParamEnum.ComboBoxEdit://下拉列表
                         // Menu relies on the same rule: a parameter that is not an EnumParamVM
                         // gives null here and fails on the next line.
                         var paramEnum = param as EnumParamVM;
@@ -135,17 +135,17 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         ListDispalayName.Items.Add(CreateTextBlock(paramEnum.DisplayName));
                         ListControl.Items.Add(CreateComboBox(paramEnum));
                         break;
-                    case ControlParamEnum.CheckBox://复选框
+                    case ControlParamEnum.CheckEdit://复选框
                         //属性名称和属性控件
                         ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateCheckBox(param));
                         break;
-                    case ControlParamEnum.Color://颜色
+                    case ControlParamEnum.PopupColorEdit://颜色
                         //属性名称和属性控件
                         ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateColorEdit(param));
                         break;
-                    case ControlParamEnum.Natural://自然值
+                    case ControlParamEnum.TextEditorWithMask://自然值
                         //属性名称和属性控件
                         ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateTextEditor(param));

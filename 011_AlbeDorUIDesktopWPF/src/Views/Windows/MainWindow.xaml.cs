@@ -326,11 +326,11 @@ public partial class MainWindow : IWindow, IMainWindow
             switch (keyEventArgs.Key)
             {
                 case Key.Escape:
-                    inputEvent.Type = InputEventType.Escape;
+                    inputEvent.Type = InputEventType.Cancel;
                     isToRaiseModifierEvent = true;
                     break;
                 case Key.Enter:
-                    inputEvent.Type = InputEventType.Enter;
+                    inputEvent.Type = InputEventType.Accept;
                     isToRaiseModifierEvent = true;
                     break;
             }

@@ -10,10 +10,10 @@ namespace AlbeDor.Hardware.Equipment.Settings
         public HardwareSettings()
         {
             // Stored with the program, not the project.
-            Location = SettingsLocation.OnlyProgram;
-            UseFrameSync = new BoolParam(Resources.UseFrameSync, $"UseFrameSync", ControlParamEnum.CheckBox);
-            DmxFps = new IntParam(Resources.DmxFps, $"DmxFps", ControlParamEnum.UpDown);
-            IpAddress = new StringParam(Resources.IpAddress, $"IpAddress", ControlParamEnum.Line);
+            Location = SettingsLocation.Application;
+            UseFrameSync = new BoolParam(Resources.UseFrameSync, $"UseFrameSync", ControlParamEnum.CheckEdit);
+            DmxFps = new IntParam(Resources.DmxFps, $"DmxFps", ControlParamEnum.TextEditorWithMask);
+            IpAddress = new StringParam(Resources.IpAddress, $"IpAddress", ControlParamEnum.TextEdit);
 
             // This order is the order of the list.
             List.AddRange(new UniParam[]
@@ -51,13 +51,13 @@ namespace AlbeDor.Hardware.Equipment.Settings
         public MonitorSettings()
         {
             // Stored per project.
-            Location = SettingsLocation.OnlyProject;
-            UseSystemPolling = new BoolParam("Use system polling", $"UseSystemPolling", ControlParamEnum.CheckBox);
+            Location = SettingsLocation.Project;
+            UseSystemPolling = new BoolParam("Use system polling", $"UseSystemPolling", ControlParamEnum.CheckEdit);
             // Value is in seconds, from 3 to 3600, default 10.
-            SystemPollPeriodSec = new IntParam("System poll period", $"SystemPollPeriod", ControlParamEnum.UpDown) { Minimum = 3, Maximum = 3600}; // sec
-            OnlyIdlePolling = new BoolParam("Only idle polling", $"OnlyIdlePolling", ControlParamEnum.CheckBox);
+            SystemPollPeriodSec = new IntParam("System poll period", $"SystemPollPeriod", ControlParamEnum.TextEditorWithMask) { Minimum = 3, Maximum = 3600}; // sec
+            OnlyIdlePolling = new BoolParam("Only idle polling", $"OnlyIdlePolling", ControlParamEnum.CheckEdit);
             // Allowed range is 1 to 10, default 3.
-            FailsThreshold = new IntParam("Fails threshold", $"FailsThreshold", ControlParamEnum.UpDown) { Minimum = 1, Maximum = 10};
+            FailsThreshold = new IntParam("Fails threshold", $"FailsThreshold", ControlParamEnum.TextEditorWithMask) { Minimum = 1, Maximum = 10};
 
             List.AddRange(new UniParam[]
             {

@@ -272,12 +272,12 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             }
             switch (inputEventsArgs.Type)
             {
-                case InputEventType.Move:
-                    if (inputEventsArgs.KeyHold.HasFlag(KeyHold.MiddleButtonDown))
+                case InputEventType.MouseMove:
+                    if (inputEventsArgs.KeyHold.HasFlag(KeyHold.MiddleButton))
                     {
                         MouseLook(inputSignal);
                     }
-                    if (inputEventsArgs.KeyHold.HasFlag(KeyHold.CtrlDown))
+                    if (inputEventsArgs.KeyHold.HasFlag(KeyHold.Ctrl))
                     {
                         _panoramingController.StartPanoramingWithMouse();
                         MousePan(inputSignal);
@@ -290,7 +290,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
                     // measured from this event. Without it deltas would accumulate.
                     SetPreviousMousePosition(inputEventsArgs.Location);
                     break;
-                case InputEventType.MouseZoom:
+                case InputEventType.MouseWheel:
                     MouseZoom(inputSignal);
                     break;
                 case InputEventType.MiddleButton:
@@ -722,7 +722,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
 
     public class Camera2D : BaseCamera
     {
-        public Camera2D(CameraProjectionType projectionType, CameraViewType viewType, Look defaultLook, CameraConfig config = new()) : base(CameraTypes.TwoDimensional, projectionType, viewType, defaultLook, config)
+        public Camera2D(CameraProjectionType projectionType, CameraViewType viewType, Look defaultLook, CameraConfig config = new()) : base(CameraTypes.Camera2D, projectionType, viewType, defaultLook, config)
         {
         }
 
@@ -825,16 +825,16 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             Vector3 projectedPoint = point;
             switch (viewType)
             {
-                case CameraViewType.PlanRight:
-                case CameraViewType.PlanLeft:
+                case CameraViewType.Right:
+                case CameraViewType.Left:
                     projectedPoint.X = 0;
                     break;
-                case CameraViewType.PlanTop:
-                case CameraViewType.PlanBottom:
+                case CameraViewType.Top:
+                case CameraViewType.Bottom:
                     projectedPoint.Y = 0;
                     break;
-                case CameraViewType.PlanFront:
-                case CameraViewType.PlanBack:
+                case CameraViewType.Front:
+                case CameraViewType.Back:
                     projectedPoint.Z = 0;
                     break;
             }
@@ -851,22 +851,22 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             Vector3 projectedPoint = point;
             switch (viewType)
             {
-                case CameraViewType.PlanRight:
+                case CameraViewType.Right:
                     projectedPoint.X = -2500;
                     break;
-                case CameraViewType.PlanLeft:
+                case CameraViewType.Left:
                     projectedPoint.X = 2500;
                     break;
-                case CameraViewType.PlanTop:
+                case CameraViewType.Top:
                     projectedPoint.Y = 2500;
                     break;
-                case CameraViewType.PlanBottom:
+                case CameraViewType.Bottom:
                     projectedPoint.Y = -2500;
                     break;
-                case CameraViewType.PlanFront:
+                case CameraViewType.Front:
                     projectedPoint.Z = 2500;
                     break;
-                case CameraViewType.PlanBack:
+                case CameraViewType.Back:
                     projectedPoint.Z = -2500;
                     break;
             }
@@ -882,13 +882,13 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
         {
             switch (viewType)
             {
-                case CameraViewType.PlanTop:
-                case CameraViewType.PlanBottom:
+                case CameraViewType.Top:
+                case CameraViewType.Bottom:
                     return -Vector3.UnitZ;
-                case CameraViewType.PlanLeft:
-                case CameraViewType.PlanRight:
-                case CameraViewType.PlanFront:
-                case CameraViewType.PlanBack:
+                case CameraViewType.Left:
+                case CameraViewType.Right:
+                case CameraViewType.Front:
+                case CameraViewType.Back:
                     return Vector3.UnitY;
             }
 
@@ -919,7 +919,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
 
     public class Camera3DCrystalBall : Camera3D
     {
-        public Camera3DCrystalBall(CameraProjectionType projectionType, CameraViewType viewType, Look defaultLook, CameraConfig config = new()) : base(CameraTypes.ThreeDimensionalCrystalBall, projectionType, viewType, defaultLook, config)
+        public Camera3DCrystalBall(CameraProjectionType projectionType, CameraViewType viewType, Look defaultLook, CameraConfig config = new()) : base(CameraTypes.Camera3DCrystalBall, projectionType, viewType, defaultLook, config)
         {
         }
 

@@ -16,7 +16,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras;
 public class Camera3DFps : Camera3D
 {
         public Camera3DFps(CameraProjectionType projectionType, CameraViewType viewType, Look defaultLook, CameraConfig config = default)
-         : base(CameraTypes.Fps, projectionType, viewType, defaultLook, config)
+         : base(CameraTypes.Camera3DFps, projectionType, viewType, defaultLook, config)
         {
         }
 
@@ -198,7 +198,7 @@ public class Camera3DFps : Camera3D
                         from,
                         _runLength,
                         ref _view,
-                        Vertical
+                        Y
                 );
 
                 from += zDir * delta;
@@ -308,7 +308,7 @@ public class Camera3DFps : Camera3D
                         from,
                         _runLength,
                         ref _view,
-                        Horizontal
+                        X
                 );
 
                 from += xDir * delta;

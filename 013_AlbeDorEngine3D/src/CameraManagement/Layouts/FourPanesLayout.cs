@@ -74,7 +74,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Layouts
             _viewports[2].GetSettings().ViewType.Value = CommonEntities.Enums.CameraViewType.Top;
             _viewports[2].GetSettings().FillMode.Value = CommonEntities.Enums.FillMode.HiddenLine;
 
-            _viewports[3].GetSettings().ViewType.Value = CommonEntities.Enums.CameraViewType.Perspective;
+            _viewports[3].GetSettings().ViewType.Value = CommonEntities.Enums.CameraViewType.Free;
             _viewports[3].GetSettings().FillMode.Value = CommonEntities.Enums.FillMode.Textured;
         }
     }

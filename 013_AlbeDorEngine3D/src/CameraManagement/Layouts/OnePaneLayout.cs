@@ -44,7 +44,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Layouts
         /// </summary>
         public override void RestoreDefaultSettings()
         {
-            _viewports[0].GetSettings().ViewType.Value = CommonEntities.Enums.CameraViewType.Perspective;
+            _viewports[0].GetSettings().ViewType.Value = CommonEntities.Enums.CameraViewType.Free;
             _viewports[0].GetSettings().FillMode.Value = CommonEntities.Enums.FillMode.Textured;
         }
     }

@@ -16,8 +16,8 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
         {
             ViewType = new EnumParam(UI.Strings.Resources.CameraViewType, "ViewType", typeof(CameraViewType));
             FillMode = new EnumParam(UI.Strings.Resources.FillMode, "FillMode", typeof(FillMode));
-            CameraFrom = new Vector3Param("CameraFrom", "CameraFrom", ControlParamEnum.Hidden);
-            CameraTo = new Vector3Param("CameraTo", "CameraTo", ControlParamEnum.Hidden);
+            CameraFrom = new Vector3Param("CameraFrom", "CameraFrom", ControlParamEnum.None);
+            CameraTo = new Vector3Param("CameraTo", "CameraTo", ControlParamEnum.None);
             CameraType = new EnumParam("CameraType", "CameraType", typeof(CameraTypes));
             // This order is the element order in the saved XML; loading finds each parameter by
             // name, so order does not matter on reading.
@@ -55,11 +55,11 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
         /// </summary>
         public override void ToDefault()
         {
-            ViewType.Value = CameraViewType.Perspective;
+            ViewType.Value = CameraViewType.Free;
             FillMode.Value = CommonEntities.Enums.FillMode.Textured;
             CameraFrom.Value = System.Numerics.Vector3.One;
             CameraTo.Value = System.Numerics.Vector3.One;
-            CameraType.Value = CameraTypes.Rotatable3D;
+            CameraType.Value = CameraTypes.Camera3DCrystalBall;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
         /// </summary>
         public ViewportLayoutSettingsManager() : base()
         {
-            Location = SettingsLocation.Global;
+            Location = SettingsLocation.Application;
             Layouts = InitLayouts();
             ToDefault();
             SubscriptionСhanges();
@@ -47,13 +47,13 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
             List<LayoutSettings> layouts = new();
 
             //1 òî÷êà çðåíèÿ
-            var layoutOnePerspective = new LayoutSettings(ViewportsLayoutType.OnePerspective);
+            var layoutOnePerspective = new LayoutSettings(ViewportsLayoutType.OnePane);
             var viewportOneOrigin = new ViewportSettings();
             layoutOnePerspective.ViewPortSettings.Add(0, viewportOneOrigin);
             layouts.Add(layoutOnePerspective);
 
             //2 òî÷êè çðåíèÿ í/ñ
-            var layoutHorizontal = new LayoutSettings(ViewportsLayoutType.TwoHorisontal);
+            var layoutHorizontal = new LayoutSettings(ViewportsLayoutType.TwoPanesHorizontal);
             var viewportHorizontalOne = new ViewportSettings();
             layoutHorizontal.ViewPortSettings.Add(0, viewportHorizontalOne);
             var viewportHorizontalSecond = new ViewportSettings();
@@ -61,7 +61,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
             layouts.Add(layoutHorizontal);
 
             //2 òî÷êè çðåíèÿ â/í
-            var layoutVertical = new LayoutSettings(ViewportsLayoutType.TwoVertical);
+            var layoutVertical = new LayoutSettings(ViewportsLayoutType.TwoPanesVertical);
             var viewportVerticalOne = new ViewportSettings();
             layoutVertical.ViewPortSettings.Add(0, viewportVerticalOne);
             var viewportVerticalSecond = new ViewportSettings();
@@ -69,7 +69,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
             layouts.Add(layoutVertical);
 
             //4 òî÷êè çðåíèÿ
-            var layoutFour = new LayoutSettings(ViewportsLayoutType.Four);
+            var layoutFour = new LayoutSettings(ViewportsLayoutType.FourPanes);
             var viewportFourOne = new ViewportSettings();
             layoutFour.ViewPortSettings.Add(0, viewportFourOne);
             var viewportFourSecond = new ViewportSettings();
@@ -89,15 +89,15 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
         /// </summary>
         public override void ToDefault()
         {
-            var layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.OnePerspective);
+            var layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.OnePane);
             if (layout != null)
             {
                 // -1 means no pane is maximized; BaseLayout treats any negative value this way.
                 layout.MaximizedViewPortId = -1;
                 var viewport = layout.ViewPortSettings[0];
-                viewport.ViewType.Value = CameraViewType.Perspective;
+                viewport.ViewType.Value = CameraViewType.Free;
                 viewport.FillMode.Value = FillMode.Textured;
-                viewport.CameraType.Value = CameraTypes.Rotatable3D;
+                viewport.CameraType.Value = CameraTypes.Camera3DCrystalBall;
                 viewport.CameraFrom.Value = CameraSettings.DefaultFrom3D;
                 viewport.CameraTo.Value = CameraSettings.DefaultTo3D;
                 viewport.RaiseSettingsLoaded();
@@ -106,42 +106,42 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
 
             // A type that is missing from Layouts is skipped, while a missing pane key inside a
             // found layout throws KeyNotFoundException.
-            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.TwoHorisontal);
+            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.TwoPanesHorizontal);
             if (layout != null)
             {
                 layout.MaximizedViewPortId = -1;
                 var viewport = layout.ViewPortSettings[0];
                 viewport.ViewType.Value = CameraViewType.Top;
                 viewport.FillMode.Value = FillMode.HiddenLine;
-                viewport.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewport.CameraType.Value = CameraTypes.Camera2D;
                 viewport.CameraFrom.Value = CameraSettings.DefaultFrom2DTop;
                 viewport.CameraTo.Value = CameraSettings.DefaultTo2DTop;
                 viewport.RaiseSettingsLoaded();
                 var viewportSecond = layout.ViewPortSettings[1];
                 viewportSecond.ViewType.Value = CameraViewType.Bottom;
                 viewportSecond.FillMode.Value = FillMode.HiddenLine;
-                viewportSecond.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewportSecond.CameraType.Value = CameraTypes.Camera2D;
                 viewportSecond.CameraFrom.Value = CameraSettings.DefaultFrom2DBottom;
                 viewportSecond.CameraTo.Value = CameraSettings.DefaultTo2DBottom;
                 viewportSecond.RaiseSettingsLoaded();
                 layout.RaiseSettingsLoaded();
             }
 
-            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.TwoVertical);
+            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.TwoPanesVertical);
             if (layout != null)
             {
                 layout.MaximizedViewPortId = -1;
                 var viewport = layout.ViewPortSettings[0];
                 viewport.ViewType.Value = CameraViewType.Left;
                 viewport.FillMode.Value = FillMode.HiddenLine;
-                viewport.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewport.CameraType.Value = CameraTypes.Camera2D;
                 viewport.CameraFrom.Value = CameraSettings.DefaultFrom2DLeft;
                 viewport.CameraTo.Value = CameraSettings.DefaultTo2DLeft;
                 viewport.RaiseSettingsLoaded();
                 var viewportSecond = layout.ViewPortSettings[1];
                 viewportSecond.ViewType.Value = CameraViewType.Right;
                 viewportSecond.FillMode.Value = FillMode.HiddenLine;
-                viewportSecond.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewportSecond.CameraType.Value = CameraTypes.Camera2D;
                 viewportSecond.CameraFrom.Value = CameraSettings.DefaultFrom2DRight;
                 viewportSecond.CameraTo.Value = CameraSettings.DefaultTo2DRight;
                 viewportSecond.RaiseSettingsLoaded();
@@ -150,14 +150,14 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
 
             // The pane order here (Front, Left, Top, Perspective for ids 0 to 3) matches
             // FourPanesLayout.RestoreDefaultSettings, so both defaults agree.
-            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.Four);
+            layout = Layouts.FirstOrDefault(x => x.ViewportLayoutType == ViewportsLayoutType.FourPanes);
             if (layout != null)
             {
                 layout.MaximizedViewPortId = -1;
                 var viewport = layout.ViewPortSettings[0];
                 viewport.ViewType.Value = CameraViewType.Front;
                 viewport.FillMode.Value = FillMode.HiddenLine;
-                viewport.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewport.CameraType.Value = CameraTypes.Camera2D;
                 viewport.CameraFrom.Value = CameraSettings.DefaultFrom2DFront;
                 viewport.CameraTo.Value = CameraSettings.DefaultTo2DFront;
                 viewport.RaiseSettingsLoaded();
@@ -165,7 +165,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
                 var viewportSecond = layout.ViewPortSettings[1];
                 viewportSecond.ViewType.Value = CameraViewType.Left;
                 viewportSecond.FillMode.Value = FillMode.HiddenLine;
-                viewportSecond.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewportSecond.CameraType.Value = CameraTypes.Camera2D;
                 viewportSecond.CameraFrom.Value = CameraSettings.DefaultFrom2DLeft;
                 viewportSecond.CameraTo.Value = CameraSettings.DefaultTo2DLeft;
                 viewportSecond.RaiseSettingsLoaded();
@@ -173,15 +173,15 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
                 var viewportThird = layout.ViewPortSettings[2];
                 viewportThird.ViewType.Value = CameraViewType.Top;
                 viewportThird.FillMode.Value = FillMode.HiddenLine;
-                viewportThird.CameraType.Value = CameraTypes.Orthogonal2D;
+                viewportThird.CameraType.Value = CameraTypes.Camera2D;
                 viewportThird.CameraFrom.Value = CameraSettings.DefaultFrom2DTop;
                 viewportThird.CameraTo.Value = CameraSettings.DefaultTo2DTop;
                 viewportThird.RaiseSettingsLoaded();
 
                 var viewportFour = layout.ViewPortSettings[3];
-                viewportFour.ViewType.Value = CameraViewType.Perspective;
+                viewportFour.ViewType.Value = CameraViewType.Free;
                 viewportFour.FillMode.Value = FillMode.Textured;
-                viewportFour.CameraType.Value = CameraTypes.Rotatable3D;
+                viewportFour.CameraType.Value = CameraTypes.Camera3DCrystalBall;
                 viewportFour.CameraFrom.Value = CameraSettings.DefaultFrom3D;
                 viewportFour.CameraTo.Value = CameraSettings.DefaultTo3D;
                 viewportFour.RaiseSettingsLoaded();

@@ -16,7 +16,7 @@ public class InputManager
     {
         _viewportsManager = viewportsManager;
         _vclManager = vclManager;
-        _cursorState = CursorState.Default;
+        _cursorState = CursorState.None;
     }
 
     public CursorState GetCursorState() => _cursorState;
@@ -40,14 +40,14 @@ public class InputManager
 
         // The state is reset on every event, so a cursor state never carries over from the
         // previous event.
-        _cursorState = CursorState.Default;
+        _cursorState = CursorState.None;
         if (_viewportsManager.GetCurrentViewport().IsGameModeOn())
         {
-            _cursorState = CursorState.FirstPerson;
+            _cursorState = CursorState.GameMode;
         }
         else if (_vclManager.IsPicked)
         {
-            _cursorState = isHandled ? CursorState.Picked : CursorState.HotSpot;
+            _cursorState = isHandled ? CursorState.CapturedVcl : CursorState.OverVcl;
         }
         return isHandled;
     }

@@ -15,12 +15,12 @@ public static class Helpers
     /// </summary>
     public static bool Supported(this LightSource lamp)
     {
-        if (lamp.LightType != LampData.EmissionTypes.Photometric)
+        if (lamp.LightType != LampData.EmissionTypes.Spotlight)
         {
             return false;
         }
 
-        return lamp.LightForm is LampData.LightSurfaces.Linear or LampData.LightSurfaces.Rectangular;
+        return lamp.LightForm is LampData.LightSurfaces.Line or LampData.LightSurfaces.平面;
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ public class Batch
         Instances = new Dictionary<int, NewInstanceData>();
         IsTransformed = renderType == RenderType.Lines ||
                                        renderType == RenderType.Markers ||
-                                       renderType == RenderType.Transparent;
+                                       renderType == RenderType.TransparentSceneObject;
         _useForwardRendering = useForwardRendering;
     }
     
@@ -135,8 +135,8 @@ public class Batch
                 // A material with an opacity texture turns plain triangle meshes into the
                 // Opacities type before the shader is chosen.
                 if (ResourceLocator.Material.OpacityTexture is not null &&
-                    meshDescription.RenderType == RenderType.Triangles)
-                    meshDescription = new LCMeshDescription(RenderType.Opacities, lumSurfaceSubType);
+                    meshDescription.RenderType == RenderType.SceneObject)
+                    meshDescription = new LCMeshDescription(RenderType.TransparentSceneObject, lumSurfaceSubType);
                 var shaderId = ShaderSelector.GetShaderId(meshDescription, RenderType, _useForwardRendering);
                 // Packs the key as RenderType in bits 24 and up, batch Id in bits 8 to 23, LOD in
                 // the low 8 bits. E.g. type 2, Id 5, LOD 0 gives 33555712. An Id of 65536 or more
@@ -152,7 +152,7 @@ public class Batch
                 // The wireframe/stencil draw call uses the negated id so it never collides with a
                 // main id, but this needs drawCallId to be nonzero.
                 var stencilDrawCallId = -drawCallId;
-                var drawCall2 = CreateDrawCall(ResourceLocator, lod, ShaderId.Wireframe, stencilDrawCallId);
+                var drawCall2 = CreateDrawCall(ResourceLocator, lod, ShaderId.ObjectWireframe, stencilDrawCallId);
                 if (drawCall2 != null)
                 {
                     _drawCallsLodsMap.Add(drawCall2.Id, lod);
@@ -195,7 +195,7 @@ public class Batch
                     continue;
                 // Housing mode 1 hides unselected Lum instances; any other nonzero mode hides
                 // those farther than 50 units or smaller than 10×10 pixels on screen.
-                if (lumHousingMode > 0 && !instance.Selected && RenderType == RenderType.Lum)
+                if (lumHousingMode > 0 && !instance.Selected && RenderType == RenderType.LumSurface)
                 {
                     if (lumHousingMode == 1)
                         continue;

@@ -71,20 +71,20 @@ namespace AlbeDor.Engine3D.Core.Scene
             _instancesCatalog = new Dictionary<int, Location>();
             _buckets = new Dictionary<RenderType, Bucket>
             {
-                { RenderType.Opaque, new Bucket(RenderType.Opaque) },
-                { RenderType.Transparent, new Bucket(RenderType.Transparent) },
-                { RenderType.LuminarySurface, new Bucket(RenderType.LuminarySurface) },
-                { RenderType.OpaqueTransformed, new Bucket(RenderType.OpaqueTransformed) },
+                { RenderType.SceneObject, new Bucket(RenderType.SceneObject) },
+                { RenderType.TransparentSceneObject, new Bucket(RenderType.TransparentSceneObject) },
+                { RenderType.LumSurface, new Bucket(RenderType.LumSurface) },
+                { RenderType.TransformedSceneObject, new Bucket(RenderType.TransformedSceneObject) },
                 { RenderType.TransparentTransformed, new Bucket(RenderType.TransparentTransformed) },
-                { RenderType.LuminarySurfaceTransformed, new Bucket(RenderType.LuminarySurfaceTransformed) },
+                { RenderType.TransformedLumSurface, new Bucket(RenderType.TransformedLumSurface) },
                 { RenderType.Errors, new Bucket(RenderType.Errors) }
             };
 
             _mapToTransformedBuckets = new Dictionary<RenderType, RenderType>
             {
-                { RenderType.Opaque, RenderType.OpaqueTransformed },
-                { RenderType.Transparent, RenderType.TransparentTransformed },
-                { RenderType.LuminarySurface, RenderType.LuminarySurfaceTransformed }
+                { RenderType.SceneObject, RenderType.TransformedSceneObject },
+                { RenderType.TransparentSceneObject, RenderType.TransparentTransformed },
+                { RenderType.LumSurface, RenderType.TransformedLumSurface }
             };
 
             _transformationMode = false;

@@ -13,28 +13,28 @@ namespace AlbeDor.Engine3D.Core.Scene
         {
             switch (renderType)
             {
-                case RenderType.OpaqueTransformed:
-                    return ShaderId.OpaqueTransformed;
+                case RenderType.TransformedSceneObject:
+                    return ShaderId.TransformedSceneObject;
                 case RenderType.TransparentTransformed:
                     return ShaderId.TransparentTransformed;
-                case RenderType.LuminarySurfaceTransformed:
-                    return ShaderId.LuminarySurfaceTransformed;
+                case RenderType.TransformedLumSurface:
+                    return ShaderId.TransformedLumSurface;
             }
 
             switch (meshDescription.RenderType)
             {
-                case RenderType.Opaque:
+                case RenderType.SceneObject:
                     // Forward rendering uses direct shaders; the other path writes into a
                     // G-buffer.
-                    return useForwardRendering ? ShaderId.Opaque : ShaderId.OpaqueGBuffer;
-                case RenderType.Helper:
+                    return useForwardRendering ? ShaderId.ObjectIlluminableForward : ShaderId.ObjectIlluminable;
+                case RenderType.VclObject:
                     return useForwardRendering ? ShaderId.HelperForward : ShaderId.HelperGBuffer;
-                case RenderType.Transparent:
-                    return ShaderId.TransparentHit;
-                case RenderType.LuminarySurface:
+                case RenderType.TransparentSceneObject:
+                    return ShaderId.TransparentObjectIlluminable;
+                case RenderType.LumSurface:
                     switch (meshDescription.LumSurfaceSubType)
                     {
-                        case LumSurfaceSubType.Lum_Default:
+                        case LumSurfaceSubType.None:
                             return ShaderId.WithCustomZBias;
                         case LumSurfaceSubType.Lum_ColorBySources:
                             return ShaderId.Lum_ColorBySources;
@@ -49,12 +49,12 @@ namespace AlbeDor.Engine3D.Core.Scene
                         // An unknown luminary subtype or render type maps to NoShader rather than
                         // throwing.
                         default:
-                            return ShaderId.NoShader;
+                            return ShaderId.None;
                     }
                 case RenderType.Errors:
                     return ShaderId.ErrorsDebug;
                 default:
-                    return ShaderId.NoShader;
+                    return ShaderId.None;
             }
         }
     }

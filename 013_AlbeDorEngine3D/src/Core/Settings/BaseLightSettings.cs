@@ -21,33 +21,33 @@ namespace AlbeDor.Engine3D.Core.Settings
                 Maximum = 100
             };
 
-            GlobalAmbientIntensity = new FloatParam(Resources.Resources.LightSettings_GlobalAmbientIntensity, nameof(GlobalAmbientIntensity), ControlParamEnum.SpinBox)
+            GlobalAmbientIntensity = new FloatParam(Resources.Resources.LightSettings_GlobalAmbientIntensity, nameof(GlobalAmbientIntensity), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 12000,
                 Precision = 0
             };
 
-            GlobalAmbientColor = new ColorParam(Resources.Resources.LightSettings_GlobalAmbientColor, nameof(GlobalAmbientColor), ControlParamEnum.ColorPicker);
+            GlobalAmbientColor = new ColorParam(Resources.Resources.LightSettings_GlobalAmbientColor, nameof(GlobalAmbientColor), ControlParamEnum.PopupColorEdit);
 
-            DirectionalLightIntensity = new FloatParam(Resources.Resources.LightSettings_DirectionalLightIntencity, nameof(DirectionalLightIntensity), ControlParamEnum.SpinBox)
+            DirectionalLightIntensity = new FloatParam(Resources.Resources.LightSettings_DirectionalLightIntencity, nameof(DirectionalLightIntensity), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 100000,
                 Precision = 0
             };
 
-            DirectionalLightColor = new ColorParam(Resources.Resources.LightSettings_ColorOfDirectionalLight, nameof(DirectionalLightColor), ControlParamEnum.ColorPicker);
+            DirectionalLightColor = new ColorParam(Resources.Resources.LightSettings_ColorOfDirectionalLight, nameof(DirectionalLightColor), ControlParamEnum.PopupColorEdit);
             VerticalAngle = new IntParam(Resources.Resources.LightSettings_DirectionalLightLatitude, nameof(VerticalAngle), ControlParamEnum.Slider)
             {
                 Minimum = 0,
                 Maximum = 90
             };
 
-            LightDirection = new EnumParam(Resources.Resources.LightSettings_DirectionalLight, nameof(LightDirection), typeof(WorldSides), null, ControlParamEnum.Button);
+            LightDirection = new EnumParam(Resources.Resources.LightSettings_DirectionalLight, nameof(LightDirection), typeof(WorldSides), null, ControlParamEnum.ComboBoxEx);
             SkyboxResource = new ResourceParam("Resource", nameof(SkyboxResource), ControlParamEnum.None);
             SkyboxLocation = new EnumParam("SkyboxLocation", nameof(SkyboxLocation), typeof(Core.Settings.SkyboxLocation), null, ControlParamEnum.None);
-            Name = new StringParam(Resources.Resources.Name, nameof(Name), ControlParamEnum.TextBox);
+            Name = new StringParam(Resources.Resources.Name, nameof(Name), ControlParamEnum.TextEdit);
             ReadOnly = new BoolParam(nameof(ReadOnly), nameof(ReadOnly), ControlParamEnum.None);
             // Id and ReadOnly have no control of their own; ReadOnly is left out of List, unlike
             // Id.

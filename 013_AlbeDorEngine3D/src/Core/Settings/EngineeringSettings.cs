@@ -10,21 +10,21 @@ namespace AlbeDor.Engine3D.Core.Settings
     {
         public EngineeringSettings()
         {
-            Location = SettingsLocation.Global;
+            Location = SettingsLocation.Application;
 
-            MinimumLodDistance = new FloatParam("LOD minimum distance", nameof(MinimumLodDistance), ControlParamEnum.SpinBox)
+            MinimumLodDistance = new FloatParam("LOD minimum distance", nameof(MinimumLodDistance), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 1000,
             };
 
-            MiddleLodDistance = new FloatParam("LOD middle distance", nameof(MiddleLodDistance), ControlParamEnum.SpinBox)
+            MiddleLodDistance = new FloatParam("LOD middle distance", nameof(MiddleLodDistance), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 1000,
             };
 
-            MaximumLodDistance = new FloatParam("LOD maximum distance", nameof(MaximumLodDistance), ControlParamEnum.SpinBox)
+            MaximumLodDistance = new FloatParam("LOD maximum distance", nameof(MaximumLodDistance), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 1000,

@@ -14,6 +14,6 @@ public class EnvironmentViewerOnlyLightSettings : BaseLightSettings
 {
     public EnvironmentViewerOnlyLightSettings()
     {
-        Location = SettingsLocation.Viewer;
+        Location = SettingsLocation.Local;
     }
 }

@@ -16,13 +16,13 @@ public class GameModeSettings : BaseSetting
     {
         Location = SettingsLocation.Project;
              
-        Speed = new IntParam(Resources.Resources.Speed, nameof(Speed), ControlParamEnum.SpinEditor)
+        Speed = new IntParam(Resources.Resources.Speed, nameof(Speed), ControlParamEnum.TextEditorWithMask)
         {
             Minimum = 1,
             Maximum = 100,
         };
 
-        StopImmediately = new BoolParam(Resources.Resources.StopImmediately, nameof(StopImmediately), ControlParamEnum.CheckBox);
+        StopImmediately = new BoolParam(Resources.Resources.StopImmediately, nameof(StopImmediately), ControlParamEnum.CheckEdit);
             
         List.AddRange(new UniParam[]
         {

@@ -41,41 +41,41 @@ namespace AlbeDor.Engine3D.Core.Settings
         {
 	        Location = SettingsLocation.Project;
 
-			UseBackFaceCulling = new BoolParam(Resources.Resources.BackFaceCulling, nameof(UseBackFaceCulling), ControlParamEnum.DropDownColorEditor);
+			UseBackFaceCulling = new BoolParam(Resources.Resources.BackFaceCulling, nameof(UseBackFaceCulling), ControlParamEnum.CheckEdit);
 
-			UseShadows = new BoolParam(Resources.Resources.RenderingSettings_UseShadows, nameof(UseShadows), ControlParamEnum.DropDownColorEditor);
+			UseShadows = new BoolParam(Resources.Resources.RenderingSettings_UseShadows, nameof(UseShadows), ControlParamEnum.CheckEdit);
 
-			EmulateLinearLamps = new BoolParam(Resources.Resources.RenderingSettings_EmulateLinearLamps, nameof(EmulateLinearLamps), ControlParamEnum.DropDownColorEditor);
+			EmulateLinearLamps = new BoolParam(Resources.Resources.RenderingSettings_EmulateLinearLamps, nameof(EmulateLinearLamps), ControlParamEnum.CheckEdit);
 
-			EmulateLinearLampStep = new FloatParam(Resources.Resources.EmulateLinearLampStep, nameof(EmulateLinearLampStep), ControlParamEnum.DoubleSpinEditor)
+			EmulateLinearLampStep = new FloatParam(Resources.Resources.EmulateLinearLampStep, nameof(EmulateLinearLampStep), ControlParamEnum.TextEditorWithMask)
 			{
 				Minimum = 0.1F,
 				Maximum = 0.5F,
 			};
 
-			GlowFactor = new IntParam(Resources.Resources.RenderingSettings_GlowFactor, nameof(GlowFactor), ControlParamEnum.SpinEditor)
+			GlowFactor = new IntParam(Resources.Resources.RenderingSettings_GlowFactor, nameof(GlowFactor), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0,
                 Maximum = 100,
             };
 
-            Gamma = new FloatParam(Resources.Resources.RenderingSettings_Gamma, nameof(Gamma), ControlParamEnum.DoubleSpinEditor)
+            Gamma = new FloatParam(Resources.Resources.RenderingSettings_Gamma, nameof(Gamma), ControlParamEnum.TextEditorWithMask)
             {
                 Minimum = 0.1F,
                 Maximum = 10.0F,
             };
 
-			Resolution = new EnumParam(Resources.Resources.RenderingSettings_Resolution, nameof(Resolution), typeof(Resolutions), null, ControlParamEnum.ComboBox);
+			Resolution = new EnumParam(Resources.Resources.RenderingSettings_Resolution, nameof(Resolution), typeof(Resolutions), null, ControlParamEnum.ComboBoxEdit);
 
-			VoxelSize = new FloatParam(Resources.Resources.VoxelGridSize, nameof(VoxelSize), ControlParamEnum.DoubleSpinEditor)
+			VoxelSize = new FloatParam(Resources.Resources.VoxelGridSize, nameof(VoxelSize), ControlParamEnum.TextEditorWithMask)
             {
 	            Minimum = DefaultVoxelSize,
                 Maximum = LinearLampsZoneAngularFactor
             };
 
-			MultiSampling = new BoolParam(Resources.Resources.Antialiasing, "Multisampling", ControlParamEnum.DropDownColorEditor);
+			MultiSampling = new BoolParam(Resources.Resources.Antialiasing, "Multisampling", ControlParamEnum.CheckEdit);
 			
-			ShowLuminariesHousing = new EnumParam(Resources.Resources.ShowLuminariesHousing, nameof(ShowLuminariesHousing), typeof(ShowLuminariesHousing), null, ControlParamEnum.ComboBox);
+			ShowLuminariesHousing = new EnumParam(Resources.Resources.ShowLuminariesHousing, nameof(ShowLuminariesHousing), typeof(ShowLuminariesHousing), null, ControlParamEnum.ComboBoxEdit);
 
 			// EmulateLinearLampStep is left out of this list, so it is not among the parameters
 			// handled through List.

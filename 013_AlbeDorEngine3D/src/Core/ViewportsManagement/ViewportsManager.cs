@@ -42,7 +42,7 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
 
             _viewportLayoutSettings = new ViewportLayoutSettingsManager();
 
-            settingsService.Register(AlbeDor.CommonEntities.Enums.SettingsType.Display, _viewportLayoutSettings, "ViewPortSettings");
+            settingsService.Register(AlbeDor.CommonEntities.Enums.SettingsType.ViewPortSettings, _viewportLayoutSettings, "ViewPortSettings");
 
             // Each layout takes its settings entry by type; FirstOrDefault passes null when no
             // entry for that type is registered.
@@ -237,9 +237,9 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
             // While one of these hold modes runs, the current viewport stays fixed so a drag that
             // crosses a border keeps acting on the viewport it began in.
             bool captured =
-                args.KeyHold == KeyHold.Accelerate ||
-                args.KeyHold == KeyHold.HandZooming ||
-                args.KeyHold == KeyHold.LookAround;
+                args.KeyHold == (KeyHold.Shift | KeyHold.MiddleButton) ||
+                args.KeyHold == (KeyHold.Ctrl | KeyHold.MiddleButton) ||
+                args.KeyHold == KeyHold.MiddleButton;
 
             SwitchViewports(args, captured);
         }
@@ -434,7 +434,7 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
                 return;
             }
 
-            if (InputEventType.Wheel == args.Type)
+            if (InputEventType.MouseWheel == args.Type)
             {
                 viewportLocation = new ViewportLocation(viewportLocation.LayoutType, GetCurrentViewportId());
             }
@@ -468,8 +468,8 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
             }
             else if (args.Down)
             {
-                if (args.Type == InputEventType.MouseRightButton ||
-                    args.Type == InputEventType.MouseMiddleButton)
+                if (args.Type == InputEventType.RightButton ||
+                    args.Type == InputEventType.MiddleButton)
                 {
                     SwitchActiveViewport(args);
                 }

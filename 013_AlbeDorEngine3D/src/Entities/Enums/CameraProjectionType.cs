@@ -8,6 +8,5 @@ namespace AlbeDor.Engine3D.Entities.Enums;
 public enum CameraProjectionType : byte
 {
         Perspective,
-        Ortho,
-        Orthographic = Ortho
+        Ortho
 }

@@ -44,19 +44,19 @@ namespace AlbeDor.Engine3D.Renderer.Core
 
             if (IsLumSurface(shaderId))
             {
-                if (fillMode == FillMode.WireFrame) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjects);
+                if (fillMode == FillMode.Wireframe) return shaders.GetShaderProgram(ShaderId.ObjectWireframe);
                 return shaders.GetShaderProgram(shaderId);
             }
 
             if (IsEquipmentHousing(shaderId))
             {
-                if (fillMode == FillMode.WireFrame) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjects);
+                if (fillMode == FillMode.Wireframe) return shaders.GetShaderProgram(ShaderId.ObjectWireframe);
                 return shaders.GetShaderProgram(shaderId);
             }
 
             if (IsTransformedObject(shaderId))
             {
-                if (fillMode == FillMode.WireFrame) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjects);
+                if (fillMode == FillMode.Wireframe) return shaders.GetShaderProgram(ShaderId.ObjectWireframe);
                 return shaders.GetShaderProgram(shaderId);
             }
 
@@ -65,7 +65,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
             // then gets its own program.
             if (shaderId == ShaderId.DynamicAdditionOfNewComponents)
             {
-                if (fillMode == FillMode.WireFrame) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjectsDecrementing);
+                if (fillMode == FillMode.Wireframe) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjectsDecrementing);
                 // The two passes use opposite programs: pass 0 increments and pass 1 decrements,
                 // both for outlining and for indices.
                 if (renderStage == RenderPassId.SelectedObjectsOutliningRenderingPass0) return shaders.GetShaderProgram(ShaderId.SelectedObjectsOutliningIndexIncrementing);
@@ -84,8 +84,8 @@ namespace AlbeDor.Engine3D.Renderer.Core
             
             // The order matters: wireframe beats fake-colour picking, and picking beats every
             // lighting choice.
-            if (fillMode == FillMode.WireFrame) return shaders.GetShaderProgram(ShaderId.WireframeOfNotIlluminateObjects);
-            if (useFakeColors) return shaders.GetShaderProgram(ShaderId.ObjectRenderingAsFakeColors);
+            if (fillMode == FillMode.Wireframe) return shaders.GetShaderProgram(ShaderId.ObjectWireframe);
+            if (useFakeColors) return shaders.GetShaderProgram(ShaderId.ObjectIlluminableFakeColors);
 
             if (isLampsOn)
             {
@@ -97,12 +97,12 @@ namespace AlbeDor.Engine3D.Renderer.Core
                     if (shaderId == ShaderId.ObjectTextureRenderingForMirrorWalls) return shaders.GetShaderProgram(ShaderId.ObjectRenderingWithEnvironmentalLightingForMirrorWalls);
                     // Phong and toon with lamps on and environment light on both end up here. For
                     // example, toon has already returned above, so only Phong reaches this line.
-                    return shaders.GetShaderProgram(ShaderId.ObjectRenderingWithEnvironmentalLighting);
+                    return shaders.GetShaderProgram(ShaderId.ObjectEnvironmentAndSpotLight);
                 }
                 else
                 {
                     if (shaderId == ShaderId.ObjectTextureRenderingForMirrorWalls) return shaders.GetShaderProgram(ShaderId.ObjectRenderingForMirrorWallsWithBlackEnvLighting);
-                    return shaders.GetShaderProgram(ShaderId.ObjectRenderingWithBlackEnvironmentalLighting);
+                    return shaders.GetShaderProgram(ShaderId.ObjectSpotLightOnly);
                 }
             }
             else
@@ -112,12 +112,12 @@ namespace AlbeDor.Engine3D.Renderer.Core
                 if (isEnvironmentLightOn)
                 {
                     if (shaderId == ShaderId.ObjectTextureRenderingForMirrorWalls) return shaders.GetShaderProgram(ShaderId.LumObjectRenderingWithEnvLightingForMirrorWalls);
-                    return shaders.GetShaderProgram(ShaderId.LumObjectRenderingWithEnvLighting);
+                    return shaders.GetShaderProgram(ShaderId.ObjectEnvironmentLightOnly);
                 }
                 else
                 {
                     if (shaderId == ShaderId.ObjectTextureRenderingForMirrorWalls) return shaders.GetShaderProgram(ShaderId.LumObjectRenderingForMirrorWallsWithBlackEnvLighting);
-                    return shaders.GetShaderProgram(ShaderId.LumObjectRenderingWithBlackEnvLighting);
+                    return shaders.GetShaderProgram(ShaderId.ObjectNoLight);
                 }
             }
         }
@@ -130,7 +130,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
         {
             switch (shaderId)
             {
-                case ShaderId.ObjectRenderingWithPhongIlluminationModel:
+                case ShaderId.ObjectIlluminable:
                 case ShaderId.ObjectTextureRenderingForMirrorWalls:
                 case ShaderId.ObjectRenderingWithToonMaterials:
                     return true;
@@ -157,7 +157,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
         /// </summary>
         private static bool IsEquipmentHousing(ShaderId shaderId)
         {
-            return shaderId == ShaderId.LumObjectRenderingWithEnvLighting;
+            return shaderId == ShaderId.ObjectEnvironmentLightOnly;
         }
         
         private static bool IsTransformedObject(ShaderId shaderId)
@@ -217,7 +217,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
 
                 if (renderStage == RenderPassId.CompositingOfOutliningTextureRenderingPass)
                 {
-                    shaderProgram = shaders.GetShaderProgram(ShaderId.CompositingOfOutliningTextureFromTransitionalRenderTarget);
+                    shaderProgram = shaders.GetShaderProgram(ShaderId.OutliningCompositing);
                 }
                 else if (renderStage == RenderPassId.SelectedObjectsOutliningRenderingPass1)
                 {

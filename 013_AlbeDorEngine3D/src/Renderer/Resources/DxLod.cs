@@ -143,10 +143,10 @@ namespace AlbeDor.Engine3D.Renderer.Resources
             {
                 switch (item)
                 {
-                    case VertexFormatItem.Texture:
+                    case VertexFormatItem.TextureCoordinate:
                         size += 8;
                         break;
-                    case VertexFormatItem.Selected:
+                    case VertexFormatItem.ColorIndex:
                         size += 4;
                         break;
                     default:
@@ -160,9 +160,9 @@ namespace AlbeDor.Engine3D.Renderer.Resources
         {
             return primitiveType switch
             {
-                PrimitiveTypes.Point => PrimitiveTopology.PointList,
-                PrimitiveTypes.Line => PrimitiveTopology.LineList,
-                PrimitiveTypes.Triangle => PrimitiveTopology.TriangleList,
+                PrimitiveTypes.PointList => PrimitiveTopology.PointList,
+                PrimitiveTypes.LineList => PrimitiveTopology.LineList,
+                PrimitiveTypes.TriangleList => PrimitiveTopology.TriangleList,
                 PrimitiveTypes.TriangleStrip => PrimitiveTopology.TriangleStrip,
                 _ => PrimitiveTopology.Undefined
             };

@@ -157,11 +157,11 @@ namespace AlbeDor.Engine3D.VCL.Decorations
                 case Mathematics.Direction.Z:
                     rotationMatrix = Matrix4x4.CreateFromAxisAngle(Vector3.UnitY, -Mathematics.LCMath.HalfPi);
                     break;
-                case Mathematics.Direction.NegY:
+                case Mathematics.Direction.MinusY:
                     break;
-                case Mathematics.Direction.NegX:
+                case Mathematics.Direction.MinusX:
                     break;
-                case Mathematics.Direction.NegZ:
+                case Mathematics.Direction.MinusZ:
                     break;
                 default:
                     break;

@@ -63,13 +63,13 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             // plane. Perspective uses the XZ ground plane.
             Plane = viewType switch
             {
-                CameraViewType.Top => CoordinatePlane.XY,
-                CameraViewType.Bottom => CoordinatePlane.XY,
-                CameraViewType.Left => CoordinatePlane.YZ,
-                CameraViewType.Right => CoordinatePlane.YZ,
-                CameraViewType.Front => CoordinatePlane.XZ,
-                CameraViewType.Back => CoordinatePlane.XZ,
-                CameraViewType.Perspective => CoordinatePlane.XZ,
+                CameraViewType.Top => CoordinatePlane.Xy,
+                CameraViewType.Bottom => CoordinatePlane.Xy,
+                CameraViewType.Left => CoordinatePlane.Yz,
+                CameraViewType.Right => CoordinatePlane.Yz,
+                CameraViewType.Front => CoordinatePlane.Xz,
+                CameraViewType.Back => CoordinatePlane.Xz,
+                CameraViewType.Free => CoordinatePlane.Xz,
                 _ => throw new ArgumentOutOfRangeException()
             };
 
@@ -77,17 +77,17 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             var primaryColor = ColorSettings.X3DAxisColor;
             switch (Plane)
             {
-                case CoordinatePlane.XY:
+                case CoordinatePlane.Xy:
                     // In 2D the clip size stands in for distance, because an orthographic camera's
                     // position does not reflect zoom. In 3D it is the camera's distance along the
                     // plane's normal.
                     cameraDistance = is2DMode ? sceneSize : Math.Abs(cameraPosition.Z);
                     secondaryColor = ColorSettings.Y3DAxisColor;
                     break;
-                case CoordinatePlane.XZ:
+                case CoordinatePlane.Xz:
                     cameraDistance = is2DMode ? sceneSize : Math.Abs(cameraPosition.Y);
                     break;
-                case CoordinatePlane.YZ:
+                case CoordinatePlane.Yz:
                     cameraDistance = is2DMode ? sceneSize : Math.Abs(cameraPosition.X);
                     primaryColor = ColorSettings.Y3DAxisColor;
                     break;
@@ -173,19 +173,19 @@ namespace AlbeDor.Engine3D.VCL.Decorations
 
             switch (Plane)
             {
-                case CoordinatePlane.XY:
+                case CoordinatePlane.Xy:
                     hStart = new Vector3(currentPos, startPos, Elevation);
                     hEnd = new Vector3(currentPos, endPos, Elevation);
                     vStart = new Vector3(startPos, currentPos, Elevation);
                     vEnd = new Vector3(endPos, currentPos, Elevation);
                     break;
-                case CoordinatePlane.XZ:
+                case CoordinatePlane.Xz:
                     hStart = new Vector3(currentPos, Elevation, startPos);
                     hEnd = new Vector3(currentPos, Elevation, endPos);
                     vStart = new Vector3(startPos, Elevation, currentPos);
                     vEnd = new Vector3(endPos, Elevation, currentPos);
                     break;
-                case CoordinatePlane.YZ:
+                case CoordinatePlane.Yz:
                     hStart = new Vector3(Elevation, currentPos, startPos);
                     hEnd = new Vector3(Elevation, currentPos, endPos);
                     vStart = new Vector3(Elevation, startPos, currentPos);

@@ -30,8 +30,8 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             Axes2D = Add2DAxes(camEye, camLeft, camRight, camTop, camBottom, viewport2DWidth, viewport2DHeight);
             // The primary grid is ten times coarser than the secondary one, which sits slightly
             // below it so the lines do not z-fight.
-            Primary2DGrid = new Grid2D(GridSettings.GridStep * 10, GridSettings.GridWidthInCells, 0.0f, CoordinatePlane.XZ, Entities.Settings.ColorSettings.Primary2DGridColor);
-            Secondary2DGrid = new Grid2D(GridSettings.GridStep, GridSettings.GridWidthInCells, -GridSettings.SecondaryGridElevation, CoordinatePlane.XZ, Entities.Settings.ColorSettings.Secondary2DGridColor);
+            Primary2DGrid = new Grid2D(GridSettings.GridStep * 10, GridSettings.GridWidthInCells, 0.0f, CoordinatePlane.Xz, Entities.Settings.ColorSettings.Primary2DGridColor);
+            Secondary2DGrid = new Grid2D(GridSettings.GridStep, GridSettings.GridWidthInCells, -GridSettings.SecondaryGridElevation, CoordinatePlane.Xz, Entities.Settings.ColorSettings.Secondary2DGridColor);
             oldScale = camScale;
 
             items = new List<Entities.Entity>() { Axes2D, Primary2DGrid, Secondary2DGrid };

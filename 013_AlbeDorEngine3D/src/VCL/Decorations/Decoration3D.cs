@@ -28,7 +28,7 @@ namespace AlbeDor.Engine3D.VCL.Decorations
         public Decoration3D(Vector3 camEye)
         {
             Axes3D = new Axes3D();
-            Primary3DGrid = new Grid3D(GridSettings.GridStep, GridSettings.GridWidthInCells, GridSettings.PrimaryGridElevation, CoordinatePlane.XZ, Entities.Settings.ColorSettings.Primary3DGridColor);
+            Primary3DGrid = new Grid3D(GridSettings.GridStep, GridSettings.GridWidthInCells, GridSettings.PrimaryGridElevation, CoordinatePlane.Xz, Entities.Settings.ColorSettings.Primary3DGridColor);
 
             distFromEyeToPlane = Math.Abs(camEye.Y);
             oldDistFromEyeToPlane = distFromEyeToPlane;

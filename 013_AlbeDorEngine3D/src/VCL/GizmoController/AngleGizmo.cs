@@ -31,7 +31,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
         public AngleGizmo()
         {
-            Type = ManipulationTypes.AngleGizmo;
+            Type = ManipulationTypes.ClusterAngle;
 
             // The first call to each Update method only adds the component to the dictionary;
             // positions are set on later calls, once the component exists.

@@ -120,21 +120,21 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
             switch (direction)
             {
-                case Direction.Left:
+                case Direction.MinusZ:
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitY, MathF.PI / 2);
                     break;
-                case Direction.Right:
+                case Direction.MinusY:
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitZ, -MathF.PI / 2);
                     break;
-                case Direction.Up:
+                case Direction.MinusX:
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitX, -MathF.PI / 2);
                     break;
-                case Direction.Down:
+                case Direction.X:
                     break;
-                case Direction.Forward:
+                case Direction.Y:
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitZ, MathF.PI / 2);
                     break;
-                case Direction.Back:
+                case Direction.Z:
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitY, -(MathF.PI / 2));
                     break;
                 default:
@@ -155,7 +155,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         /// </summary>
         public sealed override bool OnInputEvent(InputEventsArgs args)
         {
-            if (args.Type == InputEventType.MouseKey)
+            if (args.Type == InputEventType.LeftButton)
             {
                 if (args.Down)
                 {
@@ -352,12 +352,12 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             // object is picked, even if the ray misses the plane.
             captured = this.GetWorkingPlaneIntersection(args.Location, out lastIntersectionPosition);
 
-            if (captured && (Type == ManipulationTypes.Translation ||
+            if (captured && (Type == ManipulationTypes.Translate ||
                              Type == ManipulationTypes.TranslationWithRotation ||
-                             Type == ManipulationTypes.Rotation))
+                             Type == ManipulationTypes.Rotate))
             {
                 // Alt-copy is offered only for translation and rotation modes, never for scaling.
-                if (args.Down && args.Type == InputEventType.MouseKey && args.KeyHold.HasFlag(KeyHold.AltKey))
+                if (args.Down && args.Type == InputEventType.LeftButton && args.KeyHold.HasFlag(KeyHold.Alt))
                 {
                     _isCopyStarted = true;
                 }

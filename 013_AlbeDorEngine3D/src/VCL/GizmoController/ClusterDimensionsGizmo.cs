@@ -19,7 +19,7 @@ public class ClusterDimensionsGizmo : ScaleGizmo
         // This sets a static size shared by every ScaleGizmo, so the last constructed instance
         // decides the size of cubes built afterwards.
         ScaleGizmo.componentSize = componentSize;
-        Type = ManipulationTypes.ScaleX;
+        Type = ManipulationTypes.ClusterDimension;
         BuildClusterTransformGizmo();
     }
 

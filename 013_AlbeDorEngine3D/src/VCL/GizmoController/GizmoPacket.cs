@@ -15,7 +15,7 @@ public struct GizmoPacket
     public Vector3 GizmoData1 { get; set; }
     public GizmoComponentEnum ComponentIntersected { get; set; }
 
-    public GizmoPacket(bool isValid = false, ManipulationTypes gizmoType = ManipulationTypes.NoManipulation, Vector3? gizmoData0 = null, Vector3? gizmoData1 = null, GizmoComponentEnum componentIntersected = GizmoComponentEnum.None)
+    public GizmoPacket(bool isValid = false, ManipulationTypes gizmoType = ManipulationTypes.None, Vector3? gizmoData0 = null, Vector3? gizmoData1 = null, GizmoComponentEnum componentIntersected = GizmoComponentEnum.None)
     {
         IsValid = isValid;
         GizmoType = gizmoType;

@@ -14,7 +14,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
   {
     public ObjectScaleGizmo()
     {
-      Type                       = ManipulationTypes.ObjectScale;
+      Type                       = ManipulationTypes.Scale;
       currentIntersectedComponent = GizmoComponentEnum.None;
       currentHighlightedComponent = GizmoComponentEnum.None;
       BuildScaleGizmo();
@@ -31,11 +31,11 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
       components = GizmoRectangle(Direction.Z, GizmoSettings.Z3DGizmoAxisColorNoAlpha);
       BuildGizmoComponent(GizmoComponentEnum.Z, components);
 
-      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.XY, GizmoSettings.X3DGizmoAxisColor);
+      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.Xy, GizmoSettings.X3DGizmoAxisColor);
       BuildGizmoComponent(GizmoComponentEnum.XY, components);
-      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.XZ, GizmoSettings.X3DGizmoAxisColor);
+      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.Xz, GizmoSettings.X3DGizmoAxisColor);
       BuildGizmoComponent(GizmoComponentEnum.XZ, components);
-      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.YZ, GizmoSettings.X3DGizmoAxisColor);
+      components = TranslateGizmo.GizmoPlane3D(CoordinatePlane.Yz, GizmoSettings.X3DGizmoAxisColor);
       BuildGizmoComponent(GizmoComponentEnum.YZ, components);
 
       // Set after all six components exist so that every built component is affected.

@@ -22,7 +22,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
       // This sets a static field, so the size is shared by every ScaleGizmo and is read by
       // GizmoPyramid3D while building.
       ScaleGizmo.componentSize    = componentSize;
-      Type = ManipulationTypes.RadiusGizmo;
+      Type = ManipulationTypes.ClusterRadius;
       BuildRadiusGizmo();
     }
 
@@ -121,7 +121,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
     {
       // The symmetric flag is read before the base handler runs, so it is in place for the whole
       // drag that starts with this press.
-      xySymmetricalMode = args.KeyHold.HasFlag(KeyHold.Control);
+      xySymmetricalMode = args.KeyHold.HasFlag(KeyHold.Ctrl);
       return base.OnLeftBtnDown(args);
     }
   }

@@ -289,8 +289,8 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         protected override bool OnLeftBtnDown(InputEventsArgs args)
         {
             // Control also turns on symmetrical mode, so the XY lock always scales both sides.
-            _symmetricalMode = args.KeyHold.HasFlag(KeyHold.Shift) || args.KeyHold.HasFlag(KeyHold.Control);
-            xySymmetricalMode = args.KeyHold.HasFlag(KeyHold.Control);
+            _symmetricalMode = args.KeyHold.HasFlag(KeyHold.Shift) || args.KeyHold.HasFlag(KeyHold.Ctrl);
+            xySymmetricalMode = args.KeyHold.HasFlag(KeyHold.Ctrl);
 
             // Throws away any half-applied change so the new drag starts from the box last
             // committed on button up.

@@ -14,7 +14,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
     {
         public TranslateGizmo() : base()
         {
-            Type = CommonEntities.Enums.ManipulationTypes.Move;
+            Type = CommonEntities.Enums.ManipulationTypes.Translate;
 
             currentIntersectedComponent = GizmoComponentEnum.None;
             currentHighlightedComponent = GizmoComponentEnum.None;
@@ -170,9 +170,9 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             BuildGizmoComponent(GizmoComponentEnum.X, GizmoArrow3D(Direction.X, GizmoSettings.X3DGizmoAxisColorNoAlpha));
             BuildGizmoComponent(GizmoComponentEnum.Y, GizmoArrow3D(Direction.Y, GizmoSettings.Y3DGizmoAxisColorNoAlpha));
             BuildGizmoComponent(GizmoComponentEnum.Z, GizmoArrow3D(Direction.Z, GizmoSettings.Z3DGizmoAxisColorNoAlpha));
-            BuildGizmoComponent(GizmoComponentEnum.XY, GizmoPlane3D(CoordinatePlane.XY, GizmoSettings.X3DGizmoAxisColor));
-            BuildGizmoComponent(GizmoComponentEnum.XZ, GizmoPlane3D(CoordinatePlane.XZ, GizmoSettings.X3DGizmoAxisColor));
-            BuildGizmoComponent(GizmoComponentEnum.YZ, GizmoPlane3D(CoordinatePlane.YZ, GizmoSettings.X3DGizmoAxisColor));
+            BuildGizmoComponent(GizmoComponentEnum.XY, GizmoPlane3D(CoordinatePlane.Xy, GizmoSettings.X3DGizmoAxisColor));
+            BuildGizmoComponent(GizmoComponentEnum.XZ, GizmoPlane3D(CoordinatePlane.Xz, GizmoSettings.X3DGizmoAxisColor));
+            BuildGizmoComponent(GizmoComponentEnum.YZ, GizmoPlane3D(CoordinatePlane.Yz, GizmoSettings.X3DGizmoAxisColor));
             SetTransparent(true);
         }
 
@@ -341,14 +341,14 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
                 switch (coordinatePlane)
                 {
-                    case CoordinatePlane.XZ:
+                    case CoordinatePlane.Xz:
                         p1 = new Vector3(len, 0, 0);
                         p2 = new Vector3(len2, 0, len2);
                         p3 = new Vector3(0, 0, len);
                         color2 = GizmoSettings.Z3DGizmoAxisColor;
                         break;
 
-                    case CoordinatePlane.YZ:
+                    case CoordinatePlane.Yz:
                         p1 = new Vector3(0, len, 0);
                         p2 = new Vector3(0, len2, len2);
                         p3 = new Vector3(0, 0, len);

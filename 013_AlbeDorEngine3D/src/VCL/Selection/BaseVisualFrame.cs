@@ -58,7 +58,7 @@ public class BaseVisualFrame : VisualComponent
             return true;
         }
 
-        if (args.Type == InputEventType.MouseKey && !args.Down)
+        if (args.Type == InputEventType.LeftButton && !args.Down)
         {
             _end = args.Location;
             _active = false;

@@ -48,7 +48,7 @@ public class ContainerBox : BaseVisualBox
             return true;
         }
 
-        if (args.Type == InputEventType.MouseKey && !args.Down)
+        if (args.Type == InputEventType.LeftButton && !args.Down)
         {
             if (_skipNextMouseUp)
             {

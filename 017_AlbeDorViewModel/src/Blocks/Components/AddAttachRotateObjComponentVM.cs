@@ -100,7 +100,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // the component is already hidden.
             _roomManager.CurrentRoom.RoomState.ManipTypeSelLevelChanged += RoomStateManipTypeSelLevelChanged;
 
-            _applicationSettings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.ApplicationSettings);
+            _applicationSettings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.Application);
             _applicationSettings.SettingChanged += ApplicationSettingsChanged;
 
             _selection.Changed += SelectionChanged;
@@ -138,7 +138,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             // Any key release cancels, including keys that base.OnControlsEvent has already
             // handled.
-            if (ie.Type == InputEventType.KeyUp)
+            if (ie.Type == InputEventType.Key)
             {
                 CancelOperation();
             }
@@ -150,7 +150,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             if (_currentSceneObject == null) return;
 
-            if (me.Type == InputEventType.MouseBtn1)
+            if (me.Type == InputEventType.LeftButton)
             {
                 if (me.Down)
                 {
@@ -164,7 +164,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 }
             }
 
-            if (me.Down && me.Type == InputEventType.MouseBtn1)
+            if (me.Down && me.Type == InputEventType.LeftButton)
             {
                 // A press on anything outside the current object, or outside its instances when it
                 // is a cluster, ends placement. During Rotate it leaves the state unchanged
@@ -191,7 +191,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 CurrentState = States.AttachToSurface;
                 return;
             }
-            else if (!me.Down && me.Type == InputEventType.MouseBtn1)
+            else if (!me.Down && me.Type == InputEventType.LeftButton)
             {
                 if (CurrentState == States.Rotate)//confirm operation
                 {

@@ -113,7 +113,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // Any event other than a plain mouse move restores the selection subscriptions. This
             // covers the case where the unsubscribe in OnGizmoChanged was not undone.
             if (me.Type != InputEventType.MouseMove
-                || (me.KeyHold != KeyHold.ControlAlt && !me.KeyHold.HasFlag(KeyHold.None)))
+                || (me.KeyHold != (KeyHold.Ctrl | KeyHold.Alt) && !me.KeyHold.HasFlag(KeyHold.None)))
             {
 
                 SubscriptionEvent();
@@ -128,7 +128,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             // Any key release counts as a cancel. It closes the open history container and undoes
             // it, which rolls back every orientation set during the drag.
-            if (ie.Type == InputEventType.KeyUp)
+            if (ie.Type == InputEventType.Key)
             {
                 CancelOperation();
             }

@@ -110,7 +110,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             if (_attachObj == null) return;
 
-            if (me.Down && me.Type == InputEventType.MouseDown)
+            if (me.Down && me.Type == InputEventType.LeftButton)
             {
                 if (_logicalTree.AttachObject != null)
                 {

@@ -83,7 +83,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _copyPasteByGizmoService = new CopyPasteByGizmoService(_selection, _layerManager, _logicalTree,
                 interactionService, roomManager, gizmoProcessor, _manipulationParams);
 
-            _applicationSettings = _settingsService.GetSettings(SettingsType.ApplicationSettings) as ApplicationSettings;
+            _applicationSettings = _settingsService.GetSettings(SettingsType.Application) as ApplicationSettings;
             _gizmo = new Gizmo { Type = ManipulationTypes.None};
             _component = _gizmo;
             _logicalTree.Engine.RegisterVcl(_component);
@@ -105,9 +105,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
             if (!IsVisible) return;
             // Event subscriptions are restored on any mouse event except a left or none-held
             // click-up, undoing the unsubscribe done during a drag step.
-            if (!(me.Type == InputEventType.ClickUp && (me.KeyHold == KeyHold.LeftMouse || me.KeyHold.HasFlag(KeyHold.None)))) SubscriptionEvent();
+            if (!(me.Type == InputEventType.LeftButton && (me.KeyHold == KeyHold.LeftButton || me.KeyHold.HasFlag(KeyHold.None)))) SubscriptionEvent();
             if (me.KeyHold == KeyHold.None)
-                if (_lastKeyHold.HasFlag(KeyHold.LeftMouse) || _lastKeyHold.HasFlag(KeyHold.Shift)) Show();
+                if (_lastKeyHold.HasFlag(KeyHold.LeftButton) || _lastKeyHold.HasFlag(KeyHold.Shift)) Show();
             _lastKeyHold = me.KeyHold;
         }
 
@@ -121,11 +121,11 @@ namespace AlbeDor.ViewModel.Blocks.Components
         {
             // Cluster modes pick the exact handle type from the single selected cluster; with no
             // single cluster the handle stays as it is.
-            if (_manipulationType is ManipulationTypes.Cluster or ManipulationTypes.RadialCluster)
+            if (_manipulationType is ManipulationTypes.ClusterDimension or ManipulationTypes.ClusterRadius)
             {
                 var cluster = _selection.GetSingleObject<LCBaseCluster>();
                 if (cluster == null) return;
-                _manipulationType = cluster is LCRadialCluster ? ManipulationTypes.RadialCluster : ManipulationTypes.Cluster;
+                _manipulationType = cluster is LCRadialCluster ? ManipulationTypes.ClusterRadius : ManipulationTypes.ClusterDimension;
                 if (_gizmo.Type != _manipulationType)
                 {
                     // Hiding before the type switch tears down the old handle kind before the new
@@ -194,7 +194,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // Transform mode the handle is also withheld while any lamp is selected.
             if (_selection.Type != SelectionType.None && mtp is not (ManipulationTypes.None or ManipulationTypes.GabledRoof or ManipulationTypes.Text or ManipulationTypes.Floor) && !isPivotSelected)
             {
-                if (_manipulationType != ManipulationTypes.Transform ||
+                if (_manipulationType != ManipulationTypes.Translate ||
                     !_selection.Lamps.Any())
                 {
                     _gizmo.Type = mtp;

@@ -60,7 +60,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             base.OnControlsEvent(ie);
             // Right click cancels attaching, and so does a key release while an object is waiting
             // to be added.
-            if (ie.Type == InputEventType.RightClickUp || (ie.Type == InputEventType.KeyUp && _logicalTree.ObjectToAdd != null))
+            if (ie.Type == InputEventType.RightButton || (ie.Type == InputEventType.Key && _logicalTree.ObjectToAdd != null))
             {
                 _logicalTree.AttachObject = null;
                 _attachObj = null;

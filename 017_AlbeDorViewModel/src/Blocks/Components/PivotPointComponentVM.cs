@@ -63,7 +63,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _pivotPointComponent.GizmoLeftMouseDown += OnGizmoLeftMouseDown;
             _pivotPointComponent.GizmoLeftMouseUp += OnGizmoLeftMouseUp;
 
-            _applicationSettings = _settingsService.GetSettings(SettingsType.Applicaion) as ApplicationSettings;
+            _applicationSettings = _settingsService.GetSettings(SettingsType.Application) as ApplicationSettings;
             base._component = _pivotPointComponent;
             _logicalTree.Engine.RegisterVcl(base._component);
 
@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             // A left click with Shift or no modifier skips resubscribing, leaving events detached
             // while a drag may be starting; any other input reattaches them.
-            if (!(me.Type == InputEventType.LeftButtonDown 
+            if (!(me.Type == InputEventType.LeftButton 
                 && (me.KeyHold == KeyHold.Shift || me.KeyHold.HasFlag(KeyHold.None))))
                 SubscriptionEvent();
 
@@ -145,7 +145,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                || isPivotSelected == false)
                 return;
 
-            if (mtp == ManipulationTypes.Move
+            if (mtp == ManipulationTypes.Translate
                 || mtp == ManipulationTypes.Rotate)
             {
                 _pivotPointComponent.Type = mtp;
@@ -278,7 +278,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
         }
         public override void OnControlsEvent(InputEvent ie)
         {
-            if (ie.Type == InputEventType.Escape)
+            if (ie.Type == InputEventType.Cancel)
             {
                 _selection.Clear();
                 // Escape clears both the selection and the room's pivot-selected state, ending

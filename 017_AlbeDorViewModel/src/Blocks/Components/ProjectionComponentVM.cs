@@ -259,8 +259,8 @@ namespace AlbeDor.ViewModel.Blocks.Components
                     width = GetCellsCount(xValues, _minLampSize.X);
                     height = GetCellsCount(yValues, _minLampSize.Y);
                     break;
-                case FaceTypes.Forward:
-                case FaceTypes.Backward:
+                case FaceTypes.Front:
+                case FaceTypes.Back:
                     width = GetCellsCount(xValues, _minLampSize.Z);
                     height = GetCellsCount(yValues, _minLampSize.Y);
                     break;
@@ -560,9 +560,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
             {
                 case FaceTypes.Right:
                     return GetLocalRotation(180, Vector3.UnitY);
-                case FaceTypes.Backward:
+                case FaceTypes.Back:
                     return GetLocalRotation(-90, Vector3.UnitY);
-                case FaceTypes.Forward:
+                case FaceTypes.Front:
                     return GetLocalRotation(90, Vector3.UnitY);
                 case FaceTypes.Top:
                     return GetLocalRotation(90, Vector3.UnitX);

@@ -123,7 +123,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 				return;
 			}
 			base.OnControlsEvent(ie);
-			if (ie.Type == InputEventType.KeyDown)
+			if (ie.Type == InputEventType.Key)
 			{
 				Hide();
 			}

@@ -286,7 +286,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
             _scenarioPlayer = scenarioPlayer;
             _scenarioManager = scenarioManager;
             _interactionService = interactionService;
-            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.ApplicationSettings);
+            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
 
             // SelectedScheduleItems is still null here, so the setter's null-conditional add is
             // skipped.

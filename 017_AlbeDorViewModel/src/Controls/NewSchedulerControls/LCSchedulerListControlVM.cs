@@ -45,7 +45,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
             _interactionService = interactionService;
             _scheduleManager = scheduleManager;
             _settingsService = settingsService;
-            _appSettings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.ApplicationSettings);
+            _appSettings = (ApplicationSettings)_settingsService.GetSettings(SettingsType.Application);
 
             ListItems = new List<LCScheduleVM>();
 

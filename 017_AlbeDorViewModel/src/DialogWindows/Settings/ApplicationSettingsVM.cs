@@ -153,7 +153,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             // listed.
             LogLevels.Add(LogLevelEnum.Error, Resources.LoggingError);
             LogLevels.Add(LogLevelEnum.Trace, Resources.LoggingTrace);
-            LogLevels.Add(LogLevelEnum.Off, Resources.LoggingOff);
+            LogLevels.Add(LogLevelEnum.Disabled, Resources.LoggingOff);
         }
         
         /// <summary>

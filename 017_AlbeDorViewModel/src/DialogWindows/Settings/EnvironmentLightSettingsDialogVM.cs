@@ -22,7 +22,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         public EnvironmentLightSettingsDialogVM(ISettingsService settingsService, IInteractionService interactionService)
         {
             // Always opens the Environment settings type, whatever other types the service holds.
-            Environment = new EnvironmentLightSettingsVM(SettingsType.Environment, settingsService, interactionService);
+            Environment = new EnvironmentLightSettingsVM(SettingsType.LightSettings, settingsService, interactionService);
         }
 
         public override void Deactivate()

@@ -44,7 +44,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         {
             _interactionService = interactionService;
             _envLightSettings = _settings as EnvironmentLightSettings;
-            _typeForMiniEngine = SettingsType.EnvironmentLightSettings;
+            _typeForMiniEngine = SettingsType.LightSettings;
             Presets = new ObservableCollection<EnvironmentLightSettingsItemVM>();
 
             var skyboxManageFromFile = new SkyBoxParamVM.AdditionalParam()
@@ -277,7 +277,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             base.LoadDefaultSettings();
             UpdatePresets();
             SelectedPreset = Presets.FirstOrDefault(x => x.Model == _envLightSettings.GetLastSelected());
-            var miniEnvironment = sc.GetSettings(SettingsType.EnvironmentLightSettings);
+            var miniEnvironment = sc.GetSettings(SettingsType.LightSettings);
             miniEnvironment?.ToDefault();
         }
 

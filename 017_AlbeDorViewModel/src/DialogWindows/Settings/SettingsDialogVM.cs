@@ -31,20 +31,20 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             _selection = selection;
             _settingsService = settingsService;
             IsSfxMode = isSfxMode;
-            TransformationSettings = new TransformationSettingsVM(SettingsType.ApplicationSettings, settingsService);
-            RenderingSettingsProject = new BaseSettingsVM(SettingsType.RenderingSettingsProject, settingsService);
-            Application = new ApplicationSettingsVM(SettingsType.ApplicationSettings, settingsService, interactionService);
-            RenderToolSettings = new BaseSettingsVM(SettingsType.RenderToolSettings, settingsService);
-            SelectionSettings = new SelectionSettingsVM(SettingsType.ApplicationSettings, settingsService);
+            TransformationSettings = new TransformationSettingsVM(SettingsType.Application, settingsService);
+            RenderingSettingsProject = new BaseSettingsVM(SettingsType.RenderingSettings_Project, settingsService);
+            Application = new ApplicationSettingsVM(SettingsType.Application, settingsService, interactionService);
+            RenderToolSettings = new BaseSettingsVM(SettingsType.RenderTool, settingsService);
+            SelectionSettings = new SelectionSettingsVM(SettingsType.Application, settingsService);
             GameModeSettings = new BaseSettingsVM(SettingsType.GameModeSettings, settingsService);
-            StartupSettings =  new StartupSettingsVM(settingsService.GetSettings(SettingsType.ApplicationSettings) as ApplicationSettings);
-            StreamingSettingsVm = new StreamingSettingsVM(settingsService.GetSettings(SettingsType.StreamingSettings) as HardwareSettings);
+            StartupSettings =  new StartupSettingsVM(settingsService.GetSettings(SettingsType.Application) as ApplicationSettings);
+            StreamingSettingsVm = new StreamingSettingsVM(settingsService.GetSettings(SettingsType.Hardware) as HardwareSettings);
             // Modbus and REST pages exist only when the application name contains "Control".
             // Otherwise they stay null, which DoAprove checks.
             if (IsLCControl)
             {
-                ModbusSettingsVm = new ModbusSettingsVM(settingsService.GetSettings(SettingsType.ModbusSettings) as ModbusSettings);
-                RestSettings = new RESTSettingsControlVM(settingsService.GetSettings(SettingsType.RESTSettings) as RESTSettings);
+                ModbusSettingsVm = new ModbusSettingsVM(settingsService.GetSettings(SettingsType.Modbus) as ModbusSettings);
+                RestSettings = new RESTSettingsControlVM(settingsService.GetSettings(SettingsType.REST) as RESTSettings);
             }
             StartupVisibility = showStartupSettings ? Visibility.Visible : Visibility.Collapsed;
         }
@@ -138,18 +138,18 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             if (StreamingSettingsVm != null)
             {
                 StreamingSettingsVm.Save();
-                _settingsService.Save(SettingsType.StreamingSettings);
+                _settingsService.Save(SettingsType.Hardware);
             }
 
             if (ModbusSettingsVm != null)
             {
                 ModbusSettingsVm.Save();
-                _settingsService.Save(SettingsType.ModbusSettings);
+                _settingsService.Save(SettingsType.Modbus);
             }
             if (RestSettings != null)
             {
                 RestSettings.Save();
-                _settingsService.Save(SettingsType.RESTSettings);
+                _settingsService.Save(SettingsType.REST);
             }
         }
     }

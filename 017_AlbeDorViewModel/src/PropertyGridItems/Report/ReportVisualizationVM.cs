@@ -59,7 +59,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             _documentationManager = documentationManager;
             // The project settings hold the remembered resource folder used by
             // LastOpenedResourcesFolderPath.
-            _projectSettings = (ProjectSettings)settingsService.GetSettings(SettingsType.ProjectSettings);
+            _projectSettings = (ProjectSettings)settingsService.GetSettings(SettingsType.Project);
             // A new panel always starts with the one-image layout.
             _visualizationPageForAdd = new LCReportVisualizationPage1(_projectManager.GetProjectPath());
             NewPreviewViewModel = new VisualizationPreviewViewModel(_visualizationPageForAdd);

@@ -1167,7 +1167,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
             return new Dictionary<ShaderId, RenderTask>()
             {
                 {
-                    ShaderId.SelectedObject, _renderFrame.RenderTasks[ShaderId.SelectedObject]
+                    ShaderId.Selection, _renderFrame.RenderTasks[ShaderId.Selection]
                 },
             };
         }

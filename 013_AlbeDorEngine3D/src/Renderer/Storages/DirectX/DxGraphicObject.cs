@@ -280,7 +280,7 @@ public class DxGraphicObject : IDisposable
                     inputElement = new InputElement("NORMAL", 0, Format.R32G32B32A32_Float, _vertexSize, 0);
                     _vertexSize += 4 * sizeof(float); // 16字节
                     break;
-                case VertexFormatItem.TextureCoordinates:
+                case VertexFormatItem.TextureCoordinate:
                     inputElement = new InputElement("TEXCOORD", 0, Format.R32G32_Float, _vertexSize, 0);
                     _vertexSize += 2 * sizeof(float); // 8字节
                     break;
@@ -288,7 +288,7 @@ public class DxGraphicObject : IDisposable
                     inputElement = new InputElement("TANGENT", 0, Format.R32G32B32A32_Float, _vertexSize, 0);
                     _vertexSize += 4 * sizeof(float); // 16字节
                     break;
-                case VertexFormatItem.BiTangent:
+                case VertexFormatItem.Bitangent:
                     inputElement = new InputElement("BITANGENT", 0, Format.R32G32B32A32_Float, _vertexSize, 0);
                     _vertexSize += 4 * sizeof(float); // 16字节
                     break;

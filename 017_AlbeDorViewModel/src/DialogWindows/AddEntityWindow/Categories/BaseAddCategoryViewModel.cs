@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories
         {
             // The cast assumes the app settings object is an ApplicationSettings; otherwise the
             // constructor throws.
-            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.AppSettings);
+            _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
             Repository = category;
             Title = _title;
 

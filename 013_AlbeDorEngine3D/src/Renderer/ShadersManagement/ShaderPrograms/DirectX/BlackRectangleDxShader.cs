@@ -22,8 +22,8 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         {
             return new List<VertexFormatItem>
             {
-                VertexFormatItem.Pos,
-                VertexFormatItem.Bitan,
+                VertexFormatItem.Position,
+                VertexFormatItem.Bitangent,
             };
         }
     }

@@ -21,7 +21,7 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         {
             return new List<VertexFormatItem>
             {
-                VertexFormatItem.Pos,
+                VertexFormatItem.Position,
                 VertexFormatItem.Normal,
             };
         }

@@ -23,9 +23,9 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         {
             return new List<VertexFormatItem>
             {
-                VertexFormatItem.Pos, // 12
+                VertexFormatItem.Position, // 12
                 VertexFormatItem.Normal, // 12
-                VertexFormatItem.Bitan // 12
+                VertexFormatItem.Bitangent // 12
             };
         }
     }

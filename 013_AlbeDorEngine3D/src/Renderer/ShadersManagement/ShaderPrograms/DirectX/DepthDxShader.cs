@@ -26,11 +26,11 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         {
             return new List<VertexFormatItem>
             {
-                VertexFormatItem.Pos, // 12
+                VertexFormatItem.Position, // 12
                 VertexFormatItem.Normal, // 12
-                VertexFormatItem.Tan, // 12
-                VertexFormatItem.Bitan, // 12
-                VertexFormatItem.Tex3, // 4
+                VertexFormatItem.Tangent, // 12
+                VertexFormatItem.Bitangent, // 12
+                VertexFormatItem.ColorIndex, // 4
             };
         }
     }

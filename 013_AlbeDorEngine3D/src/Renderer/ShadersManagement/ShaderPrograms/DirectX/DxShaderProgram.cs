@@ -420,7 +420,7 @@ public abstract class DxShaderProgram : IDisposable
                     vertexDataOffset += (short)Marshal.SizeOf<SharpDX.Vector4>();
                     break;
                 }
-                case VertexFormatItem.TextureUV:
+                case VertexFormatItem.TextureCoordinate:
                 {
                     inputElement = new InputElement("TEXCOORD", 0, Format.R32G32_Float,
                         vertexDataOffset, 0, InputClassification.PerVertexData, 0);

@@ -25,7 +25,7 @@ public class FinalDxShader : DxShaderProgram
         return new List<VertexFormatItem>
         {
             VertexFormatItem.Position,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 

@@ -27,7 +27,7 @@ public class GlowRectangleDxShader : DxShaderProgram
         return new List<VertexFormatItem>
         {
             VertexFormatItem.Position,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 

@@ -27,7 +27,7 @@ public class HorizBlur7x1DxShader : DxShaderProgram
         return new List<VertexFormatItem>
         {
             VertexFormatItem.Position,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 

@@ -24,8 +24,8 @@ public class ObjectOutliningDxShader : DxShaderProgram
             VertexFormatItem.Position,
             VertexFormatItem.Color,
             VertexFormatItem.Normal,
-            VertexFormatItem.Texture,
-            VertexFormatItem.Selected
+            VertexFormatItem.TextureCoordinate,
+            VertexFormatItem.ColorIndex
         };
     }
 }

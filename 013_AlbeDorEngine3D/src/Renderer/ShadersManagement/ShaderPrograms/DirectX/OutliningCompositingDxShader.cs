@@ -22,7 +22,7 @@ public class OutliningCompositingDxShader : DxShaderProgram
         return new List<VertexFormatItem>
         {
             VertexFormatItem.Position,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 }

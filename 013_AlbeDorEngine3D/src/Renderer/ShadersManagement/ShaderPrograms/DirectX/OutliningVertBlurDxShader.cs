@@ -22,7 +22,7 @@ public class OutliningVertBlurDxShader : DxShaderProgram
         return new List<VertexFormatItem>
         {
             VertexFormatItem.Position,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 }

@@ -23,7 +23,7 @@ public class SkyboxDxShader : DxShaderProgram
         {
             VertexFormatItem.Position,
             VertexFormatItem.Color,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 }

@@ -23,7 +23,7 @@ public class SkyboxNoLightDxShader : DxShaderProgram
         {
             VertexFormatItem.Position,
             VertexFormatItem.Color,
-            VertexFormatItem.TextureUV
+            VertexFormatItem.TextureCoordinate
         };
     }
 }

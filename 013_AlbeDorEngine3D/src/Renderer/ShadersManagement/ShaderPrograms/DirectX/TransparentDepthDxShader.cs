@@ -21,11 +21,11 @@ public class TransparentDepthDxShader : DxShaderProgram
     {
         return new List<VertexFormatItem>
         {
-            VertexFormatItem.Pos,
+            VertexFormatItem.Position,
             VertexFormatItem.Normal,
-            VertexFormatItem.Tan,
-            VertexFormatItem.Bitan,
-            VertexFormatItem.Tex
+            VertexFormatItem.Tangent,
+            VertexFormatItem.Bitangent,
+            VertexFormatItem.TextureCoordinate
         };
     }
 }

@@ -24,8 +24,8 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
                 VertexFormatItem.Position,
                 VertexFormatItem.Color, 
                 VertexFormatItem.Normal, 
-                VertexFormatItem.Texture,
-                VertexFormatItem.Selected
+                VertexFormatItem.TextureCoordinate,
+                VertexFormatItem.ColorIndex
             };
         }
     }

@@ -15,6 +15,6 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         /// <summary>
         /// Position plus texture coordinates only. GetVertexSize sizes this at 16 + 8 = 24 bytes.
         /// </summary>
-        protected override List<VertexFormatItem> GetVertexFormat() => new List<VertexFormatItem> { VertexFormatItem.Position, VertexFormatItem.Texture };
+        protected override List<VertexFormatItem> GetVertexFormat() => new List<VertexFormatItem> { VertexFormatItem.Position, VertexFormatItem.TextureCoordinate };
     }
 }

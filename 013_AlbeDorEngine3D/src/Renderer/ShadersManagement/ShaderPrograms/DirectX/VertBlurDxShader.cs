@@ -15,6 +15,6 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement.ShaderPrograms.DirectX
         /// <summary>
         /// Two items only. Position takes 16 bytes and texture 8, giving a 24-byte vertex.
         /// </summary>
-        protected override List<VertexFormatItem> GetVertexFormat() => new List<VertexFormatItem> { VertexFormatItem.Position, VertexFormatItem.Texture };
+        protected override List<VertexFormatItem> GetVertexFormat() => new List<VertexFormatItem> { VertexFormatItem.Position, VertexFormatItem.TextureCoordinate };
     }
 }
