@@ -27,7 +27,7 @@ namespace AlbeDor.Model.Services.Repository
 
         private static void CreateTubeMesh(LCDrawingDataNode node, LCModelData modelData,
             LCMesh mesh, LumSurfaceSubType lumSurfaceSubType, LampShape lampShape, int pixelCount) {
-            // Hex lamps get 4 faces around the tube, all other shapes 16.
+            // Square lamps get 4 faces around the tube, all other shapes 16.
             int anglesCount = lampShape == LampShape.Square ? 4 : 16;
 
             //recalculate and set new position for light point

@@ -232,7 +232,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         private UIElement GetPath(ToolbarIcons icon)
         {
             string key = icon.ToString();
-            // Unknown icons fall back to the Default geometry, which must also exist in Resources
+            // Unknown icons fall back to the None geometry, which must also exist in Resources
             // or the path draws nothing.
             if (!this.Resources.Contains(key))
             {
