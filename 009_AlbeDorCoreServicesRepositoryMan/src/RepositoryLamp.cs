@@ -78,7 +78,7 @@ namespace AlbeDor.Core.Services.RepositoryManager
 				ControlType = ControlTypes.Analog1_10v,
 				MountingType = MountingTypes.Recessed,
 				LampKind = LampKinds.Luminescent,
-				LightSurface = LightSurfaces.平面,
+				LightSurface = LightSurfaces.Tube,
 				PixelCount = 1,
 				Power = 10,
 				Shape = LampShape.Round,
@@ -167,10 +167,10 @@ namespace AlbeDor.Core.Services.RepositoryManager
 					{
 						var strValue = XmlHelper.GetValue(paramNode);
 						// Same check as Shape: any value that is not an exact, case-sensitive
-						// member name falls back to 平面.
+						// member name falls back to Tube.
 						LightSurface = Enum.IsDefined(typeof(LightSurfaces), strValue)
 							? (LightSurfaces)Enum.Parse(typeof(LightSurfaces), strValue, true)
-							: LightSurfaces.平面;
+							: LightSurfaces.Tube;
 					}
 					else if (paramName.Equals("LightTypeId", StringComparison.CurrentCultureIgnoreCase))
 					{

@@ -3,6 +3,8 @@ using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Enums.LampData;
 using AlbeDor.Core.Services.RepositoryManager;
 using AlbeDor.Core.Services.RepositoryManager.Manager;
+using AlbeDor.UI.Strings;
+using AlbeDor.ViewModel.Controls;
 using Xunit;
 
 namespace AlbeDor.Tests.Repository;
@@ -56,6 +58,7 @@ public class RepositoryManagerTests : IDisposable
         Assert.Equal(lamp.ControlType, byId.ControlType);
         Assert.Equal(lamp.LampKind, byId.LampKind);
         Assert.Equal(lamp.LightSurface, byId.LightSurface);
+        Assert.Equal(Resources.Tube, new RepositoryItemVM(byId).LightSurface);
         Assert.Equal(lamp.Shape, byId.Shape);
         Assert.Equal(MountingTypes.Pendant, byId.MountingType);
         Assert.Equal(GlassTypes.Frosted, byId.GlassType);
@@ -110,7 +113,7 @@ public class RepositoryManagerTests : IDisposable
         Assert.Equal((LampShape)2, lamp.Shape);
         Assert.Equal(EmissionTypes.DirectView, lamp.EmissionType);
         Assert.Equal(GlassTypes.Matte, lamp.GlassType);
-        Assert.Equal(LightSurfaces.平面, lamp.LightSurface);
+        Assert.Equal(LightSurfaces.Tube, lamp.LightSurface);
         Assert.Equal(LampApplicationTypes.Indoor, lamp.ApplicationType);
         Assert.Equal(new[] { "a", "", "b" }, lamp.Images);
 

@@ -13,7 +13,7 @@ namespace AlbeDor.Tests.CommonEntities;
 public class LightSurfacesTests
 {
     [Fact]
-    public void FlatSurface_KeepsItsEmitterFlatAndPointingDown()
+    public void TubeSurface_ReplacesTheEmitterWithATubeMesh()
     {
         Vector3[] corners = [new(-0.5f, 0, -0.5f), new(0.5f, 0, -0.5f), new(0.5f, 0, 0.5f), new(-0.5f, 0, 0.5f)];
         var emitter = new LCMesh("lc_lightmesh");
@@ -22,11 +22,10 @@ public class LightSurfacesTests
         var node = new LCDrawingDataNode { DrawingData = new LCDrawingData(emitter, null) };
         var model = new LCModelData { RootNode = node, Meshes = [emitter], Materials = [] };
 
-        MeshHelper.SetMeshDescription(node, model, EmissionTypes.Spotlight, LightSurfaces.平面, LampShape.Square, 1);
+        MeshHelper.SetMeshDescription(node, model, EmissionTypes.Spotlight, LightSurfaces.Tube, LampShape.Square, 1);
 
-        Assert.Same(emitter, node.DrawingData.Mesh);
-        Assert.Equal(4, emitter.Lods[0].Positions.Length);
-        Assert.All(emitter.Lods[0].Normals, normal => Assert.Equal(-Vector3.UnitY, normal));
-        Assert.Equal(new LCMeshDescription(RenderType.LumSurface, LumSurfaceSubType.Tile), emitter.Description);
+        Assert.NotSame(emitter, node.DrawingData.Mesh);
+        Assert.Same(node.DrawingData.Mesh, Assert.Single(model.Meshes));
+        Assert.Equal(new LCMeshDescription(RenderType.LumSurface, LumSurfaceSubType.Tube), node.DrawingData.Mesh.Description);
     }
 }

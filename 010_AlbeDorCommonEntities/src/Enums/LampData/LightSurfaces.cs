@@ -18,6 +18,5 @@ namespace AlbeDor.CommonEntities.Enums.LampData
 	    Reflector,
 	    Side,
 	    UnderObjectOnly,
-	    平面,
     }
 }

@@ -20,7 +20,7 @@ public static class Helpers
             return false;
         }
 
-        return lamp.LightForm is LampData.LightSurfaces.Line or LampData.LightSurfaces.平面;
+        return lamp.LightForm is LampData.LightSurfaces.Line or LampData.LightSurfaces.Tube;
     }
 
     /// <summary>
