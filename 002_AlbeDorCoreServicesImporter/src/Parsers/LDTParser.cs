@@ -196,11 +196,11 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                 { "PolarCount", (LumDescriptor ld, string x) => ld.Photometry.PolarCount = int.Parse(x) }, //PolarCount = int.Parse(x)
                 { "SetsOfLamps", (LumDescriptor ld, string x) => ld.Geometry.SetsOfLamps = int.Parse(x) }, //SetsOfLamps = int.Parse(x)
                 { "LampNum", (LumDescriptor ld, string x) => ld.Photometry.LampNum = (int)LCMath.ParseFloat(x) }, //LampNum = (int)float.Parse(x)
-                { "LdtLength", (LumDescriptor ld, string x) => ld.Geometry.Length = LCMath.ParseFloat(x) }, //Length = float.Parse(x);
-                { "LdtWidth", (LumDescriptor ld, string x) => ld.Geometry.Width = LCMath.ParseFloat(x) }, //Width = float.Parse(x)
-                { "LdtHeight", (LumDescriptor ld, string x) => ld.Geometry.Height = LCMath.ParseFloat(x) }, //Height = float.Parse(x)
-                { "LumAreaBase", (LumDescriptor ld, string x) => ld.Geometry.LumAreaBase = LCMath.ParseFloat(x) }, //LumAreaBase = float.Parse(x)
-                { "LumAreaSide", (LumDescriptor ld, string x) => ld.Geometry.LumAreaSide = LCMath.ParseFloat(x) }, //LumAreaSide = float.Parse(x)
+                { "LdtLength", (LumDescriptor ld, string x) => ld.Geometry.Length = LCMath.ParseFloat(x) / 1000f }, //Length = float.Parse(x) / 1000, mm to metres
+                { "LdtWidth", (LumDescriptor ld, string x) => ld.Geometry.Width = LCMath.ParseFloat(x) / 1000f }, //Width = float.Parse(x) / 1000, mm to metres
+                { "LdtHeight", (LumDescriptor ld, string x) => ld.Geometry.Height = LCMath.ParseFloat(x) / 1000f }, //Height = float.Parse(x) / 1000, mm to metres
+                { "LumAreaBase", (LumDescriptor ld, string x) => ld.Geometry.LumAreaBase = LCMath.ParseFloat(x) / 1000f }, //LumAreaBase = float.Parse(x) / 1000, mm to metres
+                { "LumAreaSide", (LumDescriptor ld, string x) => ld.Geometry.LumAreaSide = LCMath.ParseFloat(x) / 1000f }, //LumAreaSide = float.Parse(x) / 1000, mm to metres
                 { "Flux", (LumDescriptor ld, string x) => ld.LightFlux = LCMath.ParseFloat(x) }, //LightFlux = float.Parse(x)
                 { "ColorTemperature", (LumDescriptor ld, string x) => ld.Photometry.ColorTemperature = LCMath.ParseFloat(x) }, //ColorTemperature = float.Parse(x)
                 { "FullPower", (LumDescriptor ld, string x) => ld.Power = LCMath.ParseFloat(x) }, //Power = float.Parse(x)
@@ -252,7 +252,7 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             // LumAreaEnd, whose starting value is the lower bound.
             if (name.Length > 13 && name.Substring(0, 13) == "HeightOfAreaC") //Высоты не разбираются как метатэги, берётся наибольшая
             {
-                float newY = LCMath.ParseFloat(stringToParse);
+                float newY = LCMath.ParseFloat(stringToParse) / 1000f; // mm to metres
 
                 if (newY > ld.Geometry.LumAreaEnd)
                 {
@@ -290,8 +290,10 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                         break;
                     case ReadModes.Candels:
                         // Values run polar-fastest: with 19 polars, value 20 goes to row 1, column
-                        // 1.
+                        // 1. Isym 3 gives C270 through C0 to C90, so its rows start at row 3Mc/4 and wrap
+                        // to row 0.
                         int correctLine = stringNumber / (int)ld.Photometry.PolarCount;
+                        if (ld.Definition.SymmetryType == (byte)Symmetry.Symmetry90To270) correctLine = (correctLine + 3 * ld.Photometry.AzimutCount / 4) % ld.Photometry.AzimutCount;
                         int correctColumn = stringNumber % (int)ld.Photometry.PolarCount;
                         ld.Photometry.Candels[correctLine, correctColumn] = number;
 

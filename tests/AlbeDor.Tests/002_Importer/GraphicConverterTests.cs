@@ -138,12 +138,14 @@ public class GraphicConverterTests : IDisposable
 
     /// <summary>
     /// The luminaire windows read the built-in models from the embedded resources with the fbx hint.
+    /// The lamp placeholders are one unit across on each axis, as their scale is the lamp's size.
     /// </summary>
     [Theory]
-    [InlineData("CornellBox.fbx", "CornellBox:10")]
-    [InlineData("custom_lamp.fbx", "lc_body:10 lc_lightmesh:2")]
-    [InlineData("custom_lamp_cyl.fbx", "lc_body:46 lc_lightmesh:14")]
-    public void BuiltInModelStream_IsImportedAsTriangleMeshes(string name, string trianglesPerMesh)
+    [InlineData("CornellBox.fbx", "CornellBox:10", 2f)]
+    [InlineData("custom_lamp.fbx", "lc_body:10 lc_lightmesh:2", 1f)]
+    [InlineData("custom_lamp_cyl.fbx", "lc_body:46 lc_lightmesh:14", 1f)]
+    [InlineData("custom_line_lamp.fbx", "lc_body:10 lc_lightmesh:2", 1f)]
+    public void BuiltInModelStream_IsImportedAsTriangleMeshes(string name, string trianglesPerMesh, float extent)
     {
         using var stream = ResourceHelper.GetResource(name);
 
@@ -151,6 +153,8 @@ public class GraphicConverterTests : IDisposable
 
         Assert.All(data.Meshes, m => Assert.Equal(PrimitiveTypes.TriangleList, m.Lods[0].PrimitiveType));
         Assert.Equal(trianglesPerMesh, string.Join(" ", data.Meshes.Select(m => $"{m.Name}:{m.Lods[0].Indices.Length / 3}")));
+        var positions = data.Meshes.SelectMany(m => m.Lods[0].Positions).ToList();
+        Assert.Equal(new Vector3(extent), positions.Aggregate(Vector3.Max) - positions.Aggregate(Vector3.Min));
     }
 
     [Fact]

@@ -96,7 +96,7 @@ public class LuminariesConverterTests : IDisposable
         Assert.Equal(new float[,] { { 300, 250, 100 }, { 280, 230, 90 } }, lum.Photometry.Candels);
         Assert.Equal(3000f, lum.LightFlux);
         Assert.Equal(30f, lum.Power);
-        Assert.Equal(300f, lum.Geometry.Width);
+        Assert.Equal(0.3f, lum.Geometry.Width, 4);
         Assert.Equal(LumShapes.RectangularBox, lum.Geometry.Shape);
     }
 
@@ -144,6 +144,17 @@ public class LuminariesConverterTests : IDisposable
         var azimuths = Enumerable.Range(0, 8).Select(i => (i * 45).ToString()).ToArray();
         var quad = converter.ImportFile(Write("quad.ldt", Ldt(isym: "4", azimuths: azimuths, candelas: new[] { "10", "11", "12", "20", "21", "22", "30", "31", "32" })));
         Assert.Equal(new float[,] { { 10, 11, 12 }, { 20, 21, 22 }, { 30, 31, 32 }, { 20, 21, 22 }, { 10, 11, 12 }, { 20, 21, 22 }, { 30, 31, 32 }, { 20, 21, 22 } }, quad.Photometry.Candels);
+    }
+
+    [Fact]
+    public void EulumdatIsym3_PutsTheGivenC270ToC90PlanesAtTheirAngles()
+    {
+        var azimuths = Enumerable.Range(0, 8).Select(i => (i * 45).ToString()).ToArray();
+        var given = new[] { "370", "415", "100", "145", "190" }.SelectMany(c => new[] { c, "0", "0" }).ToArray();
+
+        var lum = new LuminariesConverter().ImportFile(Write("half.ldt", Ldt(isym: "3", azimuths: azimuths, candelas: given)));
+
+        Assert.Equal(new float[] { 100, 145, 190, 145, 100, 415, 370, 415 }, Enumerable.Range(0, 8).Select(i => lum.Photometry.Candels[i, 0]));
     }
 
     [Fact]
