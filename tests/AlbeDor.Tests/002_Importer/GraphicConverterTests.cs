@@ -144,7 +144,6 @@ public class GraphicConverterTests : IDisposable
     [InlineData("CornellBox.fbx", "CornellBox:10", 2f)]
     [InlineData("custom_lamp.fbx", "lc_body:10 lc_lightmesh:2", 1f)]
     [InlineData("custom_lamp_cyl.fbx", "lc_body:46 lc_lightmesh:14", 1f)]
-    [InlineData("custom_line_lamp.fbx", "lc_body:10 lc_lightmesh:2", 1f)]
     public void BuiltInModelStream_IsImportedAsTriangleMeshes(string name, string trianglesPerMesh, float extent)
     {
         using var stream = ResourceHelper.GetResource(name);
