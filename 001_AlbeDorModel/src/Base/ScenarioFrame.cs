@@ -99,10 +99,10 @@ namespace AlbeDor.Model.Base
                 // 306.
                 var pix = (sx + sy * Width) * ColorSize;
 
-                // A negative index or one past the buffer end stops the scan. Colours read so far
-                // stay, and later points get none.
-                if (pix < 0) break;
-                if (pix > CanvasBytes.Length - ColorSize) return;
+                // A negative index or one past the buffer end is skipped, and that point gets no
+                // colour.
+                if (pix < 0) continue;
+                if (pix > CanvasBytes.Length - ColorSize) continue;
 
                 // The buffer holds blue first, while CompositeColor takes red first.
                 var b = CanvasBytes[pix];
@@ -154,6 +154,9 @@ namespace AlbeDor.Model.Base
             // A frame without lamp projections leaves this one unchanged.
             if (lampColorsMap2 is null)
                 return;//если ошибка формата данных, то не смешиваем
+
+            if (LampColorsMap is null)
+                _dictionary = new();
 
             foreach (var kv in lampColorsMap2)
             {
