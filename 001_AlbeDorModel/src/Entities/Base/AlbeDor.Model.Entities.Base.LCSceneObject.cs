@@ -281,7 +281,7 @@ namespace AlbeDor.Model.Entities.Base
 				{
 					return;
 				}
-				if (value == null)
+				if (oldParent != value)
 				{
 					oldParent?.RemoveChild(self);
 				}
