@@ -448,6 +448,7 @@ namespace AlbeDor.Model.Entities.Drawable
                 RepositoryItemId = this.RepositoryItemId,
                 IsAlwaysFixed = this.IsAlwaysFixed,
                 IsLuminarySurface = this.IsLuminarySurface,
+                Extrusion = this.Extrusion,
             };
 
             foreach (ResourceData resData in ResourceDataList)
