@@ -399,14 +399,18 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster {
                 if (!addedInstances.Any() && !removedInstances.Any()) {
                     return;
                 }
-                // Growth on the low side creates negative indices. Shifting every key by
-                // startChange brings the lowest index back to 0. For example, adding 2 columns at
-                // the start turns column -2 into 0 and the old column 0 into 2. The pivot then
-                // moves by -startChange * Step, so the instances keep their place in the world.
-                if (((List<int>)startChange).Any(a => { return a != 0; })) {
-                    DimensionsMap = DimensionsMap.ToDictionary(h => { return h.Key + startChange; },
+                // Growth on the low side creates negative indices. Shifting every key by the
+                // amount actually applied at the start brings the lowest index back to 0. For
+                // example, adding 2 columns at the start turns column -2 into 0 and the old column
+                // 0 into 2. The pivot then moves by minus that shift times Step, so the instances
+                // keep their place in the world.
+                Dimension startShift = new Dimension(-DimensionsMap.Keys.Min(k => k.X),
+                                                     -DimensionsMap.Keys.Min(k => k.Y),
+                                                     -DimensionsMap.Keys.Min(k => k.Z));
+                if (((List<int>)startShift).Any(a => { return a != 0; })) {
+                    DimensionsMap = DimensionsMap.ToDictionary(h => { return h.Key + startShift; },
                     h => { return h.Value; });
-                    HistoryCommandBuilder.Current.MovePivotPoint(GetOffsetTransforms((Vector3)(new Dimension() - startChange) * Step));
+                    HistoryCommandBuilder.Current.MovePivotPoint(GetOffsetTransforms((Vector3)(new Dimension() - startShift) * Step));
                 }
                 // This is recorded after the key shift, so the new map in history already uses the
                 // shifted indices.
