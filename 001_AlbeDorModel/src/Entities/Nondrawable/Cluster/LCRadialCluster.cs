@@ -177,6 +177,7 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
             newCluster.SemiAxis2 = SemiAxis2;
             newCluster.StartAngle = StartAngle;
             newCluster.SweepAngle = SweepAngle;
+            newCluster._initInstanceOrientation = _initInstanceOrientation;
 
             Dictionary<Dimension, LCSceneObject> newDimensionsMap = new Dictionary<Dimension, LCSceneObject>();
             DimensionsMap.ForEach(a =>
