@@ -180,6 +180,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             TotalTicks = totalTicks;
             IsRandomColor = isRandomColor;
             Repeat = repeat;
+            UpdateCompositeAngle();
             RiseTime = riseTime;
             FadeTime = fadeTime;
             CyclicRiseTime = cycleRiseTime;
@@ -360,11 +361,11 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 FillStyle = FillStyle,
                 Direction = _direction,
                 Rotation = _rotation,
+                Repeat = Repeat,
                 IsRandomAngle = _isRandomAngle,
                 Angle = _angle,
                 CompColor = _compColor,
                 IsRandomColor = _isRandomColor,
-                Repeat = Repeat,
                 BackgroundColor = _backgroundColor,
                 TotalTicks = TotalTicks,
                 _compositeAngle = _compositeAngle,
