@@ -223,7 +223,10 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 var item = Uniforms.Find(u => u.UniformName == name);
                 if (item == null) return;
                 item.Value = value;
-                _updatedUniforms.Enqueue(item);
+                using (_lock.EnterScope())
+                {
+                    _updatedUniforms.Enqueue(item);
+                }
                 RequestPreviewUpdate();
                 UniformChanged?.Invoke(this, item);
             }
