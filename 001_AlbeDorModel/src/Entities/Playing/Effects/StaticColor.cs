@@ -41,6 +41,9 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             RiseTime = riseTime;
             FadeTime = fadeTime;
             DimmingLevel = dimmingLevel;
+            CanvasSize = canvasSize;
+            CanvasOffset = canvasOffset;
+            UseRasterSizeForCanvas = useRasterSize;
         }
 
         [SaveLoad]
