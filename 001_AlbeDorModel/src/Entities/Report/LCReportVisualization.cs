@@ -75,6 +75,6 @@ public class LCReportVisualization : LCBaseReportChild
         }
 
         _pages.Remove(visualizationPage);
-        _pages.Insert(index, visualizationPage);
+        _pages.Insert(Math.Min(index, _pages.Count), visualizationPage);
     }
 }
