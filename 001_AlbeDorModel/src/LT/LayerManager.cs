@@ -65,6 +65,7 @@ public class LayerManager : ILayerManager
                 defaultLayer!.AddInstances(objectsToUpdate);
 
                 Layers.Remove(layer);
+                if (layer == _activeLayer) ActiveLayer = defaultLayer;
             }
 
             LayersRemoved?.Invoke(layersToDelete, EventArgs.Empty);
