@@ -265,14 +265,14 @@ namespace AlbeDor.Model.LT {
 			// objects whose instances and lights have already been sent to the engine.
 			var engineData = AddObjectInstancesToEngine(objects);
 			List<LCObject> itemsChanged;
-			// The object list is changed under _objectLock; the instance-id dictionary is filled
-			// outside the lock here but inside it on removal.
+			// The object list and the instance-id dictionary are changed under _objectLock, as on
+			// removal.
 			lock (_objectLock) {
 				itemsChanged = AddRangeToLcObjectsList(engineData.ToArray());
+				// Only scene entities with resource data are indexed, one entry per instance id; an id
+				// already present keeps its first entity.
+				AddInstancesToDictionary(itemsChanged.OfType<LCSceneEntity>());
 			}
-			// Only scene entities with resource data are indexed, one entry per instance id; an id
-			// already present keeps its first entity.
-			AddInstancesToDictionary(itemsChanged.OfType<LCSceneEntity>());
 			OnObjectsUpdated(itemsChanged, InformAction.Add);
 		}
 
@@ -742,7 +742,9 @@ namespace AlbeDor.Model.LT {
 		/// Получить SceneObject по instanceId
 		/// </summary>
 		public LCSceneEntity GetSceneObjectByInstanceId(int instanceId) {
-			return _instanceIdBySceneEntity.GetValueOrDefault(instanceId);
+			lock (_objectLock) {
+				return _instanceIdBySceneEntity.GetValueOrDefault(instanceId);
+			}
 		}
 		private void AddInstancesToDictionary(IEnumerable<LCSceneEntity> objects) {
 			foreach (var sceneObject in objects) {
