@@ -47,10 +47,11 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
         {
             var cmd = command as ChangeGroup<T>;
             // Worked example: the lists were add {A}, remove {B}, and the other command has add
-            // {B}, remove {C}. The result is add {A, B} and remove {C}, because B is dropped from
-            // remove.
-            _add = _add.Except(cmd._remove).Union(cmd._add).ToList();
-            _remove = _remove.Except(cmd._add).Union(cmd._remove).ToList();
+            // {B}, remove {C}. The result is add {A} and remove {C}, because the removal and the
+            // addition of B cancel out.
+            var add = _add.Except(cmd._remove).Union(cmd._add.Except(_remove)).ToList();
+            _remove = _remove.Except(cmd._add).Union(cmd._remove.Except(_add)).ToList();
+            _add = add;
         }
     }
 }
