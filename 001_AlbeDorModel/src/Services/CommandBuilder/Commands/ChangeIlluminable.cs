@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using AlbeDor.Model.Entities.Drawable;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder.Interfaces;
@@ -14,6 +16,7 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
         private readonly LCSceneEntity _sceneEntity;
         private readonly bool _newIlluminable;
         private readonly bool _oldIlluminable;
+        private readonly List<(LCSceneEntity Entity, bool Illuminable)> _oldValues;
         private readonly SceneManager _logicalTree;
 
         public ChangeIlluminable(LCSceneEntity sceneEntity, bool newIlluminable,  SceneManager logicalTree)
@@ -23,6 +26,7 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
             _sceneEntity = sceneEntity;
             _newIlluminable = newIlluminable;
             _oldIlluminable = sceneEntity.Illuminable;
+            _oldValues = sceneEntity.GetAllLCObjects<LCSceneEntity>().Select(x => (x, x.Illuminable)).ToList();
         }
 
         public bool CommandChangesProject => true;
@@ -35,7 +39,9 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
 
         public void Undo()
         {
-            SetValue(_oldIlluminable);
+            foreach (var (entity, illuminable) in _oldValues)
+                entity.Illuminable = illuminable;
+            _logicalTree.UpdateEngineInstances([_sceneEntity], false, false);
         }
 
         private void SetValue(bool value)
