@@ -49,8 +49,8 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
 
         public bool CanGroupWithPrevious(IAppCommand command)
         {
-            // Any two address changes merge, whatever universe or lamp they touch.
-            return command is ChangeLampAddress;
+            // Address changes in the same universe merge, whatever lamp they touch.
+            return command is ChangeLampAddress cmd && ReferenceEquals(cmd._universe, _universe);
         }
 
         public void GroupWithPrevious(IAppCommand command)
