@@ -11,6 +11,7 @@ public class ChangeLampDataReverse : IAppCommand
 {
     private readonly List<LCAddressLamp> _addressLamps;
     private readonly bool _newValue;
+    private readonly List<bool> _oldValues = new();
 
     public ChangeLampDataReverse(List<LCAddressLamp> addressLamps, bool newValue)
     {
@@ -24,15 +25,18 @@ public class ChangeLampDataReverse : IAppCommand
 
     public void Execute()
     {
+        _oldValues.Clear();
         foreach (var addressLamp in _addressLamps)
+        {
+            _oldValues.Add(addressLamp.IsReverse);
             addressLamp.IsReverse = _newValue;
+        }
     }
 
     public void Undo()
     {
-        // Undo writes the negation of the new value rather than each lamp's own earlier value, so
-        // lamps that already held the new value end up flipped.
-        foreach (var addressLamp in _addressLamps)
-            addressLamp.IsReverse = !_newValue;
+        // Undo restores each lamp's own value from before Execute.
+        for (var i = 0; i < _oldValues.Count; i++)
+            _addressLamps[i].IsReverse = _oldValues[i];
     }
 }
