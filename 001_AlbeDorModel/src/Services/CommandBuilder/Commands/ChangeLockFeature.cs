@@ -51,8 +51,7 @@ public class ChangeLockFeature : IAppCommand
     {
         _layeredObject.ForEach(x => x.IsLockFeatureEnabled = !_newIsLockFeatureEnabled);
         _unlockedObjects.ForEach(x => x.IsLocked = true);
-        // Only objects that were re-locked are pushed to the engine on undo, while Execute updates
-        // every scene object in the list.
-        _sceneManager.UpdateEngineInstances(_unlockedObjects.OfType<LCSceneObject>());
+        // Every scene object in the list is pushed to the engine on undo, as in Execute.
+        _sceneManager.UpdateEngineInstances(_layeredObject.OfType<LCSceneObject>());
     }
 }
