@@ -17,8 +17,8 @@ public class ChangeSequence<T,V> : IAppCommand where T : PlayingEntity where V :
     readonly IEnumerable<KeyValuePair<T, long>> _oldChildStartMap;
 
     public ChangeSequence(V entity, IEnumerable<KeyValuePair<T, long>> addChildren, IEnumerable<KeyValuePair<T, long>> removeChildren, IEnumerable<Transition> addTransition, IEnumerable<Transition> removeTransition, OldNewMapValues<T, long> changeChildStartMap) {
-        if(_addTransition is not null && _addTransition.Any(a => a.IntersectionPoint % 100 > 0) ||
-           _addChildren is not null && _addChildren.Any(a => a.Value % 100 > 0)) {
+        if(addTransition is not null && addTransition.Any(a => a.IntersectionPoint % 100 > 0) ||
+           addChildren is not null && addChildren.Any(a => a.Value % 100 > 0)) {
             var ex = new Exception($"History, ChangeSequence: 'Map.Any(a => a.Value % {100} > 0)'");
             _logger.Error(ex);
             throw ex;
