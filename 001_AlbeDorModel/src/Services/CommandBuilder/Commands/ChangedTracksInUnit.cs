@@ -45,6 +45,7 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
                 _remove[i] = new TrackMixingInfo(track, mixingFromUnit[track], index);
                 i++;
             }
+            Array.Resize(ref _remove, i);
         }
 
         public ChangedTracksInUnit(Unit unit, Dictionary<Track, Mixing> addTracks, int insertTo, ScenarioManager scenarioManager)
