@@ -62,8 +62,9 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
                 {
                     // Undo matches on the new id, so a projection that already held a new id
                     // before Execute is also moved to the old id.
-                    foreach (var (oldId, newId) in _ids)
+                    for (int i = _ids.Count - 1; i >= 0; i--)
                     {
+                        var (oldId, newId) = _ids[i];
                         if (p.LampId == newId)
                         {
                             p.LampId = oldId;
