@@ -156,7 +156,8 @@ public class RemoveChildrenInSequence<T, V> : IAppCommand
 
                 // If either end of the transition is itself being removed, only that item is
                 // removed and nothing is shifted.
-                if (entities.Contains(item1.Value) || entities.Contains(item2.Value))
+                if (entities.Contains(item1.Value) || entities.Contains(item2.Value)
+                    || removeEntities.ContainsKey(item1.Value) || removeEntities.ContainsKey(item2.Value))
                 {
                     if (entities.Contains(item1.Value))
                     {
