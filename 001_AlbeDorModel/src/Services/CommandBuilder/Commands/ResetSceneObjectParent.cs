@@ -48,9 +48,9 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
 		public void GroupWithPrevious(IAppCommand command)
 		{
 			var otherCommand = command as ResetSceneObjectParent;
-			// Merging combines both parent maps; an object present in both with different parents
-			// makes ToDictionary throw.
-			var unionParents = _objectsAndParents.Union(otherCommand._objectsAndParents);
+			// Merging combines both parent maps; an object present in both keeps the parent
+			// captured by the earlier command.
+			var unionParents = _objectsAndParents.Concat(otherCommand._objectsAndParents.Where(x => !_objectsAndParents.ContainsKey(x.Key)));
 			_objectsAndParents = unionParents.ToDictionary(x => x.Key, x => x.Value);
 		}
 	}
