@@ -71,9 +71,13 @@ public class TransformObjectAndPivot : IAppCommand, IGroupable
    public void GroupWithPrevious(IAppCommand command)
    {
       var c = command as TransformObjectAndPivot;
-      // Only the new transforms are taken over; the old ones keep the state before the first
-      // merged change.
-      _newTransform = c._newTransform;
+      // The new transforms are taken over; the old ones keep the state before the first
+      // merged change, and are added for objects that change did not move.
+      foreach (var pair in c._newTransform)
+         _newTransform[pair.Key] = pair.Value;
+      foreach (var pair in c._oldTransform)
+         if (!_oldTransform.ContainsKey(pair.Key))
+            _oldTransform.Add(pair.Key, pair.Value);
    }
 
    #endregion IAppCommand
