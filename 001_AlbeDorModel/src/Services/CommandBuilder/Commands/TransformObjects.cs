@@ -70,8 +70,10 @@ public class TransformObjects : IAppCommand, IGroupable
 
    public bool CanGroupWithPrevious(IAppCommand command)
    {
-      // Any two transform commands merge, regardless of which objects they move.
-      return command is TransformObjects;
+      // Two transform commands merge only when they move the same set of objects.
+      return command is TransformObjects cmd
+         && cmd._newTransform.Count == _newTransform.Count
+         && cmd._newTransform.Keys.All(_newTransform.ContainsKey);
    }
 
    public void GroupWithPrevious(IAppCommand command)
