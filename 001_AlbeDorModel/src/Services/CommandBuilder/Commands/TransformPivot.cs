@@ -44,9 +44,9 @@ public class TransformPivot : IAppCommand, IGroupable
    private void Transform(System.Collections.Generic.Dictionary<LCSceneObject, Transforms> transform) { _logicalTree.TransformPivots(transform); }
 
    /// <summary>
-   /// Any two pivot commands merge, regardless of which objects they touch.
+   /// Two pivot commands merge only when they touch the same set of objects.
    /// </summary>
-   public bool CanGroupWithPrevious(IAppCommand command) { return command is TransformPivot; }
+   public bool CanGroupWithPrevious(IAppCommand command) { return command is TransformPivot p && p._newTransform.Count == _newTransform.Count && p._newTransform.Keys.All(_newTransform.ContainsKey); }
 
    public void GroupWithPrevious(IAppCommand command)
    {
