@@ -42,7 +42,13 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
 
         private void MovePage(int indexIncrement)
         {
-            foreach (var pageItem in _pageIndexes)
+            // Pages are processed in an order where an earlier move never shifts a later page:
+            // moving down goes from the last page up, moving up from the first page down, and
+            // Undo runs in the reverse order of Execute.
+            var pageItems = new List<KeyValuePair<LCReportVisualizationPage, int>>(_pageIndexes);
+            bool descending = indexIncrement == 0 ? _indexIncrement < 0 : indexIncrement > 0;
+            pageItems.Sort((a, b) => descending ? b.Value.CompareTo(a.Value) : a.Value.CompareTo(b.Value));
+            foreach (var pageItem in pageItems)
             {
                 var oldIndex = pageItem.Value;
                 var page = pageItem.Key;
