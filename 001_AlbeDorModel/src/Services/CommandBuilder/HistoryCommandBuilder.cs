@@ -1977,13 +1977,12 @@ public class HistoryCommandBuilder
     }
 
     /// <summary>
-    /// Name and duration are copied onto the old effect before the swap, so the replacement is
-    /// checked against the same length. These assignments are not commands and are not undone.
+    /// The old effect's duration is copied onto the replacement before the swap, so it fills the
+    /// same slot. The replacement is not yet in the scenario, so this assignment needs no command.
     /// </summary>
     public void ChangeEffect(Effect effect, Effect newEffect)
     {
-        effect.Name = newEffect.Name;
-        effect.TotalTicks = newEffect.TotalTicks;
+        newEffect.TotalTicks = effect.TotalTicks;
 
         if (effect.Parent is not Track track)
         {
@@ -2083,9 +2082,11 @@ public class HistoryCommandBuilder
             OpenContainer();
         }
 
+        long shift = unit.LocalTotalTicks - value;
+
         ChangeUnitLocalDurationCommand(unit, value);
 
-        ShiftAllNextUnits(unit, unit.LocalTotalTicks - value);
+        ShiftAllNextUnits(unit, shift);
 
         if (!isContainerOpened)
         {
