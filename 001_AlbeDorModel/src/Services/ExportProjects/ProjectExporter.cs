@@ -180,19 +180,6 @@ public class ProjectExporter : IProjectExporter
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(90,
                (new CommonProgressArgs() { Progress = 90, Message = Resources.SaveProject })));
 
-            //always clear project folder if it exists
-            var ppath = Path.Combine(Path.GetDirectoryName(filename) ?? "", Path.GetFileNameWithoutExtension(filename));
-            // Clears a folder beside the target file that has the project's name; any failure to
-            // delete it is ignored.
-            try
-            {
-                if (Directory.Exists(ppath))
-                {
-                    Directory.Delete(ppath, true);
-                }
-            }
-            catch { }
-
             Save(filename, project, tmpVideoFolder, exportParameters);
 
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(100,
