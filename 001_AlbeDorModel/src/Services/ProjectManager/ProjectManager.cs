@@ -251,8 +251,8 @@ using Helper = AlbeDor.Global.Helper;
         /// <summary>
         /// Save As: this assigns a project id on the first save and copies the resource folder into
         /// the new location. The project paths are changed before the save, and the old temporary
-        /// folder is deleted afterwards. A failed resource copy is only logged, and the save still
-        /// goes ahead.
+        /// folder is deleted afterwards. A failed resource copy is logged and rethrown, so the save
+        /// does not go ahead.
         /// </summary>
         public void SaveProject(string directoryPath, string projectName)
         {
@@ -281,6 +281,9 @@ using Helper = AlbeDor.Global.Helper;
                 catch (Exception e)
                 {
                     LogManager.GetCurrentClassLogger().Error(e.Message);
+                    if (projectHasNoId)
+                        CurrentProject.ProjectId = Guid.Empty;
+                    throw;
                 }
             }
 
@@ -666,7 +669,7 @@ using Helper = AlbeDor.Global.Helper;
                 {
                     if (repositorySceneObject is LCCustomDirectViewLamp)
                         continue;
-                    var guid = repositorySceneObject.RepositoryItemId == null
+                    var guid = string.IsNullOrEmpty(repositorySceneObject.RepositoryItemId)
                         ? Guid.Empty
                         : new Guid(repositorySceneObject.RepositoryItemId);
 
