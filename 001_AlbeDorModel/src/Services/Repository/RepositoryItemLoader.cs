@@ -267,7 +267,7 @@ namespace AlbeDor.Model.Services.Repository
             // Ось, вокруг которой будем вращать нормаль
             Vector3 axis = Vector3.UnitY;
             // Rotating about Y would leave a normal along Y unchanged, so X is used instead.
-            if (LCMath.NearEqual(primaryNormal, Vector3.UnitY))
+            if (LCMath.NearEqual(primaryNormal, Vector3.UnitY) || LCMath.NearEqual(primaryNormal, -Vector3.UnitY))
             {
                 axis = Vector3.UnitX;
             }
