@@ -361,7 +361,14 @@ public class ColorsMap : IColorsMap
         {
             var lampColor = lamp.LightColor.GetLampColor(lampData.LampColors);
             lampData.RecalculateColor(lampColor.ToVector4(), lamp.Brightness);
-            SetLampColorToDefault(lampData);
+            if (lamp.IsLightOn)
+            {
+                SetLampColorToDefault(lampData);
+            }
+            else
+            {
+                SetLampColorToZero(lampData);
+            }
         }
     }
 
