@@ -650,7 +650,7 @@ namespace AlbeDor.Model.Tools
                 var parentGlobalTransformations = sceneObject.GetParentGlobalTransformation();
 
                 var newLocalPosition = TransformHelper.GetLocalPosition(args.GizmoNewValue.Position, parentGlobalTransformations);
-                var newLocalRot = args.LcObjectInitValues[sceneObject.Id].Orientation * args.GizmoNewValue.Orientation;
+                var newLocalRot = args.GizmoNewValue.Orientation * args.LcObjectInitValues[sceneObject.Id].Orientation;
                 var newObjectTransforms = new Transforms(newLocalPosition, newLocalRot, Vector3.One);
 
                 var newPivotPosition = args.GizmoNewValue.Position;
