@@ -21,6 +21,7 @@ namespace AlbeDor.Model.Tools
 		private readonly Dictionary<object, string> _layoutToPrefixMap;
 
 		private bool _isInit;
+		private bool _restoringFromResource;
 		private readonly string _dockLayoutPrefix;
 		private readonly string _toolbarLayoutPrefix;
 
@@ -110,9 +111,17 @@ namespace AlbeDor.Model.Tools
 
 		private void RestoreLayoutFromResource(Rooms.Rooms room, dynamic panel, string prefix)
 		{
-			using ( Stream s = ResourceHelper.GetResource(GetFileName(room, prefix)) )
+			_restoringFromResource = true;
+			try
 			{
-				RestoreLayout(s, room, panel, prefix);
+				using ( Stream s = ResourceHelper.GetResource(GetFileName(room, prefix)) )
+				{
+					RestoreLayout(s, room, panel, prefix);
+				}
+			}
+			finally
+			{
+				_restoringFromResource = false;
 			}
 		}
 
@@ -135,6 +144,8 @@ namespace AlbeDor.Model.Tools
 				catch ( Exception e )
 				{
 					_logger.Error(e);
+					if ( _restoringFromResource )
+						return;
 					DeleteFile(room, prefix);
 					RestoreLayoutFromResource(room, panel, prefix);
 				}
