@@ -103,7 +103,10 @@ public class MultiPlayer
             Pause();
             // Clearing does not set _scenariosChanged, so the copy in _scenarios2 is still played
             // if Start is called again.
-            _scenarios.Clear();
+            lock (_locker)
+            {
+                _scenarios.Clear();
+            }
             if (switchOffLamps)
             {
                 SwitchOffLamps();
