@@ -129,6 +129,10 @@ namespace AlbeDor.Model.Tools
             _isInitialized = false;
             PlayItem = playItem;
             // Shows frame 0 of the new item, or switches the lamps off when playItem is null.
+            if (_elapsedTicks == 0)
+            {
+                OnTicksChanged();
+            }
             ElapsedTicks = 0;
             if (PlayItem != null)
             {

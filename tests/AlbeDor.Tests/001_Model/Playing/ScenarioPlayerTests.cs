@@ -47,6 +47,9 @@ public class ScenarioPlayerTests
         IScenarioPlayer player = new ScenarioPlayer(colorsMap, new SettingsService());
         player.Initialize(scenario);
 
+        // Initializing shows frame 0, though the position was already 0.
+        Assert.Equal((CompositeColor.RedColor, CompositeColor.BlueColor), Shown(colorsMap.TakeCalls()[0]));
+
         // Moved by hand: half way the palette has moved half a pass, the lamps swap colours.
         player.Rewind(200);
         var calls = colorsMap.TakeCalls();
