@@ -23,7 +23,7 @@ namespace AlbeDor.Model
 
         public static Quaternion GetLocalOrientation(Quaternion globalOrientation, Quaternion parentOrientation)
         {
-            return globalOrientation * Quaternion.Inverse(parentOrientation);
+            return Quaternion.Inverse(parentOrientation) * globalOrientation;
         }
 
         public static Transforms GetLocalTransform(Transforms objectGlobalTransform, Transforms parentGlobalTransform)
