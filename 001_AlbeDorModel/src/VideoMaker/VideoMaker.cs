@@ -98,6 +98,7 @@ namespace AlbeDor.Model.VideoMaker
             // Writes to a temp file first. API preference 0 lets OpenCV choose the backend, and
             // color mode matches the Bgr frames.
             VideoWriter videoWriter = new VideoWriter(filePath, 0, VideoWriter.Fourcc('F', 'M', 'P', '4'), Fps, size, true);
+            bool failed = false;
 
             try
             {
@@ -133,9 +134,10 @@ namespace AlbeDor.Model.VideoMaker
             }
             catch (Exception ex)
             {
-                // Errors are logged, not rethrown, and the file written so far is still moved
+                // Errors are logged, not rethrown, and the file written so far is not moved
                 // below.
                 LogManager.GetCurrentClassLogger().Error(ex.Message);
+                failed = true;
             }
             finally
             {
@@ -143,7 +145,7 @@ namespace AlbeDor.Model.VideoMaker
                 videoWriter.Dispose();
             }
 
-            if (File.Exists(filePath))
+            if (!failed && File.Exists(filePath))
             {
                 // Overwrites any existing file with the same name.
                 File.Move(filePath, GetFilePath(folderPath, fileName), true);
