@@ -96,6 +96,11 @@ namespace AlbeDor.Core.Services.Importer.Converters
         /// Keyed by Assimp material so a shared material is converted and stored once.
         /// </summary>
         private Dictionary<Assimp.Material, LCMaterial> _allMaterials;
+        /// <summary>
+        /// Meshes created by a detail level before their base node, keyed by name; rebuilt at
+        /// the start of each import.
+        /// </summary>
+        private Dictionary<string, Mesh> _lodOnlyMeshes;
 
         public AssimpConverter()
         {
@@ -115,6 +120,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             ReadSettings(converterSettings);
             _allItemsMesh = new Dictionary<Mesh, LCMesh>();
             _allMaterials = new Dictionary<Assimp.Material, LCMaterial>();
+            _lodOnlyMeshes = new Dictionary<string, Mesh>();
             var scene = GetAssimpSceneFromFile(fileName);
             
             if (scene == null)
@@ -161,6 +167,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             ReadSettings(converterSettings);
             _allItemsMesh = new Dictionary<Mesh, LCMesh>();
             _allMaterials = new Dictionary<Assimp.Material, LCMaterial>();
+            _lodOnlyMeshes = new Dictionary<string, Mesh>();
             var scene = GetAssimpSceneFromStream(stream, ext);
             
             var drawingDataNode = BuildDrawingData(null, scene);
@@ -251,7 +258,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                     var match = Regex.IsMatch(fileName, @"[А-Яа-я]");
                     if (match)
                     {
-                        using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+                        using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
                             // No format hint is passed here, so Assimp has to detect the format
                             // from the content.
@@ -374,6 +381,10 @@ namespace AlbeDor.Core.Services.Importer.Converters
                         // Unnamed meshes get a name from their index, e.g. "Mesh 3".
                         var meshName = string.IsNullOrEmpty(assimpMesh.Name) ? $"Mesh {meshIndex}" : assimpMesh.Name;
                         var lcDrawingDataNode = new LCDrawingDataNode { Name = meshName, DrawingData = lcDrawingData };
+                        if (IsNameReservedByAssimp(node.Name))
+                        {
+                            CopyScaleRotationTranslation(node, lcDrawingDataNode, previousNodeTransform);
+                        }
                         ddNode.Children.Add(lcDrawingDataNode);
                     }
                     
@@ -476,6 +487,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 {
                     mesh = new LCMesh(nameWithoutLod, LCMeshDescription.Default);
                     _allItemsMesh.Add(assimpMesh, mesh);
+                    _lodOnlyMeshes[nameWithoutLod] = assimpMesh;
                 }
                 var id = mesh.Id;
                 var meshName = mesh.Name;
@@ -487,12 +499,21 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 return null;
             }
 
-            _allItemsMesh.TryGetValue(assimpMesh, out var lcMesh);
-            if (lcMesh == null)
+            if (_allItemsMesh.TryGetValue(assimpMesh, out var lcMesh))
+            {
+                return lcMesh;
+            }
+            if (_lodOnlyMeshes.TryGetValue(nodeName, out var lodAssimpMesh))
+            {
+                lcMesh = _allItemsMesh[lodAssimpMesh];
+                _allItemsMesh.Remove(lodAssimpMesh);
+                _lodOnlyMeshes.Remove(nodeName);
+            }
+            else
             {
                 lcMesh = new LCMesh(nodeName, LCMeshDescription.Default);
-                _allItemsMesh.Add(assimpMesh, lcMesh);
             }
+            _allItemsMesh.Add(assimpMesh, lcMesh);
             var lodId = lcMesh.Id;
             var lodName = lcMesh.Name;
             var originMeshLod = new LCMeshLod(positions, vertexColors, normals, textCoords, null, indices.ToArray(),
