@@ -74,8 +74,8 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                 {"Luminaire",       (ld, x) => ld.Definition.Luminaire =    x                   },
                 {"Lamp",            (ld, x) => ld.Definition.Lamp =         x                   },
                 {"Other",           (ld, x) => ld.Definition.Other =        x                   },
-                {"Test",            (ld, x) => ld.Definition.Test =         x.Substring(0, x.IndexOf(' '))    },
-                {"Testlab",         (ld, x) => ld.Definition.Testlab =      x.Substring(x.IndexOf(' ')).Trim()},
+                {"Test",            (ld, x) => ld.Definition.Test =         x.IndexOf(' ') < 0 ? x : x.Substring(0, x.IndexOf(' '))    },
+                {"Testlab",         (ld, x) => ld.Definition.Testlab =      x.IndexOf(' ') < 0 ? string.Empty : x.Substring(x.IndexOf(' ')).Trim()},
 
                 //DataString1
                 {"LampNum",         (ld, x) => ld.Photometry.LampNum =      (int)LCMath.ParseFloat(x)         },
@@ -199,17 +199,18 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             for (int lineNumber = firstPhotometryString; lineNumber < fileStrings.Count - 1; lineNumber++)
             {
                 var tokens = fileStrings[lineNumber].Trim().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                int maxCount = 0;
-
-                switch ((PhotometryParseMode)(byte)parseMode)
-                {
-                    case PhotometryParseMode.Polar:     maxCount = ld.Photometry.PolarCount; break;
-                    case PhotometryParseMode.Azimut:    maxCount = ld.Photometry.AzimutCount; break;
-                    case PhotometryParseMode.Candels:   maxCount = ld.Photometry.PolarCount * ld.Photometry.AzimutCount; break;
-                }
 
                 foreach (var token in tokens)
                 {
+                    int maxCount = 0;
+
+                    switch ((PhotometryParseMode)(byte)parseMode)
+                    {
+                        case PhotometryParseMode.Polar:     maxCount = ld.Photometry.PolarCount; break;
+                        case PhotometryParseMode.Azimut:    maxCount = ld.Photometry.AzimutCount; break;
+                        case PhotometryParseMode.Candels:   maxCount = ld.Photometry.PolarCount * ld.Photometry.AzimutCount; break;
+                    }
+
                     AddPhotometricValue(token, ref ld, counter, parseMode);
                     counter++;
 
