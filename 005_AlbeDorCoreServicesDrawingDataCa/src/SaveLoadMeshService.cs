@@ -84,6 +84,7 @@ namespace AlbeDor.Core.Services.DrawingDataCache
             withErrors = false;
 
             var objects = new List<ISaveLoad>();
+            var materials = new List<LCMaterial>();
             if (!File.Exists(filePath))
             {
                 return new List<LCMaterial>();
@@ -98,7 +99,6 @@ namespace AlbeDor.Core.Services.DrawingDataCache
                 // A null or empty ids collection means all materials are loaded.
                 var idArray = ids == null ? [] : ids.ToArray();
 
-                List<LCMaterial> materials;
                 List<LCTexture> textures;
 
                 if (idArray.Length == 0)
@@ -106,19 +106,19 @@ namespace AlbeDor.Core.Services.DrawingDataCache
                     materials = objects.OfType<LCMaterial>().ToList();
                     for (var i = 0; i < materials.Count; i++)
                     {
-                        materials[i].Load(objects, i, projectFolderPath);
+                        materials[i].Load(objects, objects.IndexOf(materials[i]), projectFolderPath);
                     }
 
                     textures = objects.OfType<LCTexture>().ToList();
                 }
                 else
                 {
-                    // The index passed to Load is the position in this filtered list, not in
-                    // objects.
+                    // The index passed to Load is the position in objects, not in this filtered
+                    // list.
                     materials = objects.OfType<LCMaterial>().Where(x => idArray.Contains(x.Id)).ToList();
                     for (var i = 0; i < materials.Count; i++)
                     {
-                        materials[i].Load(objects, i, projectFolderPath);
+                        materials[i].Load(objects, objects.IndexOf(materials[i]), projectFolderPath);
                     }
 
                     // With a filter, only the textures reached from the selected materials get
@@ -141,9 +141,9 @@ namespace AlbeDor.Core.Services.DrawingDataCache
                 logger.Error("LoadMaterials failed: " + filePath);
             }
 
-            // Returns every material in the file, including those left out by the id filter and
-            // not loaded, and an empty list if the load threw.
-            return objects.OfType<LCMaterial>().ToList();
+            // Returns the selected materials, or every material when no ids are given, and an
+            // empty list if the load threw before they were selected.
+            return materials;
         }
 
         private void LoadTextures(IEnumerable<LCTexture> textures, string projectFolderPath)
