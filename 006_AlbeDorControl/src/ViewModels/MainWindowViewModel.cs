@@ -43,8 +43,8 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         // Only the graphic view and schedule blocks are active in the scheduled playback room.
         _activeBlocksAtRoom[Rooms.Player] = [BlockNames.Graphic, BlockNames.Schedule];
 
-        // A missing section leaves _restSettings null, and InitializeRestApi below would then
-        // throw.
+        // A missing section leaves _restSettings null, and InitializeRestApi below is then
+        // skipped.
         var restSettings = SettingsService.GetSettings(SettingsType.REST) as RESTSettings;
         if (restSettings != null)
         {
@@ -56,7 +56,10 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         _restSettings = restSettings;
 
         _restRequestReceiver = restRequestReceiver;
-        InitializeRestApi();
+        if (_restSettings != null)
+        {
+            InitializeRestApi();
+        }
     }
 
     private void InitializeRestApi()
