@@ -104,7 +104,7 @@ namespace AlbeDor.Control.ViewModels {
             LeftMenu.AddRange(RoomsMenu);
             RightMenu = new List<BaseButtonVM> { _itemTemplatesDict[Resources.View], _helpMenu };
             MakeVideoButton.Visible = Visibility.Hidden;
-            // Five coils per group is the default until the Modbus settings change and set their
+            // Five coils per group is the default until the Modbus settings are read and set their
             // own value.
             _coilPerGroup = 5;
         }
@@ -272,6 +272,7 @@ namespace AlbeDor.Control.ViewModels {
             // The settings subscription is made before the receiver starts, so a later settings
             // change restarts the receiver.
             if(_settingsService.GetSettings(SettingsType.Modbus) is ModbusSettings modbusSettings) {
+                _coilPerGroup = modbusSettings.CoilPerGroup.Value;
                 modbusSettings.SettingChanged += OnModbusSettingsChanged;
                 StartModbusReceiver(modbusSettings);
             }
@@ -499,7 +500,7 @@ namespace AlbeDor.Control.ViewModels {
             if (_changed) {
                 _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
                 // The changes are applied at once, without waiting for the next timer tick.
-                TimerOnTick(null, null);
+                Application.Current.Dispatcher.Invoke(() => TimerOnTick(null, null));
             }
         }
         
@@ -557,8 +558,9 @@ namespace AlbeDor.Control.ViewModels {
             var group = _schedulerBlock.ListVms.FirstOrDefault(g => g.Index == groupIndex - 1);
             if(group == null) return;
             // The schedule number is 1-based and the playing item index is 0-based.
-            _changed = group.GroupSchedulesVM.ChangePlayingItem(number - 1);
-            if (_changed) {
+            var switched = group.GroupSchedulesVM.ChangePlayingItem(number - 1);
+            _changed |= switched;
+            if (switched) {
                 NLog.LogManager.GetCurrentClassLogger().Debug($"group {groupIndex}, switch to schedule={number}");
                 if (updateModbus) {
                     _modbusReceiver.SetHoldingRegister((ushort)(100 + 5 * (groupIndex-1) + 1),  (ushort)number);
