@@ -45,9 +45,9 @@ public class ArtNetDevice : BaseObject
 
     public ArtNetDevice()
     {
-        // Sets the field directly, so RemoteEndPoint stays null until IPAddress is assigned a
-        // different value.
+        // Sets the field directly, so RemoteEndPoint is built here for the default address.
         _ipAddress = System.Net.IPAddress.Loopback.ToString();
+        RemoteEndPoint = IPEndPoint.Parse($"{_ipAddress}:{6454}");
     }
 
     public override string ToString()
