@@ -75,9 +75,9 @@ namespace Talneto.ControlX.Entities.Scenarios
                 }
                 if (_reader != null)
                 {
-                    // With 512-byte frames at 25 fps, _intervalFrame is 512 / 40 = 12, so tick
-                    // 1000 reads at _headerLength + 12000.
-                    var framePos = _headerLength + _intervalFrame * tick;
+                    // With 512-byte frames at 25 fps, tick 1000 is frame 25 and reads at
+                    // _headerLength + 12800.
+                    var framePos = _headerLength + (tick * _dmxStreamFps / 1000) * _frameLength;
                     // Positions past the end wrap back to the first frame, so playback loops.
                     if (framePos >= _reader.BaseStream.Length)
                         framePos = _headerLength;
@@ -159,6 +159,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                     for (var i = 0; i < universesCount; i++)
                     {
                         reader.Read(buffer);
+                        _headerLength += 4;
                         var id = BinaryPrimitives.ReadInt16LittleEndian(buffer.Slice(0, 2));
                         var length = BinaryPrimitives.ReadInt16LittleEndian(buffer.Slice(2, buffer.Length - 2));
 
@@ -168,7 +169,6 @@ namespace Talneto.ControlX.Entities.Scenarios
                             var result = _universesWithLength.TryAdd(id, length);
                             if (result)
                             {
-                                _headerLength += 4;
                                 _frameLength += length;
                             }
                         }
