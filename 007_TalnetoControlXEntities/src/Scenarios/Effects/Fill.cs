@@ -568,6 +568,7 @@ public class Fill
         {
             // Seeding with Id gives the same angle sequence whenever the array is rebuilt for this
             // effect. Entry 0 keeps the configured angle, and the rest fall in 0..358.
+            _compositeAngle = _angle;
             var random = new Random(Id);
             _fillAngles = new float[Repeat];
             for (int i = 0; i < Repeat; i++)
