@@ -1,4 +1,5 @@
 using Talneto.ControlX.Entities.CompositeColors;
+using System;
 using System.Collections.Generic;
 
 namespace Talneto.ControlX.Entities.Scenarios.Effects;
@@ -106,8 +107,8 @@ public class TransitionEffect : Effect
             default:
                 // The period is split into count * Speed - 1 segments; with 3 colours, Speed 1 and
                 // Duration 1000, offset is 1000 / 2 = 500 ticks per fade.
-                int lastColorIndex = count * this.Speed - 1;
-                long offset = this.Duration / lastColorIndex;
+                int lastColorIndex = Math.Max(1, count * this.Speed - 1);
+                long offset = Math.Max(1L, this.Duration / lastColorIndex);
                 // The start index wraps with modulo, so playback cycles through the stack again
                 // after the last colour.
                 int startColorIndex = (int)(tick / offset) % count;
