@@ -215,7 +215,7 @@ namespace Talneto.ControlX.Entities.Scenarios
             List<ScenarioItem> currentItems = GetCurrentItems(tick);
             // Levels multiply down the tree, so a child at half rise under a parent at half fade
             // gets 0.25.
-            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick);
+            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick - StartAt);
             foreach (ScenarioItem item in currentItems)
             {
                 if(tick - StartAt >= 0 && item.TryGetFrame(tick - StartAt, out ScenarioFrame itemFrame, currentLevel))
