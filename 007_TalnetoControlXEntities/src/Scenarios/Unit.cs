@@ -21,7 +21,7 @@ namespace Talneto.ControlX.Entities.Scenarios
             {
                 if (_duration == -1)
                 {
-                    _duration = Items.Max(x => x.Duration);
+                    _duration = Items.Select(x => x.Duration).DefaultIfEmpty(0L).Max();
                 }
 
                 return _duration;
