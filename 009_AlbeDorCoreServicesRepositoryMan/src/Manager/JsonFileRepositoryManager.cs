@@ -87,9 +87,9 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
         /// </summary>
         public void ReplaceRepositoryItem(RepositoryItem currentRepositoryItem, RepositoryItem newRepositoryItem)
         {
-            // Here the replacement is skipped when the cached item is older than the new one, the
-            // opposite test to the XML manager.
-            if (currentRepositoryItem.DateAdded < newRepositoryItem.DateAdded)
+            // Here the replacement is skipped unless the new item is strictly newer, the same test
+            // as the XML manager.
+            if (currentRepositoryItem.DateAdded >= newRepositoryItem.DateAdded)
             {
                 return;
             }
