@@ -160,9 +160,10 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
                 }
                 else if (element.Name.LocalName.Equals("RepositoryMotionSensor"))
                 {
-                    // Unlike the other kinds, motion sensors get no ResourcesFolderPath here.
+                    // Like the other kinds, motion sensors get their ResourcesFolderPath here.
                     var motionSensor = new RepositoryMotionSensor();
                     motionSensor.FromXml(element);
+                    motionSensor.ResourcesFolderPath = repositienceFolder;
                     _motionSensors.Add(motionSensor);
                 }
                 else if (element.Name.LocalName.Equals("RepositorySceneObject"))
