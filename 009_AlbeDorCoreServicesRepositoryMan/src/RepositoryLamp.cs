@@ -205,15 +205,12 @@ namespace AlbeDor.Core.Services.RepositoryManager
 					}
 					else if (paramName.Equals("Angle1"))
 					{
-						// These use float.TryParse with the current culture, while the other float
-						// fields use LCMath.ParseFloat. A failed parse gives 0.
-						float.TryParse(XmlHelper.GetValue(paramNode), out var angle);
-						Angle1 = angle;
+						// These use LCMath.ParseFloat, like the other float fields.
+						Angle1 = LCMath.ParseFloat(XmlHelper.GetValue(paramNode));
 					}
 					else if (paramName.Equals("Angle2"))
 					{
-						float.TryParse(XmlHelper.GetValue(paramNode), out var angle);
-						Angle2 = angle;
+						Angle2 = LCMath.ParseFloat(XmlHelper.GetValue(paramNode));
 					}
 					else if (paramName.Equals("PixelCount"))
 					{
@@ -351,9 +348,9 @@ namespace AlbeDor.Core.Services.RepositoryManager
 			repositoryLamp.Width = Width;
 			repositoryLamp.Height = Height;
 			repositoryLamp.Weight = Weight;
-			// The list reference is shared, so adding to or removing from Images on the copy also
-			// changes the original.
-			repositoryLamp.Images = Images;
+			// The copy gets its own list, so adding to or removing from Images on the copy does not
+			// change the original.
+			repositoryLamp.Images = Images?.ToList();
 
 			return repositoryLamp;
 		}
