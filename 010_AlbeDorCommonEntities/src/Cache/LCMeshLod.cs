@@ -58,9 +58,8 @@ namespace AlbeDor.CommonEntities.Cache
             Bitangents = Array.Empty<Vector3>();
             TextureCoordinates = textureCoordinates ?? new Vector2[Positions.Length];
             ColorIndices = colorIndices ?? new int[Positions.Length];
-            // Indices can stay null here, which would make AddRectangles and GetTrianglesCount
-            // throw.
-            Indices = indices;
+            // Missing indices are replaced with an empty array.
+            Indices = indices ?? Array.Empty<int>();
             PrimitiveType = primitiveType;
             CullMode = cullMode ?? CullMode.None;
             IsFrontCounterClockwise = isFrontCounterClockwise;
@@ -339,7 +338,13 @@ namespace AlbeDor.CommonEntities.Cache
             this.TextureCoordinates = textureCoords.ToArray();
             this.Indices = indices.ToArray();
 
-            // ColorIndices is not extended here, so it ends up shorter than the new Positions.
+            // A non-empty ColorIndices is padded with zeros up to the new Positions length.
+            if (this.ColorIndices.Length != 0 && this.ColorIndices.Length < this.Positions.Length)
+            {
+                var colorIndices = this.ColorIndices;
+                Array.Resize(ref colorIndices, this.Positions.Length);
+                this.ColorIndices = colorIndices;
+            }
             Update();
             Id = CalculateId();
         }
