@@ -1,6 +1,9 @@
 using AlbeDor.CommonEntities.Attributes;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.CommonEntities.Interfaces;
+using System.Buffers.Binary;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace AlbeDor.CommonEntities.Cache;
 
@@ -18,8 +21,8 @@ public class LCTexture : ISaveLoad
     { }
 
     /// <summary>
-    /// The Id is the hash of the full path string. string.GetHashCode is randomised per process, so
-    /// computed Ids differ between runs.
+    /// The Id is the hash of the full path string. The hash is computed from the string's bytes, so
+    /// computed Ids are the same between runs.
     /// </summary>
     public LCTexture(string fileName)
     {
@@ -43,7 +46,7 @@ public class LCTexture : ISaveLoad
                 _fullPath = fileName;
             }
 
-            _id = _fullPath.GetHashCode();
+            _id = BinaryPrimitives.ReadInt32LittleEndian(MD5.HashData(Encoding.UTF8.GetBytes(_fullPath)));
         }
     }
 
