@@ -55,8 +55,11 @@ namespace AlbeDor.UI.Desktop.WPF.Behaviors
 
         private static IEnumerable<FrameworkElement> ConvertViewModelsToFrameworkElements(IEnumerable<BaseButtonVM> viewModels)
         {
+            if (viewModels is null)
+                return null;
+
             var items = new List<FrameworkElement>();
-            // viewModels must not be null; it is enumerated directly.
+            // viewModels is non-null here; it is enumerated directly.
             foreach (var vm in viewModels)
             {
                 if (vm is SeparatorBaseButtonVM)
