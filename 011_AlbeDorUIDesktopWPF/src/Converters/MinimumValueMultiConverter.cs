@@ -62,7 +62,7 @@ public class MinimumValueMultiConverter : IMultiValueConverter
         if (values[0] is long)
         {
             var numbThresold = (long)values[0];
-            if ((double)values[1] > numbThresold || numbThresold < 0)
+            if (System.Convert.ToDouble(values[1]) > numbThresold || numbThresold < 0)
                 return values[1];
 
             return values[0];
