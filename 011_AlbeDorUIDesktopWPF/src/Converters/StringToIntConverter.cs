@@ -13,7 +13,7 @@ namespace AlbeDor.UI.Desktop.WPF.Converters
             {
                 // Parsing as float accepts fractional text, which is truncated toward zero: "3.9"
                 // gives 3 and "-3.9" gives -3.
-                return float.TryParse(str, CultureInfo.InvariantCulture, out float result) ? (int)result : 0f;
+                return float.TryParse(str, CultureInfo.InvariantCulture, out float result) ? (int)result : 0;
             }
             return 0;
         }
