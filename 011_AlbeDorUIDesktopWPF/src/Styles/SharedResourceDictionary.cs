@@ -45,7 +45,7 @@ namespace AlbeDor.UI.Desktop.WPF.Styles
             set
             {
                 // On this branch nothing is cached and every instance loads its own copy.
-                if (!IsInDesignMode)
+                if (IsInDesignMode)
                 {
                     base.Source = value;
                     return;
