@@ -18,6 +18,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Blocks
             // A single ReportWindow is created per view. Its content is reused as this panel's
             // content and is not shown as a separate window.
             _window = new ReportWindow();
+            _window.Close();
         }
 
         public BlocksEnum BlockName => BlocksEnum.ProjectReport;
