@@ -186,6 +186,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 
         private void OnMouseMove(object sender, MouseEventArgs mouseEventArgs)
         {
+            if (mouseEventArgs.LeftButton != MouseButtonState.Pressed)
+            {
+                _isVertDrag = false;
+                _isHorDrag = false;
+                return;
+            }
             if (_isVertDrag)
             {
                 double pos;
@@ -243,10 +249,10 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             {
                 return;
             }
-            // The integer division happens before Math.Abs, so a wheel delta below 120 in size
-            // gives a step of zero and does not scroll. A delta of -240 with OneItemHeight 20
+            // The delta is divided as a fraction, so a wheel delta below 120 in size gives a
+            // proportionally smaller step. A delta of -240 with OneItemHeight 20
             // gives a step of 40, scrolling down.
-            var step = Math.Abs(e.Delta / 120) * ScrollContent.OneItemHeight;
+            var step = Math.Abs(e.Delta / 120.0) * ScrollContent.OneItemHeight;
             if (e.Delta > 0)
             {
                 ReduceVerticalPosition(step);
@@ -261,16 +267,17 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         {
             if (ScrollContent != null)
             {
-                // Only one axis is refreshed per size change. When the vertical bar is not
-                // CollapsedAlways, the horizontal setup is not run from here.
+                // Each axis that is not CollapsedAlways is refreshed on a size change.
                 if (VerticalScroll != ScrollVisible.CollapsedAlways)
                 {
                     SetVerticalScrollProperty();
-                    return;
                 }
-                else if (HorizontalScroll != ScrollVisible.CollapsedAlways)
+                if (HorizontalScroll != ScrollVisible.CollapsedAlways)
                 {
                     SetHorizontalScrollProperty();
+                }
+                if (VerticalScroll != ScrollVisible.CollapsedAlways || HorizontalScroll != ScrollVisible.CollapsedAlways)
+                {
                     return;
                 }
             }
