@@ -656,7 +656,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.FakeColorControl
             // path.
             base.Dispatcher.Invoke(() =>
             {
-                if (ProjMan.CurrentProject != null && !string.IsNullOrEmpty(ProjMan.CurrentProject.Path))
+                if (ProjMan?.CurrentProject != null && !string.IsNullOrEmpty(ProjMan.CurrentProject.Path))
                 {
                     string? resourceFolder = AlbeDor.Global.LCFileManager.GetResourceFolderPath(ProjMan.CurrentProject.Path);
                     filename = System.IO.Path.Combine(resourceFolder, fakeColorsFilename);
@@ -756,6 +756,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.FakeColorControl
         {
             _items[index].BackgroundColor = newColor;
             MakeCanvas();
+            UpdateEngine();
+            SaveCurrent(null, null);
         }
 
         private void DraggerValuesTb_KeyDown(object sender, KeyEventArgs e)
