@@ -70,7 +70,7 @@ public partial class MultiselectComboBox : UserControl {
     void MultiSelectCombo_EditValueChanged(object sender, EditValueChangedEventArgs e) {
         // Each user edit replaces SelectedItems with a new collection rather than mutating the
         // bound one; this assignment re-enters SelectNodes through the property callback.
-        SelectedItems = (MultiSelectCombo.EditValue as System.Collections.Generic.List<object>).ToObservableCollection();
+        SelectedItems = (MultiSelectCombo.EditValue as System.Collections.Generic.List<object>)?.ToObservableCollection() ?? new ObservableCollection<object>();
     }
 
     void SetItemsSource() {
