@@ -66,6 +66,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
         {
             Loaded += AddressMapControlLoaded;
             Unloaded += AddressMapControl_Unloaded;
+            IsVisibleChanged += (s, e) =>
+            {
+                if (IsVisible)
+                {
+                    AddressMapControlLoaded(s, new RoutedEventArgs());
+                }
+            };
             _allCells = new Dictionary<Point, AddressMapCell>();
             _selectedCells = new Dictionary<Point, AddressMapCell>();
             _addressMapItemIntersection = new Dictionary<AddressMapData, bool>();
@@ -120,10 +127,29 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
 
         private void AddressItems_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                UnSubscribeAddressDataItemsEvents(_allCells.Values.SelectMany(x => x.Data).Distinct().ToArray());
+                UnSubscribeAddressDataItemsEvents(AddressItems.ToArray());
+                SubscribeAddressDataItemsEvents(AddressItems.ToArray());
+                Redraw();
+                SelectedAddressItems = SelectedAddressItems.Where(x => AddressItems.Contains(x)).ToList();
+                return;
+            }
+
             // Changes made while hidden are not applied cell by cell. Cells are refreshed by the
-            // next Redraw, for example through a Loaded or AddressItems change.
+            // next Redraw, for example through a Loaded, the control being shown again or an
+            // AddressItems change.
             if (!IsVisible)
             {
+                if (e.OldItems != null)
+                {
+                    foreach (AddressMapData item in e.OldItems)
+                    {
+                        UnSubscribeAddressDataItemsEvents(item);
+                        SelectedAddressItems.Remove(item);
+                    }
+                }
                 return;
             }
 
@@ -281,7 +307,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
                     var cellPosition = GetCellPositionByPointOnCanvas(pointOnCanvas);
                     var position = GetAddressByCellPosition(cellPosition);
                     var oldAddress = dataItem.StartAddress;
-                    if (position + dataItem.CellsCount - 1 > RowsCount * ColumnsCount)
+                    if (position + dataItem.CellsCount - 1 >= RowsCount * ColumnsCount)
                     {
                         return;
                     }
