@@ -483,7 +483,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				NewLampProjection item = _allCells[i];
 				if (ids.Contains(item.LampId)) {
 					item.State = NewLampProjection.States.Selected;
-					_selectedCells.Add(item);
+					if (!_selectedCells.Contains(item)) {
+						_selectedCells.Add(item);
+					}
 				}
 			}
 			UpdateSelectionFromSelected();
@@ -719,6 +721,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 					if (needmovetozero) {
 						FixScrollOffsetAfterMoving();
 					}
+				} else {
+					_selectedCells.Clear();
 				}
 			}	
 		}
