@@ -51,8 +51,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         {
             // The size falls back from explicit Height/Width to the actual size to the desired
             // size. If all of these are 0, nothing is drawn until the next Content change.
-            double height = this.Height != 0 ? this.Height : this.ActualHeight != 0 ? this.ActualHeight : this.DesiredSize.Height;
-            double width = this.Width != 0 ? this.Width : this.ActualWidth != 0 ? this.ActualWidth : this.DesiredSize.Width;
+            double height = !double.IsNaN(this.Height) && this.Height != 0 ? this.Height : this.ActualHeight != 0 ? this.ActualHeight : this.DesiredSize.Height;
+            double width = !double.IsNaN(this.Width) && this.Width != 0 ? this.Width : this.ActualWidth != 0 ? this.ActualWidth : this.DesiredSize.Width;
 
             if(height == 0 || width == 0)
             {
