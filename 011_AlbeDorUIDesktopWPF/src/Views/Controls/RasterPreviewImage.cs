@@ -197,7 +197,7 @@ public class RasterPreviewImage : Image
 
     private void UpdateFromScenarioFrame()
     {
-        if (Raster is null)
+        if (Raster is null || Content?.Frame?.LampColorsMap is null)
         {
             return;
         }
