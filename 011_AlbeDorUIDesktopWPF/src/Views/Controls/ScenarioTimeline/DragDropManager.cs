@@ -103,11 +103,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             time = _ruler.ValidateTime(time);
 
             // Moves smaller than 100 time units against the last recorded time are ignored to
-            // avoid re-layout on tiny pointer jitter.
-            if (Math.Abs(_prevTime - time) < 100)
+            // avoid re-layout on tiny pointer jitter, unless the pointer changed row.
+            if (Math.Abs(_prevTime - time) < 100 && _dragingRow == row)
                 return;
 
             _currentDragingTime = time;
+            _prevTime = time;
 
             // With a single row there is nowhere else to go, so a change of row is treated as a
             // move within the same row.
@@ -348,7 +349,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 }
             }
 
-            if (p != null && p.Length == 0)
+            if (p != null && p.Length > 0)
             {
                 long newFinish = p.First().Start;
                 long newStart = newFinish - _fixDuration;
