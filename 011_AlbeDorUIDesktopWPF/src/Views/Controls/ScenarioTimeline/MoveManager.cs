@@ -97,10 +97,10 @@ internal class MoveManager : IMoveManager
         }
         else
         {
-            // These queries stay lazy and are re-read on each move, so they see the items in their
-            // current positions.
+            // The left query stays lazy and is re-read on each move, so it sees the items in their
+            // current positions. The right set is fixed when the move starts.
             _pushedLeftItems = items.Where(a => a.Start < intersect.First().Start);
-            _pushedRightItems = items.Where(a => a.Start >= intersect.Last().Finish);
+            _pushedRightItems = items.Where(a => a.Start >= intersect.Last().Finish).ToArray();
             // The start time is snapped down to a multiple of 100, e.g. 1234 becomes 1200.
             _prevTime = selTime - selTime % 100;
         }
