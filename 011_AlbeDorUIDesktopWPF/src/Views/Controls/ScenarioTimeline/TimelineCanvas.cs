@@ -492,6 +492,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         {
             _ruler.Move(_stepX);
             RefreshScrollHorizontalPosition();
+            _timelineGrid.RecalculateDrawingItems();
+            _playback.RecalculateDrawingItems();
         }
 
         private void OnDragOver(object sender, DragEventArgs e)
