@@ -148,8 +148,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         {
                             xField.Focus();
                             _currentFocus = Vector3ControlFocus.X;
-                            // Returning here leaves Tab unhandled after wrapping from Z to X, so
-                            // the default focus move can still run after this.
+                            // Tab is marked handled before returning after wrapping from Z to X, so
+                            // the default focus move does not run after this.
+                            e.Handled = true;
                             return;
                         }
                         break;
