@@ -488,7 +488,7 @@ public partial class MainWindow : IWindow, IMainWindow
             if (panelForRestore != null) dockManager.DockController.Restore(panelForRestore);
         }
 
-        ShowPanels = null;
+        SetCurrentValue(ShowPanelsProperty, null);
     }
 
     #endregion
@@ -577,7 +577,7 @@ public partial class MainWindow : IWindow, IMainWindow
             if (mousePoint.X >= Left + (Width - 10))
             {
                 var point = mousePoint;
-                point.X = (int)Left;
+                point.X = (int)(Left + 20);
                 System.Windows.Forms.Cursor.Position = point;
             }
 
@@ -590,12 +590,12 @@ public partial class MainWindow : IWindow, IMainWindow
 
             if (mousePoint.Y >= Top + (Height - 10))
             {
-                System.Windows.Forms.Cursor.Position = new System.Drawing.Point(mousePoint.X, (int)Top);
+                System.Windows.Forms.Cursor.Position = new System.Drawing.Point(mousePoint.X, (int)(Top + 20));
             }
 
             if (mousePoint.Y <= Top + 10)
             {
-                System.Windows.Forms.Cursor.Position = new System.Drawing.Point(mousePoint.X, (int)(Top + Height));
+                System.Windows.Forms.Cursor.Position = new System.Drawing.Point(mousePoint.X, (int)(Top + Height - 20));
             }
         }
     }
