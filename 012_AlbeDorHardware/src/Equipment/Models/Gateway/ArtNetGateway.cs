@@ -61,9 +61,9 @@ namespace AlbeDor.Hardware.Equipment.Models.Gateway
 
         private void SendDmx(IPEndPoint localEndPoint, short universe, int packetSize, byte[] buf)
         {
-            // Multi-packet sizes count universes from 2·u−1; for example u = 3 gives 5, 6, 7 and 8
-            // for a 4096 buffer.
-            var universeIndex = (short)(2 * universe - 1);
+            // Multi-packet sizes count universes from n·(u−1)+1, n being the packets per buffer; for
+            // example u = 3 gives 17 to 24 for a 4096 buffer.
+            var universeIndex = (short)(packetSize / 512 * (universe - 1) + 1);
             switch (packetSize)
             {
                 // A 512 buffer keeps the universe number as given; any other size sends nothing.
