@@ -332,9 +332,10 @@ namespace AlbeDor.Engine3D.CameraManagement
 
         public void SetCameraToDefault()
         {
-            // Goes straight to the FPS camera without SetType, so the viewport and the
-            // magnificator are not updated here.
+            // Goes straight to the FPS camera without SetType, then brings its viewport and the
+            // magnificator up to date.
             _currentCamera = _camera3DFps;
+            UpdateCurrentCamera();
             _currentCamera.SetCurrentLook(_currentCamera.DefaultLook); 
         }
         
