@@ -796,6 +796,10 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             // The eye is slid within the bird's-eye plane towards Target's projection. With
             // VariableTargetZoom the step is dz·10% of that distance.
             Vector3 front = ProjectOnBirdEyePlane(Target, ViewType) - from;
+            if (front == Vector3.Zero)
+            {
+                return new Look(from, to, up, clipSize);
+            }
             if (Config.VariableTargetZoom)
             {
                 frontLength = front.Length();
