@@ -8,6 +8,6 @@ class CameraAction
     /// <summary>
     /// Duration in milliseconds; the parser turns whole seconds from the file into this unit.
     /// </summary>
-    public float Time { get; set; } = 1f;
+    public float Time { get; set; } = 1000f;
     public FlyingPath FlyingPath { get; set; }
 }
