@@ -1,4 +1,6 @@
 using System.Numerics;
+using System.Globalization;
+
 namespace AlbeDor.Engine3D.CameraManagement.FlyingCamera.Pathes;
 
 /// <summary>
@@ -15,11 +17,11 @@ internal abstract class Figure
         if (parts.Length >= 3)
         {
             // Unparsable coordinates stay 0 instead of failing the script.
-            if (float.TryParse(parts[startIndex], out float x))
+            if (float.TryParse(parts[startIndex], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float x))
                 pos.X = x;
-            if (float.TryParse(parts[startIndex + 1], out float y))
+            if (float.TryParse(parts[startIndex + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float y))
                 pos.Y = y;
-            if (float.TryParse(parts[startIndex + 2], out float z))
+            if (float.TryParse(parts[startIndex + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float z))
                 pos.Z = z;
         }
 
@@ -28,7 +30,7 @@ internal abstract class Figure
 
     protected float ParseFloat(string s)
     {
-        if (float.TryParse(s, out float res))
+        if (float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float res))
             return res;
         return 0;
     }
