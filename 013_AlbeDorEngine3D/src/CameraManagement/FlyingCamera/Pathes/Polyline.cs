@@ -26,6 +26,8 @@ internal class Polyline : Figure
 
     public override Vector3 GetPoint(float amount)
     {
+        if (_points.Count < 2)
+            return _points.Count == 1 ? _points[0] : Vector3.Zero;
         float cur = 0;
         float len = GetSumLength();
         Vector3 p1 = _points[0];
