@@ -140,7 +140,7 @@ internal class GameModeController
         });
         // Keeps only the tasks that are not done, so finished tasks drop out after their last
         // zero-speed step.
-        _movingTasks.Remove(x => !x.IsDone());
+        _movingTasks.Remove(x => x.IsDone());
     }
 
     /// <summary>
