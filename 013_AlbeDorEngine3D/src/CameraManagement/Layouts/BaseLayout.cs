@@ -252,19 +252,25 @@ namespace AlbeDor.Engine3D.CameraManagement.Layouts
         }
 
         /// <summary>
-        /// A maximized id that matches no viewport leaves _activeViewport null, and the Select call
-        /// below then throws NullReferenceException.
+        /// A maximized id that matches no viewport keeps the active viewport and leaves it not
+        /// maximized.
         /// </summary>
         private void OnSettingsLoaded()
         {
             if (_viewportLayout.MaximizedViewPortId >= 0)
             {
-                _activeViewport = _viewports.FirstOrDefault(x => x.GetId() == _viewportLayout.MaximizedViewPortId);
-                _activeViewportMaximized = true;
+                var maximized = _viewports.FirstOrDefault(x => x.GetId() == _viewportLayout.MaximizedViewPortId);
+                _activeViewport = maximized ?? _activeViewport;
+                _activeViewportMaximized = maximized != null;
             }
             else
             {
                 _activeViewportMaximized = false;
+            }
+
+            if (_activeViewport == null)
+            {
+                return;
             }
 
             _activeViewport.Select();
