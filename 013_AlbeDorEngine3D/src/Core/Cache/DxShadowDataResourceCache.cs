@@ -23,7 +23,7 @@ public class DxShadowDataResourceCache : BaseCache<DxShadowData>
         var shadowData = Dx11ResourceFactory.CreateShadowData(mesh);
         var hashCode = shadowData.GetHashCode();
 
-        // When the hash already exists the freshly created object is dropped and the cached one
+        // When the hash already exists the freshly created object is disposed and the cached one
         // returned.
         if (_dxShadowDataResources.TryAdd(hashCode, shadowData))
         {
@@ -31,6 +31,7 @@ public class DxShadowDataResourceCache : BaseCache<DxShadowData>
         }
         else
         {
+            shadowData.Dispose();
             return _dxShadowDataResources[hashCode];
         }
     }
