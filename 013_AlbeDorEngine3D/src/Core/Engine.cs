@@ -627,14 +627,14 @@ namespace AlbeDor.Engine3D.Core
 		public void SelectMeshInstances(List<List<int>> selection)
 		{
 			Vector3? boundingBoxCenter = _sceneGraph.SelectInstances(selection);
-			_picker.GetPickingViewport()?.SetCameraSelectionTarget(boundingBoxCenter);
+			_picker?.GetPickingViewport()?.SetCameraSelectionTarget(boundingBoxCenter);
 			SelectionChanged();
 		}
 
 		public void ClearSelection()
 		{
 			_sceneGraph.ClearSelection();
-			_picker.GetPickingViewport()?.SetCameraSelectionTarget(null);
+			_picker?.GetPickingViewport()?.SetCameraSelectionTarget(null);
 			SelectionChanged();
 		}
 
@@ -774,8 +774,13 @@ namespace AlbeDor.Engine3D.Core
 			_renderer.RequestActiveViewportSceneScreenCapture();
 			_renderControl.RequestRedisplay(RenderRequestArgs.ScreenCaptureAll);
 			// wait for it
+			var sw = System.Diagnostics.Stopwatch.StartNew();
 			while (_renderer.ActiveViewportSceneScreenCaptureReady == false)
 			{
+				if (sw.ElapsedMilliseconds > waitTimeout)
+				{
+					return null;
+				}
 				Thread.Sleep(1);
 			}
 
