@@ -38,8 +38,7 @@ public class LightManager
         get => _useShadows;
         set
         {
-            // Turning shadows off pushes nothing, so the renderer keeps its last shadow list until
-            // the next bind.
+            // Turning shadows off pushes an empty shadow list to the renderer.
             if (value == _useShadows)
             {
                 return;
@@ -52,6 +51,11 @@ public class LightManager
                 // Shadow indices are collected only while shadows are on, so a rebind is needed
                 // before they are pushed.
                 BindLightSourceData(bindIes: false);
+                UpdateShadows();
+            }
+            else
+            {
+                _shadowMapIndices.Clear();
                 UpdateShadows();
             }
         }
@@ -390,7 +394,7 @@ public class LightManager
         }
 
         // Section numbers follow the instance order, so they must match the order used on add.
-        int sectionIndex = 0;
+        int sectionIndex = lamp.PixelCount == 1 ? -1 : 0;
         foreach (var instance in engSrc.GetLightSourceInstances(lamp.Id))
         {
             instance.Update(lamp, sectionIndex++);
@@ -413,7 +417,7 @@ public class LightManager
             {
                 var instance = lightSource.Instances[instanceId];
                 var lamp = instance.GetLamp();
-                instance.UpdateFromCluster(cluster, lamp, sectionIndex++);
+                instance.UpdateFromCluster(cluster, lamp, lamp.PixelCount == 1 ? -1 : sectionIndex++);
             }
         }
 
@@ -429,7 +433,7 @@ public class LightManager
 
             if (cluster != null)
             {
-                int sectionIndex = 0;
+                int sectionIndex = lamp.PixelCount == 1 ? -1 : 0;
                 foreach (var instance in lightSource.GetLightSourceInstances(lamp.Id))
                 {
                     instance.UpdateFromCluster(cluster, lamp, sectionIndex++);
