@@ -21,6 +21,11 @@ public class VoxelGrid
 
     private BoundingBox _bounds;
 
+    /// <summary>
+    /// VoxelSize scaled up by Resize for large scenes; the grid is laid out with this size.
+    /// </summary>
+    private float _scaledVoxelSize = 1;
+
     private readonly SceneSpatialIndex _sceneSpatialIndex;
 
     public VoxelGrid(SceneSpatialIndex sceneSpatialIndex)
@@ -34,13 +39,13 @@ public class VoxelGrid
         Clear();
         _bounds = _sceneSpatialIndex.GetIlluminableBoundingBox();
         var size = _bounds.GetSize();
-        // VoxelSize is multiplied on every Resize, not reset, so repeated Add calls keep growing
-        // it. For example, a 200 × 100 × 100 box (2e6) doubles it each time.
-        VoxelSize *= (float)Math.Ceiling((size.X * size.Y * size.Z) / 1e6);
+        // The scaled size is worked out from VoxelSize afresh on every Resize, so repeated Add
+        // calls do not compound it. For example, a 200 × 100 × 100 box (2e6) doubles it.
+        _scaledVoxelSize = VoxelSize * Math.Max(1f, (float)Math.Ceiling((size.X * size.Y * size.Z) / 1e6));
 
-        _widthInVoxels = (int)(Math.Ceiling(size.X / VoxelSize));
-        _heightInVoxels = (int)(Math.Ceiling(size.Y / VoxelSize));
-        _depthInVoxels = (int)(Math.Ceiling(size.Z / VoxelSize));
+        _widthInVoxels = (int)(Math.Ceiling(size.X / _scaledVoxelSize));
+        _heightInVoxels = (int)(Math.Ceiling(size.Y / _scaledVoxelSize));
+        _depthInVoxels = (int)(Math.Ceiling(size.Z / _scaledVoxelSize));
     }
 
     public void Add(List<LightSourceInstance> lightSourceInstances)
@@ -182,7 +187,7 @@ public class VoxelGrid
             _bounds.Minimum.X, _bounds.Minimum.Y, _bounds.Minimum.Z,
             _bounds.Maximum.X, _bounds.Maximum.Y, _bounds.Maximum.Z,
             _widthInVoxels, _heightInVoxels, _depthInVoxels,
-            1 / VoxelSize
+            1 / _scaledVoxelSize
         };
     }
 
@@ -215,16 +220,16 @@ public class VoxelGrid
     {
         // Truncation moves toward zero, so points slightly below the minimum map to index 0 rather
         // than -1.
-        i = (int)((position.X - _bounds.Minimum.X) / VoxelSize);
-        j = (int)((position.Y - _bounds.Minimum.Y) / VoxelSize);
-        k = (int)((position.Z - _bounds.Minimum.Z) / VoxelSize);
+        i = (int)((position.X - _bounds.Minimum.X) / _scaledVoxelSize);
+        j = (int)((position.Y - _bounds.Minimum.Y) / _scaledVoxelSize);
+        k = (int)((position.Z - _bounds.Minimum.Z) / _scaledVoxelSize);
     }
 
     private Vector3 GetVoxelPosition(int i, int j, int k)
     {
-        var icomp = _bounds.Minimum.X + VoxelSize * i;
-        var jcomp = _bounds.Minimum.Y + VoxelSize * j;
-        var kcomp = _bounds.Minimum.Z + VoxelSize * k;
+        var icomp = _bounds.Minimum.X + _scaledVoxelSize * i;
+        var jcomp = _bounds.Minimum.Y + _scaledVoxelSize * j;
+        var kcomp = _bounds.Minimum.Z + _scaledVoxelSize * k;
         return new Vector3(icomp, jcomp, kcomp);
     }
 
