@@ -98,6 +98,11 @@ public static class VoxelGridHelper
     {
         // Indices are clamped to the array, so a table shorter than 360 × 180 reads its last
         // sample instead of throwing.
+        if (data == null)
+        {
+            return 0f;
+        }
+
         var x = (int)((u) * (dataWidth - 1));
         var y = (int)((v) * (dataHeight - 1));
         var idx = x + y * dataWidth;
