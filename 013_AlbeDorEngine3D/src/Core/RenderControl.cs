@@ -125,10 +125,13 @@ namespace AlbeDor.Engine3D.Core
             if (viewports == null) throw new ArgumentNullException(nameof(viewports));
             // Dropping the old entries discards their frames; a ViewportChangedAll request is
             // queued so the new viewports get a full rebuild.
-            _viewportsFrames.Clear();
-            foreach (var viewport in viewports)
+            lock (_locker)
             {
-                _viewportsFrames.Add(viewport, new FrameControl());
+                _viewportsFrames.Clear();
+                foreach (var viewport in viewports)
+                {
+                    _viewportsFrames.Add(viewport, new FrameControl());
+                }
             }
             RequestRedisplay(RenderRequestArgs.ViewportChangedAll);
         }
@@ -216,8 +219,9 @@ namespace AlbeDor.Engine3D.Core
 
                 _renderer.RenderCanvasObjects();
             }
-            catch
+            catch (Exception e) when (e is not SharpDXException)
             {
+                LogManager.GetCurrentClassLogger().Error(e, "Viewport rendering error: " + e.Message);
             }
             finally
             {
@@ -257,9 +261,8 @@ namespace AlbeDor.Engine3D.Core
                         suitable && (_traverseNeed.Contains(args.Type)
                                      || frameControl.RebuildNeed
                                      || frameControl.GeometryUpdateNeed);
-                    // Assigned rather than or-ed, so the last request in the batch can clear an
-                    // earlier redraw unless traversal is pending.
-                    frameControl.RedrawNeed = suitable ||
+                    // Or-ed, so a redraw requested earlier in the batch is kept.
+                    frameControl.RedrawNeed |= suitable ||
                       frameControl.TraversalNeed ||
                       args.Type == RenderRequestType.ModeChanged ||
                       args.Type == RenderRequestType.AnimationGeometryChanged ||
