@@ -722,6 +722,7 @@ namespace AlbeDor.Engine3D.Core.Scene
             {
                 RemoveFromSpatialIndex(instance);
                 sourceBatch.RemoveInstance(instance.Id);
+                _tranformInstances.Add(instance.Id);
             }
 
             if (!targetBatch.Contains(instance.Id))
