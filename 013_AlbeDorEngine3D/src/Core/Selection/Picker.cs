@@ -50,7 +50,8 @@ public class Picker
         var ray = _pickingViewport.GetPickRay(mousePoint);
         if (!ray.IsValid())
             return;
-        BuildPickedList(ray);
+        lock (_pickInfos)
+            BuildPickedList(ray);
     }
     
     public int PickObjects(out PickInfo closestPickInfo)
@@ -136,11 +137,13 @@ public class Picker
     /// </summary>
     private PickInfo GetClosestObjectInfo(bool attachMode = false, HashSet<int>? excludes = null)
     {
-        // Spins until a concurrent BuildPickedList ends; it does not lock, so a build that starts
-        // after this loop can still race with the read.
+        // Spins until a concurrent BuildPickedList ends, then reads a copy of the list taken under
+        // the same lock that Shot holds while building.
         while (_buildInProgress) 
             Thread.Sleep(1);
-        var pickInfos = _pickInfos;
+        List<PickInfo> pickInfos;
+        lock (_pickInfos)
+            pickInfos = new List<PickInfo>(_pickInfos);
         var closestDist = float.MaxValue;
         var index = -1;
         for (var i = 0; i < pickInfos.Count; i++)
