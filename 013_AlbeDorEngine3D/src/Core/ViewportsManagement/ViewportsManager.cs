@@ -301,6 +301,11 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
                 return;
             }
 
+            if (_currentViewport != null)
+            {
+                _currentViewport.CameraChanged -= OnCurrentViewportCameraChanged;
+            }
+
             _currentViewport?.SetCurrent(false);
             _currentViewport?.Unhighlight();
             _currentViewport?.Redraw();
@@ -323,12 +328,18 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
             _vclManager.SetViewport(_currentViewport, false, false, true);
             VisualStateChanged?.Invoke(this, new ViewportEventArgs(ViewportEventType.CurrentViewportChanged));
 
-            // A new handler is added on every selection and is never removed, so a viewport that
-            // is selected again raises CameraChanged once for each handler it holds.
+            // Only the current viewport holds the handler; it is removed when another viewport
+            // becomes current, so CameraChanged is raised once per camera change.
             if (_currentViewport != null)
             {
-                _currentViewport.CameraChanged += () => { CameraChanged.Invoke(); };
+                _currentViewport.CameraChanged -= OnCurrentViewportCameraChanged;
+                _currentViewport.CameraChanged += OnCurrentViewportCameraChanged;
             }
+        }
+
+        private void OnCurrentViewportCameraChanged()
+        {
+            CameraChanged.Invoke();
         }
 
 
