@@ -316,12 +316,13 @@ namespace AlbeDor.Engine3D.Entities.Utilities
         {
             int tessellation = 36;
 
-            // Angles go to 10-degree steps, matching the PI/36 grid step.
-            polarAngle1 /= 10;
-            polarAngle2 /= 10;
+            // Polar angles go to 5-degree steps, matching the PI/36 grid step; azimuth goes to
+            // 10-degree steps.
+            polarAngle1 /= 5;
+            polarAngle2 /= 5;
             azimuthAngle /= 10;
 
-            // E.g. 200 and 160 degrees give 20+16=36 and throw; every cut must leave at least one
+            // E.g. 100 and 80 degrees give 20+16=36 and throw; every cut must leave at least one
             // segment.
             if (polarAngle1 + polarAngle2 >= tessellation || azimuthAngle >= tessellation)
             {
@@ -330,7 +331,7 @@ namespace AlbeDor.Engine3D.Entities.Utilities
 
             List<float> elements = new List<float>();
 
-            // Fractional steps are truncated, e.g. 25 degrees keeps 2.5 and removes 2 or 3
+            // Fractional steps are truncated, e.g. 12.5 degrees keeps 2.5 and removes 2 or 3
             // segments depending on rounding of the sum.
             int polarSegments = (int)(tessellation - polarAngle1 - polarAngle2);
             // Doubled because azimuth sweeps the full circle in the same 10-degree step, e.g.
