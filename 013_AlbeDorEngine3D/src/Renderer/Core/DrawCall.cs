@@ -22,6 +22,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
         private ShaderInstanceData[] _shaderInstanceDatas;
         private int _instanceCount;
         private bool _disposed;
+        private readonly int _bufferCapacity;
 
         public ShaderId ShaderId { get; }
         public int Id { get; }
@@ -37,6 +38,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
             _geometry = geometryData;
             _material = material;
             _shaderInstanceDatas = new ShaderInstanceData[instanceCount];
+            _bufferCapacity = instanceCount;
 
 
             // The dynamic buffer is allowed to be rewritten every frame with WriteDiscard. Its
@@ -92,8 +94,8 @@ namespace AlbeDor.Engine3D.Renderer.Core
         }
 
         /// <summary>
-        /// Resizing replaces only the CPU array; the GPU buffer keeps its original size, so a size
-        /// larger than the constructor's count would overflow it in Update.
+        /// Resizing replaces only the CPU array; the GPU buffer keeps its original size, so instances
+        /// beyond the constructor's count are dropped in Add.
         /// </summary>
         public void Begin(int size)
         {
@@ -106,8 +108,8 @@ namespace AlbeDor.Engine3D.Renderer.Core
 
         public void Add(NewInstanceData instanceData)
         {
-            // Extra instances beyond the array size are logged and dropped, not grown.
-            if (_instanceCount >= _shaderInstanceDatas.Length)
+            // Extra instances beyond the array or GPU buffer size are logged and dropped, not grown.
+            if (_instanceCount >= _shaderInstanceDatas.Length || _instanceCount >= _bufferCapacity)
             {
                 LogManager.GetCurrentClassLogger().Warn("Too many data for instance buffer");
                 return;
