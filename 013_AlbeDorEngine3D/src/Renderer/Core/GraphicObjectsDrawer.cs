@@ -130,8 +130,10 @@ namespace AlbeDor.Engine3D.Renderer.Core
             // A DepthBias of zero keeps the bias already in the object's base rasterizer
             // description instead of clearing it.
             if (graphicObject.DepthBias != 0) rastDesc.DepthBias = graphicObject.DepthBias; //Used to shift slightly a polygon towards the viewer
-            // A new RasterizerState is created on every draw and is not disposed here.
-            _dx11.Context.Rasterizer.State = new RasterizerState(_dx11.Device, rastDesc);
+            // A new RasterizerState is created on every draw and disposed right after binding.
+            var dynamicRasterizerState = new RasterizerState(_dx11.Device, rastDesc);
+            _dx11.Context.Rasterizer.State = dynamicRasterizerState;
+            dynamicRasterizerState.Dispose();
 
             var baseBlendState = graphicObject.RenderState.BlendState;
             var factor = graphicObject.RenderState.BlendFactor;
