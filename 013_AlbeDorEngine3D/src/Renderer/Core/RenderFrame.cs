@@ -63,11 +63,15 @@ namespace AlbeDor.Engine3D.Renderer.Core
         }
 
         /// <summary>
-        /// Re-adding an id overwrites the entry, but a draw call that changes ShaderId stays in its
-        /// old task as well.
+        /// Re-adding an id overwrites the entry, and a draw call that changes ShaderId is removed
+        /// from its old task.
         /// </summary>
         private void AddOrUpdate(DrawCall drawCall)
         {
+            if (_drawCalls.TryGetValue(drawCall.Id, out var oldDrawCall) && oldDrawCall.ShaderId != drawCall.ShaderId)
+            {
+                GetRenderTask(oldDrawCall.ShaderId).Remove(drawCall.Id);
+            }
             GetRenderTask(drawCall.ShaderId).AddOrUpdate(drawCall);
             _drawCalls[drawCall.Id] = drawCall;
         }
