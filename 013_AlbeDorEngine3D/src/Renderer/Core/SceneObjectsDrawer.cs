@@ -82,8 +82,9 @@ namespace AlbeDor.Engine3D.Renderer.Core
             rastDesc.FillMode = _fillMode == FillMode.Wireframe ? SharpDX.Direct3D11.FillMode.Wireframe : SharpDX.Direct3D11.FillMode.Solid;
             rastDesc.CullMode = _cullMode;
             rastDesc.IsFrontCounterClockwise = _isFrontCounterClockwise;
-            // A new RasterizerState is created on every draw and is not disposed here.
-            _dx11.Context.Rasterizer.State = new RasterizerState(_dx11.Device, rastDesc);
+            // A new RasterizerState is created on every draw and is released when the draw ends.
+            using var rasterizerState = new RasterizerState(_dx11.Device, rastDesc);
+            _dx11.Context.Rasterizer.State = rasterizerState;
 
             // Only the no-blend passes build a temporary state. The others bind the geometry's
             // blend state using SetBlendState's default factor and mask, not the stored ones.
