@@ -373,12 +373,12 @@ namespace AlbeDor.Engine3D.Renderer.ProcessingUnits.DirectX
                 var managedPointer = Helper.GetIntPtr(buffer);
                 var scan0Pointer = bitmapData.Scan0;
                 // Copies row by row, because RowPitch can be larger than 256 * 4 bytes. The
-                // managed pointer also steps by RowPitch.
+                // managed pointer steps by one packed row of 256 floats.
                 for (var i = 0; i < CubeMapHeight; ++i)
                 {
                     Utilities.CopyMemory(managedPointer, sourcePointer, ShadowMapWidth * sizeof(float));
                     sourcePointer = IntPtr.Add(sourcePointer, dataBox.RowPitch);
-                    managedPointer = IntPtr.Add(managedPointer, dataBox.RowPitch);
+                    managedPointer = IntPtr.Add(managedPointer, ShadowMapWidth * sizeof(float));
                     scan0Pointer = IntPtr.Add(scan0Pointer, bitmapData.Stride);
                 }
             }
