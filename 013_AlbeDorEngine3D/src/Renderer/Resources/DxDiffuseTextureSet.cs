@@ -33,7 +33,7 @@ namespace AlbeDor.Engine3D.Renderer.Resources
         public override int GetHashCode()
         {
             // Built from every slot in order, matching Equals, which compares slot by slot.
-            var hashes = _textures.Select(h => h.GetHashCode()).ToArray();
+            var hashes = _textures.Select(h => h?.GetHashCode() ?? 0).ToArray();
             return Helper.GetArrayHashCode(hashes);
         }
 
@@ -53,7 +53,7 @@ namespace AlbeDor.Engine3D.Renderer.Resources
             {
                 var a = _textures[i];
                 var b = hashSet.GetTexture(i);
-                if (!a.Equals(b))
+                if (!object.Equals(a, b))
                     return false;
             }
             return true;
