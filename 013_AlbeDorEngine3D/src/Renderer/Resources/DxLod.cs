@@ -46,9 +46,8 @@ namespace AlbeDor.Engine3D.Renderer.Resources
             VertexBuffer = Buffer.Create(device, BindFlags.VertexBuffer, buffer);
             // Buffer.Create has copied the data to the GPU, so the CPU array is no longer needed.
             buffer = null;
-            // Stride comes from the mesh's vertex format. Position, color, normal, texture and
-            // selected give 60 bytes, which matches 15 floats.
-            var stride = GetVertexSize(VertexFormat);
+            // Stride matches the buffer layout: every vertex holds 15 floats, which is 60 bytes.
+            var stride = MaxMeshBlock * sizeof(float);
             VertexBufferBinding = new VertexBufferBinding(
             VertexBuffer,        
             stride,  // this is the stride between two consecutive vertices
