@@ -541,9 +541,9 @@ public abstract class DxShaderProgram : IDisposable
     {
         if (disposing)
         {
-            // The device passed to Compile is disposed along with the program's own resources, so
-            // it must not be shared by anything that outlives this program.
-            _device?.Dispose();
+            // The device passed to Compile belongs to the caller, so only the reference to it is
+            // dropped here; it may be shared by other programs.
+            _device = null;
 
             _inputLayout?.Dispose();
             _vertexShader?.Dispose();
