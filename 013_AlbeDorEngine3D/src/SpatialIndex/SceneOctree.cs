@@ -71,8 +71,11 @@ internal class SceneOctree
 
     public void Clear()
     {
-        _catalog.Clear();
-        _root.Clear();
+        lock (_locker)
+        {
+            _catalog.Clear();
+            _root.Clear();
+        }
     }
 
     public List<int> Find(Ray ray)
