@@ -93,8 +93,16 @@ public class SceneSpatialIndex
 
     public void Clear()
     {
-        _catalog.Clear();
-        _sceneOctree.Clear();
+        _lock.EnterWriteLock();
+        try
+        {
+            _catalog.Clear();
+            _sceneOctree.Clear();
+        }
+        finally
+        {
+            _lock.ExitWriteLock();
+        }
     }
 
     /// <summary>
@@ -104,30 +112,46 @@ public class SceneSpatialIndex
     public void Find(Ray ray, List<HitInfo> hits)
     {
         hits.Clear();
-        var foundIds = _sceneOctree.Find(ray);
-        for (int i = 0; i < foundIds.Count; i++)
+        _lock.EnterReadLock();
+        try
         {
-            var id = foundIds[i];
-            if (_catalog.TryGetValue(id, out var sceneItemInstance) && sceneItemInstance.Item.Intersects(ray, sceneItemInstance.Instance.Transform)) 
+            var foundIds = _sceneOctree.Find(ray);
+            for (int i = 0; i < foundIds.Count; i++)
             {
-                var hit = new HitInfo(sceneItemInstance, 0);
-                hits.Add(hit);
+                var id = foundIds[i];
+                if (_catalog.TryGetValue(id, out var sceneItemInstance) && sceneItemInstance.Item.Intersects(ray, sceneItemInstance.Instance.Transform)) 
+                {
+                    var hit = new HitInfo(sceneItemInstance, 0);
+                    hits.Add(hit);
+                }
             }
+        }
+        finally
+        {
+            _lock.ExitReadLock();
         }
     }
 
     public List<PickableItemInstance> Find2(Frustum boundingFrustum)
     {
         var result = new List<PickableItemInstance>();
-        var foundIds = _sceneOctree.Find(boundingFrustum);
-        for (int j = 0; j < foundIds.Count; j++)
+        _lock.EnterReadLock();
+        try
         {
-            var id = foundIds[j];
-            // Same two-step test as ray picking, against the frustum.
-            if (_catalog.TryGetValue(id, out var sceneItemInstance) && sceneItemInstance.Item.Intersects(boundingFrustum, ref sceneItemInstance.Instance.Transform))  
+            var foundIds = _sceneOctree.Find(boundingFrustum);
+            for (int j = 0; j < foundIds.Count; j++)
             {
-                result.Add(sceneItemInstance);
+                var id = foundIds[j];
+                // Same two-step test as ray picking, against the frustum.
+                if (_catalog.TryGetValue(id, out var sceneItemInstance) && sceneItemInstance.Item.Intersects(boundingFrustum, ref sceneItemInstance.Instance.Transform))  
+                {
+                    result.Add(sceneItemInstance);
+                }
             }
+        }
+        finally
+        {
+            _lock.ExitReadLock();
         }
 
         return result;
