@@ -92,7 +92,7 @@ namespace AlbeDor.Engine3D.VCL.Decorations
         /// <summary>
         /// Spacing changes only once the scale has drifted more than 10 from the last applied
         /// value. Each whole step of 10 adds or removes ln(10) ≈ 2.303; for example, a delta of 25
-        /// adds 2 × 2.303. Repeated zoom-out can drive CellSize to zero or below.
+        /// adds 2 × 2.303. A zoom-out step that would drive CellSize to zero or below is skipped.
         /// </summary>
         private void Update2DGrids(Vector3 camEye, float camScale)
         {
@@ -107,8 +107,12 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             else if (scaleDelta < 0 && scaleDelta < -scaleStep)
             {
                 int scaleRate = (int)(-scaleDelta / scaleStep);
-                Primary2DGrid.CellSize -= (scaleRate * (float)Math.Log(scaleStep));
-                Secondary2DGrid.CellSize = Primary2DGrid.CellSize / 10.0f;
+                float newCellSize = Primary2DGrid.CellSize - (scaleRate * (float)Math.Log(scaleStep));
+                if (newCellSize > 0)
+                {
+                    Primary2DGrid.CellSize = newCellSize;
+                    Secondary2DGrid.CellSize = Primary2DGrid.CellSize / 10.0f;
+                }
                 oldScale = camScale;
             }
         }
