@@ -34,8 +34,9 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             oldDistFromEyeToPlane = distFromEyeToPlane;
 
             items.Add(Axes3D);
-            // Centroids3D is never assigned here, so a null entry is added to the list.
-            items.Add(Centroids3D);
+            // Centroids3D is never assigned here, so it is added only when set.
+            if (Centroids3D != null)
+                items.Add(Centroids3D);
             items.Add(Primary3DGrid);
         }
 
