@@ -62,7 +62,14 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             // Plain GizmoArgs only move the gizmo; arc size and angles change only when
             // RadialGizmoArgs are passed.
             if(vcArgs is not RadialGizmoArgs ringArgs)
+            {
+                UpdateScreenScale(currentPosition);
+                UpdateTransform();
+                CalculateLocalAxes();
+                UpdateComponents();
+                OnVisualStateChanged();
                 return;
+            }
 
             // Scale holds full axis lengths, so halving gives the semi-axes; a scale of 20 by 10
             // gives semi-axes 10 and 5.
