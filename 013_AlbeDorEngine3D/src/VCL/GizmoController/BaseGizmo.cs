@@ -127,7 +127,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
                     axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitZ, -MathF.PI / 2);
                     break;
                 case Direction.MinusX:
-                    axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitX, -MathF.PI / 2);
+                    axisTopTransform = Matrix4x4.CreateFromAxisAngle(Vector3.UnitZ, MathF.PI);
                     break;
                 case Direction.X:
                     break;
@@ -348,8 +348,8 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
                 return;
 
             intersectionPlane = this.GetWorkingPlane(args.Location, currentIntersectedComponent);
-            // Capture relies on GetWorkingPlaneIntersection, which reports success whenever an
-            // object is picked, even if the ray misses the plane.
+            // Capture relies on GetWorkingPlaneIntersection, which reports success only when the
+            // ray meets the plane.
             captured = this.GetWorkingPlaneIntersection(args.Location, out lastIntersectionPosition);
 
             if (captured && (Type == ManipulationTypes.Translate ||
@@ -439,7 +439,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         {
             Ray ray = Viewport.GetPickRay(mouseAbsolutePosition);
             bool intersects = Collision.RayIntersectsPlane(ray, intersectionPlane, out intersectionPosition);
-            return IsObjectPicked || intersects;
+            return intersects;
         }
 
         private Plane GetWorkingPlane(Vector2 mouseAbsolutePosition, GizmoComponentEnum component)
