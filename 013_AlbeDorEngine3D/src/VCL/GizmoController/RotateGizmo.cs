@@ -82,8 +82,8 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
       var dotProduct = Vector3.Dot(intersectionPlane.Normal, Vector3.Cross(vector1, vector2));
       // The sign is taken from which side of the drag plane the cross product points. If the
-      // vectors are parallel, the dot product is 0 and 0/0 gives NaN.
-      angle = (dotProduct / Math.Abs(dotProduct)) * angle; // Add the angle direction
+      // vectors are parallel, the dot product is 0 and the angle becomes 0.
+      angle = (dotProduct > 0 ? 1f : dotProduct < 0 ? -1f : 0f) * angle; // Add the angle direction
 
       bool update = false;
       if (LCMath.IsZero(RotateStep))
