@@ -137,10 +137,10 @@ namespace AlbeDor.Engine3D.VCL.Path {
             if (_node.TryIntersection(ray, out _pointIdUnderMouse)) {
 
             } else if (_pickableArc.TryIntersection(ray, out arcPoint, out arcIndex)) {
-                // For the closing segment of a closed route the index is the last key, so arcIndex
-                // + 1 has no entry in _positions.
+                // For the closing segment of a closed route the index is the last key, so its end
+                // point is the first point.
                 var p1 = _positions[arcIndex];
-                var p2 = _positions[arcIndex + 1];
+                var p2 = _positions.TryGetValue(arcIndex + 1, out var next) ? next : _positions[0];
                 if (GetProjectionPoint(p1, p2, arcPoint, out var projectionPoint)) {
                     var instance = new InstanceData(projectionPoint, Quaternion.Identity, ScreenScale) { Visible = true };
                     _tempNode.AddInstance(arcIndex, instance);
@@ -177,8 +177,8 @@ namespace AlbeDor.Engine3D.VCL.Path {
                     _tempNode.DeleteAllInstances();
                 } else {
                     // With no temp marker the point is appended after the highest key; on an empty
-                    // route Max throws.
-                    int index = _positions.Max(a => a.Key) + 1;
+                    // route it takes key 0.
+                    int index = _positions.Keys.DefaultIfEmpty(-1).Max() + 1;
                     _positions[index] = createPointArgs.Position;
                 }
             } else if (vcArgs is MovePickedPointArgs movePickedPointArgs) {
