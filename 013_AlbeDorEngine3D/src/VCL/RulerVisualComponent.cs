@@ -166,8 +166,10 @@ public class RulerVisualComponent : VCLRuler, IRulerProvider
             (_screenPointB, _screenPointA) = (_screenPointA, _screenPointB);
         }
 
-        // Equal ends give a zero vector and Normalize yields NaN, so the label origin is NaN and
-        // fails the viewport test.
+        // Equal ends give a zero vector that has no direction, so the label sits on the point
+        // itself.
+        if (_screenPointB == _screenPointA)
+            return _screenPointA;
         Vector2 V = Vector2.Normalize(_screenPointB - _screenPointA);
         Vector2 VRight = Vector2.Normalize(new(-V.Y, V.X));
 
