@@ -80,8 +80,14 @@ public partial class LayoutManager : ReactiveObject
 		string filename = SpecialFolders.LayoutFilename;
 		string content = JsonSerializer.Serialize(_settings, new JsonSerializerOptions());
 
-		// Creating the text file replaces any existing layout file. Its directory is not created
-		// here.
+		// Creating the text file replaces any existing layout file. Its directory is created
+		// first if it does not exist yet.
+		string? directory = Path.GetDirectoryName(filename);
+		if (!string.IsNullOrEmpty(directory))
+		{
+			Directory.CreateDirectory(directory);
+		}
+
 		using var writer = File.CreateText(filename);
 		writer.Write(content);
 	}
