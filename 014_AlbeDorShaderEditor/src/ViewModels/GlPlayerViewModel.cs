@@ -11,6 +11,7 @@ using System.Runtime.InteropServices.Marshalling;
 using System.Threading;
 using Avalonia;
 using Avalonia.Media.Imaging;
+using Avalonia.Threading;
 using AlbeDor.ShaderEffects.Gl;
 using ReactiveUI;
 using ReactiveUI.SourceGenerators;
@@ -158,13 +159,17 @@ namespace AlbeDor.ShaderEditor.ViewModels
             _currentShader.UpdateUniforms();
             _fpsStopwatch.Restart();
             var pixels = _currentShader.DrawShader(_iTime, Duration, _effectTime);
-            InstanceDuration = _fpsStopwatch.Elapsed;
-            _durationAccumulator.Enqueue(InstanceDuration.TotalMilliseconds);
+            var elapsed = _fpsStopwatch.Elapsed;
+            _durationAccumulator.Enqueue(elapsed.TotalMilliseconds);
             // Dequeuing at 125 caps the window, so the average covers the last 124 frames.
             if (_durationAccumulator.Count >= 125) {
                 _durationAccumulator.Dequeue();
             }
-            AverageDuration = TimeSpan.FromMilliseconds(_durationAccumulator.Average());
+            var average = TimeSpan.FromMilliseconds(_durationAccumulator.Average());
+            Dispatcher.UIThread.Post(() => {
+                InstanceDuration = elapsed;
+                AverageDuration = average;
+            });
             var bytesPerPixel = GlService.GetBytesPerPixel(_pixelFormat);
             var pixelsCount = pixels?.Length / bytesPerPixel;
             // After a resize the shader output can differ from the new bitmap size. Such frames
@@ -178,7 +183,7 @@ namespace AlbeDor.ShaderEditor.ViewModels
                     }
                     // The bitmap instance is unchanged, so the view must be told explicitly to
                     // redraw it.
-                    this.RaisePropertyChanged(nameof(Bitmap));
+                    Dispatcher.UIThread.Post(() => this.RaisePropertyChanged(nameof(Bitmap)));
                 }
                 
             }
