@@ -402,8 +402,12 @@ public partial class MainViewModel : ViewModelBase
             switch (result)
             {
                 case ConfirmDialogResult.Yes:
-                    // The caller continues after Yes even if the save did not complete.
+                    // The caller continues after Yes only if the save completed.
                     await SaveFile();
+                    if (SourceCode?.IsDirty == true)
+                    {
+                        return false;
+                    }
                     break;
                 case ConfirmDialogResult.No:
                     break;
