@@ -93,7 +93,7 @@ public partial class SourceEditorControl : ReactiveUserControl<SourceCodeViewMod
         int endLine = selection.EndPosition.Line;
         int endCol = selection.EndPosition.Column;
         // normalise so regardless of dragging direction
-        if (startLine > endLine)
+        if (startLine > endLine || (startLine == endLine && startCol > endCol))
         {
             int tl = endLine;
             endLine = startLine;
@@ -172,6 +172,7 @@ public partial class SourceEditorControl : ReactiveUserControl<SourceCodeViewMod
         ThemeName theme = ActualThemeVariantIsDark() ? ThemeName.DarkPlus : ThemeName.LightPlus;
         _registryOptions = new GlslRegistryOptions(theme);
         // A new TextMate installation is made on every theme change or activation.
+        _textMateInstallation?.Dispose();
         _textMateInstallation = _editor.InstallTextMate(_registryOptions, true);
         _textMateInstallation.SetGrammar("source.glsl");
     }
