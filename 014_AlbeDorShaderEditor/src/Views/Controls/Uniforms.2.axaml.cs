@@ -9,7 +9,7 @@ namespace AlbeDor.ShaderEditor.Views.Controls;
 /// Code-behind for the uniform editor panel; the view model supplies all data, and this class only
 /// copies colour text to the clipboard.
 /// </summary>
-public class Uniforms : UserControl
+public partial class Uniforms : UserControl
 {
     public Uniforms()
     {
@@ -32,7 +32,4 @@ public class Uniforms : UserControl
         }
     }
 
-    [global::System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.12.0")]
-    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
-    public void InitializeComponent(bool loadXaml = true) { if (loadXaml) { global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this); } }
 }
