@@ -89,8 +89,8 @@ public class VectorPicker : TemplatedControl
         // below.
         Rescale();
         // 从 value 同步到滑块位置
-        double left = Math.Min(_canvasWidth - _thumbWidth / 2, Math.Max(0, (Value.X - Min.X) / _xScale));
-        double top = Math.Min(_canvasHeight - _thumbHeight / 2, Math.Max(0, (Value.Y - Min.Y) / _yScale));
+        double left = Math.Min(_canvasWidth, Math.Max(0, (Value.X - Min.X) / _xScale)) - _thumbWidth / 2;
+        double top = Math.Min(_canvasHeight, Math.Max(0, (Value.Y - Min.Y) / _yScale)) - _thumbHeight / 2;
         Canvas.SetLeft( _thumb ,left);
         Canvas.SetTop( _thumb , top);
     }
