@@ -50,6 +50,9 @@ public class FormatFromRangeConverter : IValueConverter
                     // Same exponent as StepFromRangeConverter, so the format and the step size
                     // stay in step.
                     var pow = Math.Floor(Math.Log10((max - min) / 100));
+                    // Equal or reversed limits give no usable exponent; use the default format.
+                    if (double.IsNaN(pow) || double.IsInfinity(pow))
+                        return "0.00";
                     // A step of 1 or more needs no decimals.
                     if (pow >= 0)
                         return "0";
