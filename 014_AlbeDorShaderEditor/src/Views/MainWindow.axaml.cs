@@ -60,7 +60,7 @@ public partial class MainWindow : Window
         {
             _layoutSettings.IsMaximized = true;
         }
-        else
+        else if (state != WindowState.Minimized)
         {
             _layoutSettings.IsMaximized = false;
             _layoutSettings.Size = size;
@@ -69,9 +69,9 @@ public partial class MainWindow : Window
 
     private void SaveLayout(PixelPoint point)
     {
-        // Position changes while maximized are ignored so they never overwrite the normal-window
-        // location.
-        if (WindowState != WindowState.Maximized)
+        // Position changes while maximized or minimized are ignored so they never overwrite the
+        // normal-window location.
+        if (WindowState != WindowState.Maximized && WindowState != WindowState.Minimized)
         {
             _layoutSettings.Location = point;
         }
