@@ -63,7 +63,7 @@ public partial class ShaderPreviewWindow : Window
         {
             _layoutSettings.PreviewIsMaximized = true;
         }
-        else
+        else if (state != WindowState.Minimized)
         {
             _layoutSettings.PreviewIsMaximized = false;
             _layoutSettings.PreviewSize = size;
@@ -72,9 +72,9 @@ public partial class ShaderPreviewWindow : Window
 
     private void SaveLayout(PixelPoint point)
     {
-        // Position events fired while maximized are ignored, keeping the last normal screen
-        // location.
-        if (WindowState != WindowState.Maximized)
+        // Position events fired while maximized or minimized are ignored, keeping the last normal
+        // screen location.
+        if (WindowState != WindowState.Maximized && WindowState != WindowState.Minimized)
         {
             _layoutSettings.PreviewLocation = point;
         }
