@@ -200,8 +200,7 @@ namespace AlbeDor.ViewModel.Blocks
         }
 
         /// <summary>
-        /// The bounds checks apply the same way whether or not a projection exists, except that
-        /// without one the reduce direction falls through to the upper-bound check.
+        /// The bounds checks apply the same way whether or not a projection exists.
         /// </summary>
         private bool CanMagnifyProjection(bool reduce)
         {
@@ -211,7 +210,9 @@ namespace AlbeDor.ViewModel.Blocks
                     ? SquareSize > MinSquareSize
                     : SquareSize < MaxSquareSize;
             }
-            return SquareSize < MaxSquareSize;
+            return reduce
+                ? SquareSize > MinSquareSize
+                : SquareSize < MaxSquareSize;
         }
 
         private void MagnifySquareSize(bool reduce)
@@ -364,7 +365,7 @@ namespace AlbeDor.ViewModel.Blocks
             }
 
             // Width is null-propagated, so after the params are cleared it reads 0.
-            NotifyPropertyChanged(nameof(Width));
+            NotifyPropertiesChanged(nameof(Width), nameof(Height), nameof(Projection));
             UpdatePropertyGrid();
         }
 
