@@ -29,7 +29,7 @@ namespace AlbeDor.ViewModel.Blocks
                 return;
 
             // Caption then follows the content's title. Without a view model no handler is
-            // attached, and setting Closed would then fail.
+            // attached.
             contentVM.TitleChange += ContentVM_TitleChange;
         }
 
@@ -63,7 +63,8 @@ namespace AlbeDor.ViewModel.Blocks
                 _closed = value;
                 // Closing the panel deactivates its content; opening it activates the content
                 // again.
-                _contentVM.IsActive = !_closed;
+                if (_contentVM != null)
+                    _contentVM.IsActive = !_closed;
                 IsClosedChanged?.Invoke(this);
                 NotifyPropertyChanged(nameof(Closed));
             }
