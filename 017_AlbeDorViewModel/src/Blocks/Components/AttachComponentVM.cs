@@ -79,6 +79,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                     if (IsVisible) // Set Visible = true
                     {
                         _mouseBox.Transform = AttachToSurface();
+                        _mouseBox.Changed -= AttachToSurfaceBoxOnChanged;
                         _mouseBox.Changed += AttachToSurfaceBoxOnChanged;
                         _mouseBox.Activate();
 
