@@ -73,8 +73,8 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 return;
             }
 
-            // The container is opened before the null check. Hide closes it unconditionally, which
-            // keeps Open and Close paired even when there is nothing to attach.
+            // The container is opened before the null check. Hide closes it unconditionally, and
+            // when there is nothing to attach it is closed again before returning.
             HistoryCommandBuilder.Current.OpenContainer();
             _logicalTree.StartTransformation();
 
@@ -82,7 +82,11 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _selection.Update(new LCSceneObject[] { _attachObj });
 
             if (_attachObj == null)
+            {
+                HistoryCommandBuilder.Current.CloseContainer();
+                _logicalTree.EndTransformation();
                 return;
+            }
 
             Transforms transform = AttachToSurface();
             if (transform != null)
