@@ -229,13 +229,13 @@ namespace AlbeDor.ViewModel.Blocks.Components
         {
             Hide();
 
-            // Hides in these modes, and also while a pivot is selected, so in pivot mode a
-            // selection change leaves the handle hidden.
+            // Hides in these modes, and also while no pivot is selected, so only in pivot mode
+            // does a selection change reshow the handle.
             if (_selection.Type == SelectionType.None 
                 || _manipulationType == ManipulationTypes.None
                 || _manipulationType == ManipulationTypes.PointEdit
                 || _manipulationType == ManipulationTypes.Direction
-                || _isPivotSelected)
+                || !_isPivotSelected)
                 return;
 
             Show();
