@@ -90,13 +90,6 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 return;
             }
 
-            if (!IsEditable)
-            {
-                _lamps?.Clear();
-                _lampPositions?.Clear();
-                return;
-            }
-
             _lamps = _selection.Lamps;
             SetGizmoStep();
 
@@ -451,7 +444,8 @@ namespace AlbeDor.ViewModel.Blocks.Components
             if (!IsEditable)
             {
                 Raster = _selection.Objects.OfType<Raster>().FirstOrDefault();
-                Show();
+                if (Raster != null)
+                    Show();
             }
         }
 
