@@ -168,6 +168,8 @@ public class EffectPreviewViewModel : BlockVM, IDisposable {
                 var r = PreviewRasters.Find(a => a.Name == prevRaster.Name, f => f);
                 if (r != null) {
                     SelectedRaster = r;
+                } else {
+                    SelectedRaster = null;
                 }
             }
 
