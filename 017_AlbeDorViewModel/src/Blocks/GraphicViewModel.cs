@@ -737,7 +737,7 @@ namespace AlbeDor.ViewModel.Blocks
             {
                 _sceneManager.CameraToObject(_sceneManager.LastInstanceUnderCursor, mode);
             }
-            else if (_lastPickedInstanceId < 0)
+            else if (_lastPickedInstanceId <= 0)
             {
                 _sceneManager.CameraToBoundingBox(_selection.Type == SelectionType.None ? BoundingBox.Zero : _selection.GetBounds(),
                     mode);
@@ -825,9 +825,9 @@ namespace AlbeDor.ViewModel.Blocks
             if (!_sceneManager.Engine.SetWindow(IntPtr, out var error))
             {
                 _logger.Error("Error: Engine init error: " + error);
-                LoadingMessage = Resources.NotInitialized3D;
                 EngineIsInitialized = false;
                 IsLoading = false;
+                LoadingMessage = Resources.NotInitialized3D;
                 return;
             }
 
@@ -859,6 +859,10 @@ namespace AlbeDor.ViewModel.Blocks
             // is raised. IsLoading then clears because its setter reads this field.
             _isEngineInitialized = true;
             IsLoading = false;
+            if (_currentRoom != null)
+            {
+                RoomStateOnChange();
+            }
         }
 
         /// <summary>
