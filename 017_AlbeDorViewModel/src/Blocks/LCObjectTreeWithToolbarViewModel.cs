@@ -179,9 +179,12 @@ namespace AlbeDor.ViewModel.Blocks
 
             // Only buttons whose Value is a FilterType contribute types. The frozen and hidden
             // buttons have no Value, and OfType drops them.
+            var frozenButton = _typeFilterButtons.FirstOrDefault(a => a.Value is not FilterType && a.Caption == Resources.FilterMenu_Frozen);
+            var hiddenButton = _typeFilterButtons.FirstOrDefault(a => a.Value is not FilterType && a.Caption == Resources.FilterMenu_Hidden);
             EntitiesFilter = new EntitiesTreeFilter
                 (_typeFilterButtons.Where(a => a.IsChecked).Select(a => a.Value).OfType<FilterType>().ToList(),
-                _entitiesFilter.ShowFreezeItems, _entitiesFilter.ShowHiddenItems, false);
+                frozenButton?.IsChecked ?? _entitiesFilter.ShowFreezeItems,
+                hiddenButton?.IsChecked ?? _entitiesFilter.ShowHiddenItems, false);
 
             _typeFilterButtons.ForEach(a => a.PropertyChanged += TypeFilterButtonPropertyChanged);
         }
