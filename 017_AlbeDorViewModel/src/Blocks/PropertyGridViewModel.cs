@@ -45,7 +45,7 @@ namespace AlbeDor.ViewModel.Blocks
             if (_viewModel != null)
             {
                 _viewModel.Refresh -= _viewModel_Refresh;
-                if (_viewModel is IDisposable disposable)
+                if (_viewModel is IDisposable disposable && !ReferenceEquals(_viewModel, viewModel))
                 {
                     disposable.Dispose();
                 }
@@ -118,11 +118,19 @@ namespace AlbeDor.ViewModel.Blocks
             if (name.Contains('.'))
             {
                 var parts = name.Split(".".ToCharArray());
-                foreach (var part in parts)
+                for (int i = 0; i < parts.Length; i++)
                 {
-                    property = TypeDescriptor.GetProperties(obj).Find(part, false);
-                    if (property != null)
-                        obj = property.GetValue(obj);
+                    property = TypeDescriptor.GetProperties(obj).Find(parts[i], false);
+                    if (property != null && i < parts.Length - 1)
+                    {
+                        var next = property.GetValue(obj);
+                        if (next == null)
+                        {
+                            property = null;
+                            break;
+                        }
+                        obj = next;
+                    }
                 }
             }
             else
