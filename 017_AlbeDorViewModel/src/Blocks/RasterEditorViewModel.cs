@@ -398,7 +398,7 @@ namespace AlbeDor.ViewModel.Blocks
                 } else if (step.Z > 0)
                 {
                     dimX = 2;
-                    dimY = 0;
+                    dimY = (dim[0] > dim[1]) ? 0 : 1;
                 }
                 else
                 {
@@ -449,16 +449,15 @@ namespace AlbeDor.ViewModel.Blocks
 		#endregion Regular
 
 		/// <summary>
-		/// async void: RastMan.TempRaster and _tempRaster are set synchronously, so HasTempObject
-		/// is true at once. SetRaster and its notifications run later on a pool thread, and
-		/// exceptions there are not observed by callers.
+		/// RastMan.TempRaster and _tempRaster are set first, so HasTempObject is true at once.
+		/// SetRaster and its notifications then run on the calling thread.
 		/// </summary>
-		private async void SetTempObj(Raster temp)
+		private void SetTempObj(Raster temp)
 		{
 			RastMan.TempRaster = _tempRaster = temp;
 
 
-            await Task.Run(() => { SetRaster(temp); });
+            SetRaster(temp);
 			
 		}
 
