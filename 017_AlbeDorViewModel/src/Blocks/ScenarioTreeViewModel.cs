@@ -46,8 +46,8 @@ namespace AlbeDor.ViewModel.Blocks {
             
             Name = "ScenarioTreeViewModel";
             _factory = new FactoryScenarioTreeItem(scenarioManager, scenarioPlayer, _interactionService);
-            // This subscription is undone only in the finalizer.
-            scenarioManager.ObjectsUpdated += OnUpdateObjects;
+            // Held weakly, so the long-lived manager does not keep this view model alive.
+            System.Windows.WeakEventManager<ScenarioManager, UpdateObjectsEventArgs>.AddHandler(scenarioManager, nameof(ScenarioManager.ObjectsUpdated), OnUpdateObjects);
             _removeCommand = new RemoveSelectedLCObjectsCmd(selection, roomManager);
             SetTreeViewSettings();
 
