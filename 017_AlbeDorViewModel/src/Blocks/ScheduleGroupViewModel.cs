@@ -59,10 +59,8 @@ public class ScheduleGroupViewModel : BlockVM
         _settingsService = settingsService;
         _applicationSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
 
-        // The setter rebuilds ListVms when groups exist, so ListVms must be created after this
-        // line only if it is not used by that rebuild; here it is still null, so a non-empty group
-        // list at construction depends on the setter reaching ListVms before it is assigned below.
-        ScheduleGroups = _scheduleManager.GetScheduleGroups().ToObservableCollection();
+        // The setter rebuilds ListVms and refreshes the Up and Down commands when groups exist,
+        // so the groups are assigned only after ListVms and the commands have been created.
         ListVms = new ObservableCollection<LCScheduleGroupVM>();
         Scenarios = _scenarioManager.GetPrimitives<Scenario>();
         NewGroupCommand = new Command(() => { CreateNewGroup(); });
@@ -70,6 +68,7 @@ public class ScheduleGroupViewModel : BlockVM
         DownCommand = new Command(OnDownCommand, CanDownCommand);
         EditCurrentGroupCommand = new RelayCommand(OnEditGroup);
         RemoveGroupCommand = new Command(() => { DeleteSelectedGroup(); });
+        ScheduleGroups = _scheduleManager.GetScheduleGroups().ToObservableCollection();
         _applicationSettings.SettingChanged += _applicationSettings_SettingChanged;
     }
 
@@ -228,11 +227,23 @@ public class ScheduleGroupViewModel : BlockVM
         set
         {
             _scheduleGroups = value;
-            // An empty list skips the rebuild, so ListVms keeps the previous groups and
-            // SelectedGroup stays on the last one.
+            // An empty list skips the rebuild and instead clears ListVms and the selection.
             if (_scheduleGroups.Count > 0)
             {
                 MakeVmForControls();
+            }
+            else
+            {
+                IsPlayEnabled = false;
+                foreach (var scheduleGroupVM in ListVms)
+                {
+                    scheduleGroupVM.Changed -= GroupVMOnChanged;
+                }
+                ListVms.Clear();
+                _selectedGroup = null;
+                NotifyPropertyChanged(nameof(SelectedGroup));
+                UpCommand.OnCanExecuteChanged();
+                DownCommand.OnCanExecuteChanged();
             }
             NotifyPropertyChanged(nameof(ScheduleGroups));
         }
@@ -464,6 +475,7 @@ public class ScheduleGroupViewModel : BlockVM
     /// </summary>
     private void DeleteSelectedGroup()
     {
+        if (SelectedGroup == null) return;
         if (_interactionService.ShowMessageBox(
                 Resources.Cmd_RemoveScheduleGroupConfirm,
                 Resources.ApplicationName,
