@@ -233,7 +233,7 @@ namespace AlbeDor.ViewModel.Commands
                     // From here ind points at the effect after the one that contains the drop
                     // time.
                     ind++;
-                    if (effectList.Count() > ind + 1)
+                    if (effectList.Count() > ind)
                     {
                         var next = effectList.ElementAt(ind);
                         long start_next = next.Key;
