@@ -56,6 +56,8 @@ internal class ReplaceSceneObjectsCmd : CustomCommand
     _logicalTree.AddResources(obj.Geometry, obj.Materials);
 
     var newObject = obj.SaveLoadObjects.OfType<LCSceneEntity>().FirstOrDefault();
+    if (newObject == null)
+      return;
     var layerObjectsToReplace = new Dictionary<Layer, List<LCSceneObject>>();
     foreach (LCSceneObject objectToReplace in _selection.TransformationObjects)
     {
