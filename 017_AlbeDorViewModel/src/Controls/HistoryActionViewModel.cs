@@ -53,12 +53,12 @@ namespace AlbeDor.ViewModel.Controls
             if(isUndoList)
             {
                 Footer = UI.Resources.UndoActions;
-                _historyManager.UndoCommandsChanged += HistoryManager_CommandsChanged;
+                WeakEventManager<HistoryManager, EventArgs>.AddHandler(_historyManager, nameof(HistoryManager.UndoCommandsChanged), HistoryManager_CommandsChanged);
             }
             else
             {
                 Footer = UI.Resources.RedoActions;
-                _historyManager.RedoCommandsChanged += HistoryManager_CommandsChanged;
+                WeakEventManager<HistoryManager, EventArgs>.AddHandler(_historyManager, nameof(HistoryManager.RedoCommandsChanged), HistoryManager_CommandsChanged);
             }
             // Filled once here so the list is populated before the first change event arrives;
             // Invoke runs it synchronously on the UI thread.
