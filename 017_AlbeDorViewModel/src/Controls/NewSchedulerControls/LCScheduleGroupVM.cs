@@ -152,8 +152,8 @@ public class LCScheduleGroupVM : Notifier
         get => Model.Description;
         set
         {
-            // This throws if the current Description is null.
-            if (Model.Description.Equals(value))
+            // The current Description may be null.
+            if (string.Equals(Model.Description, value))
                 return;
             Model.Description = value;
             Changed?.Invoke(this, EventArgs.Empty);
