@@ -220,11 +220,13 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
                     {
                         // Assumes a selected task with a scenario; IsPlayEnabled is the gate the
                         // view uses before setting this.
+                        _playingScheduleItem = _selectedScheduleItem;
                         _scenarioPlayer.Initialize(_selectedScheduleItem.Scenario);
                         _scenarioPlayer.Start();                        
                     }
                     else
                     {
+                        _playingScheduleItem = null;
                         _scenarioPlayer.Stop(true);
                         NoPlayingAndNextForPlay();
                     }
@@ -433,7 +435,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
 
             // Only a natural end counts: a task was playing, progress is back at 0, playback
             // stopped and auto-advance is active.
-            if (_playingScheduleItem != null && ElapsedTicks == 0 && !_isPlay && Enabled)
+            if (_playingScheduleItem != null && ElapsedTicks == 0 && !_isPlay && !Enabled)
             {
                 var nextIndex = ScheduleItems.IndexOf(_playingScheduleItem);
                 // Looped tasks replay themselves unless their scenario is zero length, which would
@@ -451,6 +453,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
                     {
                         SelectedScheduleItems.Clear();
                         SelectedScheduleItems.Add(ScheduleItems[nextIndex]);
+                        SelectedScheduleItem = ScheduleItems[nextIndex];
                         IsPlay = true;
                         return;
                     });
