@@ -96,6 +96,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
                     UpCommand.OnCanExecuteChanged();
                     DownCommand.OnCanExecuteChanged();
                     RemoveCommand.OnCanExecuteChanged();
+                    RenameCommand.OnCanExecuteChanged();
                     // Exactly one row carries IsSelected after this.
                     foreach (var row in ListItems)
                     {
@@ -233,14 +234,17 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
             {
                 try
                 {
+                    var removed = SelectedItem;
+                    var removedIndex = ListItems.IndexOf(SelectedItem);
                     ListItems.Remove(SelectedItem);
                     for (int i = 0; i < ListItems.Count; i++)
                     {
                         ListItems[i].Index = i;
                     }
-                    // SelectedItem still references the removed row here, so listeners receive the
-                    // deleted schedule.
-                    ScheduleDeletedFromGroup?.Invoke(SelectedItem);
+                    // The selection moves to the neighbouring row before listeners receive the
+                    // deleted schedule, so a list they rebuild keeps that row selected.
+                    SelectedItem = ListItems.ElementAtOrDefault(Math.Min(removedIndex, ListItems.Count - 1));
+                    ScheduleDeletedFromGroup?.Invoke(removed);
                 }
                 catch (Exception ex)
                 {
