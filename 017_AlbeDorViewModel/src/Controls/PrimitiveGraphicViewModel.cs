@@ -189,6 +189,7 @@ namespace AlbeDor.ViewModel.Controls
                 LoadingMessage = UI.Strings.Resources.NotInitialized3D;
                 return false;
             }   
+            IsEngineInitialized = true;
             EngineInitialized?.Invoke(this, EventArgs.Empty);
             return true;
         }
