@@ -50,11 +50,12 @@ namespace AlbeDor.ViewModel.Controls.ScenarioTimeline.Lines
         }
 
         /// <summary>
-        /// Replaces the whole list with new task lines; lines from an earlier build are not
-        /// unhooked or disposed here.
+        /// Replaces the whole list with new task lines; lines from an earlier build are
+        /// unhooked and disposed here.
         /// </summary>
         private void UpdateItemSource(Scenario scenario)
         {
+            _tasks?.ForEach(a => { a.IntervalChanged -= NewLine_IntervalChanged; a.Dispose(); });
             _tasks = new List<TaskLine>();
 
             foreach (var item in scenario.ScenarioTasks)
