@@ -39,8 +39,8 @@ public abstract class SequenceTimeline<T, V> : TimeLine
         _items = model.StartToEntityDictionary
             .Select(pair => CreateItem(pair.Value, pair.Key, pair.Value.Id == magnifyItemId))
             .ToList();
-        // Item interval changes are forwarded to the row; Dispose detaches this handler again, so
-        // items added later without it do not raise it.
+        // Item interval changes are forwarded to the row; Dispose detaches this handler again, and
+        // items added later are subscribed when they are created.
         _items.ForEach(i => i.IntervalChanged += I_IntervalChanged);
         TimeLineItems = new ObservableCollection<ITimelineItem>(_items);
 
@@ -215,6 +215,7 @@ public abstract class SequenceTimeline<T, V> : TimeLine
             else
             {
                 itemsById[id] = CreateItem(Value, Start);
+                itemsById[id].IntervalChanged += I_IntervalChanged;
                 _items.Add(itemsById[id]);
                 TimeLineItems.Add(itemsById[id]);
             }
