@@ -59,6 +59,7 @@ public class UnitLine : TimeLine
             if (_tracks.All(a => a.Id != track.Id))
             {
                 var trackLine = new TrackLine(track, this, ScenarioManager);
+                trackLine.IntervalChanged += I_IntervalChanged;
                 _tracks.Add(trackLine);
                 TimeLineItems.Add(trackLine);
             }
