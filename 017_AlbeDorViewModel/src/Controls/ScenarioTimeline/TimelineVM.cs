@@ -176,6 +176,7 @@ namespace AlbeDor.ViewModel.Controls.ScenarioTimeline
         private void SetRuler(long min, long max)
         {
             Ruler = new Range<long>(min, max);
+            NotifyPropertyChanged(nameof(Ruler));
         }
 
         private void SetElapsedTicks(long time)
