@@ -314,17 +314,18 @@ public class LuminaryViewModel : BusyViewModel
     }
 
     /// <summary>
-    /// Loads on a worker thread. A newer call cancels the previous token, and a cancelled or
-    /// mismatched load leaves loadedModel null, which SetLamp treats as "clear the preview".
+    /// Loads on a worker thread. A newer call cancels the previous token and a cancelled load is
+    /// dropped; a mismatched load leaves loadedModel null, which SetLamp treats as "clear the preview".
     /// </summary>
     private void Load(RepositoryItemVM selected)
     {
         IsBusy = true;
             
-        // The old source is cancelled but not disposed; the task reads _tokenSource at run time,
-        // so it sees the newest source, not the one it started with.
+        // The old source is cancelled but not disposed; the task keeps the token it started with,
+        // so it sees its own cancellation.
         _tokenSource?.Cancel();
         _tokenSource = new CancellationTokenSource();
+        CancellationToken token = _tokenSource.Token;
 
         SaveLoadDto loadedModel = null;
 
@@ -332,7 +333,7 @@ public class LuminaryViewModel : BusyViewModel
         {
             try
             {
-                if(_tokenSource.IsCancellationRequested || selected == null)
+                if(token.IsCancellationRequested || selected == null)
                 {
                     return;
                 }
@@ -349,7 +350,7 @@ public class LuminaryViewModel : BusyViewModel
 
                 lamp.Name = selected.Name;
 
-                if (_tokenSource.IsCancellationRequested)
+                if (token.IsCancellationRequested)
                 {
                     return;
                 }
@@ -369,9 +370,14 @@ public class LuminaryViewModel : BusyViewModel
                 _interactionService.ShowErrorBox(Resources.UnableLoadFile, Resources.Error);
                 loadedModel = null;
             }
-        }, _tokenSource.Token)
+        }, token)
             .ContinueWith(_ =>
             {
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
+
                 SetLamp(loadedModel);
                 IsBusy = false;
             });
