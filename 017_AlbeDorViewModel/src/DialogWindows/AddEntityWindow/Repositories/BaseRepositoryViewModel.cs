@@ -82,7 +82,7 @@ public abstract class BaseRepositoryViewModel : BusyViewModel, ICategoryReposito
             // Values not in SourceItems are silently ignored, so a foreign item cannot become
             // selected; null always clears the selection. SourceItems must be set before a
             // non-null value is assigned.
-            if (SourceItems.Contains(value) || value == null)
+            if (value == null || SourceItems.Contains(value))
             {
                 selectedItem = value;
                 NotifyPropertyChanged(nameof(SelectedItem));
