@@ -533,9 +533,8 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
 
         private void UpdateEffect()
         {
-            // The tick is reset while _previewEffect still refers to the old effect. A manual
-            // reset therefore renders frame 0 of the old effect once.
-            CurrentPreviewTick = 0;
+            // The tick is reset after _previewEffect refers to the new effect, and a paused
+            // preview then renders frame 0 of the new effect.
             var prevEffect = _previewEffect;
             if (SelectedItem == null)
             {
@@ -557,6 +556,11 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
                 // Puts the new effect at offset 0 on the temporary track in place of the previous
                 // one, so the track holds only the previewed effect.
                 HistoryCommandBuilder.Current.ChangeSequenceCommand(_parent, new Dictionary<Effect, long>() { { _previewEffect, 0 } }, prevEffect != null ? new Dictionary<Effect, long>() { { prevEffect, 0 } } : null);
+            }
+            CurrentPreviewTick = 0;
+            if (!IsPreviewPlaying)
+            {
+                UpdatePreview(0, _previewEffect);
             }
         }
 
@@ -644,10 +648,9 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
 
         private void DoPreviewTimer(object state)
         {
-            // Re-arming first keeps the timer in one-shot mode, so each tick schedules the next
+            // Re-arming last keeps the timer in one-shot mode, so each tick schedules the next
             // one and two callbacks never overlap even if rendering a frame takes longer than 40
             // ms.
-            _previewTimer.Change(PreviewInterval, -1);
             UpdatePreview(CurrentPreviewTick, _previewEffect);
             // The preview advances 40 ticks per 40 ms timer period, so ticks run at wall-clock
             // milliseconds.
@@ -666,6 +669,10 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
                 {
                     StopPreviewPlayer();
                 }
+            }
+            if (IsPreviewPlaying)
+            {
+                _previewTimer.Change(PreviewInterval, -1);
             }
         }
 
