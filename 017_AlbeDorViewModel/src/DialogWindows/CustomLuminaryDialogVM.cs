@@ -476,7 +476,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                     Array.Sort(values);
                     size = new Vector3(values[2], values[0], values[1]);
                 }
-                else size = new Vector3(width, length, height);
+                else size = new Vector3(width, height, length);
                 customLamp.Children.ForEach(x => x.OriginalScale = size);
             }
             _repositoryLampVM.Model.Id = Guid.NewGuid();
