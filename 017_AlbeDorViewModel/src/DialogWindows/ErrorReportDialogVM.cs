@@ -55,7 +55,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         bool ValidateEmail(string email)
         {
             if(string.IsNullOrEmpty(email)) return false;
-            var regex = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$");
+            var regex = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,}$");
             return regex.IsMatch(email);
         }
 
