@@ -117,8 +117,8 @@ namespace AlbeDor.ViewModel.DialogWindows
                 _subjVM = null;
             }
 
-            Model3DVM = null;
             SetSubject(null, false, true);
+            Model3DVM = null;
             PropertyGridVM = null;
 
             _logicalTree.Engine.Dispose();
@@ -126,7 +126,8 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void ConverterSettings_SettingChanged(object? sender, System.EventArgs e)
         {
-            FileTreeOnSelectedChanged(CurrentFile);
+            if (File.Exists(CurrentFile))
+                FileTreeOnSelectedChanged(CurrentFile);
         }
 
         public string CurrentFile
@@ -278,13 +279,13 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         void FileTreeOnSelectedChanged(string fullName)
         {
-            // The wait indicator is shown on the UI thread before the file check, so a missing
-            // file throws with the indicator still open.
-            Application.Current.Dispatcher.Invoke(ShowWaitIndicator);
+            // The wait indicator is shown on the UI thread after the file check, so a missing
+            // file throws before the indicator opens.
             if (File.Exists(fullName) == false)
             {
                 throw new ArgumentException(fullName);
             }
+            Application.Current.Dispatcher.Invoke(ShowWaitIndicator);
             IsBusy = true;
             Model3DVM.IsLoading = true;
             Task.Run((() =>
