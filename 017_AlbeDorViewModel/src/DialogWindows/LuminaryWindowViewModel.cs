@@ -214,8 +214,13 @@ namespace AlbeDor.ViewModel.DialogWindows
             // to be non-null there.
             if (Model3DVM.Lamp == null)
             {
-                // This assumes _selectedSubject is non-null. CanDoAttach guards the command path,
-                // but a left click in the 3D view reaches this method without that check.
+                // A left click in the 3D view reaches this method without CanDoAttach, so a
+                // missing selection is ignored here.
+                if (_selectedSubject == null)
+                {
+                    return;
+                }
+
                 obj = _selectedSubject.SaveLoadObjects.OfType<LCLamp>().FirstOrDefault();
                 Model3DVM.Lamp = obj;
             }
