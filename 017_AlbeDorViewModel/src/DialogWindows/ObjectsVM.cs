@@ -144,6 +144,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             if (RepositoryVM != null)
             {
                 RepositoryVM.SelectionChanged -= RepositoryVMSelectionChanged;
+                RepositoryVM.BusyChanged -= RepositoryVMBusyChanged;
                 RepositoryVM = null;
             }
 
