@@ -79,7 +79,6 @@ namespace AlbeDor.ViewModel.DialogWindows
                 FriCheck = SelectedWeekDays.HasFlag(WeekDays.FRI);
             }
             Repeat = param.IsLooped;
-            Repeat = true;
             // Rebuilding from Ticks gives a DateTime with Kind Unspecified, whatever the Kind of
             // the source.
             Time = new DateTime(param.Time.Ticks);
