@@ -141,9 +141,9 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             fileDialog.Filter = Resources.FileDialog_image_filter_skybox;
             if (fileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (fileDialog.CheckFileExists)
+                if (string.Equals(Path.GetDirectoryName(Path.GetFullPath(fileDialog.FileName)), Path.GetFullPath(rootFolder), StringComparison.OrdinalIgnoreCase))
                 {
-                    hdrImagePath = fileDialog.FileName;
+                    hdrImagePath = Path.GetFileName(fileDialog.FileName);
                 }
                 else
                 {
@@ -321,6 +321,11 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         /// </summary>
         private void SavePreset(object o)
         {
+            if (_selectedPreset == null)
+            {
+                return;
+            }
+
             string name = GetName(_selectedPreset.Name);
             _envLightSettings.FixNewPreset(name);
             UpdatePresets();
