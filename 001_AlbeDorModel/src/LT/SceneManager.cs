@@ -376,7 +376,9 @@ namespace AlbeDor.Model.LT {
 				GetPrimitives<LCSceneObject>().ForEach((LCSceneObject x) => { x.Clear(); });
 				ClearLcObjectsList();
 				Engine.Clear();
-				_instanceIdBySceneEntity.Clear();
+				lock (_objectLock) {
+					_instanceIdBySceneEntity.Clear();
+				}
 
 				ResourceCache.ClearCache();
 				OnObjectsUpdated(null, InformAction.RemoveAll);
