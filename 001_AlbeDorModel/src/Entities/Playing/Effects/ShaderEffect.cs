@@ -266,9 +266,12 @@ namespace AlbeDor.Model.Entities.Playing.Effects
 
         private void UpdateAllUniforms()
         {
-            foreach (var uniform in _shader.Uniforms)
+            using (_lock.EnterScope())
             {
-                _updatedUniforms.Enqueue(uniform);
+                foreach (var uniform in _shader.Uniforms)
+                {
+                    _updatedUniforms.Enqueue(uniform);
+                }
             }
         }
 
