@@ -141,6 +141,7 @@ public class LCCustomLamp : LCLamp
             IesRelativeFilePath = IesRelativeFilePath,
             LampDescriptor = LampDescriptor,
             IsAlwaysFixed = IsAlwaysFixed,
+            CastShadows = CastShadows,
             IsLuminarySurface = IsLuminarySurface,
             LampImages = LampImages.ToList(),
             LightColor = LightColor,
