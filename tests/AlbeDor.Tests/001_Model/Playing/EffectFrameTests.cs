@@ -1,7 +1,9 @@
 using AlbeDor.CommonEntities.Color;
+using AlbeDor.Core.Services.VersionControlEx;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.Entities.Playing.Effects.Enums;
+using AlbeDor.Model.LT;
 using AlbeDor.Model.Utils.Collections;
 using Emgu.CV;
 using Xunit;
@@ -80,6 +82,15 @@ public class EffectFrameTests
         Assert.Equal(first.Colors.OrderBy(x => x.Key.X * 8 + x.Key.Y), again.Colors.OrderBy(x => x.Key.X * 8 + x.Key.Y));
         Assert.Contains(CompositeColor.GreenColor, first.Colors.Values);
         Assert.Contains(CompositeColor.BlackColor, first.Colors.Values);
+    }
+
+    [Fact]
+    public void Fill_CopiedWithRandomAngles_DrawsItsLaterPeriods()
+    {
+        var fill = Canvas(new Fill { Id = 4, FillStyle = FillStyles.OneSide, Repeat = 3, IsRandomAngle = true }, 2, 2, 300);
+        var copy = (Fill)fill.Clone(new ScenarioManager(new VersionControlManager(), null), null);
+
+        Assert.True(copy.TryGetFrame(250, out _));
     }
 
     [Fact]
