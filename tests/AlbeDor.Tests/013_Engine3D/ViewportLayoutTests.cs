@@ -1,0 +1,25 @@
+using AlbeDor.CommonEntities.Enums;
+using AlbeDor.Engine3D.CameraManagement;
+using AlbeDor.Engine3D.CameraManagement.Layouts;
+using AlbeDor.Engine3D.CameraManagement.Settings;
+using Xunit;
+
+namespace AlbeDor.Tests.Engine3D;
+
+public class ViewportLayoutTests
+{
+    [Fact]
+    public void SettingsMaximizingAPaneTheLayoutLacksKeepItsActivePane()
+    {
+        var settings = new ViewportLayoutSettingsManager().Layouts.First(x => x.ViewportLayoutType == ViewportsLayoutType.FourPanes);
+        var layout = new FourPanesLayout(CameraFeatures.Full, settings, _ => { });
+        var active = layout.GetActiveViewport();
+
+        // Saved by a layout with more panes than this one.
+        settings.MaximizedViewPortId = 5;
+        settings.RaiseSettingsLoaded();
+
+        Assert.Same(active, layout.GetActiveViewport());
+        Assert.False(layout.IsActiveViewportMaximized());
+    }
+}
