@@ -1,7 +1,9 @@
 using System.Numerics;
 using AlbeDor.CommonEntities.Enums;
 using AlbeDor.Engine3D.CameraManagement;
+using AlbeDor.Engine3D.CameraManagement.Cameras;
 using AlbeDor.Engine3D.CameraManagement.Settings;
+using AlbeDor.Engine3D.Entities.Enums;
 using AlbeDor.Mathematics;
 using Xunit;
 
@@ -80,5 +82,17 @@ public class ViewportCameraTests
 
         Assert.Equal(2f, viewport.GetScreenScale(Vector3.Zero), 3);
         Assert.Equal(1f, viewport.GetScreenScale(new Vector3(0, 0, 15)), 3);
+    }
+
+    [Fact]
+    public void APlanViewZoomsInItsDefaultState()
+    {
+        // The eye stands straight above the target at the origin.
+        var camera = new Camera2D(CameraProjectionType.Ortho, CameraViewType.Top, CameraSettings.Default2DTopLook);
+        var clipSize = camera.GetClipSize();
+
+        camera.Zooming(120, 1); // one wheel notch in
+
+        Assert.Equal(clipSize * 0.9f, camera.GetClipSize(), 3);
     }
 }
