@@ -257,11 +257,20 @@ public class SceneSpatialIndex
     /// </summary>
     public (int instances, int triangles) GetStatistic()
     {
-        var instances = _catalog.Count;
+        var instances = 0;
         var triangles = 0;
-        foreach (var value in _catalog.Values)
+        _lock.EnterReadLock();
+        try
         {
-            triangles += value.Item.TrianglesCount;
+            instances = _catalog.Count;
+            foreach (var value in _catalog.Values)
+            {
+                triangles += value.Item.TrianglesCount;
+            }
+        }
+        finally
+        {
+            _lock.ExitReadLock();
         }
 
         return (instances, triangles);
