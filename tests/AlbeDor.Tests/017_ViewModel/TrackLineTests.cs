@@ -89,6 +89,19 @@ public class TrackLineTests
     }
 
     [Fact]
+    public void EffectDroppedInTheNextToLastEffect_LandsAfterTheLastEffectThatOverlapsIt()
+    {
+        var lightsLine = new TrackLine(_lights, _scenarios);
+        var blueItem = lightsLine.TimeLineItems.Single(i => i.Id == _blue.Id);
+        blueItem.Start = 800;
+        lightsLine.StopMovingBorder(blueItem, isRight: false, canCreateTransition: true);
+
+        lightsLine.Drop(_white, 500, isCopy: false);
+
+        Assert.Equal(2000, _lights.GetStartOfPlayItem(_white.Id));
+    }
+
+    [Fact]
     public void CopiedEffect_IsANewEffectOfTheScenario_AndTheOriginalStays()
     {
         var facadeLine = new TrackLine(_facade, _scenarios);
