@@ -172,7 +172,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             get => _selectedItem;
             set
             {
-                if (SourceItems.Contains(value) || value == null)
+                if (value == null || SourceItems.Contains(value))
                 {
                     _selectedItem = value;
                     if (_selectedItem != null)
