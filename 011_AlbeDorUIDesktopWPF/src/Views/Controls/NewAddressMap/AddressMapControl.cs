@@ -162,9 +162,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
                 {
                     foreach (AddressMapData item in e.NewItems)
                     {
-                        // The bound is inclusive: the last address (StartAddress + CellsCount - 1)
-                        // may equal RowsCount * ColumnsCount, one past the last 0-based address.
-                        if (item.StartAddress + item.CellsCount - 1 > RowsCount * ColumnsCount)
+                        // The last address (StartAddress + CellsCount - 1) must stay below
+                        // RowsCount * ColumnsCount, since addresses are 0-based.
+                        if (item.StartAddress + item.CellsCount - 1 >= RowsCount * ColumnsCount)
                         {
                             throw new InvalidDataException("The address is larger than AddressMap size");
                         }
@@ -458,7 +458,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
                 return;
             }
 
-            if (addressMapData.StartAddress + addressMapData.CellsCount - 1 > RowsCount * ColumnsCount)
+            if (addressMapData.StartAddress + addressMapData.CellsCount - 1 >= RowsCount * ColumnsCount)
             {
                 throw new InvalidDataException("The address is larger than AddressMap size");
             }
