@@ -41,7 +41,7 @@ namespace Talneto.ControlX.Entities.Scenarios
             List<ScenarioItem> currentItems = GetCurrentItems(tick);
             List<(MixingType mixing, ScenarioFrame frame, float opacity)> frames = new List<(MixingType, ScenarioFrame, float)>();
            
-            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick);
+            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick - StartAt);
             foreach (ScenarioItem item in currentItems)
             {
                 // Tracks get the unit's tick unshifted, and each Track shifts it by its own clips'
