@@ -77,7 +77,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                 return false;
             }
 
-            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick);
+            float currentLevel = riseFadeLevel * GetLevelByRiseAndFade(tick - StartAt);
 
             if(currentItems.Count == 1)
             {
