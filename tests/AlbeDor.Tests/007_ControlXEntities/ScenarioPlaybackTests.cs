@@ -55,6 +55,25 @@ public class ScenarioPlaybackTests
     }
 
     [Theory]
+    [InlineData(1050, 100)] // half way through the track's 100-tick rise
+    [InlineData(1500, 200)] // full
+    [InlineData(1900, 100)] // half way through the unit's 200-tick fade
+    public void SecondUnit_PlaysOnTheTasksTimeline_AndRisesAndFadesFromItsOwnStart(long tick, byte red)
+    {
+        var scenario = BuildScenario(new StaticColor { Id = 10, Duration = 1000, BackgroundColor = CompositeColor.BlackColor });
+        var task = scenario.Items[0];
+        // As the export builds it: the second unit starts where the first ends, and its track and
+        // clip stand on the task's timeline too.
+        var unit = new Unit { Id = 5, Parent = task, UseParentRaster = true, StartAt = 1000, Fade = 200 };
+        var track = new Track { Id = 6, Parent = unit, UseParentRaster = true, Opacity = 1f, StartAt = 1000, Rise = 100 };
+        track.Items.Add(new StaticColor { Id = 12, Parent = track, StartAt = 1000, Duration = 1000, BackgroundColor = new CompositeColor(200, 0, 0) });
+        unit.Items.Add(track);
+        task.Items.Add(unit);
+
+        Assert.Equal(new CompositeColor(red, 0, 0), FrameColor(scenario, tick));
+    }
+
+    [Theory]
     [InlineData(50, 100)]   // first flash, half way through its 100-tick rise
     [InlineData(300, 200)]  // first flash, full
     [InlineData(450, 50)]   // first flash, a quarter left of its 200-tick fade
