@@ -35,7 +35,7 @@ namespace Talneto.ControlX.Entities.Scenarios
 
         /// <summary>
         /// -1 means not yet computed. The longest child's duration is cached on first read, so
-        /// later changes to Items are not reflected, and an empty Items makes Max throw.
+        /// later changes to Items are not reflected, and an empty Items gives 0.
         /// </summary>
         private long _duration = -1;
         public override long Duration 
@@ -44,7 +44,7 @@ namespace Talneto.ControlX.Entities.Scenarios
             {
                 if(_duration == -1)
                 {
-                    _duration = Items.Max(x => x.Duration);
+                    _duration = Items.Select(x => x.Duration).DefaultIfEmpty(0L).Max();
                 }
                 return _duration;
             }
