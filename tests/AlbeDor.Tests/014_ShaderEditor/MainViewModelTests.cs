@@ -218,6 +218,24 @@ public sealed class MainViewModelTests : IDisposable
     }
 
     [AvaloniaFact]
+    public async Task CreateNew_AfterYesWithTheSaveAsCancelled_KeepsTheEditedShader()
+    {
+        var viewModel = CreateViewModel();
+        await viewModel.CreateNewCommand.Execute();
+        var edited = viewModel.SourceCode;
+        edited.DocumentText.Insert(0, "// edited\n");
+        edited.IsDirty = true;
+        _confirmAnswers.Enqueue(ConfirmDialogResult.Yes);
+        _pickedFiles.Enqueue(null);
+
+        await viewModel.CreateNewCommand.Execute();
+
+        Assert.Same(edited, viewModel.SourceCode);
+        Assert.True(edited.IsDirty);
+        Assert.Empty(_pickedFiles);
+    }
+
+    [AvaloniaFact]
     public async Task Compile_SendsEditedUniformsAndReportsErrorsByLine()
     {
         var path = WriteShader("compile.frag");
