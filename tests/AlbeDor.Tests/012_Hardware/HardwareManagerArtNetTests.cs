@@ -77,7 +77,29 @@ namespace AlbeDor.Tests.Hardware
             Assert.Equal(9, second[18]);
         }
 
-        private HardwareManager CreateManager(LicenseControllerForTest licence, LCUniverse universe)
+        [Fact]
+        public async Task SendFrame_2048SlotUniversesOnPorts3And4GoOnUniverses9To12And13To16()
+        {
+            var universe = new LCUniverse(0, 2048);
+            universe.Add(0, 1, 0);
+            var next = new LCUniverse(0, 2048);
+            next.Add(0, 1, 1);
+            var manager = CreateManager(new LicenseControllerForTest(), universe, next);
+
+            manager.SendFrame(new byte[] { 7, 9 });
+
+            var firstSlots = new Dictionary<int, byte>();
+            for (var i = 0; i < 8; i++)
+            {
+                var packet = await ReceiveAsync();
+                firstSlots[BinaryPrimitives.ReadUInt16LittleEndian(packet.AsSpan(14))] = packet[18];
+            }
+            Assert.Equal(Enumerable.Range(9, 8), firstSlots.Keys.Order());
+            Assert.Equal(7, firstSlots[9]);
+            Assert.Equal(9, firstSlots[13]);
+        }
+
+        private HardwareManager CreateManager(LicenseControllerForTest licence, LCUniverse universe, LCUniverse? next = null)
         {
             var settings = new HardwareSettings();
             settings.IpAddress.Value = "127.0.0.1";
@@ -87,6 +109,7 @@ namespace AlbeDor.Tests.Hardware
 
             var device = new LCArtNetDevice((IPEndPoint)_node.Client.LocalEndPoint!);
             device.AddUniverse(universe, 3);
+            if (next != null) device.AddUniverse(next, 4);
             var map = new LCMap();
             map.Add(device);
             manager.SetMap(map, universe.Footprints.Sum(f => f.Footprint));
