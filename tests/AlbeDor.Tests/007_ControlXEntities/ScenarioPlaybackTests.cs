@@ -110,6 +110,39 @@ public class ScenarioPlaybackTests
     }
 
     [Fact]
+    public void DmxScenario_ReadsTheFrameOfTheTick()
+    {
+        var file = Path.Combine(Path.GetTempPath(), $"dmx_{Guid.NewGuid():N}.dmxs");
+        try
+        {
+            // A universe without lamps (length 0) stays in the header; then 30 frames of 512 bytes,
+            // frame k filled with k.
+            using (var writer = new BinaryWriter(File.Create(file)))
+            {
+                writer.Write(2);
+                writer.Write((short)1); writer.Write((short)0);
+                writer.Write((short)2); writer.Write((short)512);
+                for (var k = 0; k < 30; k++)
+                {
+                    writer.Write(Enumerable.Repeat((byte)k, 512).ToArray());
+                }
+            }
+            var scenario = new DmxScenario();
+            scenario.Initialize(file, 25);
+
+            // 40 ms per frame at 25 fps: tick 1000 is frame 25.
+            Assert.True(scenario.TryGetFrame(1000, out var frame, 1f));
+            scenario.Stop();
+
+            Assert.All(frame!.UniverseStreamData.Data.ToArray(), b => Assert.Equal(25, b));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void BufferAviEffect_ReadsTheFrameOfTheTick()
     {
         var file = Path.Combine(Path.GetTempPath(), $"avi_{Guid.NewGuid():N}.video");
