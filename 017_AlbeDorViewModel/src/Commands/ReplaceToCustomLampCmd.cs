@@ -75,8 +75,8 @@ public class ReplaceToCustomLampCmd : CustomCommand
       height = 0.1f;
     if (LCMath.IsZero(width))
       width = 0.1f;
-    // The luminary's width maps to X, length to Y and height to Z.
-    Vector3 scale = new Vector3(width, length, height);
+    // The luminary's width maps to X, height to Y and length to Z.
+    Vector3 scale = new Vector3(width, height, length);
     ((LCSceneEntity)lamp).Children.ForEach((LCSceneEntity x) => { x.OriginalScale = scale; });
 
     CalculateLightDirection(lamp, lampGeometry.Geometry);
