@@ -16,6 +16,8 @@ public class SwitchLampsOnOff(IColorsMap colorsMap, List<LCLamp> lamps, bool swi
    private readonly IColorsMap _colorsMap = colorsMap;
    private List<LCLamp> _lamps = lamps;
    private readonly bool _switchOn = switchOn;
+   // Lamps that were already in the requested state; Undo leaves them as they were.
+   private List<LCLamp> _unchanged = [.. lamps.Where(x => x.IsLightOn == switchOn)];
 
    public bool CommandChangesProject => true;
    public string DisplayName { get; set; } = switchOn ? Resources.SwitchOnLight : Resources.SwitchOffLight;
@@ -41,18 +43,19 @@ public class SwitchLampsOnOff(IColorsMap colorsMap, List<LCLamp> lamps, bool swi
 
    public void Undo()
    {
+      var changed = _lamps.Except(_unchanged).ToList();
       if (_switchOn)
       {
-         _colorsMap.UpdateDefaultLampColor([.. _lamps]);
-         _colorsMap.SwitchOffLampsOnScene([.. _lamps]);
+         _colorsMap.UpdateDefaultLampColor([.. changed]);
+         _colorsMap.SwitchOffLampsOnScene([.. changed]);
       }
       else
       {
-         _colorsMap.SwitchOnLampsOnScene([.. _lamps]);
+         _colorsMap.SwitchOnLampsOnScene([.. changed]);
       }
 
-      // Set IsLightOn of lamps to !_switchOn.
-      _lamps.ForEach(x => x.IsLightOn = !_switchOn);
+      // Set IsLightOn of the lamps Execute changed to !_switchOn.
+      changed.ForEach(x => x.IsLightOn = !_switchOn);
    }
 
    public bool CanGroupWithPrevious(IAppCommand command)
@@ -69,6 +72,7 @@ public class SwitchLampsOnOff(IColorsMap colorsMap, List<LCLamp> lamps, bool swi
 
       // Union drops lamps present in both lists, so a lamp touched twice is switched once per
       // execute or undo.
+      _unchanged = [.. _unchanged.Union(cmd._unchanged.Except(_lamps))];
       _lamps = [.. _lamps.Union(cmd._lamps)];
    }
 }
