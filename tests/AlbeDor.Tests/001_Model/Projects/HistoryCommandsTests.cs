@@ -86,6 +86,22 @@ public class HistoryCommandsTests
         Assert.Same(red, track.StartToEntityDictionary.First().Value);
         Assert.Equal(("Red", 1000L), (red.Name, red.TotalTicks));
     }
+
+    [Fact]
+    public void RemovedEffectBetweenTwoTransitions_LeavesTheNextEffectWhereItWas()
+    {
+        var (red, blue, white) = (Effect("Red", 1000), Effect("Blue", 1000), Effect("White", 1000));
+        var track = TrackOf((red, 0), (blue, 800), (white, 1600));
+        Transition[] transitions = [new(red, blue, 800) { Id = _scenarios.GetNewCurrentId() }, new(blue, white, 800) { Id = _scenarios.GetNewCurrentId() }];
+        track.ChangeSequence(null, addTransitions: transitions);
+        _scenarios.AddObjects(transitions);
+
+        _history.Execute(new RemoveChildrenInSequence<Effect, Track>(_scenarios, [blue], []));
+
+        Assert.Equal([red, white], track.Entities);
+        Assert.Equal(1600, track.GetStartOfPlayItem(white.Id));
+        Assert.Empty(track.Transitions);
+    }
 }
 
 /// <summary>
