@@ -102,6 +102,18 @@ public class HistoryCommandsTests
         Assert.Equal(1600, track.GetStartOfPlayItem(white.Id));
         Assert.Empty(track.Transitions);
     }
+
+    [Fact]
+    public void SwitchingOnLampsOfWhichOneWasOn_UndoSwitchesOffOnlyTheOther()
+    {
+        var spot = new LCLamp { Id = 1, Name = "Spot", IsLightOn = true };
+        var flood = new LCLamp { Id = 2, Name = "Flood", IsLightOn = false };
+
+        _history.Execute(new SwitchLampsOnOff(ServiceDouble.Create<IColorsMap>(), [spot, flood], true));
+        _history.Undo();
+
+        Assert.Equal((true, false), (spot.IsLightOn, flood.IsLightOn));
+    }
 }
 
 /// <summary>
