@@ -975,10 +975,10 @@ public class ProjectExporter : IProjectExporter
                         CyclicRiseTime = fill.CyclicRiseTime,
                         Direction = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.InOutDirection)fill.Direction,
                         FillStyle = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.FillStyles)fill.FillStyle,
+                        Repeat = fill.Repeat,
                         IsRandomAngle = fill.IsRandomAngle,
                         IsRandomColor = fill.IsRandomColor,
                         IsRevertEven = fill.IsRevertEven,
-                        Repeat = fill.Repeat,
                         Rotation = (Talneto.ControlX.Entities.Scenarios.Effects.Enums.Rotation)fill.Rotation,
                     };
                 case AlbeDor.Model.Entities.Playing.Effects.Transit transit:
