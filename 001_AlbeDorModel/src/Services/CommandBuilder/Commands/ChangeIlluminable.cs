@@ -15,7 +15,6 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
     {
         private readonly LCSceneEntity _sceneEntity;
         private readonly bool _newIlluminable;
-        private readonly bool _oldIlluminable;
         private readonly List<(LCSceneEntity Entity, bool Illuminable)> _oldValues;
         private readonly SceneManager _logicalTree;
 
@@ -25,7 +24,6 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
             _logicalTree = logicalTree;
             _sceneEntity = sceneEntity;
             _newIlluminable = newIlluminable;
-            _oldIlluminable = sceneEntity.Illuminable;
             _oldValues = sceneEntity.GetAllLCObjects<LCSceneEntity>().Select(x => (x, x.Illuminable)).ToList();
         }
 
