@@ -194,9 +194,17 @@ namespace AlbeDor.ViewModel.DialogWindows.Updating
 
                 downloaded = await _updatingService.DownloadUpdates(OnDownloadProgress, _cancellationTokenSource.Token);
                 // Forces 100 even if the last progress report was lower, so the bar always ends
-                // full after a normal return.
-                ProgressPercentage = 100;
-                SetStatusMessage(Resources.Updates_Downloaded);
+                // full after a finished download.
+                if (downloaded)
+                {
+                    ProgressPercentage = 100;
+                    SetStatusMessage(Resources.Updates_Downloaded);
+                }
+                else
+                {
+                    // False means no checked update was there to download.
+                    SetStatusMessage(Resources.Updates_NoAvailable);
+                }
             }
             catch (OperationCanceledException)
             {
