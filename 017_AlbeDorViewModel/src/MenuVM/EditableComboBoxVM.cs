@@ -38,9 +38,10 @@ namespace AlbeDor.ViewModel.MenuVM
             get => _selectItem;
             set
             {
-                // Setting null throws when Name is read on the next line.
+                // Setting null keeps the current text, so typed text is not overwritten.
                 _selectItem = value;
-                Text = _selectItem.Name;
+                if (_selectItem != null)
+                    Text = _selectItem.Name;
             }
         }
         
