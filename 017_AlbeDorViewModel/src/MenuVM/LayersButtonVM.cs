@@ -114,9 +114,10 @@ namespace AlbeDor.ViewModel.MenuVM
         private void OnNameChanged(object sender, EventArgs e)
         {
             var layer = (Layer)sender;
-            // Throws if a layer is renamed before its menu entry exists, because the rebuild is
-            // deferred and the map may not hold it yet.
-            _map[layer].Caption = layer.Name;
+            // A layer renamed before its menu entry exists is skipped, because the deferred
+            // rebuild reads the current name when it runs.
+            if (_map.TryGetValue(layer, out var button))
+                button.Caption = layer.Name;
         }
     }
 }
