@@ -39,6 +39,7 @@ namespace AlbeDor.ViewModel.MenuVM
             ItemsSource = lst;
             _roomManager.LightOnOffChanged += RoomManagerLightOnOffChanged;
             _roomManager.LightSelectedChanged += RoomManagerLightSelectedChanged;
+            RoomManagerLightSelectedChanged();
         }
 
         /// <summary>
