@@ -27,9 +27,15 @@ namespace AlbeDor.ViewModel.MenuVM
             get => _viewModel;
             set
             {
-                // Assigning a new view model does not move the count subscription, which stays on
-                // the view model given to the constructor.
+                // Assigning a new view model moves the count subscription to it and refreshes the
+                // enabled state.
+                if (_viewModel != null) _viewModel.CommandCountChanged -= OnCommandCountChanged;
                 _viewModel = value;
+                if (_viewModel != null)
+                {
+                    UpdateEnable();
+                    _viewModel.CommandCountChanged += OnCommandCountChanged;
+                }
                 NotifyPropertyChanged(nameof(ViewModel));
             }
         }
