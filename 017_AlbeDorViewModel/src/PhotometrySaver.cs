@@ -107,9 +107,11 @@ namespace AlbeDor.ViewModel
 
                 _scaleIndex = _sizeOfCircle / divBy;
                 _centerX = _size / 2;
-                // The center moves down so the larger lobe fits above it and the smaller one below
-                // it.
-                _centerY = (float)(_size - _size / (1 + minValue / maxValue));
+                // The center moves so the larger lobe fits on its own side and the smaller one on
+                // the other; front is drawn below the center and back above it.
+                _centerY = (float)(_maxValueToBackDirection > _maxValueToFrontDirection
+                    ? _size / (1 + minValue / maxValue)
+                    : _size - _size / (1 + minValue / maxValue));
 
                 var geometryGroup = new GeometryGroup();
 
