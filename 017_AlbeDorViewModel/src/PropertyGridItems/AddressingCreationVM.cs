@@ -112,7 +112,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 switch (value)
                 {
                     case CreationParams.ContinuousAddressing:
-                        Model.CreationOption = new ContinuousAddressingOption { StartDmxAddress = 0 };
+                        Model.CreationOption = new ContinuousAddressingOption { StartDmxAddress = 0, EndDmxAddress = MaxDmxAddress - 1 };
                         break;
                     case CreationParams.OptimalRows:
                         Model.CreationOption = new MaxRowsAddressingOption { MaxRowsCount = int.MaxValue };
@@ -278,7 +278,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                     Category = Resources.AddressingOptions,
                     Mask = "g0",
                     MaskType = MaskEnum.Numeric,
-                    Minimum = MaxDmxAddress
+                    Maximum = MaxDmxAddress
                 });
             }
             else if (CreationParamType ==  CreationParams.MaxRowsPerUniverse)
