@@ -137,9 +137,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
         {
             long riseTime = (long)(newValue * 1000f);
             long duration = Model.TotalTicks;
+            riseTime = Math.Min(riseTime, duration);
             // Keeps rise plus fade within the duration by shortening fade. For example, with
             // duration 5000, fade 3000 and new rise 4000, fade becomes 1000. A rise longer than
-            // the duration makes fade negative.
+            // the duration is cut to the duration.
             if (duration < riseTime + Model.FadeTime)
             {
                 long fadeTime = duration - riseTime;
@@ -153,6 +154,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
         {
             long fadeTime = (long)(newValue * 1000f);
             long duration = Model.TotalTicks;
+            fadeTime = Math.Min(fadeTime, duration);
             // Same rule as SetRiseTime, with the roles swapped: rise is shortened to fit.
             if (duration < fadeTime + Model.RiseTime)
             {
