@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
                 Task? copyTask = null;
 
                 // A file already inside the scenario folder needs no copy; in that case copyTask
-                // stays null and SetFileName is not called here.
+                // stays null and the file name is set directly.
                 if (!scenariosFolderPath.Equals(dirPath, StringComparison.InvariantCultureIgnoreCase))//если файл выбран не из папки ресурсов сценария
                 {
                     if (File.Exists(newFilePath))//если файл есть в папке ресурсов сценария
@@ -128,6 +128,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
                     // Remembers the folder the user picked from, not the scenario folder, for the
                     // next dialog.
                     LastOpenedResourcesFolderPath = Path.GetDirectoryName(path);
+                }
+                else
+                {
+                    SetFileName(fileName);
                 }
 
                 DoRefresh();
