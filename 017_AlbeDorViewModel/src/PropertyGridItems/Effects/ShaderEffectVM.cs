@@ -210,6 +210,7 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
         }
 
         Model.UniformChanged -= UniformChangedHandler;
+        Model.FitToRasterChanged -= OnFitToRasterChanged;
         Model.CanvasSizeChanged -= ModelOnCanvasSizeChanged;
         Model.CanvasOffsetChanged -= ModelOnCanvasOffsetChanged;
         Model.UseRasterSizeChanged -= ModelOnUseRasterSizeChanged;
@@ -254,8 +255,13 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
             uO.PropertyChanged += OnVMUniformChanged;
         }
             
-        // These subscriptions are added again on every Init, so each RefreshShader adds another
-        // copy of each handler.
+        // These subscriptions are removed before being added on every Init, so each RefreshShader
+        // keeps a single copy of each handler.
+        model.UniformChanged -= UniformChangedHandler;
+        model.FitToRasterChanged -= OnFitToRasterChanged;
+        model.CanvasSizeChanged -= ModelOnCanvasSizeChanged;
+        model.CanvasOffsetChanged -= ModelOnCanvasOffsetChanged;
+        model.UseRasterSizeChanged -= ModelOnUseRasterSizeChanged;
         model.UniformChanged += UniformChangedHandler;
         model.FitToRasterChanged += OnFitToRasterChanged;
         
@@ -315,8 +321,8 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
         if (uniformVM != null)
         {
             // Writing Value raises PropertyChanged, which OnVMUniformChanged turns into a
-            // ChangeUniformCommand. That records a history entry whenever the model reports a
-            // change.
+            // ChangeUniformCommand. The history drops it, as the model changes here only inside
+            // a command, an undo or a redo.
             uniformVM.Value = e.Value;
             NotifyPropertiesChanged(nameof(Uniforms));
         }
