@@ -76,7 +76,8 @@ public class StarsEffectVM<T> : Base.EffectVM<T> where T : Stars
     }
     /// <summary>
     /// Built on first read, and its list wraps a copy of the model's colour stack. Later model
-    /// changes only raise a notification and never rebuild this instance.
+    /// changes that differ from its list discard this instance, so the next read rebuilds it from
+    /// the model.
     /// </summary>
     public ColorStackViewModel ColorStack
     {
@@ -224,6 +225,12 @@ public class StarsEffectVM<T> : Base.EffectVM<T> where T : Stars
 
     private void Model_ColorStackChanged(object sender, EventArgs e)
     {
+        if (_colorStack != null && !_colorStack.ColorItemsVm.Select(c => c.Model).SequenceEqual(Model.ColorStack))
+        {
+            _colorStack.ColorStackChanged -= SetColorStack;
+            _colorStack.Dispose();
+            _colorStack = null;
+        }
         NotifyPropertyChanged(nameof(ColorStack));
     }
 
