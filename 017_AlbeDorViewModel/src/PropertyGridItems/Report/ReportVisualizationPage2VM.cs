@@ -28,6 +28,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         public override void Dispose()
         {
             Model.ImageFileName2Changed -= Model_ImageFileNameChanged;
+            base.Dispose();
         }
         private void Model_ImageFileNameChanged()
         {
