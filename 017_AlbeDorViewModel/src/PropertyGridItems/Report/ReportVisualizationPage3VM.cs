@@ -74,11 +74,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         /// <summary>
         /// Async void, so an exception that escapes SelectFile is not caught here. SelectFile
-        /// returns an empty string on cancel or failure, which clears the current file name.
+        /// returns an empty string on cancel or failure, which leaves the current file name as it is.
         /// </summary>
         private async void SelectImageFile3()
         {
-            ImageFileName3 = await SelectFile();
+            var fileName = await SelectFile();
+            if (!string.IsNullOrEmpty(fileName))
+                ImageFileName3 = fileName;
         }
     }
 
