@@ -436,11 +436,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         private void AddNewPage()
         {
-            // The page gets a new id, this section as parent and a generated name before it joins
-            // the section.
+            // The page gets a new id, this section as parent and, when no title was entered, a
+            // generated name before it joins the section.
             _visualizationPageForAdd.Id = _documentationManager.GetNewCurrentId();
             _visualizationPageForAdd.Parent = Model;
-            _visualizationPageForAdd.Name = _documentationManager.GetNewName("Visualization page", Model.Id, null, true);
+            if (string.IsNullOrWhiteSpace(_visualizationPageForAdd.Name))
+                _visualizationPageForAdd.Name = _documentationManager.GetNewName("Visualization page", Model.Id, null, true);
             // The page is attached to the model first and then recorded in one history container,
             // as an added object that becomes selected, so a single undo reverts the whole
             // addition.
@@ -449,6 +450,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             HistoryCommandBuilder.Current.AddDocumentationObjects(new LCObject[] { _visualizationPageForAdd });
             HistoryCommandBuilder.Current.SelectObjects(new LCObject[] { _visualizationPageForAdd }, false);
             HistoryCommandBuilder.Current.CloseContainer(null, true, true);
+            _visualizationPageForAdd = GetVisualizationPageByType(_visualizationPageForAdd.PageType);
+            NewPreviewViewModel = new VisualizationPreviewViewModel(_visualizationPageForAdd);
+            DoRefresh();
         }
         #endregion
     }
