@@ -153,7 +153,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         }
         /// <summary>
         /// Room between this effect's finish and the next effect's finish, minus the minimum and
-        /// minus the intersection point of a transition looked up from the next effect.
+        /// minus the overlap of the transition from the next effect to the one after it.
         /// </summary>
         private long GetMaxPossibleIncreaseFromFinish(IReadOnlyDictionary<long, Effect> sequence, int index, long transitionMinDuration)
         {
@@ -168,11 +168,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             var nextFinish = finish + next.Value.TotalTicks;
             var max = nextFinish - currentFinish - transitionMinDuration;
 
-            if (index + 1 < sequence.Count)
+            if (index + 2 < sequence.Count)
             {
-                if (_parent.TryGetTransition(next.Value.Id, sequence.ElementAt(index + 1).Value.Id, out var transition))
+                if (_parent.TryGetTransition(next.Value.Id, sequence.ElementAt(index + 2).Value.Id, out var transition))
                 {
-                    max -= transition.IntersectionPoint;
+                    max -= transition.TotalTicks;
                 }
             }
 
