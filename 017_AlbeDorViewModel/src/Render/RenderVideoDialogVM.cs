@@ -106,6 +106,10 @@ namespace AlbeDor.ViewModel.Render
             {
                 ExplorerHelper.OpenFolderInExplorer(_videoMaker.GetFilePath(FolderPath, FileName), true);
             }
+            if (e.Error != null)
+            {
+                _interactionService.ShowErrorBox(e.Error.Message, Resources.VideoMakerTitle);
+            }
             // IsBusy is false again by now, so both commands and IsRendering are refreshed and
             // progress resets to 0.
             _startRenderCommand.OnCanExecuteChanged();
