@@ -465,7 +465,7 @@ public class DocumentationRoomVM : RoomVM
         var table = (reportHeader?.Controls["xrTableOfContents1"]) as XRTableOfContents;
         var content = _documentationManager.GetPrimitives<LCReportContents>().FirstOrDefault();
         table.Visible = content != null && content.Visible;
-        if (content.Visible)
+        if (content != null && content.Visible)
         {
             _contentdisplayname = content.DisplayName;
             table.LevelTitle.Text = content.DisplayName;
@@ -477,8 +477,8 @@ public class DocumentationRoomVM : RoomVM
         var spec = _documentationManager.GetPrimitives<LCReportSpecification>().FirstOrDefault();
         detail.Visible = spec != null && spec.Visible;
         groupdata.Visible = spec != null && spec.Visible;
-        groupdata.Controls["xrHeaderVedomost"].Bookmark = spec.DisplayName;
-        groupdata.Controls["xrHeaderVedomost"].Text = spec.DisplayName;
+        groupdata.Controls["xrHeaderVedomost"].Bookmark = spec?.DisplayName;
+        groupdata.Controls["xrHeaderVedomost"].Text = spec?.DisplayName;
 
         var reportfooter = (ReportFooterBand)report.Bands[BandKind.ReportFooter];
         var passports = _documentationManager.GetPrimitives<LCReportDataSheets>().FirstOrDefault();
