@@ -336,7 +336,7 @@ namespace AlbeDor.ViewModel.Rooms
                 }
             }
 
-            return lamps.ToList();
+            return lamps.Where(x => x != null).ToList();
         }
 
         private void UpdatePlayer()
