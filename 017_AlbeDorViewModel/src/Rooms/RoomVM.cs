@@ -756,9 +756,10 @@ public abstract class RoomVM : BaseViewModel<Room>
         // order. For stored paths A, B, C the loop builds C, B, A and this turns it back into A,
         // B, C.
         result.Reverse();
-        // This swaps in a new collection instead of filling the old one, so anything still bound
-        // to the earlier collection instance keeps showing the cleared list.
-        RecentProjects = new ObservableCollection<RecentProjectItem>(result);
+        // This fills the existing collection instead of swapping in a new one, so anything bound
+        // to it sees the loaded items.
+        foreach (var item in result)
+            RecentProjects.Add(item);
     }
 
     protected List<ButtonVM> GetLinksSubItems()
