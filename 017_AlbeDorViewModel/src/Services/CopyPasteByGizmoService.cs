@@ -543,7 +543,7 @@ namespace AlbeDor.ViewModel.Services
                 {
                     var newInstance = instance.Clone(null, true);
 
-                    var globalTransform = instance.GetGlobalTransforms();
+                    var globalTransform = instance.GetPivotGlobalTransforms();
                     newInstance.PivotPoint.Position = globalTransform.Position;
                     newInstance.PivotPoint.Orientation = globalTransform.Orientation;
 
