@@ -12,7 +12,9 @@ public class Program
     {
         // Must run first so the updater's install, update and uninstall hooks are handled before
         // anything else in the launcher.
-        VelopackApp.Build().Run();
+        VelopackApp.Build()
+            .OnBeforeUninstallFastCallback(v => VelopackHooksHandler.RemoveShortcuts())
+            .Run();
 
         VelopackHooksHandler.CreateShortcuts();
 
