@@ -130,8 +130,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
 
         /// <summary>
         /// Room between this effect's start and the next start, minus the minimum and minus the
-        /// intersection point of any transition into this effect. For example, starts of 0 and
-        /// 1000, a minimum of 100 and an incoming intersection of 200 give 700.
+        /// overlap of any transition into this effect. For example, starts of 0 and 1000, a
+        /// minimum of 100 and an incoming overlap of 200 give 700.
         /// </summary>
         private long GetMaxPossibleIncreaseFromStart(IReadOnlyDictionary<long, Effect> sequence, int index, long transitionMinDuration)
         {
@@ -145,7 +145,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 if (_parent.TryGetTransition(sequence.ElementAt(index - 1).Value.Id, current.Value.Id, out var transition))
                 {
-                    max -= transition.IntersectionPoint;
+                    max -= transition.TotalTicks;
                 }
             }
 
