@@ -59,8 +59,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
 
         /// <summary>
         /// Created lazily on first access and cached afterwards. The wrapper keeps the collection
-        /// it was built from; when the model's stack changes, only a property-changed notification
-        /// is raised.
+        /// it was built from; a model stack that differs from it discards the wrapper, so the next
+        /// read rebuilds it.
         /// </summary>
         public ColorStackViewModel ColorStack
         {
@@ -229,6 +229,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
 
         private void Model_ColorStackChanged(object sender, EventArgs e)
         {
+            if (_colorStack != null && !_colorStack.ColorItemsVm.Select(c => c.Model).SequenceEqual(Model.ColorStack))
+            {
+                _colorStack.ColorStackChanged -= SetColorStack;
+                _colorStack.Dispose();
+                _colorStack = null;
+            }
             NotifyPropertyChanged(nameof(ColorStack));
         }
 
