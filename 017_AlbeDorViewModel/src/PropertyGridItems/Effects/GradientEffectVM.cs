@@ -225,7 +225,16 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
         /// </summary>
         private void OnFillStyleChanged(object sender, EventArgs e) => DoRefresh();
         private void OnDirectionChanged(object sender, EventArgs e) => NotifyPropertyChanged(nameof(Direction));
-        private void OnColorStackChanged(object sender, EventArgs e) => NotifyPropertyChanged(nameof(ColorStack));
+        private void OnColorStackChanged(object sender, EventArgs e)
+        {
+            if (_colorStack != null && !_colorStack.ColorItemsVm.Select(c => c.Model).SequenceEqual(Model.ColorsPalette))
+            {
+                _colorStack.ColorStackChanged -= SetColorStack;
+                _colorStack.Dispose();
+                _colorStack = null;
+            }
+            NotifyPropertyChanged(nameof(ColorStack));
+        }
         private void OnAngleChanged(object sender, EventArgs e) => NotifyPropertyChanged(nameof(Angle));
  
         /// <summary>
