@@ -124,7 +124,14 @@ public class TransitVM<T> : EffectVM<T> where T : Transit {
     private void SetColorStack(AlbeDor.Model.Utils.Collections.CompositeColorList newValue)
         => HistoryCommandBuilder.Current.ChangeTransitEffect(Model, newValue.ToList(), Model.Speed, Model.Repeat);
 
-    private void OnColorStackChanged(object sender, EventArgs e) => NotifyPropertyChanged(nameof(ColorStack));
+    private void OnColorStackChanged(object sender, EventArgs e) {
+        if (_colorStack != null && !_colorStack.ColorItemsVm.Select(c => c.Model).SequenceEqual(Model.ColorStack)) {
+            _colorStack.ColorStackChanged -= SetColorStack;
+            _colorStack.Dispose();
+            _colorStack = null;
+        }
+        NotifyPropertyChanged(nameof(ColorStack));
+    }
 
     private void OnSpeedChanged(object sender, EventArgs e) => NotifyPropertyChanged(nameof(Speed));
 
