@@ -21,6 +21,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             model.OpacityChanged += ModelOpacityChanged;                
         } 
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            Model.OpacityChanged -= ModelOpacityChanged;
+        }
+
         private void ModelOpacityChanged(object sender, EventArgs e)
         {
             NotifyPropertyChanged(nameof(Opacity));
