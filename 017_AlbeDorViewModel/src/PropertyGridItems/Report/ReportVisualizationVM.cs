@@ -266,11 +266,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         /// <summary>
         /// The page type selects which image slot receives the result, not the layout of the page.
-        /// A cancelled or failed pick returns an empty name, which clears that slot.
+        /// A cancelled or failed pick returns an empty name, which leaves that slot as it is.
         /// </summary>
         protected async void SelectImageFile(LCReportVisualizationPage.PageTypes pageType)
         {
             string path = await SelectFile();
+            if (string.IsNullOrEmpty(path))
+                return;
 
             switch (pageType)
             {
