@@ -24,12 +24,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         }
 
         /// <summary>
-        /// This override does not call the base Dispose, so only the third-image handler is
-        /// detached here.
+        /// Detaches the third-image handler here; the base Dispose detaches the others.
         /// </summary>
         public override void Dispose()
         {
             (Model as LCReportVisualizationPage3).ImageFileName3Changed -= Model_ImageFileNameChanged;
+            base.Dispose();
         }
 
         /// <summary>
