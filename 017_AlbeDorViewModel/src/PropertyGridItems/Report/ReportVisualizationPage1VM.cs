@@ -29,6 +29,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         public override void Dispose()
         {
             Model.ImageFileName1Changed -= Model_ImageFileNameChanged;
+            base.Dispose();
         }
 
         private void Model_ImageFileNameChanged()
