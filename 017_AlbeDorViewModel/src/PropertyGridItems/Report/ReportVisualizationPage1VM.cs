@@ -103,7 +103,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         private async void SelectImageFile1()
         {
-            ImageFileName1 = await SelectFile();
+            var fileName = await SelectFile();
+            if (!string.IsNullOrEmpty(fileName))
+                ImageFileName1 = fileName;
         }
     }
 }
