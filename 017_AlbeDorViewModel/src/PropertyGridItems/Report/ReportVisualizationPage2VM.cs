@@ -78,7 +78,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         private async void SelectImageFile2()
         {
-            ImageFileName2 = await SelectFile();
+            var fileName = await SelectFile();
+            if (!string.IsNullOrEmpty(fileName))
+                ImageFileName2 = fileName;
         }
     }
 }
