@@ -1,10 +1,8 @@
 using AlbeDor.Core.Services.VersionControlEx;
-using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils;
 using AlbeDor.Tests.Model.Projects;
 using AlbeDor.ViewModel.Base;
@@ -25,10 +23,7 @@ public class EntityToPlayVMTests
     {
         var scenarios = new ScenarioManager(new VersionControlManager(), null);
         var projectManager = ServiceDouble.Create<IProjectManager>();
-        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
-        HistoryCommandBuilder.Current.Init(ServiceDouble.Create<ISelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
-            scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), null!, null,
-            new EffectFactory(projectManager, scenarios), null!, RoomManagerDouble.For(new TimelineRoom(scenarios, projectManager)));
+        TimelineRoom.WithHistory(scenarios, projectManager);
         var unit = new Unit { Id = scenarios.GetNewCurrentId(), Name = "_1", AutoSize = false, LocalTotalTicks = 1260 };
         var unitVM = new UnitVM<Unit>(unit, []);
 

@@ -6,7 +6,6 @@ using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
 using AlbeDor.Model.Tools;
-using AlbeDor.Model.Utils;
 using AlbeDor.Tests.Model.Projects;
 using AlbeDor.ViewModel.PropertyGridItems.Report;
 using AlbeDor.ViewModel.Base;
@@ -28,10 +27,7 @@ public class ReportVisualizationVMTests
         var docs = new DocumentationManager(null, null);
         var section = new LCReportVisualization { Id = docs.GetNewCurrentId(), Name = "Visualization" };
         docs.AddObjects(section);
-        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
-        HistoryCommandBuilder.Current.Init(DispatchProxy.Create<ISelection, EmptySelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
-            scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), docs, null,
-            new EffectFactory(projectManager, scenarios), null!, RoomManagerDouble.For(new TimelineRoom(scenarios, projectManager)));
+        TimelineRoom.WithHistory(scenarios, projectManager, DispatchProxy.Create<ISelection, EmptySelection>(), docs);
         var panel = new ReportVisualizationVM<LCReportVisualization>(section, projectManager, null, new SettingsService(), docs);
         var add = panel.GetVisualAppearenceMap(VisualAppearenceTypes.Standart).Single(x => x.PropertyName == nameof(panel.AddButton)).Action;
 

@@ -2,10 +2,8 @@ using AlbeDor.CommonEntities.Color;
 using AlbeDor.Core.Services.VersionControlEx;
 using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.LT;
-using AlbeDor.Model.Rooms;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils;
 using AlbeDor.Tests.Model.Projects;
 using AlbeDor.ViewModel.PropertyGridItems.Effects;
@@ -24,11 +22,7 @@ public class StarsEffectVMTests
     {
         var scenarios = new ScenarioManager(new VersionControlManager(), null);
         var projectManager = ServiceDouble.Create<IProjectManager>();
-        var room = new TimelineRoom(scenarios, projectManager);
-        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
-        HistoryCommandBuilder.Current.Init(ServiceDouble.Create<ISelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
-            scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), null!, null,
-            new EffectFactory(projectManager, scenarios), null!, RoomManagerDouble.For(room));
+        var room = TimelineRoom.WithHistory(scenarios, projectManager);
         var stars = new Stars { Id = 1, Name = "Stars" };
         var panel = new StarsEffectVM<Stars>(stars, null!);
 

@@ -36,11 +36,7 @@ public class TrackLineTests
     public TrackLineTests()
     {
         var projectManager = ServiceDouble.Create<IProjectManager>();
-        _room = new TimelineRoom(_scenarios, projectManager);
-        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
-        HistoryCommandBuilder.Current.Init(ServiceDouble.Create<ISelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
-            _scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), null!, null,
-            new EffectFactory(projectManager, _scenarios), null!, RoomManagerDouble.For(_room));
+        _room = TimelineRoom.WithHistory(_scenarios, projectManager);
 
         var scenario = _scenarios.CreateDefaultScenario();
         var task = new ScenarioTask { Id = _scenarios.GetNewCurrentId(), Name = "_1" };
@@ -152,6 +148,21 @@ public class TimelineRoom(ScenarioManager scenarioManager, IProjectManager proje
     : Room(scenarioManager, ServiceDouble.Create<ILayoutManager>(), ServiceDouble.Create<IModeAnalyzer>(), projectManager)
 {
     public override Rooms Type => Rooms.Scenario;
+
+    /// <summary>
+    /// Makes a new history command builder current, with a new timeline room as its current room,
+    /// and returns that room.
+    /// </summary>
+    public static TimelineRoom WithHistory(ScenarioManager scenarios, IProjectManager projectManager,
+        ISelection? selection = null, DocumentationManager? documentation = null)
+    {
+        var room = new TimelineRoom(scenarios, projectManager);
+        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
+        HistoryCommandBuilder.Current.Init(selection ?? ServiceDouble.Create<ISelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
+            scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), documentation!, null,
+            new EffectFactory(projectManager, scenarios), null!, RoomManagerDouble.For(room));
+        return room;
+    }
 }
 
 /// <summary>

@@ -1,4 +1,3 @@
-using AlbeDor.CommonEntities;
 using AlbeDor.Core.Services.VersionControlEx;
 using AlbeDor.Model.Base;
 using AlbeDor.Model.Entities.Playing;
@@ -6,7 +5,6 @@ using AlbeDor.Model.Entities.Playing.Effects;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.CommandBuilder;
 using AlbeDor.Model.Services.ProjectManager;
-using AlbeDor.Model.Tools;
 using AlbeDor.Model.Utils;
 using AlbeDor.Tests.Model.Projects;
 using AlbeDor.ViewModel.PropertyGridItems;
@@ -30,10 +28,7 @@ public class TransitionVMTests
     public TransitionVMTests()
     {
         var projectManager = ServiceDouble.Create<IProjectManager>();
-        HistoryCommandBuilder.Current = new HistoryCommandBuilder();
-        HistoryCommandBuilder.Current.Init(ServiceDouble.Create<ISelection>(), projectManager, ServiceDouble.Create<ILayerManager>(),
-            _scenarios, new RasterManager(new VersionControlManager()), ServiceDouble.Create<IAddressingManager>(), null!, null,
-            new EffectFactory(projectManager, _scenarios), null!, RoomManagerDouble.For(new TimelineRoom(_scenarios, projectManager)));
+        TimelineRoom.WithHistory(_scenarios, projectManager);
         _track.Id = _scenarios.GetNewCurrentId();
     }
 
