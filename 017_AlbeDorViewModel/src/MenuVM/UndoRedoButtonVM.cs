@@ -15,11 +15,8 @@ namespace AlbeDor.ViewModel.MenuVM
         public UndoRedoButtonVM(string caption, Enum icon, HistoryActionViewModel viewModel, ICommand command)
             : base(caption, icon)
         {
-            _viewModel = viewModel;
             Command = command;
-            // Set once before subscribing so the initial state matches the current history.
-            UpdateEnable();
-            _viewModel.CommandCountChanged += OnCommandCountChanged;
+            ViewModel = viewModel;
         }
 
         public HistoryActionViewModel ViewModel
@@ -27,8 +24,8 @@ namespace AlbeDor.ViewModel.MenuVM
             get => _viewModel;
             set
             {
-                // Assigning a new view model moves the count subscription to it and refreshes the
-                // enabled state.
+                // Assigning a view model moves the count subscription to it; the enabled state is
+                // set once before subscribing, so it matches the current history.
                 if (_viewModel != null) _viewModel.CommandCountChanged -= OnCommandCountChanged;
                 _viewModel = value;
                 if (_viewModel != null)

@@ -452,9 +452,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             HistoryCommandBuilder.Current.AddDocumentationObjects(new LCObject[] { _visualizationPageForAdd });
             HistoryCommandBuilder.Current.SelectObjects(new LCObject[] { _visualizationPageForAdd }, false);
             HistoryCommandBuilder.Current.CloseContainer(null, true, true);
-            _visualizationPageForAdd = GetVisualizationPageByType(_visualizationPageForAdd.PageType);
-            NewPreviewViewModel = new VisualizationPreviewViewModel(_visualizationPageForAdd);
-            DoRefresh();
+            // The fields start again on a fresh page of the same layout.
+            PageType = _visualizationPageForAdd.PageType;
         }
         #endregion
     }
