@@ -69,9 +69,9 @@ namespace AlbeDor.Mathematics
         }
         /// <summary>
         /// True unless all three vertices lie strictly on the same side; a triangle touching the
-        /// plane at any vertex (Shared) counts as bissected.
+        /// plane at any vertex (Shared) counts as bisected.
         /// </summary>
-        public static bool Bissects(this Plane plane, Triangle triangle)
+        public static bool Bisects(this Plane plane, Triangle triangle)
         {
             if (plane.Classify(triangle.V1) == PointToPlaneRelation.Back
                 && plane.Classify(triangle.V2) == PointToPlaneRelation.Back

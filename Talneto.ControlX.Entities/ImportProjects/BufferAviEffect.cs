@@ -49,17 +49,17 @@ public class BufferAviEffect
             return;
         _frameSize = frameSize;
         _frameBuffer = new byte[_frameSize];
-        int bufferLenght = BinaryPrimitives.ReadInt32LittleEndian(lenWidth[4..]);
-        if (bufferLenght < 0 || bufferLenght > fileLength - 8)
+        int bufferLength = BinaryPrimitives.ReadInt32LittleEndian(lenWidth[4..]);
+        if (bufferLength < 0 || bufferLength > fileLength - 8)
             return;
-        Span<byte> bufferWithAddresses = new byte[bufferLenght];
-        if (file.Read(bufferWithAddresses) != bufferLenght)
+        Span<byte> bufferWithAddresses = new byte[bufferLength];
+        if (file.Read(bufferWithAddresses) != bufferLength)
             return;
         _colorFrameDict = [];
 
         List<CompositeColor[]> colorBuffer = [];
 
-        _headerLenght = 8 + bufferLenght;
+        _headerLength = 8 + bufferLength;
         long totalPixelBytes = 0;
         // Each table entry is 8 bytes, and a shorter remainder is ignored.
         while (bufferWithAddresses.Length >= 8)
@@ -93,7 +93,7 @@ public class BufferAviEffect
     private readonly byte[] _frameBuffer;
     private readonly CompositeColor[][] _colorBuffer;
     private readonly Dictionary<int, CompositeColor[]> _colorFrameDict;
-    private readonly long _headerLenght;
+    private readonly long _headerLength;
     #endregion
 
     #region Методы
@@ -117,7 +117,7 @@ public class BufferAviEffect
             var num = ticks / _interval;
             // The reader is opened on first use and kept open until Stop.
             _reader ??= new BinaryReader(File.OpenRead(_filename));
-            var pos = _headerLenght + num * _frameSize;
+            var pos = _headerLength + num * _frameSize;
 
             if (_reader.BaseStream.Seek(pos, SeekOrigin.Begin) == -1)
                 return false;

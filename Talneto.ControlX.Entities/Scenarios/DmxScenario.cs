@@ -117,7 +117,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                             UniverseStreamData = new()
                             {
                                 Data = streamResult,
-                                UniverseLenghtById = _universesWithLength
+                                UniverseLengthById = _universesWithLength
                             }
                         };
                     }

@@ -29,7 +29,7 @@ namespace Talneto.ControlX.Entities.Scenarios
 
     public class DmxStreamResult
     {
-        public Dictionary<int,short> UniverseLenghtById { get; set; }
+        public Dictionary<int,short> UniverseLengthById { get; set; }
 
         public ReadOnlyMemory<byte> Data { get; set; }
     }

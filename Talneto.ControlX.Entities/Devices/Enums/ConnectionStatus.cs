@@ -3,7 +3,7 @@ namespace Talneto.ControlX.Entities.Devices.Enums
     /// <summary>
     /// Стадия подключения адаптера
     /// </summary>
-    public enum ConnectionSatus
+    public enum ConnectionStatus
     {
         /// <summary>
         /// Адаптер полностью отключен
