@@ -13,8 +13,8 @@ namespace AlbeDor.Mathematics
         public static Vector3 Project(Vector3 a, Vector3 b)
         {
             var dot = Vector3.Dot(a, b);
-            var bLen = b.Length() * b.Length();
-            return (dot / bLen) * b;
+            var bLengthSquared = b.Length() * b.Length();
+            return (dot / bLengthSquared) * b;
         }
         /// <summary>
         /// Projects point onto the line through origin along direction; direction need not be unit
@@ -56,12 +56,12 @@ namespace AlbeDor.Mathematics
         /// </summary>
         public static PointToPlaneRelation Classify(this Plane plane, Vector3 point)
         {
-            float num = Vector3.Dot(plane.Normal, point) + plane.D;
-            if (num < -Epsilon)
+            float distance = Vector3.Dot(plane.Normal, point) + plane.D;
+            if (distance < -Epsilon)
             {
                 return PointToPlaneRelation.Back;
             }
-            if (num > Epsilon)
+            if (distance > Epsilon)
             {
                 return PointToPlaneRelation.Front;
             }
@@ -89,10 +89,10 @@ namespace AlbeDor.Mathematics
         }
         private static float DistanceSquared(Vector3 value1, Vector3 value2)
         {
-            float num = value1.X - value2.X;
-            float num2 = value1.Y - value2.Y;
-            float num3 = value1.Z - value2.Z;
-            return (num * num) + (num2 * num2) + (num3 * num3);
+            float dx = value1.X - value2.X;
+            float dy = value1.Y - value2.Y;
+            float dz = value1.Z - value2.Z;
+            return (dx * dx) + (dy * dy) + (dz * dz);
         }
         private static Vector3 Clamp(Vector3 value, Vector3 min, Vector3 max)
         {
@@ -113,9 +113,9 @@ namespace AlbeDor.Mathematics
         /// </summary>
         public static bool BoxIntersectsSphere(BoundingBox box, BoundingSphere sphere)
         {
-            var vector = Clamp(sphere.Center, box.Minimum, box.Maximum);
-            float num = DistanceSquared(sphere.Center, vector);
-            return num <= sphere.Radius * sphere.Radius;
+            var closestPoint = Clamp(sphere.Center, box.Minimum, box.Maximum);
+            float distanceSquared = DistanceSquared(sphere.Center, closestPoint);
+            return distanceSquared <= sphere.Radius * sphere.Radius;
         }
         /// <summary>
         /// Maps screen coordinates to normalised device space (x and y in -1..1, y flipped, z in
@@ -138,8 +138,8 @@ namespace AlbeDor.Mathematics
             var y = ((coordinate.X * transform.M12) + (coordinate.Y * transform.M22)) + (coordinate.Z * transform.M32) + transform.M42;
             var z = ((coordinate.X * transform.M13) + (coordinate.Y * transform.M23)) + (coordinate.Z * transform.M33) + transform.M43;
             // Perspective divide by the transformed w; a zero w gives infinities.
-            var num = 1f / (((coordinate.X * transform.M14) + (coordinate.Y * transform.M24)) + (coordinate.Z * transform.M34) + transform.M44);
-            return new Vector3(x * num, y * num, z * num);
+            var inverseW = 1f / (((coordinate.X * transform.M14) + (coordinate.Y * transform.M24)) + (coordinate.Z * transform.M34) + transform.M44);
+            return new Vector3(x * inverseW, y * inverseW, z * inverseW);
         }
 
         public static System.Numerics.Plane GetPlane(Vector3 normal, Vector3 point)

@@ -10,17 +10,17 @@ namespace AlbeDor.Mathematics
         /// </summary>
         public static int GetVertexElementsCount(IEnumerable<VertexFormatItem> coll)
         {
-            var res = 0;
+            var count = 0;
             foreach (var i in coll)
             {
                 switch (i)
                 {
-                    case VertexFormatItem.TextureCoordinate: res += 2; break;
-                    case VertexFormatItem.ColorIndex: res++; break;
-                    default: res += 4; break;
+                    case VertexFormatItem.TextureCoordinate: count += 2; break;
+                    case VertexFormatItem.ColorIndex: count++; break;
+                    default: count += 4; break;
                 }
             }
-            return res;
+            return count;
         }
     }
 }

@@ -40,16 +40,16 @@ public class BufferAviEffect
         _filename = filename;
         using var file = new BinaryReader(File.OpenRead(filename));
         long fileLength = file.BaseStream.Length;
-        Span<byte> lenWidth = new byte[8];
-        file.Read(lenWidth);
-        int frameSize = BinaryPrimitives.ReadInt32LittleEndian(lenWidth[..4]);
+        Span<byte> header = new byte[8];
+        file.Read(header);
+        int frameSize = BinaryPrimitives.ReadInt32LittleEndian(header[..4]);
         // An invalid header ends construction early, and the null buffers make TryGetFrameFromFile
         // return false.
         if (frameSize < 0 || frameSize > fileLength)
             return;
         _frameSize = frameSize;
         _frameBuffer = new byte[_frameSize];
-        int bufferLength = BinaryPrimitives.ReadInt32LittleEndian(lenWidth[4..]);
+        int bufferLength = BinaryPrimitives.ReadInt32LittleEndian(header[4..]);
         if (bufferLength < 0 || bufferLength > fileLength - 8)
             return;
         Span<byte> bufferWithAddresses = new byte[bufferLength];
@@ -114,10 +114,10 @@ public class BufferAviEffect
 
             // With the default interval of 40, ticks 1000 select frame 25 at header + 25 *
             // frameSize.
-            var num = ticks / _interval;
+            var frameIndex = ticks / _interval;
             // The reader is opened on first use and kept open until Stop.
             _reader ??= new BinaryReader(File.OpenRead(_filename));
-            var pos = _headerLength + num * _frameSize;
+            var pos = _headerLength + frameIndex * _frameSize;
 
             if (_reader.BaseStream.Seek(pos, SeekOrigin.Begin) == -1)
                 return false;

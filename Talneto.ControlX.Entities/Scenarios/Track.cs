@@ -115,8 +115,8 @@ namespace Talneto.ControlX.Entities.Scenarios
             {
                 // Overlap length in ticks. Example: effect1 runs 0..1000 and effect2 starts at
                 // 800, so the overlap is 200. At tick 900, rel = 100/200 = 0.5.
-                float inSecond = effect1.Duration - (effect2.StartAt - effect1.StartAt);
-                float rel = (tick - effect2.StartAt) / inSecond;
+                float overlap = effect1.Duration - (effect2.StartAt - effect1.StartAt);
+                float rel = (tick - effect2.StartAt) / overlap;
                 switch (transition.TransitionType)
                 {
                     case TransitionType.Mixing:

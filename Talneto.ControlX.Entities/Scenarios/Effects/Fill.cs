@@ -399,14 +399,14 @@ public class Fill
         var halfH = h * 0.5f;
         var blurFactor = BlurFactor + 1f;
 
-        var wRzb = w + blurFactor;
-        var hRzb = h + blurFactor;
-        var k = hRzb / wRzb;
+        var widthWithBlur = w + blurFactor;
+        var heightWithBlur = h + blurFactor;
+        var k = heightWithBlur / widthWithBlur;
         // Inward, dec reaches 0 at percent 1 and collapses dx and dy to zero; outward runs the
         // other way.
         var dec = _isInside ? 1f - percent : percent;
-        var dx = k * dec * hRzb;
-        var dy = k * dec * wRzb;
+        var dx = k * dec * heightWithBlur;
+        var dy = k * dec * widthWithBlur;
 
         foreach (var p in Raster.Projection)
         {

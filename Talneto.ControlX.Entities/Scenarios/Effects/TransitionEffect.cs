@@ -119,9 +119,9 @@ public class TransitionEffect : Effect
                     endColorIndex = 0;
                 }
                 // Ticks elapsed inside the current segment, turned into a 0..1 blend factor below.
-                var ticksFier = (tick % offset);
+                var ticksInSegment = (tick % offset);
 
-                return CompositeColor.Lerp(this.ColorStack[startColorIndex], this.ColorStack[endColorIndex], ticksFier / (float)offset);
+                return CompositeColor.Lerp(this.ColorStack[startColorIndex], this.ColorStack[endColorIndex], ticksInSegment / (float)offset);
         }
 
     }

@@ -59,7 +59,7 @@ namespace AlbeDor.Hardware.Equipment.Models.Gateway
             }
         }
 
-        private void SendDmx(IPEndPoint localEndPoint, short universe, int packetSize, byte[] buf)
+        private void SendDmx(IPEndPoint deviceEndPoint, short universe, int packetSize, byte[] buf)
         {
             // Multi-packet sizes count universes from n·(u−1)+1, n being the packets per buffer; for
             // example u = 3 gives 17 to 24 for a 4096 buffer.
@@ -69,42 +69,42 @@ namespace AlbeDor.Hardware.Equipment.Models.Gateway
                 // A 512 buffer keeps the universe number as given; any other size sends nothing.
                 case 512:
                     var packet = new ArtNetDmxPacket {Universe = universe, DmxData = buf};
-                    _artNetSocket!.Send(packet, localEndPoint);
+                    _artNetSocket!.Send(packet, deviceEndPoint);
                     break;
                 case 1024:
                     // Each packet carries one 512-byte slice, taken in order.
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 0, 512).ToArray()};
-                    _artNetSocket!.Send(packet, localEndPoint);
+                    _artNetSocket!.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex, DmxData = new ArraySegment<byte>(buf, 512, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     break;
                 case 2048:
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 0, 512).ToArray()};
-                    _artNetSocket!.Send(packet, localEndPoint);
+                    _artNetSocket!.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 512, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 1024, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex, DmxData = new ArraySegment<byte>(buf, 1536, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     break;
                 case 4096:
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 0, 512).ToArray()};
-                    _artNetSocket!.Send(packet, localEndPoint);
+                    _artNetSocket!.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 512, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 1024, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 1536, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 2048, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 2560, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex++, DmxData = new ArraySegment<byte>(buf, 3072, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     packet = new ArtNetDmxPacket {Universe = universeIndex, DmxData = new ArraySegment<byte>(buf, 3584, 512).ToArray()};
-                    _artNetSocket.Send(packet, localEndPoint);
+                    _artNetSocket.Send(packet, deviceEndPoint);
                     break;
             }
         }
@@ -134,8 +134,8 @@ namespace AlbeDor.Hardware.Equipment.Models.Gateway
             {
                 var frameSyncPacket = new ArtSyncPacket();
                 // ArtSync goes to broadcast, so every gateway on the subnet receives it.
-                var localEndPoint = new IPEndPoint(_artNetSocket!.BroadcastAddress, ArtNetPort);
-                _artNetSocket.Send(frameSyncPacket, localEndPoint);
+                var broadcastEndPoint = new IPEndPoint(_artNetSocket!.BroadcastAddress, ArtNetPort);
+                _artNetSocket.Send(frameSyncPacket, broadcastEndPoint);
             }
         }
 

@@ -110,10 +110,10 @@ namespace AlbeDor.Hardware.Equipment.Models.Modbus
             _slaveDataStore?.HoldingRegisters.WritePoints(n, new ushort[] {value});
         }
 
-        public bool GetCoil(ushort i)
+        public bool GetCoil(ushort address)
         {
             // Returns false before Start.
-            return _slaveDataStore is not null && _slaveDataStore.CoilDiscretes.ReadPoints(i, 1)[0];
+            return _slaveDataStore is not null && _slaveDataStore.CoilDiscretes.ReadPoints(address, 1)[0];
         }
 
         public bool[] GetCoils(ushort startAddress, ushort numberOfPoints)
@@ -140,12 +140,12 @@ namespace AlbeDor.Hardware.Equipment.Models.Modbus
                 return;
             }
             
-            var falseFor1Second = new[] {false};
+            var falseValue = new[] {false};
             // Every other coil is written false 253 times before the real value, so each write
             // raises a coil event.
             for (int i = 2; i < 255; i++)
             {
-                _slaveDataStore.CoilDiscretes.WritePoints(n, falseFor1Second);
+                _slaveDataStore.CoilDiscretes.WritePoints(n, falseValue);
             }
             _slaveDataStore.CoilDiscretes.WritePoints(n, new bool[]{value});
         }
