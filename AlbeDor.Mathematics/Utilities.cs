@@ -155,8 +155,8 @@ namespace AlbeDor.Mathematics
         public static void HSL2RGB(byte h, byte s, byte l, out byte r, out byte g, out byte b)
         {
             float H = 360f * h / 255;
-            float S = (float)s / 255f;
-            float L = (float)l / 255f;
+            float S = s / 255f;
+            float L = l / 255f;
 
             float C = (1 - Math.Abs(2 * L - 1)) * S;
             float x = C * (1 - Math.Abs(H / 60 % 2 - 1));
@@ -205,8 +205,8 @@ namespace AlbeDor.Mathematics
         public static void HSV2RGB(byte h, byte s, byte v, out byte r, out byte g, out byte b)
         {
             float H = 360f * h / 255;
-            float S = (float)s / 255f;
-            float V = (float)v / 255f;
+            float S = s / 255f;
+            float V = v / 255f;
             float C = V * S;
 
             float x = C * (1 - Math.Abs(H / 60 % 2 - 1));

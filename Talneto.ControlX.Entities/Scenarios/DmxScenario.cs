@@ -107,7 +107,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                                 {
                                     var span = streamResult.Span;
                                     // Each byte is scaled and truncated: 200 at 0.5 becomes 100.
-                                    span[i] = (byte)(streamResult.Span[i] * (float)riseFadeLevel);
+                                    span[i] = (byte)(streamResult.Span[i] * riseFadeLevel);
                                 }
                             }
                         }

@@ -200,9 +200,9 @@ namespace Talneto.ControlX.Entities.Scenarios
         protected virtual float GetLevelByRiseAndFade(long tick)
         {
             if(Rise > 0 && Rise > tick)
-                return (float)tick/(float)Rise*Dimming;
+                return (float)tick/Rise*Dimming;
             else if(Fade > 0 && Duration - Fade < tick)
-                return (float)(Duration-tick)/(float)Fade*Dimming;
+                return (float)(Duration-tick)/Fade*Dimming;
 
             return Dimming;
         }
