@@ -312,8 +312,7 @@ namespace AlbeDor.Mathematics
 
             // A triangle that crosses no face and is not inside counts as not intersecting, and
             // this also covers a triangle that encloses the whole frustum.
-            var triangles = GetTriangles();
-            return Intersects(triangle, triangles);
+            return Intersects(triangle, GetTriangles());
         }
 
         // 检查三角形是否与视锥体生成的 12 个三角形中的任意一个相交（用于剔除）
@@ -336,7 +335,7 @@ namespace AlbeDor.Mathematics
             Vector3[] points = GetPoints();
             // Two triangles per face, with index triples that reuse the plane triples from the
             // eight-point constructor.
-            Triangle[] triangles = new Triangle[12]
+            return new Triangle[12]
             {
                 new Triangle(points[2], points[0], points[1]),
                 new Triangle(points[2], points[3], points[0]),
@@ -351,7 +350,6 @@ namespace AlbeDor.Mathematics
                 new Triangle(points[7], points[3], points[2]),
                 new Triangle(points[7], points[2], points[6])
             };
-            return triangles;
         }
 
         // 求解三个平面的交点

@@ -8,23 +8,19 @@ public class Vector2Converter : JsonConverter {
         return typeof(Vector2).IsAssignableFrom(objectType);
     }
     public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer) {
-        var vecStr = reader.Value as string;
-        return AlbeDor.Mathematics.LCMath.ToVector2(vecStr);
+        return AlbeDor.Mathematics.LCMath.ToVector2(reader.Value as string);
     }
     public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) {
-        var vecStr = AlbeDor.Mathematics.LCMath.Vector2ToString((Vector2)value!);
-        serializer.Serialize(writer, vecStr);
+        serializer.Serialize(writer, AlbeDor.Mathematics.LCMath.Vector2ToString((Vector2)value!));
     }
 }
 
 public class Vector3Converter : JsonConverter<Vector3> {
     public override Vector3 ReadJson(JsonReader reader, Type objectType, Vector3 existingValue, bool hasExistingValue, JsonSerializer serializer) {
-        var vecStr = reader.Value as string;
-        return AlbeDor.Mathematics.LCMath.ToVector3(vecStr);
+        return AlbeDor.Mathematics.LCMath.ToVector3(reader.Value as string);
     }
     public override void WriteJson(JsonWriter writer, Vector3 value, JsonSerializer serializer) {
-        var vecStr = AlbeDor.Mathematics.LCMath.Vector3ToString(value);
-        writer.WriteValue(vecStr);
+        writer.WriteValue(AlbeDor.Mathematics.LCMath.Vector3ToString(value));
     }
 }
 
@@ -34,12 +30,10 @@ public class Vector4Converter : JsonConverter {
     }
 
     public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer) {
-        var vecStr = reader.Value as string;
-        return AlbeDor.Mathematics.LCMath.ToVector4(vecStr);
+        return AlbeDor.Mathematics.LCMath.ToVector4(reader.Value as string);
     }
 
     public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) {
-        var vecStr = AlbeDor.Mathematics.LCMath.Vector4ToString((Vector4)value!);
-        serializer.Serialize(writer, vecStr);
+        serializer.Serialize(writer, AlbeDor.Mathematics.LCMath.Vector4ToString((Vector4)value!));
     }
 }

@@ -276,11 +276,10 @@ public class AlbeDorProject
             // lamps, scenarios or devices loaded.
             if (info.ModelVersion > AlbeDorProjectInfo.MODEL_VERSION)
             {
-                var unsupproject = new AlbeDorProject()
+                return new AlbeDorProject()
                 {
                     ProjectInfo = info
                 };
-                return unsupproject;
             }
 
             // подгружаем проект
@@ -466,8 +465,7 @@ public class AlbeDorProject
         {
             // Each universe gets a new list of the lamps whose UId matches. Lamps matching no
             // universe are left out.
-            var ls = lamps.Where(lamp => lamp.UId == universe.UId).ToList();
-            universe.Footprint = ls;
+            universe.Footprint = lamps.Where(lamp => lamp.UId == universe.UId).ToList();
         }
     }
 }

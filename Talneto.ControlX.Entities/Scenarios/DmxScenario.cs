@@ -82,9 +82,8 @@ namespace Talneto.ControlX.Entities.Scenarios
                     if (framePos >= _reader.BaseStream.Length)
                         framePos = _headerLength;
 
-                    var pos = _reader.BaseStream.Seek(framePos, SeekOrigin.Begin);
                     // If the seek lands elsewhere, frame stays null and true is still returned.
-                    if (pos == framePos)
+                    if (_reader.BaseStream.Seek(framePos, SeekOrigin.Begin) == framePos)
                     {
                         // The frame wraps _frameBuffer itself, so the next call overwrites data
                         // already handed out.
@@ -93,8 +92,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                         // At zero fade the file is not read and the frame is all zeros.
                         if (LCMath.IsZero(riseFadeLevel))
                         {
-                            var span = streamResult.Span;
-                            span.Clear();
+                            streamResult.Span.Clear();
                         }
                         else
                         {
@@ -105,9 +103,8 @@ namespace Talneto.ControlX.Entities.Scenarios
 
                                 for (int i = 0; i < streamResult.Length; i++)
                                 {
-                                    var span = streamResult.Span;
                                     // Each byte is scaled and truncated: 200 at 0.5 becomes 100.
-                                    span[i] = (byte)(streamResult.Span[i] * riseFadeLevel);
+                                    streamResult.Span[i] = (byte)(streamResult.Span[i] * riseFadeLevel);
                                 }
                             }
                         }
@@ -166,8 +163,7 @@ namespace Talneto.ControlX.Entities.Scenarios
                         // Zero lengths, lengths over 512 and repeated ids are skipped.
                         if (length != 0 && length <= 512)
                         {
-                            var result = _universesWithLength.TryAdd(id, length);
-                            if (result)
+                            if (_universesWithLength.TryAdd(id, length))
                             {
                                 _frameLength += length;
                             }

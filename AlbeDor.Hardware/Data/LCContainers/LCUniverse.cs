@@ -29,8 +29,7 @@ namespace AlbeDor.Hardware.Data.LCContainers
 
         public void Add(int dmxAddress, int footprint, int colorIndex)
         {
-            LCFootprint ft = new LCFootprint(dmxAddress, footprint, colorIndex);
-            _footprints.Add(ft);
+            _footprints.Add(new LCFootprint(dmxAddress, footprint, colorIndex));
 
             var lastAddress = dmxAddress + footprint;
 

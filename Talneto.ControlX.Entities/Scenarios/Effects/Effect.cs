@@ -45,8 +45,7 @@ namespace Talneto.ControlX.Entities.Scenarios.Effects
                 _storedFrame = new Dictionary<int, CompositeColor[]>(Raster.Lamps.Count);
                 foreach (Lamp lamp in Raster.Lamps)
                 {
-                    CompositeColor[] colors = new CompositeColor[lamp.PixelsCount];
-                    _storedFrame.Add(lamp.Id, colors);
+                    _storedFrame.Add(lamp.Id, new CompositeColor[lamp.PixelsCount]);
                 }
             }
             return _storedFrame != null ? new ScenarioFrame(_storedFrame) : null;

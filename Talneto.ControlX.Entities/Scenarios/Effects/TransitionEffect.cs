@@ -86,8 +86,7 @@ public class TransitionEffect : Effect
 
         // The rise and fade envelope is scaled by the level passed in by the caller.
         float level = GetLevelByRiseAndFade(tick) * riseFadeLevel;
-        var newcolor = color * level;
-        frame.FillByColor(newcolor);
+        frame.FillByColor(color * level);
         return true;
 
     }
