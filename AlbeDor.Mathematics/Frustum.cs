@@ -361,7 +361,7 @@ namespace AlbeDor.Mathematics
 
             // A near-zero det means at least two planes are parallel or all three share a line, so
             // there is no single corner point.
-            if (Math.Abs(det) < 0.000001f)
+            if (Math.Abs(det) < Utilities.Epsilon)
             {
                 throw new BadPlanesException();
             }
