@@ -8,7 +8,7 @@ namespace Talneto.ControlX.Entities.Devices
 {
     public class ArtNetDevice
     {
-        public IPEndPointS EndPoint { get; set; }
+        public IPEndPoint EndPoint { get; set; }
 
         [JsonIgnore]
         public List<Universe> Universes = new List<Universe>();
