@@ -673,7 +673,7 @@ namespace AlbeDor.Model.LT {
 			var allObjects = GetOrderedPrimitives<LCObject>().ToList();
 			var allClusters = allObjects.OfType<LCBaseCluster>().ToList();
 			var excludeList = new Dictionary<int, LCSceneObject>();
-			var allIntances = new List<LCSaveLoadInstanceItem>();
+			var allInstances = new List<LCSaveLoadInstanceItem>();
 			// Clusters supply their instances in save form and name the objects those replace; Add
 			// throws if two clusters name the same object id.
 			foreach (var cluster in allClusters) {
@@ -681,12 +681,12 @@ namespace AlbeDor.Model.LT {
 				foreach (var kv in tupleResult.Item1) {
 					excludeList.Add(kv.Key, kv.Value);
 				}
-				allIntances.AddRange(tupleResult.Item2);
+				allInstances.AddRange(tupleResult.Item2);
 			}
 			var objects = allObjects.OfType<ISaveLoad>()
 											.Where(x => !(x is LCSceneObject obj && excludeList.ContainsKey(obj.Id)))
 											.ToList();
-			objects.AddRange(allIntances);
+			objects.AddRange(allInstances);
 			// The application info is always the first item written.
 			objects.Insert(0, LCApplication.Instance.ApplicationInfo);
 			var logger = LogManager.GetCurrentClassLogger();

@@ -75,10 +75,10 @@ namespace AlbeDor.Model.Tools
             _actDict[ManipulationTypes.RoomSizeChange][ReferenceSystems.World] = LocalSizeChange;
             _actDict[ManipulationTypes.RoomSizeChange][ReferenceSystems.Parent] = LocalSizeChange;
 
-            // Cluster Angels Change
-            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Local] = AngelsChange;
-            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.World] = AngelsChange;
-            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Parent] = AngelsChange;
+            // Cluster Angles Change
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Local] = AnglesChange;
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.World] = AnglesChange;
+            _actDict[ManipulationTypes.ClusterAngle][ReferenceSystems.Parent] = AnglesChange;
 
             // Move Translation
             _actDict[ManipulationTypes.Translate][ReferenceSystems.Local] = LocalTranslate;
@@ -831,7 +831,7 @@ namespace AlbeDor.Model.Tools
         /// Angle drags apply only to a radial cluster. They set both the start angle and the sweep
         /// angle from the args in one call.
         /// </summary>
-        private void AngelsChange(ManipulationArgs args)
+        private void AnglesChange(ManipulationArgs args)
         {
             if (_selection.Type != SelectionType.Cluster)
             {

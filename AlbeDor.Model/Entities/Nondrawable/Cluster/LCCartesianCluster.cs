@@ -208,10 +208,10 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster {
             // The pivot is moved so the low corner of the new box lands on min. The offset is
             // rotated into the cluster's orientation before it is applied.
             Vector3 diffOfPivot = Vector3.Transform(pivotMin - min, Matrix4x4.CreateFromQuaternion(OrientationWithPivot));
-            Vector3 newPivotPostion = PivotPoint.Position - diffOfPivot;
+            Vector3 newPivotPosition = PivotPoint.Position - diffOfPivot;
             // The cluster's own pivot goes into the same transform set, so the step change and the
             // pivot move are undone together.
-            instancesTransforms.Add(this, new Transforms(newPivotPostion, PivotPoint.Orientation, Vector3.One));
+            instancesTransforms.Add(this, new Transforms(newPivotPosition, PivotPoint.Orientation, Vector3.One));
             HistoryCommandBuilder.Current.ClusterChangeStep(this, newStep, instancesTransforms);
         }
 

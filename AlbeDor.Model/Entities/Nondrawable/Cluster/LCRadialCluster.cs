@@ -362,17 +362,17 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
             Dictionary<float, float> map = new Dictionary<float, float>() { { radStart, 0 } };
             float restArg = radSweep / arcLengthPartCount;
             float angle = radStart;
-            float sumLenght = 0;
+            float sumLength = 0;
             for (int i = 0; i < arcLengthPartCount; i++)
             {
                 float nextAngle = angle + restArg;
-                float arcLenght = (float)LCMath.GetEllipseArcLength(SemiAxis1, SemiAxis2, angle, restArg);
+                float arcLength = (float)LCMath.GetEllipseArcLength(SemiAxis1, SemiAxis2, angle, restArg);
                 // Float rounding can produce an angle that is already a key; the first entry for
                 // that angle is kept and later ones are skipped.
                 if (!map.ContainsKey(nextAngle))
-                    map.Add(nextAngle, arcLenght + sumLenght);
+                    map.Add(nextAngle, arcLength + sumLength);
                 angle = nextAngle;
-                sumLenght += arcLenght;
+                sumLength += arcLength;
             }
             // The exact end angle is added only if the sampled end did not already hit it, so the
             // last key is radEnd mapped to totalArcLength.

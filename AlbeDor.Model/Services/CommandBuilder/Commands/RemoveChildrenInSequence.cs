@@ -41,11 +41,11 @@ public class RemoveChildrenInSequence<T, V> : IAppCommand
 
         // Transitions touching a removed item are added as well, since a transition cannot outlive
         // either of its items.
-        var transitionCollCoincidingWtihIds = _scenarioManager.GetPrimitives<Transition>(tr => ids.Contains(tr.GetFirstItemId())
+        var transitionCollCoincidingWithIds = _scenarioManager.GetPrimitives<Transition>(tr => ids.Contains(tr.GetFirstItemId())
             || ids.Contains(tr.GetSecondItemId()));
 
         // This appends to the caller's list, so the caller sees the extra transitions.
-        transitions.AddRange(transitionCollCoincidingWtihIds);
+        transitions.AddRange(transitionCollCoincidingWithIds);
 
         _parentColl = [];
         _removeEntitiesColl = [];

@@ -66,7 +66,7 @@ public class DmxScenario
         {
             System.Buffers.Binary.BinaryPrimitives.WriteInt16LittleEndian(span.Slice(offset), universe.Id);
             offset += 2;
-            System.Buffers.Binary.BinaryPrimitives.WriteInt16LittleEndian(span.Slice(offset), universe.Lenght);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt16LittleEndian(span.Slice(offset), universe.Length);
             offset += 2;
         }
 

@@ -14,7 +14,7 @@ public class DmxUniverse
     /// Highest end channel over the universe's lamps: a lamp at address 10 with 5 pixels of 3
     /// colours ends at 25. Returns 0 for no lamps.
     /// </summary>
-    public short Lenght
+    public short Length
     {
         get
         {
@@ -34,9 +34,9 @@ public class DmxUniverse
         _lamps = [.. allLamps.Where(l => l.UId == Id)];
 
         // The buffer is sized once here and reused by every GetBuffer call.
-        _data = Lenght == 0
+        _data = Length == 0
             ? []
-            : new byte[Lenght];
+            : new byte[Length];
     }
 
     public byte[] GetBuffer(ScenarioFrame frame)
