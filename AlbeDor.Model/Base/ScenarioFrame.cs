@@ -28,12 +28,12 @@ namespace AlbeDor.Model.Base
         public ScenarioFrame(IntPoint canvasSize, IntPoint canvasOffset, IntPoint rasterSize,
                              List<LampProjection> lampProjections, bool isPreview)
         {
-            Width = (int)canvasSize.X;
-            Height = (int)canvasSize.Y;
+            Width = canvasSize.X;
+            Height = canvasSize.Y;
             OffsetX = canvasOffset.X;
             OffsetY = canvasOffset.Y;
-            RasterWidth = (int)rasterSize.X;
-            RasterHeight = (int)rasterSize.Y;
+            RasterWidth = rasterSize.X;
+            RasterHeight = rasterSize.Y;
             LampProjections = lampProjections ?? new List<LampProjection>();
 
             CanvasBytes = new byte[] { };

@@ -55,10 +55,10 @@ public class Project : LCObject, ISaveLoad //项目类型对象，存储项目�
     public string AssetsPath { get; private set; }//当前项目 Assets 文件夹路径
     /// <summary>
     /// Falls back to 1000 while ProjectSettings is null, e.g. before UpdateProjectSettingsPath has
-    /// run; the cast drops any fraction.
+    /// run.
     /// </summary>
-    public int SceneWidth => (int)(ProjectSettings?.SceneWidth ?? 1000);
-    public int SceneLength => (int)(ProjectSettings?.SceneLength ?? 1000);
+    public int SceneWidth => ProjectSettings?.SceneWidth ?? 1000;
+    public int SceneLength => ProjectSettings?.SceneLength ?? 1000;
 
     /// <summary>
     /// Builds a new project on every read, with no paths or settings set.

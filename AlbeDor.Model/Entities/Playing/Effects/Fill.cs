@@ -814,7 +814,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             // Load. A random colour therefore stays fixed across frames until one of those runs
             // again.
             _currCompositeColor = IsRandomColor ?
-                new CompositeColor(LCRandom.RandomNextByte(), LCRandom.RandomNextByte(), LCRandom.RandomNextByte(), 0, 0,(byte)0) :
+                new CompositeColor(LCRandom.RandomNextByte(), LCRandom.RandomNextByte(), LCRandom.RandomNextByte(), 0, 0,0) :
                 _compColor;
         }
 
