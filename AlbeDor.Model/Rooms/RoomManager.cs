@@ -222,7 +222,7 @@ namespace AlbeDor.Model.Rooms
             // Fake colors are reset and the engine stopped before the old room saves its layout
             // and clears its history.
             UseFakeColors = false;
-            var sceneStoped = _sceneManager.StopEngine();
+            var sceneStopped = _sceneManager.StopEngine();
 
             CurrentRoom?.Leaving();
 
@@ -248,7 +248,7 @@ namespace AlbeDor.Model.Rooms
 
             // Restarts only if this call stopped it, so an engine that was already stopped stays
             // stopped.
-            if(sceneStoped) _sceneManager.StartEngine();
+            if(sceneStopped) _sceneManager.StartEngine();
         }
 
         /// <summary>

@@ -398,22 +398,22 @@ namespace AlbeDor.Model.Tools
         /// </summary>
         private static List<LCLamp> GetLampsOfSceneObjects(List<LCSceneObject> sceneObjects)
         {
-            var sceneObjectsFindedLamps = new HashSet<LCLamp>();
+            var sceneObjectsFoundLamps = new HashSet<LCLamp>();
             foreach (var obj in sceneObjects)
             {
                 if (obj is LCLamp lamp)
                 {
-                    sceneObjectsFindedLamps.Add(lamp);
+                    sceneObjectsFoundLamps.Add(lamp);
                 }
                 else
                 {
                     foreach (var containerLamp in obj.GetAllChildren<LCLamp>())
                     {
-                        sceneObjectsFindedLamps.Add(containerLamp);
+                        sceneObjectsFoundLamps.Add(containerLamp);
                     }
                 }
             }
-            return sceneObjectsFindedLamps.ToList();
+            return sceneObjectsFoundLamps.ToList();
         }
     }
 }

@@ -120,7 +120,7 @@ namespace AlbeDor.Model.Utils
 
         private bool OnPreviewStandaloneSceneObjectSelect()
         {
-            var res= GetResulyOnStandaloneSceneEntitySelect();
+            var res= GetResultOnStandaloneSceneEntitySelect();
             return BreakManipulationType(res);
         }
 
@@ -176,7 +176,7 @@ namespace AlbeDor.Model.Utils
 
         private ModeAnalyseResult OnStandaloneSceneEntitySelect()
         {
-            return GetResulyOnStandaloneSceneEntitySelect();
+            return GetResultOnStandaloneSceneEntitySelect();
         }
 
         private ModeAnalyseResult OnHeterogeneousSelect()
@@ -259,7 +259,7 @@ namespace AlbeDor.Model.Utils
                 rtg, false, mobilityGizmo, isScaleEnabled, true);
         }
 
-        private ModeAnalyseResult GetResulyOnStandaloneSceneEntitySelect()
+        private ModeAnalyseResult GetResultOnStandaloneSceneEntitySelect()
         {
             bool mobilityGizmo = !_isPivotSelected;
             bool isScaleEnabled = IsScaleEnabled();

@@ -465,15 +465,15 @@ public class HistoryCommandBuilder
     /// Adding and selecting share one undo step, unless a caller's container is already open, in
     /// which case both join that one.
     /// </summary>
-    public void AddSelectObjects(params LCObject[] itrees)
+    public void AddSelectObjects(params LCObject[] items)
     {
         var isContainerOpened = _isCommandsContainerOpened;
 
         if (!isContainerOpened)
             OpenContainer();
 
-        AddSceneObjects(itrees);
-        SelectObjects(itrees, useSceneSelectionOption: false);
+        AddSceneObjects(items);
+        SelectObjects(items, useSceneSelectionOption: false);
 
         if (!isContainerOpened)
             CloseContainer(isUndoableCommand: true, isGroupable: true);

@@ -53,8 +53,8 @@ namespace AlbeDor.Model.Services.Repository
         {
             // Items added after the cutoff date are loaded with the newer format flag set and the
             // alternative flag cleared; the two flags are always opposite.
-            bool isNewver = repositoryItem.DateAdded > new DateTime(2020, 1, 31);
-            var saveLoadDto = _saveLoadSceneObject.LoadSceneObject(Path.Combine(resourcesFolderPath, repositoryItem.PrimitiveDataPath), null, isNewver, !isNewver, out var _);
+            bool isNewVersion = repositoryItem.DateAdded > new DateTime(2020, 1, 31);
+            var saveLoadDto = _saveLoadSceneObject.LoadSceneObject(Path.Combine(resourcesFolderPath, repositoryItem.PrimitiveDataPath), null, isNewVersion, !isNewVersion, out var _);
             var sceneEntity = saveLoadDto.SaveLoadObjects.OfType<LCSceneEntity>().FirstOrDefault();
 
             // A file without a scene entity is returned as loaded, with no repository properties

@@ -400,10 +400,10 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             realPercent = LCMath.Clamped(realPercent, 0, 1);
 
             // 频闪上升时增加亮度,频闪下降时减少亮度
-            var cribrateLevel = GetCycleRiseOrFadeLevel(ticks);
+            var cycleRiseOrFadeLevel = GetCycleRiseOrFadeLevel(ticks);
             // The cycle rise or fade level scales the incoming level, so strobing dims the whole
             // frame.
-            level = cribrateLevel * level;
+            level = cycleRiseOrFadeLevel * level;
 
             // Without a raster, the frame gets a zero raster size and no projection mapping.
             frame = new ScenarioFrame(CanvasSize, CanvasOffset, Raster?.Size ?? IntPoint.Zero, Raster?.RotatedProjectionMapping, isPreview);

@@ -30,9 +30,9 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
             _scenario.AddRange(new ScenarioTask[] { _scenarioTask });
             // The task is attached to the scenario first, so its whole subtree is registered with
             // the manager.
-            var objectsLints = _scenarioTask.GetAllLCObjects<LCObject>();
+            var objectsList = _scenarioTask.GetAllLCObjects<LCObject>();
 
-            _scenarioManager.AddObjects(objectsLints.ToArray());
+            _scenarioManager.AddObjects(objectsList.ToArray());
         }
 
         public void Undo()
