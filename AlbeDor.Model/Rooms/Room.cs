@@ -66,7 +66,7 @@ namespace AlbeDor.Model.Rooms
 
             var lst = coll.ToList();
             // initial filter
-            var availableInterected = new HashSet<LCObject>();
+            var availableInteracted = new HashSet<LCObject>();
             foreach(var o in lst)
             {
 
@@ -78,7 +78,7 @@ namespace AlbeDor.Model.Rooms
                     // passes only if availableTypes holds a null.
                     objTypes = new Type[] {clusterObj.GetType(), clusterObj.GetInstances().FirstOrDefault()?.GetType()};
                     // A fixed cluster is kept whatever its types are.
-                    if(clusterObj.IsFixed) availableInterected.Add(clusterObj);
+                    if(clusterObj.IsFixed) availableInteracted.Add(clusterObj);
                 } 
                 else
                 {
@@ -98,13 +98,13 @@ namespace AlbeDor.Model.Rooms
                         {
                             if((ancestor is LCSceneEntity ancestorCast && ancestorCast.IsAlwaysFixed) || ancestor.IsFixed) r = ancestor;
                         }
-                        availableInterected.Add(r);
+                        availableInteracted.Add(r);
                     }
-                    else availableInterected.Add(o);
+                    else availableInteracted.Add(o);
                 }
             }
 
-            return availableInterected;
+            return availableInteracted;
         }
 
         public virtual IEnumerable<LCObject> FilterSelectableObjects(IEnumerable<LCObject> coll) =>

@@ -20,19 +20,19 @@ namespace AlbeDor.Model.Services.CommandBuilder.Commands
         private readonly Dictionary<Unit, TrackMixingInfo[]> _changeUnits;
         #endregion
 
-        public RemoveTracks(ScenarioManager scenarioManager, List<Track> trasks)
+        public RemoveTracks(ScenarioManager scenarioManager, List<Track> tracks)
         {
             _scenarioManager = scenarioManager;
             // First() throws on an empty list; the name shown is only the first track's.
-            DisplayName = string.Format(Resources.Cmd_RemoveObject, trasks.First().Name);
+            DisplayName = string.Format(Resources.Cmd_RemoveObject, tracks.First().Name);
 
             // The removal set holds every descendant object first, then the tracks themselves.
-            var allLCObjectInObject = trasks.SelectMany(x => x.GetAllChildren<LCObject>()).ToList();
-            allLCObjectInObject.AddRange(trasks);
+            var allLCObjectInObject = tracks.SelectMany(x => x.GetAllChildren<LCObject>()).ToList();
+            allLCObjectInObject.AddRange(tracks);
             _removeObjects = allLCObjectInObject.ToArray();
 
             _changeUnits = new Dictionary<Unit, TrackMixingInfo[]>();
-            foreach (var parentGroup in trasks.GroupBy(x => x.Parent))
+            foreach (var parentGroup in tracks.GroupBy(x => x.Parent))
             {
                 // Each track's parent is taken to be a Unit.
                 Unit currentUnit = (parentGroup.Key as Unit)!;
