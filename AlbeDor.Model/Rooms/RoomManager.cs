@@ -257,23 +257,23 @@ namespace AlbeDor.Model.Rooms
         /// </summary>
         public void RoomsInit(IModeAnalyzer modeAnalyzer, IProjectManager projectManager)
         {
-            var sr = new StartRoom(_layoutManager, modeAnalyzer, projectManager);
-            var sr2 = new SceneRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
+            var startRoom = new StartRoom(_layoutManager, modeAnalyzer, projectManager);
+            var sceneRoom = new SceneRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
             var scenario = new ScenarioRoom(_scenarioManager, _layoutManager, modeAnalyzer, projectManager);
-            var rr = new RasterRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
-            var er = new EngineeringRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
-            var pr = new PlayerRoom(_scenarioManager, _layoutManager, modeAnalyzer, projectManager);
-            var dr = new DocumentationRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
+            var rasterRoom = new RasterRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
+            var engineeringRoom = new EngineeringRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
+            var playerRoom = new PlayerRoom(_scenarioManager, _layoutManager, modeAnalyzer, projectManager);
+            var documentationRoom = new DocumentationRoom(_sceneManager, _layoutManager, modeAnalyzer, projectManager);
 
             _rooms = new Dictionary<Rooms, Room>
             {
-                { Rooms.Start, sr },
-                { Rooms.Scene, sr2 },
+                { Rooms.Start, startRoom },
+                { Rooms.Scene, sceneRoom },
                 { Rooms.Scenario, scenario },
-                { Rooms.Raster, rr },
-                { Rooms.Engineering, er },
-                { Rooms.Player, pr },
-                { Rooms.Documentation, dr }
+                { Rooms.Raster, rasterRoom },
+                { Rooms.Engineering, engineeringRoom },
+                { Rooms.Player, playerRoom },
+                { Rooms.Documentation, documentationRoom }
             };
         }
 

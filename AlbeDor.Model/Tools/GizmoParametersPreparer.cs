@@ -71,14 +71,14 @@ namespace AlbeDor.Model.Tools
 			// The three-way choice below reads this field, so it must be set before the call. With
 			// no object passed, the first transformation object of the selection is used.
 			_sceneObjectUnderGizmo = sceneObjectUnderGizmo ?? _selection.TransformationObjects.FirstOrDefault();
-			var tmpType = _roomManager.CurrentRoom.RoomState.ReferenceSystem;
+			var referenceSystem = _roomManager.CurrentRoom.RoomState.ReferenceSystem;
 			// A manipulation type with no entry for the current reference system ends here with an
 			// exception rather than a default gizmo.
-			if (!_funcDict.ContainsKey(gt) || !_funcDict[gt].ContainsKey(tmpType))
+			if (!_funcDict.ContainsKey(gt) || !_funcDict[gt].ContainsKey(referenceSystem))
 			{
 				throw new Exception("Unsupported parameters in GizmoParametersPreparer");
 			}
-			return _funcDict[gt][tmpType].Invoke();
+			return _funcDict[gt][referenceSystem].Invoke();
 		}
 
 		private GizmoArgs LocalTranslate()

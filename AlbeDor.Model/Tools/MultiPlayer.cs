@@ -135,11 +135,11 @@ public class MultiPlayer
     private bool TryGetFrame(Scenario scenario, long tick, float dimmingLevel, out ScenarioFrame? frame)
     {
         frame = null;
-        var res = false;
+        var hasFrame = false;
         _isBusy = true;
         try
         {
-            res = scenario.TryGetFrame(tick, out frame, false, dimmingLevel);
+            hasFrame = scenario.TryGetFrame(tick, out frame, false, dimmingLevel);
         }
         catch (Exception ex)
         {
@@ -149,7 +149,7 @@ public class MultiPlayer
         {
             _isBusy = false;
         }
-        return res;
+        return hasFrame;
     }
 
     private void NextTick(object? sender)

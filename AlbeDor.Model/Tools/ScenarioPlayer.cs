@@ -262,7 +262,7 @@ namespace AlbeDor.Model.Tools
         private bool TryGetFrame(long tick, bool calcDefaultImage, out ScenarioFrame? frame)
         {
             frame = null;
-            var res = false;
+            var hasFrame = false;
             _isBusy = true;
             try
             {
@@ -270,7 +270,7 @@ namespace AlbeDor.Model.Tools
                 {
                     //if the play item is an effect, then calculate default image for transition frames
                     calcDefaultImage = calcDefaultImage && (PlayItem is Entities.Playing.Effects.Effect || PlayItem is Entities.Playing.Transition);
-                    res = PlayItem.TryGetFrame(tick, out frame, calcDefaultImage, 1f);
+                    hasFrame = PlayItem.TryGetFrame(tick, out frame, calcDefaultImage, 1f);
                 }
             }
             catch (Exception ex)
@@ -281,7 +281,7 @@ namespace AlbeDor.Model.Tools
             {
                 _isBusy = false;
             }
-            return res;
+            return hasFrame;
         }
         /// <summary>
         /// Timer callback that advances the elapsed ticks by the stopwatch time passed
@@ -293,12 +293,12 @@ namespace AlbeDor.Model.Tools
             var elapsed = _stopWatch.ElapsedMilliseconds;
             // Adds only the stopwatch time since the last tick, so Rewind during play moves the
             // position and playing goes on from there.
-            var res = _elapsedTicks + elapsed - _prevElapsed;
+            var newElapsedTicks = _elapsedTicks + elapsed - _prevElapsed;
             _prevElapsed = elapsed;
 
             // The end is only passed when the position goes beyond _totalTicks; landing on it
             // exactly plays the last frame.
-            if (res > _totalTicks)
+            if (newElapsedTicks > _totalTicks)
             {
                 if (Repeat)
                 {
@@ -316,7 +316,7 @@ namespace AlbeDor.Model.Tools
             }
             else
             {
-                ElapsedTicks = res; // time offset
+                ElapsedTicks = newElapsedTicks; // time offset
             }
         }
 

@@ -228,11 +228,11 @@ using Helper = AlbeDor.Global.Helper;
             {
                 return Rooms.Rooms.Start;
             }
-            var val = CurrentProject.ProjectSettings.RoomType.Value;
+            var roomType = CurrentProject.ProjectSettings.RoomType.Value;
             var rooms = Enum.GetValues(typeof(Rooms.Rooms));
             // Stored room values past the last enum index fall back to index 1. Start (0, no
             // room of a project) becomes Scene.
-            var room = (Rooms.Rooms)(val > rooms.Length - 1 ? 1 : val);
+            var room = (Rooms.Rooms)(roomType > rooms.Length - 1 ? 1 : roomType);
             if (room == Rooms.Rooms.Start) 
             { 
                 room = Rooms.Rooms.Scene; 
@@ -373,8 +373,8 @@ using Helper = AlbeDor.Global.Helper;
         {
             SceneManager.RestoreDefaultViewportSettings();
             SceneManager.StartTransformation();
-            bool res = SceneManager.LoadSceneObjects(fullName, isNewProjectFormat);
-            if (!res)
+            bool isLoaded = SceneManager.LoadSceneObjects(fullName, isNewProjectFormat);
+            if (!isLoaded)
             {
                 LogManager.GetCurrentClassLogger().Error($"Failed to load scene '{fullName}'.");
             }
@@ -383,7 +383,7 @@ using Helper = AlbeDor.Global.Helper;
             CurrentProject.UpdatePaths(Path.GetDirectoryName(fullName), SettingsService, _serializer);
             CurrentProject.UpdateProjectSettingsPath(SettingsService);
 
-            return res;
+            return isLoaded;
         }
         protected virtual List<LoadManagerFuncItem> GetLoadActionItems(bool isNewProjectFormat)
         {

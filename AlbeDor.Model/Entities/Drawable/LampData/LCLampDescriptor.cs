@@ -40,7 +40,7 @@ public class LCLampDescriptor
     /// </summary>
     public void ParseColorSets(string colors)
     {
-        var tempList = new List<LampColor>();
+        var parsedColors = new List<LampColor>();
 
         if (colors == null)
         {
@@ -50,12 +50,12 @@ public class LCLampDescriptor
         {
             foreach (string band in colors?.Split(' '))
             {
-                var lampColors = new LampColor(band);
-                tempList.Add(lampColors);
+                var lampColor = new LampColor(band);
+                parsedColors.Add(lampColor);
             }
         }
 
-        Colors = tempList;
+        Colors = parsedColors;
     }
 
     public Electric Electric { get; set; }

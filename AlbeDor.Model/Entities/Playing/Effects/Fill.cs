@@ -612,7 +612,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 var blurHStart = blurH - blurHalf;
                 var blurHEnd = blurHH + blurHalf;
 
-                bool flag = x >= blurWStart && x <= blurWEnd && y >= blurHStart && y <= blurHEnd;
+                bool isInBlurBox = x >= blurWStart && x <= blurWEnd && y >= blurHStart && y <= blurHEnd;
 
                 float percent3 = 1;
                 float percent1 = 1;
@@ -620,7 +620,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 float percent4 = 1;
                 float percent5 = 1;
 
-                if (flag)
+                if (isInBlurBox)
                 {
                     var l1 = x - blurWStart;
                     var l2 = blurWEnd - x;
@@ -645,7 +645,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                     percent3 = MathF.Min(percent6, percent7);
                 }
 
-                colorDict[point] = GetColor(flag == _isInside, percent3, level);
+                colorDict[point] = GetColor(isInBlurBox == _isInside, percent3, level);
             }
 
             frame.SetColors(colorDict);
@@ -721,17 +721,17 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 var distanceSquaredPoint = realPercent * realPercent - distanceSquaredCenter;
 
                 var percent2 = 1f;
-                var flag = true;
+                var isOutsideCircle = true;
                 // A positive value means the point lies inside the current circle. The blend uses
                 // sqrt(r² - d²) over the blur width, capped at 1.
                 if (distanceSquaredPoint > 0)
                 {
                     percent2 = MathF.Sqrt(distanceSquaredPoint) / (float)(BlurFactor + 0.1); // 羽化百分比
                     percent2 = percent2 < 1 ? percent2 : 1;
-                    flag = false;
+                    isOutsideCircle = false;
                 }
 
-                colorDict[point] = GetColor(flag ^ _isInside, percent2, level);
+                colorDict[point] = GetColor(isOutsideCircle ^ _isInside, percent2, level);
             }
 
             frame.SetColors(colorDict);
@@ -797,8 +797,8 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                     percent2 = MathF.Abs(newAngle / (blurAngle + 0.1f));
                     percent2 = percent2 < 1 ? percent2 : 1;
                 }
-                var flag = newAngle < 0;
-                colorDict[point] = GetColor(flag == _isInside, percent2, level);
+                var isSwept = newAngle < 0;
+                colorDict[point] = GetColor(isSwept == _isInside, percent2, level);
             }
             frame.SetColors(colorDict);
         }
