@@ -23,8 +23,7 @@ public class Scene : LCObject, ISaveLoad
 
     public override List<T> GetAllChildren<T>()
     {
-        var children = _primitives.OfType<T>().ToList();
-        return children;
+        return _primitives.OfType<T>().ToList();
     }
     #endregion
 
