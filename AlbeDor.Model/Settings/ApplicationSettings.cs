@@ -31,7 +31,7 @@ public class ApplicationSettings : BaseSetting
         SelectedLocale = new StringParam(AlbeDor.UI.Strings.Resources.Language, nameof(SelectedLocale));
         // Upper bound 1440 * 60 = 86400, a full day if counted in seconds. Zero is inside the
         // range; ToDefault sets 300.
-        AutoSavePriod = new IntParam(AlbeDor.UI.Strings.Resources.AutoSavePeriod, nameof(AutoSavePriod))
+        AutoSavePeriod = new IntParam(AlbeDor.UI.Strings.Resources.AutoSavePeriod, "AutoSavePriod")
         {
             Maximum = 1440 * 60,
             Minimum = 0,
@@ -90,7 +90,7 @@ public class ApplicationSettings : BaseSetting
                 RecentLuminaries,
                 FavouritesLuminaries,
                 SelectedLocale,
-                AutoSavePriod,
+                AutoSavePeriod,
                 DefaultViewPortLayout,
                 Preview3DObjectsEnabled,
                 ProjectsFolderPath,
@@ -135,7 +135,7 @@ public class ApplicationSettings : BaseSetting
     public ListStringParam FavouritesLuminaries { get; }
     public ListStringParam FavouriteShaders { get; }
     public StringParam SelectedLocale { get; }
-    public IntParam AutoSavePriod { get; }
+    public IntParam AutoSavePeriod { get; }
     public EnumParam DefaultViewPortLayout { get; }
     public BoolParam Preview3DObjectsEnabled { get; }
     public StringParam ProjectsFolderPath { get; }
@@ -164,7 +164,7 @@ public class ApplicationSettings : BaseSetting
     public override void ToDefault()
     {
         SelectedLocale.Value = "en";
-        AutoSavePriod.Value = 300;
+        AutoSavePeriod.Value = 300;
         DefaultViewPortLayout.Value = ViewportsLayoutType.OnePane;
         Preview3DObjectsEnabled.Value = true;
         ProjectsFolderPath.Value = AlbeDor.Global.LCFileManager.DefaultProjectsPath;

@@ -358,9 +358,9 @@ using Helper = AlbeDor.Global.Helper;
         /// </summary>
         private void SettingChanged(object? sender, EventArgs e)
         {
-            if (_saveNotifyPeriod != (int)_applicationSettings!.AutoSavePriod)
+            if (_saveNotifyPeriod != (int)_applicationSettings!.AutoSavePeriod)
             {
-                _saveNotifyPeriod = (int)_applicationSettings.AutoSavePriod;
+                _saveNotifyPeriod = (int)_applicationSettings.AutoSavePeriod;
                 StartSaveNotifyTimer();
             }
         }
@@ -635,7 +635,7 @@ using Helper = AlbeDor.Global.Helper;
             bool enabled = _saveNotifyTimer.Enabled;
             _saveNotifyTimer.Stop();
 
-            _saveNotifyPeriod = _applicationSettings?.AutoSavePriod ?? 0;
+            _saveNotifyPeriod = _applicationSettings?.AutoSavePeriod ?? 0;
             if (_saveNotifyPeriod != 0)
             {
                 _saveNotifyTimer.Interval = TimeSpan.FromSeconds(_saveNotifyPeriod).TotalMilliseconds;

@@ -92,10 +92,10 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         {
             // Stored in seconds, shown in minutes; 300 stored gives 5, and 5 entered stores 300.
             // Integer division drops leftover seconds, so 90 reads as 1.
-            get => _appSet.AutoSavePriod.Value / 60;
+            get => _appSet.AutoSavePeriod.Value / 60;
             set
             {
-                _appSet.AutoSavePriod.Value = value * 60;
+                _appSet.AutoSavePeriod.Value = value * 60;
                 NotifyPropertyChanged();
             }
         }
