@@ -253,8 +253,8 @@ namespace AlbeDor.Model.LT {
 			// All registered objects are re-added to the new engine; the returned list is ignored
 			// because the manager's own object list already holds them.
 			AddObjectInstancesToEngine(objs, false);
-			var logger2 = LogManager.GetCurrentClassLogger();
-			logger2.Info($"Restore resources to Engine finished {sw.Elapsed.TotalSeconds}");
+			var logger = LogManager.GetCurrentClassLogger();
+			logger.Info($"Restore resources to Engine finished {sw.Elapsed.TotalSeconds}");
 		}
 		/// <summary>
 		/// Добавить объекты в существующую сцену

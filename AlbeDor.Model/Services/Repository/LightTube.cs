@@ -40,9 +40,9 @@ namespace AlbeDor.Model.Services.Repository
             };
             // The tube is built along Y starting at 0, so the Y case needs no transform; for X or
             // Z it is shifted by -length/2 to centre it, then turned onto that axis.
-            int maxframeIndex = GetMaximumDimensionIndex(size);
+            int maxDimensionIndex = GetMaximumDimensionIndex(size);
             Matrix4x4 transform = Matrix4x4.Identity;
-            switch (maxframeIndex) {
+            switch (maxDimensionIndex) {
                 case DimensionX:
                     var translate = Matrix4x4.CreateTranslation(new Vector3(0, -length / 2.0f, 0));
                     var rotateX = Matrix4x4.CreateRotationZ((float)Math.PI / 2f);
