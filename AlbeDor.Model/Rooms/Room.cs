@@ -211,11 +211,11 @@ namespace AlbeDor.Model.Rooms
                         var childrens = root.GetAllChildren<LCSceneEntity>();
                         // Built again for every entity; duplicate Ids in coll make ToDictionary
                         // throw.
-                        var viewportsChildrensDict = coll_.ToDictionary(x => x.Id, x => x);
+                        var viewportsChildrenDict = coll_.ToDictionary(x => x.Id, x => x);
                         var withoutviewport = false;
                         foreach(var x in childrens)
                         {
-                            if(x.ResourceDataList.Count > 0 && !viewportsChildrensDict.ContainsKey(x.Id))
+                            if(x.ResourceDataList.Count > 0 && !viewportsChildrenDict.ContainsKey(x.Id))
                             {
                                 withoutviewport = true; break;
                             }

@@ -528,8 +528,8 @@ public class HistoryCommandBuilder
             Name = _scenarioManager.GetNewName("", scenario.Id)
         };
 
-        var isContainerOpene = _isCommandsContainerOpened;
-        if (!isContainerOpene)
+        var isContainerOpened = _isCommandsContainerOpened;
+        if (!isContainerOpened)
         {
             OpenContainer();
         }
@@ -537,7 +537,7 @@ public class HistoryCommandBuilder
         AddScenarioTaskCommand(scenario, task);
 
         SelectObjects(new[] { task }, useSceneSelectionOption: false);
-        if (!isContainerOpene)
+        if (!isContainerOpened)
         {
             CloseContainer(isUndoableCommand: true, isGroupable: true);
         }

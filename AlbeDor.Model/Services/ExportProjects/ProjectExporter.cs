@@ -114,9 +114,9 @@ public class ProjectExporter : IProjectExporter
 
     public bool CanExport(out string reason)
     {
-        var rasteNames = _rasterManager.GetPrimitives<AlbeDor.Model.Entities.Nondrawable.Raster>().Select(r => r.Name.ToLower()).ToList();
+        var rasterNames = _rasterManager.GetPrimitives<AlbeDor.Model.Entities.Nondrawable.Raster>().Select(r => r.Name.ToLower()).ToList();
         // Raster names are compared ignoring case, so "Main" and "main" block the export.
-        if (rasteNames.Count > rasteNames.Distinct().Count())
+        if (rasterNames.Count > rasterNames.Distinct().Count())
         {
             reason = "similar rasters";
             return false;

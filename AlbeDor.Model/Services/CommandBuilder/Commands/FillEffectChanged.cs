@@ -57,7 +57,7 @@ public class FillEffectChanged : IAppCommand, IGroupable
 	public FillEffectChanged(Fill effect, FillStyles fillStyle, InOutDirection direction,
 		Entities.Playing.Effects.Enums.Rotation rotation, int angle, bool isRandomAngle,
 		CompositeColor backgroundColor, CompositeColor compColor, bool isRandomColor,
-		int repeat, int blurFactor, bool isReverteven)
+		int repeat, int blurFactor, bool isRevertEven)
 	{
 		DisplayName = string.Format(Resources.Cmd_ChangeFillEffect, effect.Name);
 		this._effect = effect;
@@ -93,7 +93,7 @@ public class FillEffectChanged : IAppCommand, IGroupable
 		_newBlurFactor = blurFactor;
 
 		_oldIsRevertEven = effect.IsRevertEven;
-		_newIsRevertEven = isReverteven;
+		_newIsRevertEven = isRevertEven;
 
 		// Change flags are fixed at construction and drive grouping only; Execute ignores them.
 		_changedFillStyle = _oldFillStyle != _newFillStyle;
