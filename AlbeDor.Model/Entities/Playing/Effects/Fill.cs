@@ -354,7 +354,7 @@ namespace AlbeDor.Model.Entities.Playing.Effects
             // re-rolled. This keeps a Random direction or rotation as the source resolved it.
             // _currCompositeColor is not copied, so it comes from the CompColor and IsRandomColor
             // setters, and a random colour is drawn afresh.
-            var newEffect = new Fill()
+            return new Fill()
             {
                 Parent = parent,
                 Name = Name,
@@ -376,8 +376,6 @@ namespace AlbeDor.Model.Entities.Playing.Effects
                 BlurFactor = BlurFactor,
                 _isRevertEven = _isRevertEven
             };
-
-            return newEffect;
         }
 
         /// <summary>

@@ -70,14 +70,13 @@ namespace AlbeDor.Model.Entities.Playing.Effects
 
         protected override Effect Clone(IPlayingEntity parent)
         {
-            var sc = new StaticColor
+            return new StaticColor
             {
                 Parent = parent,
                 BackgroundColor = _backgroundColor,
                 TotalTicks = TotalTicks,
                 Name = Name
             };
-            return sc;
         }
 
         /// <summary>
