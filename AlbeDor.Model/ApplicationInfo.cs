@@ -72,9 +72,7 @@ namespace AlbeDor.Model
 
             // File version of this assembly, which can differ from the entry assembly version
             // above.
-            string version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
-
-            VersionForDisplay = version;
+            VersionForDisplay = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
         }
 
         public void Load(List<ISaveLoad> primitives, int indexInPrimitives, string projectFolderPath)

@@ -109,8 +109,7 @@ namespace AlbeDor.Model.Base
                 var g = CanvasBytes[pix + 1];
                 var r = CanvasBytes[pix + 2];
 
-                var comColor = new CompositeColor(r, g, b);
-                _colors[point] = comColor;
+                _colors[point] = new CompositeColor(r, g, b);
             }
         }
 
