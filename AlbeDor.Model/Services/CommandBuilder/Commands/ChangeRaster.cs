@@ -33,30 +33,30 @@ public class ChangeRaster : IAppCommand, IGroupable
     {
         // The kind of change only fills in the label text. Unlisted kinds leave that part of the
         // label empty.
-        string s = "";
+        string changeLabel = "";
         switch (rasterChanges)
         {
             case RasterChanges.Move:
-                s = "moving projections";
+                changeLabel = "moving projections";
                 break;
             case RasterChanges.Rotate:
-                s = "rotating projections";
+                changeLabel = "rotating projections";
                 break;
             case RasterChanges.Flip:
-                s = "flipping projections";
+                changeLabel = "flipping projections";
                 break;
             case RasterChanges.Paste:
-                s = "paste projections";
+                changeLabel = "paste projections";
                 break;
             case RasterChanges.Delete:
-                s = "delete projections";
+                changeLabel = "delete projections";
                 break;
             default:
-                s = string.Empty;
+                changeLabel = string.Empty;
                 break;
         }
 
-        DisplayName = string.Format(Resources.Cmd_ChangeRaster, raster.Name, s);
+        DisplayName = string.Format(Resources.Cmd_ChangeRaster, raster.Name, changeLabel);
         _raster = raster;
         _newDimensionX = newDimX;
         _newDimensionY = newDimY;

@@ -45,12 +45,12 @@ public class ChangeScale : IAppCommand, IGroupable {
  	}
 
     void Transform() {
-        var rn = new Dictionary<LCSceneObject, Transforms>();
+        var transformsBySceneObject = new Dictionary<LCSceneObject, Transforms>();
         // Uses the object's Scale property as read after UserScale was set, not _newScale
         // directly.
-        var tr = new Transforms(_position, _orientation, _sceneObject.Scale);
-        rn.Add(_sceneObject, tr);
-        _logicalTree.TransformObjects(rn);
+        var transforms = new Transforms(_position, _orientation, _sceneObject.Scale);
+        transformsBySceneObject.Add(_sceneObject, transforms);
+        _logicalTree.TransformObjects(transformsBySceneObject);
     }
 
     public bool CanGroupWithPrevious(IAppCommand command) {

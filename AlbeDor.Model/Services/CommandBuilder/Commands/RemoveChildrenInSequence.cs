@@ -122,8 +122,8 @@ public class RemoveChildrenInSequence<T, V> : IAppCommand
         foreach (var group in elementsToRemove.GroupBy(x => x.Parent))
         {
             var entities = group.OfType<T>().ToList();
-            var tr = group.OfType<Transition>().ToList();
-            if (!entities.Any() && !tr.Any())
+            var groupTransitions = group.OfType<Transition>().ToList();
+            if (!entities.Any() && !groupTransitions.Any())
             {
                 continue;
             }
@@ -143,7 +143,7 @@ public class RemoveChildrenInSequence<T, V> : IAppCommand
 
             // Перебираем переходы, в которых находятся 
             // удаляемые объекты, определяем какие объекты сдвигать и на сколько
-            foreach (var transition in tr)
+            foreach (var transition in groupTransitions)
             {
                 int id1 = transition.GetFirstItemId();
                 int id2 = transition.GetSecondItemId();
