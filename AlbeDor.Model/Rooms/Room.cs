@@ -208,12 +208,12 @@ namespace AlbeDor.Model.Rooms
                     // resource data was also hit in the viewports.
                     if(RoomState.SelectMode == SelectMode.Part)
                     {
-                        var childrens = root.GetAllChildren<LCSceneEntity>();
+                        var children = root.GetAllChildren<LCSceneEntity>();
                         // Built again for every entity; duplicate Ids in coll make ToDictionary
                         // throw.
                         var viewportsChildrenDict = coll_.ToDictionary(x => x.Id, x => x);
                         var withoutviewport = false;
-                        foreach(var x in childrens)
+                        foreach(var x in children)
                         {
                             if(x.ResourceDataList.Count > 0 && !viewportsChildrenDict.ContainsKey(x.Id))
                             {

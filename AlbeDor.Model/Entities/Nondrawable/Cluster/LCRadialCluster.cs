@@ -95,7 +95,7 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
         /// </summary>
         public void SetSemiAxes(double semiAxis1, double semiAxis2)
         {
-            ChangeSemiAxe(semiAxis1, semiAxis2);
+            ChangeSemiAxes(semiAxis1, semiAxis2);
 
             Dictionary<LCSceneObject, Transforms> prepareTranslate = GetInstanceTransform();
             CreateCommandMovePivotPoint(prepareTranslate);
@@ -103,7 +103,7 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
         }
         private void SetSemiAxesChange(double semiAxis1, double semiAxis2)
         {
-            ChangeSemiAxe(semiAxis1, semiAxis2);
+            ChangeSemiAxes(semiAxis1, semiAxis2);
 
             Dictionary<LCSceneObject, Transforms> prepareTranslate = Recalculate();
             CreateCommandMovePivotPoint(prepareTranslate);
@@ -461,7 +461,7 @@ namespace AlbeDor.Model.Entities.Nondrawable.Cluster
                 HistoryCommandBuilder.Current.MovePivotPoint(prepareTranslate);
             }
         }
-        private void ChangeSemiAxe(double semiAxis1, double semiAxis2)
+        private void ChangeSemiAxes(double semiAxis1, double semiAxis2)
         {
             CreateCommandSemiAxesChange(semiAxis1, semiAxis2);
             SetNewSemiAxes(semiAxis1, semiAxis2);
