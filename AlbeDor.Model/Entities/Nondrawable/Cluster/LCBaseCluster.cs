@@ -257,19 +257,19 @@ public abstract partial class LCBaseCluster : LCSceneObject
     /// Get offset for each instance
     /// </summary>
     /// <returns>Location of instance in local</returns>
-    public Dictionary<LCSceneObject, Vector3> GetRegularInstancePosition(params Dimension[] objs)
+    public Dictionary<LCSceneObject, Vector3> GetRegularInstancePosition(params Dimension[] dimensions)
     {
-        var coll = new Dictionary<LCSceneObject, Vector3>();
-        objs.ForEach(dim => 
+        var positions = new Dictionary<LCSceneObject, Vector3>();
+        dimensions.ForEach(dim => 
         { 
             // Dimensions with no instance are skipped, so the result can hold fewer entries than
             // were requested.
             if (DimensionsMap.TryGetValue(dim, out LCSceneObject obj))
             {
-                coll[obj] = Step * dim;
+                positions[obj] = Step * dim;
             }
         });
-        return coll;
+        return positions;
     }
 
     #endregion
