@@ -23,7 +23,7 @@ namespace AlbeDor.Engine3D.Core.Settings
 	    /// </summary>
 	    public static readonly BoundingBox DefaultVoxelGridBounds = new BoundingBox(DefaultVoxelGridOrigin, DefaultVoxelGridOrigin + DefaultVoxelGridSize);
 	    
-		public const float DeafultLumThreshold = 1.0F;
+		public const float DefaultLumThreshold = 1.0F;
 
 		public const int GlowEffectGaussianBlurKernelSize = 10;
 
