@@ -86,7 +86,7 @@ public static class BestViewSelector
     /// </summary>
     private static float GetFrontLengthFor3DMagnification(in BoundingBox box, Cameras.BaseCamera camera)
     {
-        const float safeDistanceFactor = (float)2;
+        const float safeDistanceFactor = 2;
         var boxDimension = box.GetSize();
         var maxLength = Math.Max(boxDimension.X, Math.Max(boxDimension.Y, boxDimension.Z));
 

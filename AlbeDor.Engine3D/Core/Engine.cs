@@ -1070,7 +1070,7 @@ namespace AlbeDor.Engine3D.Core
 			int gameModeNumber = _gameModeNumber;
 			var gameModeParameters = new GameModeParameters(
 				gameModeNumber,
-				(float)_gameModeSettings.Speed.Value,
+				_gameModeSettings.Speed.Value,
 				_gameModeSettings.StopImmediately.Value);
 
 			return gameModeParameters;

@@ -106,9 +106,7 @@ namespace AlbeDor.Engine3D.VCL {
         }
        
         private void Show() {
-            var gz= _gizmo as AimingPointGizmo;
-           
-            gz.Visible = true;
+            _gizmo.Visible = true;
         }
 
         private void AimingPointGizmo_CurrentStateChanged() {
@@ -116,8 +114,7 @@ namespace AlbeDor.Engine3D.VCL {
         }
 
         private void Hide() {
-            var gz = _gizmo as AimingPointGizmo;
-            gz.Visible = false;
+            _gizmo.Visible = false;
         }
         #endregion
 

@@ -60,9 +60,9 @@ namespace AlbeDor.Engine3D.Core.LightManagement
 
             // A new lamp id gets a fresh set holding the index; for a known lamp, instances is
             // non-null and the index is added to it.
-            if (!SceneObjectsToInstancesMap.TryGetValue(((GraphicObject)lamp).Id, out HashSet<int> instances))
+            if (!SceneObjectsToInstancesMap.TryGetValue(lamp.Id, out HashSet<int> instances))
             {
-                SceneObjectsToInstancesMap.Add(((GraphicObject)lamp).Id, new HashSet<int>() { instanceIndex });
+                SceneObjectsToInstancesMap.Add(lamp.Id, new HashSet<int>() { instanceIndex });
             }
 
             instances?.Add(instanceIndex);
@@ -94,7 +94,7 @@ namespace AlbeDor.Engine3D.Core.LightManagement
         /// </summary>
         public void RemoveInstance(LightSource lamp)
         {
-            if (!SceneObjectsToInstancesMap.TryGetValue(((GraphicObject)lamp).Id, out HashSet<int> instances))
+            if (!SceneObjectsToInstancesMap.TryGetValue(lamp.Id, out HashSet<int> instances))
             {
                 return;
             }
@@ -105,7 +105,7 @@ namespace AlbeDor.Engine3D.Core.LightManagement
             }
 
             instances.Clear();
-            SceneObjectsToInstancesMap.Remove(((GraphicObject)lamp).Id);
+            SceneObjectsToInstancesMap.Remove(lamp.Id);
         }
 
         public void ClearInstances()

@@ -346,7 +346,7 @@ namespace AlbeDor.Engine3D.Core.Scene
 
                 if (instanceIds == null || instanceIds.Length == 0)
                 {
-                    NLog.LogManager.GetCurrentClassLogger().Error($"Missing luminary surface mesh instance ids in the lamp! Lamp ID: {((GraphicObject)lamp).Id}, Lamp name: {((GraphicObject)lamp).Name}");
+                    NLog.LogManager.GetCurrentClassLogger().Error($"Missing luminary surface mesh instance ids in the lamp! Lamp ID: {lamp.Id}, Lamp name: {lamp.Name}");
                     continue;
                 }
 

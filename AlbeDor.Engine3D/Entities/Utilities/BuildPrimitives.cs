@@ -157,7 +157,7 @@ namespace AlbeDor.Engine3D.Entities.Utilities
             }
 
             // Zero angle gives zero-length segments but still emits them.
-            float angleStep = angle / (float)numberOfSubdivisions;
+            float angleStep = angle / numberOfSubdivisions;
 
             Matrix4x4 stepRotationMatrix = Matrix4x4.CreateFromAxisAngle(Vector3.UnitY, angleStep);
 

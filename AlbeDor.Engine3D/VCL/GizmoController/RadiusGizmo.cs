@@ -54,7 +54,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
       // here.
       List<float> components = new List<float>(108);
 
-      float    size                = (float)ScaleGizmo.componentSize;
+      float    size                = ScaleGizmo.componentSize;
       float    halfSize            = size * 0.5f;
       // Base corners are in ring order so that neighbouring entries share an edge; the last entry
       // is the apex.

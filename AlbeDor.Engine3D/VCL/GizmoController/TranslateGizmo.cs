@@ -199,7 +199,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         {
             var arrow = GizmoBase(direction, color);
 
-            float addedAngle = LCMath.ToRadians(360f / (float)NumberOfSubdivisions);
+            float addedAngle = LCMath.ToRadians(360f / NumberOfSubdivisions);
 
             var transform = GetAxisTransform(direction);
 
@@ -245,7 +245,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             var verticesFar = new List<Vector3>();
             var verticesNear = new List<Vector3>();
 
-            float addedAngle = LCMath.ToRadians(360f / (float)NumberOfSubdivisions);
+            float addedAngle = LCMath.ToRadians(360f / NumberOfSubdivisions);
 
             var axis = Vector3.UnitX;
             var nearTester = new Vector3(StartX, BaseRadius, 0);

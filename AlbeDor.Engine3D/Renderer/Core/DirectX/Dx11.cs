@@ -765,7 +765,7 @@ public class Dx11 : IDisposable
 
     public void SetOutliningBufferRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _outliningPassRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _outliningPassRenderView);
     }
 
     public void SetSelectionBuffersRenderPass()
@@ -780,7 +780,7 @@ public class Dx11 : IDisposable
 
     public void SetSelectionBufferRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _selectionRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _selectionRenderView);
     }
 
     public void SetHorizBlurBuffersRenderPass()
@@ -815,7 +815,7 @@ public class Dx11 : IDisposable
 
     public void SetOutliningVertBlurBuffersRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _outliningVertBlurPassRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _outliningVertBlurPassRenderView);
     }
 
     public void SetBackBuffersRenderPass()
@@ -830,12 +830,12 @@ public class Dx11 : IDisposable
 
     public void SetBackBuffersRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _backRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _backRenderView);
     }
 
     public void SetScreenShotBackBuffersRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _screenShotBackRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _screenShotBackRenderView);
     }
 
     public void SetFinalBuffersRenderPass()
@@ -850,12 +850,12 @@ public class Dx11 : IDisposable
 
     public void SetFinalBufferRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _finalRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _finalRenderView);
     }
 
     public void SetScreenShotFinalBufferRenderPassNoDepthBuffer()
     {
-        Context.OutputMerger.SetRenderTargets((DepthStencilView)null, _screenShotFinalRenderView);
+        Context.OutputMerger.SetRenderTargets(null, _screenShotFinalRenderView);
     }
 
     /// <summary>
