@@ -53,7 +53,7 @@ internal class GameModeController
     /// </summary>
     public static bool IsMyStartCondition(InputEventsArgs args)
     {
-        return args.Down && (args.KeyHold & KeyboardHoldStates.LeftShuft) != 0 && _keysMap.ContainsKey(args.KeyCode);
+        return args.Down && (args.KeyHold & KeyboardHoldStates.LeftShift) != 0 && _keysMap.ContainsKey(args.KeyCode);
     }
 
     public bool OnInputEvent(InputSignal inputSignal)
@@ -61,7 +61,7 @@ internal class GameModeController
         InputEventsArgs args = inputSignal.Args;
         // Releasing left Shift ends the mode at once: all tasks and pressed keys are dropped
         // without braking, and false tells the caller the event was not consumed.
-        if ((args.KeyHold & KeyboardHoldStates.LeftShuft) == 0)
+        if ((args.KeyHold & KeyboardHoldStates.LeftShift) == 0)
         {
             Clear();
             _timer.Stop();

@@ -7,5 +7,5 @@ namespace AlbeDor.Engine3D.CameraManagement;
 /// </summary>
 public static class KeyboardHoldStates
 {
-    public const KeyHold LeftShuft = KeyHold.Shift;
+    public const KeyHold LeftShift = KeyHold.Shift;
 }

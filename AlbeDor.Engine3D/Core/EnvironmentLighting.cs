@@ -109,11 +109,11 @@ namespace AlbeDor.Engine3D.Core
         private void SetEnvironmentLightDirection(BaseLightSettings environmentLightSettings)
         {
             // The int cast drops fractional degrees before conversion.
-            float yawDrgre = (int)(WorldSides)environmentLightSettings.LightDirection.Value;
+            float yawDegree = (int)(WorldSides)environmentLightSettings.LightDirection.Value;
             // Adding 90 tilts the up vector so a vertical angle of 0 lies on the horizon rather
             // than straight up.
             float pitchDegree = (int)environmentLightSettings.VerticalAngle + 90;
-            Vector3 direction = GetDirection(LCMath.ToRadians(yawDrgre), LCMath.ToRadians(pitchDegree));
+            Vector3 direction = GetDirection(LCMath.ToRadians(yawDegree), LCMath.ToRadians(pitchDegree));
             _renderer.SetLightDirection(direction);
         }
         private void SetIlluminationModelEnvironmentLightParameters(BaseLightSettings environmentLightSettings)
@@ -144,8 +144,8 @@ namespace AlbeDor.Engine3D.Core
             }
             // Sky is turned 180 degrees from the light yaw, opposite to the yaw used for the light
             // direction.
-            float yawDrgre = (int)(WorldSides)environmentLightSettings.LightDirection.Value + 180;
-            _skybox.UpdateOrientation(yawDrgre.ToRadians());
+            float yawDegree = (int)(WorldSides)environmentLightSettings.LightDirection.Value + 180;
+            _skybox.UpdateOrientation(yawDegree.ToRadians());
         }
 
         /// <summary>

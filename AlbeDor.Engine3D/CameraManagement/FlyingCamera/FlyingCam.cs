@@ -54,9 +54,9 @@ public class FlyingCam
     /// Sets the camera to the look at an absolute time in milliseconds from the script start,
     /// independent of the timer.
     /// </summary>
-    public void Tick2(float milisec)
+    public void Tick2(float millisec)
     {
-        _flyingTask.Tick2(milisec);
+        _flyingTask.Tick2(millisec);
         _camera.SetCurrentLook(_flyingTask.Look);
     }
 

@@ -103,16 +103,16 @@ namespace AlbeDor.Engine3D.Core.LightManagement
 
             // A negative key gives a negative remainder and an out-of-range index. Zero entries
             // make this a division by zero, but Insert is never called then.
-            int buketIndex = hashCode % _buckets.Length;
+            int bucketIndex = hashCode % _buckets.Length;
 
-            if (_buckets[buketIndex] == -1)
+            if (_buckets[bucketIndex] == -1)
             {
-                _buckets[buketIndex] = index;
+                _buckets[bucketIndex] = index;
                 return;
             }
 
             // Collisions are chained by appending the new entry to the tail of the bucket's chain.
-            int next = _buckets[buketIndex];
+            int next = _buckets[bucketIndex];
 
             while (true)
             {

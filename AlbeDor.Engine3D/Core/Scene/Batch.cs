@@ -217,8 +217,8 @@ public class Batch
                     }
                     // An NDC span of 2 maps to the full viewport, e.g. a span of 0.01 on a
                     // 1920-wide view is 9.6 px.
-                    var boundsWidth = MathF.Abs(upperRight.X - bottomLeft.X) * renderFrame.VieportSize.X / 2;
-                    var boundsHeight = MathF.Abs(upperRight.Y - bottomLeft.Y) * renderFrame.VieportSize.Y / 2;
+                    var boundsWidth = MathF.Abs(upperRight.X - bottomLeft.X) * renderFrame.ViewportSize.X / 2;
+                    var boundsHeight = MathF.Abs(upperRight.Y - bottomLeft.Y) * renderFrame.ViewportSize.Y / 2;
                     if (boundsWidth < 10 && boundsHeight < 10)
                         continue;
                 }

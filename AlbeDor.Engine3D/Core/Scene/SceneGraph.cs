@@ -51,7 +51,7 @@ namespace AlbeDor.Engine3D.Core.Scene
         /// Ids of instances currently held in transformed batches, so Traversal can force them
         /// visible while the spatial index no longer knows about them.
         /// </summary>
-        private readonly List<int> _tranformInstances = new();
+        private readonly List<int> _transformInstances = new();
 
         /// <summary>
         /// Kept so BeginTransformation can move the current selection into the transformed batches.
@@ -163,7 +163,7 @@ namespace AlbeDor.Engine3D.Core.Scene
             }
 
             _transformationMode = false;
-            _tranformInstances.Clear();
+            _transformInstances.Clear();
         }
 
         /// <summary>
@@ -534,9 +534,9 @@ namespace AlbeDor.Engine3D.Core.Scene
                 visibles = _sceneSpatialIndex.GetVisibles(renderFrame.Frustum, renderFrame.Eye, LastLodDistance);
 
                 //just add the entire transformed group to the visibles
-                if (_transformationMode && _tranformInstances.Count > 0)
+                if (_transformationMode && _transformInstances.Count > 0)
                 {
-                    foreach (int instanceId in _tranformInstances)
+                    foreach (int instanceId in _transformInstances)
                     {
                         visibles.Add(instanceId);
                     }
@@ -690,7 +690,7 @@ namespace AlbeDor.Engine3D.Core.Scene
             }
 
             targetBatch.AddInstance(newInstance);
-            _tranformInstances.Add(newInstance.Id);
+            _transformInstances.Add(newInstance.Id);
         }
 
         private void AddToSpatialIndex(ResourceLocator resourceLocator, NewInstanceData instance)
@@ -722,7 +722,7 @@ namespace AlbeDor.Engine3D.Core.Scene
             {
                 RemoveFromSpatialIndex(instance);
                 sourceBatch.RemoveInstance(instance.Id);
-                _tranformInstances.Add(instance.Id);
+                _transformInstances.Add(instance.Id);
             }
 
             if (!targetBatch.Contains(instance.Id))
@@ -804,7 +804,7 @@ namespace AlbeDor.Engine3D.Core.Scene
 
             targetBatch.RemoveInstance(instanceId);
             _instancesCatalog.Remove(instanceId);
-            _tranformInstances.Remove(instanceId);
+            _transformInstances.Remove(instanceId);
         }
 
         private void RemoveFromSpatialIndex(NewInstanceData instance)

@@ -82,10 +82,10 @@ public class Picker
         // the attached rotation.
         var normal = Vector3.Normalize(Vector3.Cross(pickInfo.Face.V2 - pickInfo.Face.V1,
             pickInfo.Face.V3 - pickInfo.Face.V2));
-        var ajustRotation = LCMath.ToEulerAngles(normal);
+        var adjustRotation = LCMath.ToEulerAngles(normal);
         // The extra PI/2 of pitch turns the object's own axis onto the face normal; changing it
         // tilts every attached fixture.
-        var rotation = Quaternion.CreateFromYawPitchRoll(ajustRotation.X, ajustRotation.Y + MathF.PI/2, ajustRotation.Z);
+        var rotation = Quaternion.CreateFromYawPitchRoll(adjustRotation.X, adjustRotation.Y + MathF.PI/2, adjustRotation.Z);
         return new Transforms(point, rotation, Vector3.One);
     }
     

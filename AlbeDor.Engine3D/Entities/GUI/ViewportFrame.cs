@@ -80,28 +80,28 @@ namespace AlbeDor.Engine3D.Entities.GUI
             var points = new[] { minimum, new Vector2(minimum.X, maximum.Y), maximum, new Vector2(maximum.X, minimum.Y) };
             // NDC spans 2 units across the window, so one pixel is 2/width; on an 800-wide window
             // that is 0.0025.
-            var xTickness = 2f * Thickness / _windowSize.X;
-            var yTickness = 2f * Thickness / _windowSize.Y;
+            var xThickness = 2f * Thickness / _windowSize.X;
+            var yThickness = 2f * Thickness / _windowSize.Y;
 
             // Each edge is a quad offset inward from its corners, so the border is drawn inside
             // the given rectangle.
-            Vector2 point1 = new(points[1].X + xTickness, points[1].Y);
-            var point2 = new Vector2(points[0].X + xTickness, points[0].Y);
+            Vector2 point1 = new(points[1].X + xThickness, points[1].Y);
+            var point2 = new Vector2(points[0].X + xThickness, points[0].Y);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[0], points[1], point1, Color);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[0], point1, point2, Color);
 
-            point1 = new Vector2(points[2].X, points[2].Y - yTickness);
-            point2 = new Vector2(points[1].X, points[1].Y - yTickness);
+            point1 = new Vector2(points[2].X, points[2].Y - yThickness);
+            point2 = new Vector2(points[1].X, points[1].Y - yThickness);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[1], points[2], point1, Color);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[1], point1, point2, Color);
 
-            point1 = new Vector2(points[3].X - xTickness, points[3].Y);
-            point2 = new Vector2(points[2].X - xTickness, points[2].Y);
+            point1 = new Vector2(points[3].X - xThickness, points[3].Y);
+            point2 = new Vector2(points[2].X - xThickness, points[2].Y);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[2], points[3], point1, Color);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[2], point1, point2, Color);
 
-            point1 = new Vector2(points[0].X, points[0].Y + yTickness);
-            var point3 = new Vector2(points[3].X, points[3].Y + yTickness);
+            point1 = new Vector2(points[0].X, points[0].Y + yThickness);
+            var point3 = new Vector2(points[3].X, points[3].Y + yThickness);
             BuildPrimitives.TriangleForDefaultShader2D(frame, points[3], points[0], point1, Color);
             BuildPrimitives.TriangleForDefaultShader2D(frame, point3, points[3], point1, Color);
 

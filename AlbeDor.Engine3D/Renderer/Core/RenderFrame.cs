@@ -16,7 +16,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
 
         public Matrix4x4 ViewProj { get; private set; }
 
-        public Vector2 VieportSize { get; private set; }
+        public Vector2 ViewportSize { get; private set; }
 
         public bool HasSelection { get; private set; }
 
@@ -54,7 +54,7 @@ namespace AlbeDor.Engine3D.Renderer.Core
             Frustum = frustum;
             Eye = eye;
             ViewProj = viewProj;
-            VieportSize = size;
+            ViewportSize = size;
         }
 
         public void SetHasSelection(bool hasSelection)

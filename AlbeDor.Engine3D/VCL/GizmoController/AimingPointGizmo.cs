@@ -171,13 +171,13 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         /// edge-on to the view. XFar uses the local Z plane.
         /// </summary>
         protected override System.Numerics.Plane GetIntersectionPlane(Vector3 pointInPlane, GizmoComponentEnum intersectedComponent, Vector3 eyePos) {
-            Vector3 direcection = Vector3.Normalize(pointInPlane - eyePos);
+            Vector3 direction = Vector3.Normalize(pointInPlane - eyePos);
             switch (intersectedComponent) {
                 case GizmoComponentEnum.X: {
                     var plane1Normal = localZAxis;
                     var plane2Normal = localYAxis;
 
-                    if (Math.Abs(Vector3.Dot(direcection, plane1Normal)) < 0.5)  
+                    if (Math.Abs(Vector3.Dot(direction, plane1Normal)) < 0.5)  
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane2Normal);
                     else
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane1Normal);
@@ -186,7 +186,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
                     var plane1Normal = localZAxis;
                     var plane2Normal = localXAxis;
 
-                    if (Math.Abs(Vector3.Dot(direcection, plane1Normal)) < 0.5)  
+                    if (Math.Abs(Vector3.Dot(direction, plane1Normal)) < 0.5)  
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane2Normal);
                     else
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane1Normal);
@@ -195,7 +195,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
                     var plane1Normal = localYAxis; 
                     var plane2Normal = localXAxis; 
 
-                    if (Math.Abs(Vector3.Dot(direcection, plane1Normal)) < 0.5) 
+                    if (Math.Abs(Vector3.Dot(direction, plane1Normal)) < 0.5) 
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane2Normal);
                     else
                         return Utilities.CreatePlaneFromPointAndNormal(pointInPlane, plane1Normal);

@@ -21,8 +21,8 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
     {
         public event Action<Object, AngleGizmoChangedEventArgs>? AngleGizmoChanged;
         private float _startAngle;
-        private double _bigSemiAxies = 10;
-        private double _smallSemiAxies = 5;
+        private double _bigSemiAxis = 10;
+        private double _smallSemiAxis = 5;
         /// <summary>
         /// Angles are kept in degrees; the sweep is measured from the start angle, so the arc ends
         /// at start + sweep.
@@ -73,8 +73,8 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
 
             // Scale holds full axis lengths, so halving gives the semi-axes; a scale of 20 by 10
             // gives semi-axes 10 and 5.
-            _bigSemiAxies = ringArgs.Transform.Scale.X / 2;
-            _smallSemiAxies = ringArgs.Transform.Scale.Y / 2 ;
+            _bigSemiAxis = ringArgs.Transform.Scale.X / 2;
+            _smallSemiAxis = ringArgs.Transform.Scale.Y / 2 ;
 
             _startAngle = ringArgs.StartAngle;
             _sweepAngle = ringArgs.SweepAngle;
@@ -160,7 +160,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             {
                 // The handle sits on the ellipse at the start angle, in the gizmo's local XY
                 // plane.
-                Vector2 startAnglePosition = LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, LCMath.ToRadians(_startAngle));
+                Vector2 startAnglePosition = LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, LCMath.ToRadians(_startAngle));
 
                 gizmoComponent.UpdatePosition(new Vector3(startAnglePosition, 0));
             }
@@ -173,7 +173,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             if (gizmoComponents
                 .TryGetValue(Y, out GizmoComponent? gizmoComponent))
             {
-                Vector2 sweepAnglePosition = LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, LCMath.ToRadians(_startAngle + _sweepAngle));
+                Vector2 sweepAnglePosition = LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, LCMath.ToRadians(_startAngle + _sweepAngle));
                 
                 gizmoComponent.UpdatePosition(new Vector3(sweepAnglePosition, 0));
             }
@@ -186,21 +186,21 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             if (gizmoComponents
                 .TryGetValue(XZ, out GizmoComponent? gizmoComponent))
             {
-                gizmoComponent.Update(DrawHorizontalLine((float)_bigSemiAxies, 0.01f, GizmoSettings.YellowGizmoColor));
+                gizmoComponent.Update(DrawHorizontalLine((float)_bigSemiAxis, 0.01f, GizmoSettings.YellowGizmoColor));
             }
             else
             {
-                gizmoComponents.Add(XZ, new GizmoComponent(DrawHorizontalLine((float)_bigSemiAxies, 0.01f, GizmoSettings.YellowGizmoColor)));
+                gizmoComponents.Add(XZ, new GizmoComponent(DrawHorizontalLine((float)_bigSemiAxis, 0.01f, GizmoSettings.YellowGizmoColor)));
             }
 
             if (gizmoComponents
                 .TryGetValue(Z, out GizmoComponent? gizmoComponent2))
             {
-                gizmoComponent2.Update(DrawVerticalLine((float)_smallSemiAxies, 0.01f, GizmoSettings.YellowGizmoColor));
+                gizmoComponent2.Update(DrawVerticalLine((float)_smallSemiAxis, 0.01f, GizmoSettings.YellowGizmoColor));
             }
             else
             {
-                gizmoComponents.Add(Z, new GizmoComponent(DrawVerticalLine((float)_smallSemiAxies, 0.01f, GizmoSettings.YellowGizmoColor)));
+                gizmoComponents.Add(Z, new GizmoComponent(DrawVerticalLine((float)_smallSemiAxis, 0.01f, GizmoSettings.YellowGizmoColor)));
             }
         }
 
@@ -213,7 +213,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             // Samples every half degree, so a 360 degree sweep produces 721 points.
             for (float angle = _startAngle; angle <= _startAngle + _sweepAngle; angle += 0.5f)
             {
-                Vector2 point = LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, LCMath.ToRadians(angle));
+                Vector2 point = LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, LCMath.ToRadians(angle));
 
                 // A zero point stands for "no previous sample", so the first sample adds no
                 // triangle.
@@ -227,7 +227,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             // is not left empty.
             if (ellipseData.Count == 0)
             {
-                Vector2 point = LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, LCMath.ToRadians(_startAngle));
+                Vector2 point = LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, LCMath.ToRadians(_startAngle));
 
                 BuildPrimitives.TriangleForGizmoShader(ellipseData, new Vector3(lastPoint, 0), new Vector3(point, 0), new Vector3(firstPoint, 0), GizmoSettings.Z3DGizmoAxisColor);
             }
@@ -331,9 +331,9 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
             // sweep handle it is measured from the current start, so the result is the sweep
             // itself.
             if (currentIntersectedComponent == X)
-                startAngleprojectedPoint = new Vector3(LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, 0), 0);
+                startAngleprojectedPoint = new Vector3(LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, 0), 0);
             else
-                startAngleprojectedPoint = new Vector3(LCMath.GetEllipsePoint(_bigSemiAxies, _smallSemiAxies, LCMath.ToRadians(_startAngle)), 0);
+                startAngleprojectedPoint = new Vector3(LCMath.GetEllipsePoint(_bigSemiAxis, _smallSemiAxis, LCMath.ToRadians(_startAngle)), 0);
 
             float delta = LCMath.GetAngle(new Vector2(startAngleprojectedPoint.X, startAngleprojectedPoint.Y), new Vector2(point.X, point.Y));
 

@@ -33,11 +33,11 @@ public class GizmoArgs : VisualComponentArgs
     /// <summary>
     /// Scale defaults to one and minimum sizes to zero, so any positive box is accepted.
     /// </summary>
-    public GizmoArgs(Vector3 position, Quaternion orientation, bool follow = false, bool symetricalMode = false)
+    public GizmoArgs(Vector3 position, Quaternion orientation, bool follow = false, bool symmetricalMode = false)
     {
         Transform = new Transforms(position, orientation, Vector3.One);
         FollowMode = follow;
-        SymmetricalMode = symetricalMode;
+        SymmetricalMode = symmetricalMode;
         MinSizes = Vector3.Zero;
     }
 

@@ -38,7 +38,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         return;
 
       followMode        = gizmoArgs.FollowMode;
-      _symetricalMode   = gizmoArgs.SymmetricalMode;
+      _symmetricalMode   = gizmoArgs.SymmetricalMode;
       // The starting orientation has to be stored before the base call, since the world-space mode
       // turns points back into this frame in Recalculate.
       initOrientation   = gizmoArgs.Transform.Orientation;
@@ -151,7 +151,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
     protected override void EmitGizmoChanged(Vector3 position, Quaternion orientation, Vector3 scale)
     {
       Quaternion qua = orientation;
-      if (_symetricalMode)
+      if (_symmetricalMode)
         qua = _deltaQuaternion;
 
       OnGizmoChanged(position, qua, scale, false);
@@ -329,7 +329,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
     //********************************************************************
     // Private and protected members
     private Quaternion _deltaQuaternion   = Quaternion.Identity;
-    private bool _symetricalMode;
+    private bool _symmetricalMode;
     private bool followMode           = true;
     private float _previousAngle          = 0f;
     private Quaternion initOrientation    = Quaternion.Identity;

@@ -268,8 +268,8 @@ namespace AlbeDor.Engine3D.VCL.Path {
             var instance = new InstanceData(start, orientation, scale) { Visible = true };
             _arc.AddInstance(index, instance);
             
-            var pickableArctance = new InstanceData(start, orientation, scale) { Visible = false };
-            _pickableArc.AddInstance(index, pickableArctance);
+            var pickableArcInstance = new InstanceData(start, orientation, scale) { Visible = false };
+            _pickableArc.AddInstance(index, pickableArcInstance);
         }
     }
     

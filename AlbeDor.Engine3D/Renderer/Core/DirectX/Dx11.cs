@@ -311,7 +311,7 @@ public class Dx11 : IDisposable
             var result = global::SharpDX.Result.GetResultFromException(ex);
             var message = Resources.Excep_CreateDirect3DDevice;
 
-            _logger.Error($"DX11.CreateDeviceWithBRGASupport ERROR: \nresult: {result} \nmessage: {message}");
+            _logger.Error($"DX11.CreateDeviceWithBGRASupport ERROR: \nresult: {result} \nmessage: {message}");
 
             return false;
         }

@@ -244,13 +244,13 @@ namespace AlbeDor.Engine3D.Renderer.Helpers.DirectX
         {
             if (requiredMipLevels > 1)
             {
-                int supportdMipLevels = CountMips(width);
+                int supportedMipLevels = CountMips(width);
 
-                if (requiredMipLevels > supportdMipLevels)
+                if (requiredMipLevels > supportedMipLevels)
                 {
                     throw new System.InvalidOperationException(
                         string.Format("Required mip levels must be <= maximum available mip levels == {0}",
-                            supportdMipLevels));
+                            supportedMipLevels));
                 }
             }
             else if (requiredMipLevels == 0)
@@ -269,13 +269,13 @@ namespace AlbeDor.Engine3D.Renderer.Helpers.DirectX
         {
             if (requiredMipLevels > 1)
             {
-                int supportdMipLevels = CountMips(width, height);
+                int supportedMipLevels = CountMips(width, height);
 
-                if (requiredMipLevels > supportdMipLevels)
+                if (requiredMipLevels > supportedMipLevels)
                 {
                     throw new System.InvalidOperationException(
                         string.Format("Required mip levels must be <= maximum available mip levels == {0}",
-                            supportdMipLevels));
+                            supportedMipLevels));
                 }
             }
             else if (requiredMipLevels == 0)
@@ -300,12 +300,12 @@ namespace AlbeDor.Engine3D.Renderer.Helpers.DirectX
                 if (!IsPow2(width) || !IsPow2(height) || !IsPow2(depth))
                     throw new System.InvalidOperationException("Width/Height/Depth must be power of 2");
 
-                int supportdMipLevels = CountMips(width, height, depth);
-                if (requiredMipLevels > supportdMipLevels)
+                int supportedMipLevels = CountMips(width, height, depth);
+                if (requiredMipLevels > supportedMipLevels)
                 {
                     throw new System.InvalidOperationException(
                         string.Format("MipLevels must be <= {0}",
-                            supportdMipLevels));
+                            supportedMipLevels));
                 }
             }
             else if (requiredMipLevels == 0)
