@@ -108,13 +108,13 @@ namespace AlbeDor.Engine3D.CameraManagement
 
                     }
 
-                    var tmpLook = cameraManager.GetCurrentLook();
+                    var look = cameraManager.GetCurrentLook();
 
-                    var newTo = tmpLook.To + invVector;
+                    var newTo = look.To + invVector;
 
-                    tmpLook = new Look(tmpLook.From, newTo, tmpLook.Up, tmpLook.ClipSize);
+                    look = new Look(look.From, newTo, look.Up, look.ClipSize);
 
-                    cameraManager.SetCurrentLook(tmpLook);
+                    cameraManager.SetCurrentLook(look);
 
                     currentFrame++;
 

@@ -353,9 +353,9 @@ namespace AlbeDor.Engine3D.Core
 		public bool SetWindow(IntPtr windowHandle, out string resultString)
 		{
 			_windowHandle = windowHandle;
-			bool res = _renderer.SetWindow(windowHandle, out _lastError);
+			bool succeeded = _renderer.SetWindow(windowHandle, out _lastError);
 			resultString =_lastError;
-			return res;
+			return succeeded;
 		}
 
 		public void WindowPainted()

@@ -66,11 +66,11 @@ public class FlyingCam
             return;
 
         _timerBusy = true;
-        bool res = _flyingTask.Tick(false);
+        bool isFinished = _flyingTask.Tick(false);
         _camera.SetCurrentLook(_flyingTask.Look);
         // Stopping after the last look was applied leaves the camera at the end of the final
         // action.
-        if(res)
+        if(isFinished)
             Stop();
         _timerBusy = false;
     }

@@ -274,8 +274,8 @@ public class LightSourceInstance
             var target = position + Targets[i];
             var up = Ups[i];
             var view = Matrix4x4.CreateLookAt(position, target, up);
-            var res = view * proj;
-            viewProjections[i] = new ViewProjections(view, proj, res, nearPlane, farPlane);
+            var viewProj = view * proj;
+            viewProjections[i] = new ViewProjections(view, proj, viewProj, nearPlane, farPlane);
         }
 
         return viewProjections;

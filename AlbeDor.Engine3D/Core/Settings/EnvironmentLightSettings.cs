@@ -212,9 +212,9 @@ public class EnvironmentLightSettings : BaseLightSettings
                     // third built-in preset. A bare number means the Id of a user preset.
                     if (value.StartsWith("d"))
                     {
-                        string temp = value.Substring(1, value.Length - 1);
+                        string indexText = value.Substring(1, value.Length - 1);
                             
-                        if (int.TryParse(temp, out int index))
+                        if (int.TryParse(indexText, out int index))
                         {
                             if (index >= 0 && index < DefaultPresets.Count)
                             {
