@@ -110,8 +110,7 @@ internal class SceneOctree
     {
         lock (_locker)
         {
-            var visibles = _root.GetVisibles(in boundingFrustum, GetBoundingBox);
-            return visibles;
+            return _root.GetVisibles(in boundingFrustum, GetBoundingBox);
         }
     }
 

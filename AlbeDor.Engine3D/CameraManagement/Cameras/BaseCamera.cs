@@ -212,8 +212,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
                     return (position - from).Length() / 15;
                 case CameraProjectionType.Ortho:
                     float aspect = _viewportSize.X / _viewportSize.Y;
-                    float size = 2f * CurrentLook.ClipSize * aspect / 25;
-                    return size;
+                    return 2f * CurrentLook.ClipSize * aspect / 25;
                 default: return 1;
             }
         }

@@ -171,8 +171,7 @@ public class LightSourceInstance
         var size = _lightSource.InfluenceBounds.GetSize();
         // The largest edge of the influence box is used as the radius; for a 4 × 2 × 6 box this
         // gives 6.
-        var radius = MathF.Max(size.Y, MathF.Max(size.Z, size.X));
-        return radius;
+        return MathF.Max(size.Y, MathF.Max(size.Z, size.X));
     }
 
     public BoundingBox GetSurroundingBoundingBox(float radius)

@@ -176,9 +176,7 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
         /// </summary>
         public int GetCurrentViewportId()
         {
-            var result = _currentViewport.GetId();
-
-            return result;
+            return _currentViewport.GetId();
         }
 
         public ViewPort GetCurrentViewport()
@@ -188,14 +186,12 @@ namespace AlbeDor.Engine3D.Core.ViewportsManagement
 
         public int GetActiveViewportId()
         {
-            var result = _activeViewport.GetId();
-            return result;
+            return _activeViewport.GetId();
         }
 
         public List<ViewPort> GetViewPorts()
         {
-            var result = _currentLayout?.GetViewports()?.ToList();
-            return result;
+            return _currentLayout?.GetViewports()?.ToList();
         }
 
         public ViewPort GetActiveViewport()

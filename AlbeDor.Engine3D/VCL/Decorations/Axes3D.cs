@@ -96,9 +96,7 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             const float DistanceFromCamera = 1f;
             // The point is placed one unit along the pick ray, so the axes sit just in front of
             // the camera and are not hidden by scene geometry.
-            var realPos = ray.Position + DistanceFromCamera * ray.Direction;
-
-            return realPos;
+            return ray.Position + DistanceFromCamera * ray.Direction;
         }
 
         private const float Local3DScale = 0.045f;

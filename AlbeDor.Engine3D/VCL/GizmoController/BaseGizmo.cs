@@ -438,8 +438,7 @@ namespace AlbeDor.Engine3D.VCL.GizmoController
         private bool GetWorkingPlaneIntersection(Vector2 mouseAbsolutePosition, out Vector3 intersectionPosition)
         {
             Ray ray = Viewport.GetPickRay(mouseAbsolutePosition);
-            bool intersects = Collision.RayIntersectsPlane(ray, intersectionPlane, out intersectionPosition);
-            return intersects;
+            return Collision.RayIntersectsPlane(ray, intersectionPlane, out intersectionPosition);
         }
 
         private Plane GetWorkingPlane(Vector2 mouseAbsolutePosition, GizmoComponentEnum component)

@@ -58,8 +58,7 @@ namespace AlbeDor.Engine3D.VCL.LightZone {
             // Rotating the local offset and adding the lamp position gives the world point.
             // Example: shift (0,0,1) with a 90° turn about Y gives (1,0,0) offset from the lamp.
             var rotatedPoint = Vector3.Transform(lightSourceShift, lampOrientation);
-            var res = rotatedPoint + lampPosition;
-            return res;
+            return rotatedPoint + lampPosition;
         }
     }
 }

@@ -42,8 +42,7 @@ namespace AlbeDor.Engine3D.Renderer.Helpers.DirectX
                 StructureByteStride = Marshal.SizeOf<System.Numerics.Vector4>()
             };
 
-            var structBuffer = Buffer.Create<System.Numerics.Vector4>(device, colors, colorsDescription);
-            return structBuffer;
+            return Buffer.Create<System.Numerics.Vector4>(device, colors, colorsDescription);
         }
 
         /// <summary>

@@ -1200,8 +1200,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
                 // When culling is on, front faces are culled, and Blob shaders are never culled.
                 cullMode = CullMode.Front;
             }
-            var sceneObjectsDrawer = new SceneObjectsDrawer(_dx11, shaderProgram, _shaderData, cullMode, false, fillMode, is2DMode);
-            return sceneObjectsDrawer;
+            return new SceneObjectsDrawer(_dx11, shaderProgram, _shaderData, cullMode, false, fillMode, is2DMode);
         }
 
         private GraphicObjectsDrawer graphicObjectsDrawer;
