@@ -574,7 +574,7 @@ namespace AlbeDor.Engine3D.CameraManagement
 
         public void FlyingCamTick(float tick)
         {
-            _flyingCam.Tick2(tick);
+            _flyingCam.TickAt(tick);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace AlbeDor.Engine3D.CameraManagement.FlyingCamera;
 
 /// <summary>
 /// Plays a flight script on a camera, either driven by its own timer or stepped by explicit time
-/// through Tick2.
+/// through TickAt.
 /// </summary>
 public class FlyingCam
 {
@@ -54,9 +54,9 @@ public class FlyingCam
     /// Sets the camera to the look at an absolute time in milliseconds from the script start,
     /// independent of the timer.
     /// </summary>
-    public void Tick2(float millisec)
+    public void TickAt(float millisec)
     {
-        _flyingTask.Tick2(millisec);
+        _flyingTask.TickAt(millisec);
         _camera.SetCurrentLook(_flyingTask.Look);
     }
 

@@ -41,7 +41,7 @@ internal class FlyingTask
     /// Finds the action whose time span holds ms; with actions of 2000 and 3000 ms, ms 2500 maps to
     /// the second action at 500 / 3000.
     /// </summary>
-    public void Tick2(float ms)
+    public void TickAt(float ms)
     {
         float sumtime = 0;
         float prevtime = 0;
