@@ -157,9 +157,9 @@ public class SceneSpatialIndex
         return result;
     }
 
-    public HashSet<int> GetVisibles(Frustum boundingFrustum, System.Numerics.Vector3 eye, float lasLodDistance)
+    public HashSet<int> GetVisibles(Frustum boundingFrustum, System.Numerics.Vector3 eye, float lastLodDistance)
     {
-        return _sceneOctree.GetVisibles(boundingFrustum, eye, lasLodDistance);
+        return _sceneOctree.GetVisibles(boundingFrustum, eye, lastLodDistance);
     }
 
     #region Границы сцены
