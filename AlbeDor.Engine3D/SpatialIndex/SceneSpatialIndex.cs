@@ -132,7 +132,7 @@ public class SceneSpatialIndex
         }
     }
 
-    public List<PickableItemInstance> Find2(Frustum boundingFrustum)
+    public List<PickableItemInstance> Find(Frustum boundingFrustum)
     {
         var result = new List<PickableItemInstance>();
         _lock.EnterReadLock();

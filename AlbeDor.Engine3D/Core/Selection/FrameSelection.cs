@@ -59,7 +59,7 @@ public class FrameSelection
 	    
     private List<PickableItemInstance> PickItemInstances(Frustum boundingFrustum)
     {
-        return _sceneSpatialIndex.Find2(boundingFrustum);
+        return _sceneSpatialIndex.Find(boundingFrustum);
     }
         
     private static Frustum GetFrustum(Vector2 startMousePoint, Vector2 endMousePoint, ViewPort viewport)
