@@ -90,7 +90,7 @@ public static class BestViewSelector
         var boxDimension = box.GetSize();
         var maxLength = Math.Max(boxDimension.X, Math.Max(boxDimension.Y, boxDimension.Z));
 
-        var viewLength = 2 * (float)Math.Tan(0.5f * LCMath.ToRadians(60f));
+        var viewLength = 2 * (float)Math.Tan(0.5f * LCMath.ToRadians(CameraSettings.Fov));
 
         return (safeDistanceFactor * maxLength / viewLength) + (0.5f*maxLength);
     }

@@ -58,7 +58,7 @@ namespace AlbeDor.Engine3D.CameraManagement
         /// tan(30 degrees) is about 57.7.
         /// </summary>
         private static readonly float DefaultClipSize2D =
-            Default2DCameraTop * (float)Math.Tan((LCMath.ToRadians(60.0f) / 2.0f));
+            Default2DCameraTop * (float)Math.Tan((LCMath.ToRadians(Fov) / 2.0f));
 
         public static readonly Vector3 DefaultFrom2DTop = new(0.0f, BirdEyeHeight, 0.0f);
 

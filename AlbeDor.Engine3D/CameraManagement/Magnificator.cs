@@ -39,7 +39,7 @@ internal class Magnificator
 
         // Runs at about 60 Hz; Start assumes this rate when it turns MagnificationTime into a tick
         // count.
-        _magnificationTimer = new Timer { AutoReset = true, Interval = 1000.0 / 60 };
+        _magnificationTimer = new Timer { AutoReset = true, Interval = 1000.0 / CameraSettings.MagnificationUpdatesPerSecond };
         _magnificationTimer.Elapsed += UpdateMagnification;
     }
 
@@ -74,7 +74,7 @@ internal class Magnificator
 
         // 0.3 s × 60 gives 18 ticks. Because the check uses >, 19 frames are drawn (x from 0 to 1)
         // before the callback runs.
-        totalTicks = MagnificationTime * 60;
+        totalTicks = MagnificationTime * CameraSettings.MagnificationUpdatesPerSecond;
         currentTicks = 0;
         _magnificationTimer.Start();
     }

@@ -131,7 +131,7 @@ public class PackedOctree
         uint ptr = uNode.ChildrenPtr.Ptr;
         // Children are packed in octant order, so ptr advances only for octants present in the
         // mask.
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < OctreeSplit.OctantsCount; i++)
         {
             if (OctreeSplit.GetByMask(in box, mask, i, out var childBox))
             {

@@ -209,10 +209,10 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             {
                 case CameraProjectionType.Perspective:
                     Vector3 from = CurrentLook.From;
-                    return (position - from).Length() / 15;
+                    return (position - from).Length() / CameraSettings.ScreenScaleFactorPerspective;
                 case CameraProjectionType.Ortho:
                     float aspect = _viewportSize.X / _viewportSize.Y;
-                    return 2f * CurrentLook.ClipSize * aspect / 25;
+                    return 2f * CurrentLook.ClipSize * aspect / CameraSettings.ScreenScaleFactorOrtho;
                 default: return 1;
             }
         }
@@ -245,7 +245,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
         {
             // A standard wheel notch reports 120, so one notch becomes a step of 1. In game mode
             // the value is taken as already scaled.
-            float wheelDivisor = 120f;
+            float wheelDivisor = CameraSettings.WheelFactor;
             if (IsGameModeOn)
             {
                 wheelDivisor = 1f;
@@ -420,11 +420,11 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             // The near plane is 0.05 and the far plane 100000. _windowSize holds the near-plane
             // size in world units: width = 2·tan(30°)·0.05 ≈ 0.0577, and with a 1920×1080 viewport
             // (aspect ≈ 1.78) height ≈ 0.0325.
-            float fov = LCMath.ToRadians(60);
+            float fov = LCMath.ToRadians(CameraSettings.Fov);
             float aspect = _viewportSize.X / _viewportSize.Y;
-            float windowWidth = 2f * (float)Math.Tan(fov / 2) * 0.05f;
+            float windowWidth = 2f * (float)Math.Tan(fov / 2) * CameraSettings.ZNear;
             float windowHeight = windowWidth / aspect;
-            _proj = Matrix4x4.CreatePerspectiveFieldOfView(fov, aspect, 0.05f, 100000f);
+            _proj = Matrix4x4.CreatePerspectiveFieldOfView(fov, aspect, CameraSettings.ZNear, CameraSettings.ZFar);
             _view = Matrix4x4.CreateLookAt(CurrentLook.From, CurrentLook.To, Vector3.UnitY);
             _windowSize = new Vector2(windowWidth, windowHeight);
             UpdateViewProj();
@@ -444,7 +444,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             float height = 2f * clipSize;
             // The far plane of 5000 matches the plan cameras, whose eye sits 2500 from the origin
             // plane. The view depth therefore reaches 2500 past it to the opposite side.
-            _proj = Matrix4x4.CreateOrthographic(width, height, 0f, 5000f);
+            _proj = Matrix4x4.CreateOrthographic(width, height, CameraSettings.Camera2DNear, CameraSettings.Camera2DFar);
             _windowSize = new Vector2(width, height);
             UpdateViewProj();
         }
@@ -855,22 +855,22 @@ namespace AlbeDor.Engine3D.CameraManagement.Cameras
             switch (viewType)
             {
                 case CameraViewType.Right:
-                    projectedPoint.X = -2500;
+                    projectedPoint.X = -CameraSettings.BirdEyeHeight;
                     break;
                 case CameraViewType.Left:
-                    projectedPoint.X = 2500;
+                    projectedPoint.X = CameraSettings.BirdEyeHeight;
                     break;
                 case CameraViewType.Top:
-                    projectedPoint.Y = 2500;
+                    projectedPoint.Y = CameraSettings.BirdEyeHeight;
                     break;
                 case CameraViewType.Bottom:
-                    projectedPoint.Y = -2500;
+                    projectedPoint.Y = -CameraSettings.BirdEyeHeight;
                     break;
                 case CameraViewType.Front:
-                    projectedPoint.Z = 2500;
+                    projectedPoint.Z = CameraSettings.BirdEyeHeight;
                     break;
                 case CameraViewType.Back:
-                    projectedPoint.Z = -2500;
+                    projectedPoint.Z = -CameraSettings.BirdEyeHeight;
                     break;
             }
 

@@ -117,7 +117,7 @@ public class LightSourceInstance
         var data = new float[3 + 3 + 2
         + 16
         + 2
-        + (16 + 16 + 16 + 2) * 6
+        + (16 + 16 + 16 + 2) * NumberOfShadowCubemapViewProjections
         + 4
         + 1];
         var idx = 0;
@@ -256,7 +256,7 @@ public class LightSourceInstance
 
     private ViewProjections[] GetShadowCubemapViewProjections(Vector3 position)
     {
-        var viewProjections = new ViewProjections[6];
+        var viewProjections = new ViewProjections[NumberOfShadowCubemapViewProjections];
 
         var fieldOfView = 90f.ToRadians();
         const float nearPlane = 0.01f;
@@ -268,7 +268,7 @@ public class LightSourceInstance
         // lamp.
         var proj = Matrix4x4.CreatePerspectiveFieldOfView(fieldOfView, 1f, nearPlane, farPlane);
 
-        for (var i = 0; i < 6; i++)
+        for (var i = 0; i < NumberOfShadowCubemapViewProjections; i++)
         {
             var target = position + Targets[i];
             var up = Ups[i];

@@ -88,7 +88,7 @@ namespace AlbeDor.Engine3D.Renderer.ProcessingUnits.DirectX
 
             // Each face takes one sixth of the cube map height, so face n starts at row n * 256;
             // for example, face 3 starts at y = 768.
-            var faceYSize = 1.0f / 6;
+            var faceYSize = 1.0f / NumberOfCubeMapFacesY;
             for (var faceIndex = 0; faceIndex < NumberOfCubeMapFacesY; faceIndex++)
             {
                 _cubeMapFacesUpperLeftCorners[faceIndex] = new Vector2(0.0f, faceIndex * faceYSize * CubeMapHeight);
