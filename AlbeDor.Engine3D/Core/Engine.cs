@@ -553,19 +553,18 @@ namespace AlbeDor.Engine3D.Core
 					continue;
 				}
 
-				// Despite their names, these hold the old ids, not booleans.
-				int isMeshIdSame = oldInstance.MeshId;
-				int isMaterialIdSame = oldInstance.MaterialId;
+				int oldMeshId = oldInstance.MeshId;
+				int oldMaterialId = oldInstance.MaterialId;
 				int shouldBeMeshId = newInstance.MeshId;
 				int shouldBeMaterialId = newInstance.MaterialId;
 
 				// An instance whose mesh id changed is skipped and not updated at all.
-				if (isMeshIdSame != shouldBeMeshId)
+				if (oldMeshId != shouldBeMeshId)
 				{
 					continue;
 				}
 
-				if (isMaterialIdSame == shouldBeMaterialId)
+				if (oldMaterialId == shouldBeMaterialId)
 				{
 					_sceneGraph.UpdateInstance(newInstance);
 					continue;
@@ -575,7 +574,7 @@ namespace AlbeDor.Engine3D.Core
 
 				// The lookup uses the old mesh and material pair. A new locator is then built with
 				// the new material and the instance is moved to it by remove then add.
-				ResourceLocator resourceLocator = ChangeInstanceMaterial(isMeshIdSame, isMaterialIdSame, newInstance);
+				ResourceLocator resourceLocator = ChangeInstanceMaterial(oldMeshId, oldMaterialId, newInstance);
 				if (resourceLocator != null)
 				{
 					RemoveMeshInstance(newInstance.Id);
