@@ -72,9 +72,9 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement
 
 
         public ShaderData(
-                 Matrix4x4 worldViewProj,
-                 Matrix4x4 worldView,
-                 Matrix4x4 world,
+                 Matrix4x4 viewProj,
+                 Matrix4x4 proj,
+                 Matrix4x4 view,
 
                  Vector4 cameraPos,
 
@@ -108,12 +108,9 @@ namespace AlbeDor.Engine3D.Renderer.ShadersManagement
                  int cubemapFaceIndex,
                  int lightSourceInstanceIndex)
         {
-            // Parameter names do not match the fields: worldViewProj goes to ViewProj, worldView
-            // to Proj and world to View, so callers must pass matrices in field order, not by
-            // parameter name.
-            ViewProj = worldViewProj;
-            Proj = worldView;
-            View = world;
+            ViewProj = viewProj;
+            Proj = proj;
+            View = view;
 
             CameraPos = cameraPos;
 
