@@ -145,7 +145,7 @@ namespace AlbeDor.Engine3D.VCL.Decorations
             // Both ends run from -half to +half the grid width. With cellSize 1 and 100 cells,
             // lines run from -50 to 50.
             float startPos = -cellSize * (widthInCells / 2.0f);
-            float endPos = -cellSize * (widthInCells / 2.0f);
+            float minPos = -cellSize * (widthInCells / 2.0f);
             float maxPos = cellSize * (widthInCells / 2.0f);
 
             vertexBuffer = new List<float>();
@@ -156,14 +156,14 @@ namespace AlbeDor.Engine3D.VCL.Decorations
                 Vector4 vcolor = (i == widthInCells / 2) ? secondaryColor : Color;
                 Vector4 hcolor = (i == widthInCells / 2) ? primaryColor : Color;
                 float currentPos = startPos + i * cellSize;
-                GridLine(vertexBuffer, currentPos, endPos, maxPos, vcolor, hcolor );
+                GridLine(vertexBuffer, currentPos, minPos, maxPos, vcolor, hcolor );
             }
 
             _gridCache.Add(hash, vertexBuffer);
             return true;
         }
         /// <summary>
-        /// The parameter names do not match the arguments: the caller passes the lower bound as
+        /// The caller passes the lower bound as
         /// startPos and the upper bound as endPos. Each call draws one line parallel to each
         /// in-plane axis at currentPos.
         /// </summary>
