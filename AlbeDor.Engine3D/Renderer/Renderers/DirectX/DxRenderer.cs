@@ -923,9 +923,7 @@ namespace AlbeDor.Engine3D.Renderer.Renderers.DirectX
             }
             _dx11.SetScreenShotBackBuffersRenderPass();
             _dx11.Context.Rasterizer.SetViewport(0, 0, _screenShotWidth, _screenShotHeight, 0, 1);
-            var renderStage2 = RenderPassId.ScreenShotSceneObjectsToBackBufferRenderingPass;
-            var renderTasks2 = _renderFrame.RenderTasks;
-            RenderSceneObjects(_viewPort, renderTasks2, renderStage2);
+            RenderSceneObjects(_viewPort, _renderFrame.RenderTasks, RenderPassId.ScreenShotSceneObjectsToBackBufferRenderingPass);
             _dx11.SetScreenShotFinalBufferRenderPassNoDepthBuffer();
             // The glow graphic objects are fetched again before the final composite, which matches
             // the on-screen path.
