@@ -64,7 +64,7 @@ namespace AlbeDor.Engine3D.CameraManagement
 
             // Speed is in degrees per second; the default of 10 at 60 updates per second gives
             // about 0.167 degrees per tick.
-            angleSpeed ??= 10f;
+            angleSpeed ??= FlightSettings.DefaultTestFlightAngleSpeed;
 
             float elapsedSeconds = angleSpeed.Value * (float)ticksMilliseconds / 1000f;
 
