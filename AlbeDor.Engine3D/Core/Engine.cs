@@ -997,7 +997,7 @@ namespace AlbeDor.Engine3D.Core
 				return;
 			}
 
-			const float zoneAngularFactorDefault = 20.0f;
+			const float zoneAngularFactorDefault = RenderingSettings_Project.LinearLampsZoneAngularFactor;
 
 			bool nextSettings = _renderingSettings_Project.EmulateLinearLamps.Value;
 			float nextFactor = zoneAngularFactorDefault;
