@@ -33,36 +33,36 @@ public class MinimumValueMultiConverter : IMultiValueConverter
         {
             // This branch always returns a float and converts values[1] as well. The other
             // branches return values[1] as given.
-            var numbThresold = (float)System.Convert.ToSingle(values[0]);
+            var threshold = (float)System.Convert.ToSingle(values[0]);
             var valueToCompare = System.Convert.ToSingle(values[1]);
 
-            if (valueToCompare > numbThresold || numbThresold < 0)
+            if (valueToCompare > threshold || threshold < 0)
                 return System.Convert.ToSingle(values[1]);
 
             return System.Convert.ToSingle(values[0]);
         }
         if (values[0] is int)
         {
-            var numbThresold = (int)System.Convert.ToInt32(values[0]);
+            var threshold = (int)System.Convert.ToInt32(values[0]);
             var valueToCompare = System.Convert.ToInt32(values[1]);
 
-            if (valueToCompare > numbThresold || numbThresold < 0)
+            if (valueToCompare > threshold || threshold < 0)
                 return values[1];
 
             return values[0];
         }
         if (values[0] is double)
         {
-            var numbThresold = (double)values[0];
-            if ((double)values[1] > numbThresold || numbThresold < 0)
+            var threshold = (double)values[0];
+            if ((double)values[1] > threshold || threshold < 0)
                 return values[1];
 
             return values[0];
         }
         if (values[0] is long)
         {
-            var numbThresold = (long)values[0];
-            if (System.Convert.ToDouble(values[1]) > numbThresold || numbThresold < 0)
+            var threshold = (long)values[0];
+            if (System.Convert.ToDouble(values[1]) > threshold || threshold < 0)
                 return values[1];
 
             return values[0];

@@ -15,7 +15,7 @@ namespace AlbeDor.UI.Desktop.WPF.Styles
         /// This static cache lives for the process and is keyed by Uri. The first dictionary loaded
         /// for a Uri is the one reused.
         /// </summary>
-        public static Dictionary<Uri, ResourceDictionary> SharedDictinaries =
+        public static Dictionary<Uri, ResourceDictionary> SharedDictionaries =
             new Dictionary<Uri, ResourceDictionary>();
         private Uri _sourceUri;
         private static bool IsInDesignMode
@@ -54,10 +54,10 @@ namespace AlbeDor.UI.Desktop.WPF.Styles
                 ResourceDictionary dictionary;
                 // The first instance for a Uri loads it and registers itself. Later instances
                 // merge that cached instance and keep no resources of their own.
-                if (!SharedResourceDictionary.SharedDictinaries.TryGetValue(value, out dictionary))
+                if (!SharedResourceDictionary.SharedDictionaries.TryGetValue(value, out dictionary))
                 {
                     base.Source = value;
-                    SharedResourceDictionary.SharedDictinaries.Add(value, this);
+                    SharedResourceDictionary.SharedDictionaries.Add(value, this);
                     return;
                 }
                 this.MergedDictionaries.Add(dictionary);

@@ -14,9 +14,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.AddDialogConverters
         public ResourceDictionary ResourceDictionary { get; set; }
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if(value is CommandAddDialogType tipe)
+            if(value is CommandAddDialogType type)
             {
-                switch (tipe) 
+                switch (type) 
                 { 
                     case CommandAddDialogType.Add:  return ResourceDictionary["Add"];
                     case CommandAddDialogType.Delete: return ResourceDictionary["Remove"];

@@ -36,11 +36,11 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Blocks
         {
             // The data dragged is the DataContext of the element that was clicked. The drag source
             // is the element that owns the handler.
-            if (e.Source is FrameworkElement dragedObject)
+            if (e.Source is FrameworkElement draggedObject)
             {
                 FrameworkElement d = sender as FrameworkElement;
                 // DoDragDrop blocks until the drop ends or is cancelled.
-                DragDrop.DoDragDrop(d, dragedObject.DataContext, DragDropEffects.Link);
+                DragDrop.DoDragDrop(d, draggedObject.DataContext, DragDropEffects.Link);
             }
         }
     }

@@ -82,7 +82,7 @@ public partial class ComboBoxEx
     /// <summary>
     /// The label button toggles the dropdown open or closed.
     /// </summary>
-    private void ComboLable_OnClick(object sender, RoutedEventArgs e)
+    private void ComboLabel_OnClick(object sender, RoutedEventArgs e)
     {
         ComboBox.IsDropDownOpen = !ComboBox.IsDropDownOpen;
     }

@@ -224,7 +224,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             };
 
             // 绑定项数据源
-            var itemsoruceBinding = new Binding()
+            var itemsSourceBinding = new Binding()
             {
                 Source = param.ItemSource,
                 Mode = BindingMode.OneWay,
@@ -233,7 +233,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             };
             // ItemsSource is one-way, so the list only follows the view model. It is also delayed
             // by 300 ms like the bindings from CreateBinding.
-            BindingOperations.SetBinding(comboBox, LookUpEditBase.ItemsSourceProperty, itemsoruceBinding);
+            BindingOperations.SetBinding(comboBox, LookUpEditBase.ItemsSourceProperty, itemsSourceBinding);
 
             //绑定选中值
             CreateBinding(comboBox, BaseEdit.EditValueProperty, param, "Value", BindingMode.TwoWay, UpdateSourceTrigger.PropertyChanged);

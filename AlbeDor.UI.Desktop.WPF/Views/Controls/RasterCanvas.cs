@@ -696,7 +696,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                 {
                     {IdleMd, null },
 
-                    { null, SceenMoveMu }
+                    { null, ScreenMoveMu }
                     ,{ IdleMw, null }
                     ,{ null, ScreenMoving }
                 };
@@ -719,7 +719,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             }
 
             //State.DragingScreen / Events.MouseUp
-            private void SceenMoveMu()
+            private void ScreenMoveMu()
             {
                 _state = States.Idle;
             }

@@ -766,11 +766,11 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 						}
 						for (int j = 0; j < item.Points.Count; j++) {
 							Point countvector = new Point(item.Points[j].X + _canvasDelta, item.Points[j].Y + _canvasDelta);
-							int intersetedlampscount = 0;
+							int intersectedLampsCount = 0;
 							if (topcells.TryGetValue(countvector, out NewLampProjection previous)) {
-								intersetedlampscount = previous.IntersectedLampsCount + 1;
+								intersectedLampsCount = previous.IntersectedLampsCount + 1;
 							}
-							NewLampProjection nlp = new NewLampProjection( Scm, _canvasMap, i, ref item, countvector, SquareSize, intersetedlampscount, cw.IsEditable, item.LampId, j);
+							NewLampProjection nlp = new NewLampProjection( Scm, _canvasMap, i, ref item, countvector, SquareSize, intersectedLampsCount, cw.IsEditable, item.LampId, j);
 							topcells[countvector] = nlp;
 							_allCells.Add(nlp);
 							SubscribeOnLampProjectionEvents(nlp);

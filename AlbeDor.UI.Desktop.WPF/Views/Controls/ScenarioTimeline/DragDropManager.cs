@@ -38,7 +38,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             return _dragingItems != null;
         }
 
-        public void StartDraging(int row, long selTime, TimelineItemControl selPath)
+        public void StartDragging(int row, long selTime, TimelineItemControl selPath)
         {
             // Quietly ignores a click on no clip or on a row index past the last timeline, so no
             // drag starts.
@@ -67,7 +67,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             _intersectionItems = GetIntersectionItems();
         }
 
-        public void StopDraging(int row, long time)
+        public void StopDragging(int row, long time)
         {
             if (_dragingItems != null)
             {
@@ -78,13 +78,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 if (_dragingRow != -1 && _dragingRow < _masters.Count)
                     MovePath(_masters[_dragingRow].Id);
                 else
-                    CancelDraging();
+                    CancelDragging();
 
                 SetDefaultValues();
             }
         }
 
-        public void CancelDraging()
+        public void CancelDragging()
         {
             if (_dragingItems != null)
             {
@@ -343,7 +343,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                     {
                         // Dropping across two or more groups at once is not allowed, so the whole
                         // drag is rolled back.
-                        CancelDraging();
+                        CancelDragging();
                         return;
                     }
                 }
@@ -362,7 +362,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
                     if (ques.SkipWhile(a => a.Last().Finish <= newStart).TakeWhile(a => a.First().Start < newFinish).ToList().Count > 0)
                     {
-                        CancelDraging();
+                        CancelDragging();
                         return;
                     }
                 }
@@ -400,7 +400,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 // cancelled, so no move is recorded.
                 if (_fixStart == _dragingItems[0].Start)
                 {
-                    CancelDraging();
+                    CancelDragging();
                     return;
                 }
                 _masters[_startDragingRow].Add(_dragingItems);

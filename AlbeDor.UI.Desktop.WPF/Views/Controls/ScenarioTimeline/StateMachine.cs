@@ -42,7 +42,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 //MouseDoubleClick
                 {IdleMdc, null, null, null, null},
                 //MouseRightDown
-                {null, CancelDragingPath, null, CancelDragingBorder , null}
+                {null, CancelDraggingPath, null, CancelDraggingBorder , null}
             };
         }
 
@@ -89,13 +89,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             }
         }
 
-        private void CancelDragingPath()
+        private void CancelDraggingPath()
         {
             _parent.CancelPathDraging();
             ToIdle();
         }
         
-        private void CancelDragingBorder()
+        private void CancelDraggingBorder()
         {
             _parent.StopBorderMoving(isCancel:true);
             ToIdle();
@@ -108,7 +108,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         private void IdleMm()
         {
-            _parent.SendMouseMoveEventToChilds();
+            _parent.SendMouseMoveEventToChildren();
         }
 
         private void IdleMw()

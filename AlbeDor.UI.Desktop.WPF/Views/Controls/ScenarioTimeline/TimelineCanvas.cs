@@ -105,7 +105,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             // raster name. Only the first item in the row is checked.
             int selectedRow = SelectedRowFromY(_mousePosition.Y);
 
-            var item = _timelineGrid.GetChildrens(selectedRow).FirstOrDefault();
+            var item = _timelineGrid.GetChildren(selectedRow).FirstOrDefault();
 
             if (item != null && item.Parent?.Context is TrackLine raster && !string.IsNullOrEmpty(raster.RasterName))
             {
@@ -532,7 +532,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
             if (selectedPath != null)
             {
-                _dragAndDropManager.StartDraging(selectedRow, time, selectedPath);
+                _dragAndDropManager.StartDragging(selectedRow, time, selectedPath);
             }
         }
 
@@ -540,12 +540,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         {
             var selectedRow = SelectedRowFromY(_mousePosition.Y);
             var time = _ruler.GetTimeFromX(_mousePosition.X);
-            _dragAndDropManager.StopDraging(selectedRow, time);
+            _dragAndDropManager.StopDragging(selectedRow, time);
         }
 
         public void CancelPathDraging()
         {
-            _dragAndDropManager.CancelDraging();
+            _dragAndDropManager.CancelDragging();
         }
 
         public void PathDrag()
@@ -686,7 +686,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             _stateMachine.ProcessEvent(StateMachine.Events.MouseLeftUp);
         }
 
-        public void SendMouseMoveEventToChilds()
+        public void SendMouseMoveEventToChildren()
         {
             _playback.MouseMove(_mousePosition);
         }

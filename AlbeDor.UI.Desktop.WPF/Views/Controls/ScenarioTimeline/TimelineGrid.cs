@@ -456,7 +456,7 @@ internal class TimelineGrid
         return _masters[row].GetItems(time);
     }
 
-    public IEnumerable<TimelineItemControl> GetChildrens(int row)
+    public IEnumerable<TimelineItemControl> GetChildren(int row)
     {
         if (row < 0 || row >= _masters.Count)
             return Array.Empty<TimelineItemControl>();
