@@ -18,9 +18,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             SetDefaultValues();
         }
 
-        public int CurrentDragingRow
+        public int CurrentDraggingRow
         {
-            get { return _dragingRow; }
+            get { return _draggingRow; }
         }
 
         public void UpdateMasters(List<Timeline> masters)
@@ -30,12 +30,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         public TimelineItemControl[] GetDrag()
         {
-            return _dragingItems;
+            return _draggingItems;
         }
 
         public bool AnyDrag()
         {
-            return _dragingItems != null;
+            return _draggingItems != null;
         }
 
         public void StartDragging(int row, long selTime, TimelineItemControl selPath)
@@ -49,34 +49,34 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             // The dragged group is every clip intersecting the selected one, so adjacent clips
             // move together; _fixStart and _fixDuration below assume this array is ordered by
             // Start.
-            _dragingItems = master.GetIntersectItems(selPath).ToArray();
+            _draggingItems = master.GetIntersectItems(selPath).ToArray();
 
-            if (_dragingItems.Length == 0)
+            if (_draggingItems.Length == 0)
                 return;
 
             _prevTime = _ruler.ValidateTime(selTime);
-            _startDragingTime = _prevTime;
-            _currentDragingTime = _prevTime;
-            _startDragingRow = row;
-            _fixStart = _dragingItems[0].Start;
-            _fixDuration = _dragingItems.Last().Finish - _dragingItems[0].Start;
+            _startDraggingTime = _prevTime;
+            _currentDraggingTime = _prevTime;
+            _startDraggingRow = row;
+            _fixStart = _draggingItems[0].Start;
+            _fixDuration = _draggingItems.Last().Finish - _draggingItems[0].Start;
             // Removed from the row before building the groups so the dragged clips are not counted
             // among the neighbours they push aside.
-            _dragingItems.ForEach(item => master.Remove(item));
-            _dragingRow = row;
+            _draggingItems.ForEach(item => master.Remove(item));
+            _draggingRow = row;
             _intersectionItems = GetIntersectionItems();
         }
 
         public void StopDragging(int row, long time)
         {
-            if (_dragingItems != null)
+            if (_draggingItems != null)
             {
                 // Applies the final position first so the drop is judged where the pointer was
                 // released, not where the last throttled move left it.
                 DragPath(row, time);
 
-                if (_dragingRow != -1 && _dragingRow < _masters.Count)
-                    MovePath(_masters[_dragingRow].Id);
+                if (_draggingRow != -1 && _draggingRow < _masters.Count)
+                    MovePath(_masters[_draggingRow].Id);
                 else
                     CancelDragging();
 
@@ -86,11 +86,11 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         public void CancelDragging()
         {
-            if (_dragingItems != null)
+            if (_draggingItems != null)
             {
                 CancelMovingItems();
-                _masters[_startDragingRow].Add(_dragingItems);
-                _masters[_startDragingRow].CancelMove();
+                _masters[_startDraggingRow].Add(_draggingItems);
+                _masters[_startDraggingRow].CancelMove();
                 SetDefaultValues();
             }
         }
@@ -104,20 +104,20 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
             // Moves smaller than 100 time units against the last recorded time are ignored to
             // avoid re-layout on tiny pointer jitter, unless the pointer changed row.
-            if (Math.Abs(_prevTime - time) < 100 && _dragingRow == row)
+            if (Math.Abs(_prevTime - time) < 100 && _draggingRow == row)
                 return;
 
-            _currentDragingTime = time;
+            _currentDraggingTime = time;
             _prevTime = time;
 
             // With a single row there is nowhere else to go, so a change of row is treated as a
             // move within the same row.
-            if (_dragingRow != row && _masters.Count == 1)
-                row = _dragingRow;
+            if (_draggingRow != row && _masters.Count == 1)
+                row = _draggingRow;
 
-            if (_dragingRow != row)
+            if (_draggingRow != row)
             {
-                _dragingRow = row;
+                _draggingRow = row;
                 // Neighbours shifted on the old row are put back before groups are rebuilt for the
                 // new row, otherwise they would stay displaced.
                 CancelMovingItems();
@@ -132,8 +132,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         {
             var a = path[0].Start;
             var b = path.Last().Finish;
-            var c = _dragingItems[0].Start;
-            var d = _dragingItems.Last().Finish;
+            var c = _draggingItems[0].Start;
+            var d = _draggingItems.Last().Finish;
             // True when the two spans overlap in any way, touching ends included: either end of
             // the drag lies inside the path, or one span contains the other.
             return a <= c && b >= c || a <= d && b >= d || a >= c && b <= d || a <= c && b >= d;
@@ -144,12 +144,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         /// </summary>
         private void DragToTheNewRow()
         {
-            UpdateStartAndFinishInDragingItem();
-            var centerDrag = _dragingItems[0].Start + (_dragingItems.Last().Finish - _dragingItems[0].Start) / 2f;
+            UpdateStartAndFinishInDraggingItem();
+            var centerDrag = _draggingItems[0].Start + (_draggingItems.Last().Finish - _draggingItems[0].Start) / 2f;
             // Entering a row, neighbours whose centre lies right of the drag centre are pushed
             // right in order, each just past the previous one.
             var intersectionItems = _intersectionItems.OrderBy(a => a.First().Start).ToList();
-            if (_dragingRow == _startDragingRow && _dragingItems[0].Start >= _fixStart)
+            if (_draggingRow == _startDraggingRow && _draggingItems[0].Start >= _fixStart)
             {
                 // Back on the start row to the right of the origin: groups between the origin and
                 // the drag centre slide left by the dragged length to fill the gap.
@@ -170,12 +170,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 // The first pushed group must also clear an earlier group overlapping the drag
                 // start, or a drag before time zero; that extra shift applies to the first push
                 // only.
-                if (index > 0 && intersectionItems[index - 1].Last().Finish >= _dragingItems[0].Start)
-                    shift = intersectionItems[index - 1].Last().Finish - _dragingItems[0].Start;
-                else if (_dragingItems[0].Start < 0)
-                    shift = -_dragingItems[0].Start;
+                if (index > 0 && intersectionItems[index - 1].Last().Finish >= _draggingItems[0].Start)
+                    shift = intersectionItems[index - 1].Last().Finish - _draggingItems[0].Start;
+                else if (_draggingItems[0].Start < 0)
+                    shift = -_draggingItems[0].Start;
 
-                var prevPath = _dragingItems;
+                var prevPath = _draggingItems;
                 for (int i = 0; i < collection.Count; i++)
                 {
                     var path = collection.ElementAt(i);
@@ -195,20 +195,20 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         private void MoveInTheSameRow()
         {
-            if (_dragingItems.Length == 0)
+            if (_draggingItems.Length == 0)
                 return;
 
-            var prevDrag = _dragingItems[0].Start;
-            UpdateStartAndFinishInDragingItem();
+            var prevDrag = _draggingItems[0].Start;
+            UpdateStartAndFinishInDraggingItem();
 
-            if (_intersectionItems.Count == 0 || _dragingItems[0].Start == prevDrag)
+            if (_intersectionItems.Count == 0 || _draggingItems[0].Start == prevDrag)
                 return;
 
-            var isInPositive = _dragingItems[0].Start > prevDrag;
+            var isInPositive = _draggingItems[0].Start > prevDrag;
             // Despite their names, the first argument passed on is the centre at the new position
             // and the second the centre at the old start.
             var newCenterDrag = prevDrag + _fixDuration / 2;
-            var oldCenter = _dragingItems[0].Start + (_dragingItems.Last().Finish - _dragingItems[0].Start) / 2f;
+            var oldCenter = _draggingItems[0].Start + (_draggingItems.Last().Finish - _draggingItems[0].Start) / 2f;
 
             if (isInPositive)
                 MoveToTheLeftSide(oldCenter, newCenterDrag);
@@ -278,13 +278,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             _movedItems.Clear();
         }
 
-        private void UpdateStartAndFinishInDragingItem()
+        private void UpdateStartAndFinishInDraggingItem()
         {
             // The drag start is always rebuilt from the fixed origin plus the total pointer
             // travel, so rounding in ValidateTime cannot accumulate.
-            long newStart = _fixStart + (_currentDragingTime - _startDragingTime);
-            long diff = newStart - _dragingItems[0].Start;
-            _dragingItems.ForEach(item =>
+            long newStart = _fixStart + (_currentDraggingTime - _startDraggingTime);
+            long diff = newStart - _draggingItems[0].Start;
+            _draggingItems.ForEach(item =>
             {
                 item.Start += diff;
                 item.Finish += diff;
@@ -300,9 +300,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         {
             var intersectItems = new List<TimelineItemControl[]>();
 
-            if (_dragingRow >= 0 && _masters.Count > _dragingRow && _masters[_dragingRow].HasChildren)
+            if (_draggingRow >= 0 && _masters.Count > _draggingRow && _masters[_draggingRow].HasChildren)
             {
-                var a = _masters[_dragingRow].Children;
+                var a = _masters[_draggingRow].Children;
                 if (a.Count != 0)
                 {
                     var prevPath = a.ElementAt(0);
@@ -367,8 +367,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                     }
                 }
 
-                long diff = newStart - _dragingItems[0].Start;
-                _dragingItems.ForEach(item =>
+                long diff = newStart - _draggingItems[0].Start;
+                _draggingItems.ForEach(item =>
                 {
                     item.Start += diff;
                     item.Finish += diff;
@@ -376,12 +376,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             }
             else
             {
-                UpdateStartAndFinishInDragingItem();
+                UpdateStartAndFinishInDraggingItem();
                 // Clamps the drop to time zero so a group never starts before the timeline.
-                if (_dragingItems[0].Start < 0)
+                if (_draggingItems[0].Start < 0)
                 {
-                    long diff = -_dragingItems[0].Start;
-                    _dragingItems.ForEach(item =>
+                    long diff = -_draggingItems[0].Start;
+                    _draggingItems.ForEach(item =>
                     {
                         item.Start += diff;
                         item.Finish += diff;
@@ -389,42 +389,42 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                 }
             }
 
-            if (_startDragingRow != _dragingRow)
+            if (_startDraggingRow != _draggingRow)
             {
-                _masters[_startDragingRow].Add(_dragingItems);
-                _masters[_startDragingRow].Drop(_dragingItems, id, _masters[_dragingRow].Children);
+                _masters[_startDraggingRow].Add(_draggingItems);
+                _masters[_startDraggingRow].Drop(_draggingItems, id, _masters[_draggingRow].Children);
             }
             else
             {
                 // Dropping back at the original place on the original row counts as no move and is
                 // cancelled, so no move is recorded.
-                if (_fixStart == _dragingItems[0].Start)
+                if (_fixStart == _draggingItems[0].Start)
                 {
                     CancelDragging();
                     return;
                 }
-                _masters[_startDragingRow].Add(_dragingItems);
-                _masters[_startDragingRow].Move();
+                _masters[_startDraggingRow].Add(_draggingItems);
+                _masters[_startDraggingRow].Move();
             }
         }
 
         private void SetDefaultValues()
         {
             _movedItems.Clear();
-            _dragingItems = null;
-            _startDragingRow = -1;
-            _dragingRow = -1;
+            _draggingItems = null;
+            _startDraggingRow = -1;
+            _draggingRow = -1;
         }
 
         private readonly IRuler _ruler;
         private readonly Dictionary<TimelineItemControl[], long> _movedItems;
 
-        private long _startDragingTime;
-        private int _startDragingRow;
-        private long _currentDragingTime;
+        private long _startDraggingTime;
+        private int _startDraggingRow;
+        private long _currentDraggingTime;
 
-        private TimelineItemControl[] _dragingItems;
-        private int _dragingRow;
+        private TimelineItemControl[] _draggingItems;
+        private int _draggingRow;
         private List<Timeline> _masters;
         private List<TimelineItemControl[]> _intersectionItems;
         private long _fixStart;

@@ -5,7 +5,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
     /// </summary>
     interface IDragDropManager
     {
-        int CurrentDragingRow { get; }
+        int CurrentDraggingRow { get; }
 
         TimelineItemControl[] GetDrag();
 

@@ -71,7 +71,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
                     else
                     {
                         _state = States.DragingPath;
-                        _parent.StartPathDraging();
+                        _parent.StartPathDragging();
                     }
                 }
                 else
@@ -91,7 +91,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         private void CancelDraggingPath()
         {
-            _parent.CancelPathDraging();
+            _parent.CancelPathDragging();
             ToIdle();
         }
         
@@ -162,7 +162,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
         private void StopMovingPath()
         {
-            _parent.StopPathDraging();
+            _parent.StopPathDragging();
             ToIdle();
         }
 

@@ -524,7 +524,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             }
         }
 
-        public void StartPathDraging()
+        public void StartPathDragging()
         {
             var selectedRow = SelectedRowFromY(_mousePosition.Y);
             var time = _ruler.GetTimeFromX(_mousePosition.X);
@@ -536,14 +536,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             }
         }
 
-        public void StopPathDraging()
+        public void StopPathDragging()
         {
             var selectedRow = SelectedRowFromY(_mousePosition.Y);
             var time = _ruler.GetTimeFromX(_mousePosition.X);
             _dragAndDropManager.StopDragging(selectedRow, time);
         }
 
-        public void CancelPathDraging()
+        public void CancelPathDragging()
         {
             _dragAndDropManager.CancelDragging();
         }

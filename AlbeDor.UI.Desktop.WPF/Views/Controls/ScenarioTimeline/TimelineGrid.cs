@@ -346,7 +346,7 @@ internal class TimelineGrid
 
     private void RenderDragItems(DrawingContext dc)
     {
-        var row = _dragAndDrop.CurrentDragingRow;
+        var row = _dragAndDrop.CurrentDraggingRow;
 
         // The dragged row must be one of the visible rows. Otherwise nothing is drawn, because row
         // - _from would index outside _visibleTimelines.
