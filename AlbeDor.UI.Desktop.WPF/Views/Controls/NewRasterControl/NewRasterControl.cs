@@ -319,8 +319,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			
 			if (_selectedCells.Count > 0) {
 				// True when the clicked position is not among the selected cells.
-				bool anyselected = _selectedCells.All(a => a.CellPosition != nlp.CellPosition);
-				if (anyselected) {
+				bool notSelected = _selectedCells.All(a => a.CellPosition != nlp.CellPosition);
+				if (notSelected) {
 					if (nlp.State == NewLampProjection.States.Normal) {
 						if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) {
 							SelectByCellPosition(nlp.CellPosition, shift);
@@ -385,16 +385,16 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			IOrderedEnumerable<int>  orderedindexes = indexstoswap.OrderByDescending(x => x);
 			
 			foreach (int index in orderedindexes.Distinct()) {
-				LampProjection temp = CurrentRaster.Projection[index];
+				LampProjection projection = CurrentRaster.Projection[index];
 				CurrentRaster.Projection.RemoveAt(index);
-				CurrentRaster.Projection.Add(temp);
+				CurrentRaster.Projection.Add(projection);
 			}
 			// Suppresses OnRasterParamChanged while the history command writes the raster, since
 			// Redraw has already rebuilt the cells.
 			_draggingDimensionChanged = true;
-			IReadOnlyList<LampProjection> newRady = CurrentRaster.Projection;
+			IReadOnlyList<LampProjection> newProjection = CurrentRaster.Projection;
 			Redraw(true);
-			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.Move);
+			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newProjection, false, RasterChanges.Move);
 			_draggingDimensionChanged = false;
 		}
 
@@ -402,10 +402,10 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			if (item.State == NewLampProjection.States.DragAndDrop) {
 				// Converts the snapped pixel position back to a cell, then to stored raster
 				// coordinates. For example, pixel 2265 gives cell 151, which is stored as 1.
-				Point temp = new Point(item.TempPoint.X / 15, item.TempPoint.Y / 15);
-				Point temp2 = ConvertPointToSaveInRaster(temp);
-				item.Data.Points[item.NumInMultipoint] = new IntPoint((int) temp2.X, (int) temp2.Y);
-				item.CellPosition = temp;
+				Point cellPosition = new Point(item.TempPoint.X / 15, item.TempPoint.Y / 15);
+				Point rasterPoint = ConvertPointToSaveInRaster(cellPosition);
+				item.Data.Points[item.NumInMultipoint] = new IntPoint((int) rasterPoint.X, (int) rasterPoint.Y);
+				item.CellPosition = cellPosition;
 				item.ClearTempMoveCellsAndLabel();
 				item.Redraw();
 			}
@@ -453,7 +453,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 		private void SelectByCellID(int id) {
 			// Replaces the scene selection with this single lamp, even if other cells stay
 			// selected.
-			List<LCLamp> temp = new List<LCLamp>();
+			List<LCLamp> lamps = new List<LCLamp>();
 			for (int i = _allCells.Count - 1; i >= 0; i--) {
 				NewLampProjection item = _allCells[i];
 				if (item.LampId == id) {
@@ -462,9 +462,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				}
 			}
 			if (Scm.GetLCObjectById(id) is LCLamp lcl) {
-				temp.Add(lcl);
+				lamps.Add(lcl);
 			}
-			Selection.Update(temp, SelectionOption.New);
+			Selection.Update(lamps, SelectionOption.New);
 		}
 
 		private void SelectAll() {
@@ -527,14 +527,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 					item.State = NewLampProjection.States.Normal;
 				}
 			}
-			List<LCLamp> temp = new List<LCLamp>();
+			List<LCLamp> lamps = new List<LCLamp>();
 			for (int i = _selectedCells.Count - 1; i >= 0; i--) {
 				NewLampProjection item = _selectedCells[i];
 				if (Scm.GetLCObjectById(item.LampId) is LCLamp lcl) {
-					temp.Add(lcl);
+					lamps.Add(lcl);
 				}
 			}
-			Selection.Update(temp, SelectionOption.New);
+			Selection.Update(lamps, SelectionOption.New);
 		}
 
 		#endregion
@@ -832,18 +832,18 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			foreach (NewLampProjection item in _selectedCells) {
 				indexstoswap.Add(item.IndexInProjection);
 				idstoselect.Add(item.LampId);
-				IntPoint temppoint = item.Data.Points[item.NumInMultipoint];
+				IntPoint point = item.Data.Points[item.NumInMultipoint];
 				
-				minX = Math.Min(minX, temppoint.X);
-				minY = Math.Min(minY, temppoint.Y);
-				maxX = Math.Max(maxX, temppoint.X);
-				maxY = Math.Max(maxY, temppoint.Y);
+				minX = Math.Min(minX, point.X);
+				minY = Math.Min(minY, point.Y);
+				maxX = Math.Max(maxX, point.X);
+				maxY = Math.Max(maxY, point.Y);
 			}
 
 			// Centre of the selection's bounding box, using integer division. For example, x
 			// spanning 2..7 gives 2+5/2 = 4.
-			int minLeftSelectedX = minX + (maxX - minX) / 2;
-			int minUpSelectedY = minY + (maxY - minY) / 2;
+			int centerX = minX + (maxX - minX) / 2;
+			int centerY = minY + (maxY - minY) / 2;
 
 			foreach (NewLampProjection item in _selectedCells) {
 				Point centerrelativevector = ConvertPointToSaveInRaster(item.CellPosition);
@@ -851,25 +851,25 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				// Rotation by 90 degrees about the centre (cx,cy): the new X is -(y-cy)*a+cx and
 				// the new Y is (x-cx)*a+cy. For example, clockwise (a=1) with centre (2,2), the
 				// point (4,2) becomes (2,4).
-				int tempX = (int)centerrelativevector.X - minLeftSelectedX;
-				int tempY = -((int)centerrelativevector.Y - minUpSelectedY) * a + minLeftSelectedX;
+				int relativeX = (int)centerrelativevector.X - centerX;
+				int newX = -((int)centerrelativevector.Y - centerY) * a + centerX;
 				
-				int temp = tempX * a + minUpSelectedY;
+				int newY = relativeX * a + centerY;
 				
-				item.Data.Points[item.NumInMultipoint] = new IntPoint(tempY, temp);
+				item.Data.Points[item.NumInMultipoint] = new IntPoint(newX, newY);
 			}
 			
 			// Same reordering as on drop, so the rotated projections are drawn on top.
 			IOrderedEnumerable<int>  orderedindexes = indexstoswap.OrderByDescending(x => x);
 			
 			foreach (int index in orderedindexes.Distinct()) {
-				LampProjection temp = CurrentRaster.Projection[index];
+				LampProjection projection = CurrentRaster.Projection[index];
 				CurrentRaster.Projection.RemoveAt(index);
-				CurrentRaster.Projection.Add(temp);
+				CurrentRaster.Projection.Add(projection);
 			}
-			IReadOnlyList<LampProjection> newroty = CurrentRaster.Projection;
+			IReadOnlyList<LampProjection> newProjection = CurrentRaster.Projection;
 			Redraw(true);
-			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newroty, false, RasterChanges.Rotate);
+			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newProjection, false, RasterChanges.Rotate);
 			// Redraw sets the canvas size as well; it is set again after the history command has
 			// applied the raster.
 			SetCanvasSize();
@@ -897,24 +897,24 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			foreach (NewLampProjection item in _selectedCells) {
 				indexstoswap.Add(item.IndexInProjection);
 				idstoselect.Add(item.LampId);
-				IntPoint temppoint = item.Data.Points[item.NumInMultipoint];
+				IntPoint point = item.Data.Points[item.NumInMultipoint];
 				
-				minX = Math.Min(minX, temppoint.X);
-				minY = Math.Min(minY, temppoint.Y);
-				maxX = Math.Max(maxX, temppoint.X);
-				maxY = Math.Max(maxY, temppoint.Y);
+				minX = Math.Min(minX, point.X);
+				minY = Math.Min(minY, point.Y);
+				maxX = Math.Max(maxX, point.X);
+				maxY = Math.Max(maxY, point.Y);
 			}
 
 			foreach (NewLampProjection item in _selectedCells) {
-				IntPoint temppoint = item.Data.Points[item.NumInMultipoint];
+				IntPoint point = item.Data.Points[item.NumInMultipoint];
 				int newX;
 				int newY;
 				if (horizontal) {
-					newX = maxX - (temppoint.X - minX);
-					newY = temppoint.Y;
+					newX = maxX - (point.X - minX);
+					newY = point.Y;
 				} else {
-					newY = maxY - (temppoint.Y - minY);
-					newX = temppoint.X;
+					newY = maxY - (point.Y - minY);
+					newX = point.X;
 				}
 				item.Data.Points[item.NumInMultipoint] = new IntPoint(newX, newY);
 			}
@@ -923,17 +923,17 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			IOrderedEnumerable<int>  orderedindexes = indexstoswap.OrderByDescending(x => x);
 			
 			foreach (int index in orderedindexes.Distinct()) {
-				LampProjection temp = CurrentRaster.Projection[index];
+				LampProjection projection = CurrentRaster.Projection[index];
 				CurrentRaster.Projection.RemoveAt(index);
-				CurrentRaster.Projection.Add(temp);
+				CurrentRaster.Projection.Add(projection);
 			}
-			IReadOnlyList<LampProjection> newrastron = CurrentRaster.Projection;
+			IReadOnlyList<LampProjection> newProjection = CurrentRaster.Projection;
 			// Ids are captured before the cells are rebuilt, so the same lamps can be selected
 			// again afterwards.
 			UnselectAll();
 			Redraw(false);
 
-			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newrastron, false, RasterChanges.Flip);
+			HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newProjection, false, RasterChanges.Flip);
 			SelectByCellID(idstoselect);
 			_draggingDimensionChanged = false;
 		}
@@ -1019,12 +1019,12 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 		/// </summary>
 		private void FixScrollOffsetAfterMoving() {
 			IntPoint sizeselection = getSizeSelection(_selectedCells);
-			int temp = (1-sizeselection.Y%2) * (clockWise > 0? 1 : 0);
+			int extraX = (1-sizeselection.Y%2) * (clockWise > 0? 1 : 0);
 
-			int temp2 = (1-sizeselection.X%2) * (clockWise < 0? 1:0);
+			int extraY = (1-sizeselection.X%2) * (clockWise < 0? 1:0);
 			
-			_zoomandpancontrol.ContentOffsetX -=  (_minx+temp) * SquareSize ;
-			_zoomandpancontrol.ContentOffsetY -=  (_miny+ temp2) * SquareSize ;
+			_zoomandpancontrol.ContentOffsetX -=  (_minx+extraX) * SquareSize ;
+			_zoomandpancontrol.ContentOffsetY -=  (_miny+ extraY) * SquareSize ;
 			clockWise = 0;
 			_minx = 0;
 			_miny = 0;
@@ -1119,26 +1119,26 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				_draggingDimensionChanged = true;
 				CurrentRaster.OldProjection = CurrentRaster.Projection.Clone() as List<LampProjection>;
 				// Получаем координаты квадратов и вычисляем габариты
-				List<Point> temp = _allCells.Select(s=>s.CellPosition).ToList();
+				List<Point> cellPositions = _allCells.Select(s=>s.CellPosition).ToList();
 
-				Point rightmost = new Point(temp.Max(m => m.X), temp.Max(m => m.Y));
+				Point rightmost = new Point(cellPositions.Max(m => m.X), cellPositions.Max(m => m.Y));
 				var newpoint = ConvertPointToSaveInRaster(rightmost);
 				int offset = 4;
 				foreach (LampProjection item in _itemsToPaste) {
 					LampProjection tempprojectionforshifting =  item.Clone() as LampProjection;
 					if (tempprojectionforshifting != null) {
 						for (int i = 0; i < tempprojectionforshifting.Points.Count; i++) {
-							IntPoint temp2 = tempprojectionforshifting.Points[i];
+							IntPoint point = tempprojectionforshifting.Points[i];
 							tempprojectionforshifting.Points[i] =
-								new IntPoint(temp2.X + (int)newpoint.X + offset, temp2.Y + (int)newpoint.Y + offset);
+								new IntPoint(point.X + (int)newpoint.X + offset, point.Y + (int)newpoint.Y + offset);
 						}
 						CurrentRaster.Projection.Add(tempprojectionforshifting);
 					}
 				}
 				
-				IReadOnlyList<LampProjection> newRady = CurrentRaster.Projection;
+				IReadOnlyList<LampProjection> newProjection = CurrentRaster.Projection;
 				Redraw(false);
-				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.Paste);
+				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newProjection, false, RasterChanges.Paste);
 				FitToRaster();
 				SelectByCellID(_itemsToPasteIds);
 				_draggingDimensionChanged = false;
@@ -1176,9 +1176,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				// removes all of its points.
 				var selectedProjections = _selectedCells.Select(s=>s.LampId).Distinct().ToList();
 				CurrentRaster.Projection = CurrentRaster.Projection.Where(proj => !selectedProjections.Contains(proj.LampId)).ToList();
-				IReadOnlyList<LampProjection> newRady = CurrentRaster.Projection;
+				IReadOnlyList<LampProjection> newProjection = CurrentRaster.Projection;
 				Redraw(true);
-				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newRady, false, RasterChanges.Delete);
+				HistoryCommandBuilder.Current.ChangeRaster(CurrentRaster, _newrasterwidth, _newrasterheight, newProjection, false, RasterChanges.Delete);
 				_draggingDimensionChanged = false;
 			}
 		}
@@ -1235,17 +1235,17 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			double left = System.Windows.Controls.Canvas.GetLeft(_selectionRectangle);
 			double top = System.Windows.Controls.Canvas.GetTop(_selectionRectangle);
 			Rect createdRect = new Rect(left, top, _selectionRectangle.Width, _selectionRectangle.Height);
-			HashSet<int> temp = new HashSet<int>();
+			HashSet<int> idsInRectangle = new HashSet<int>();
 			foreach (NewLampProjection item in _allCells) {
 				if (item.IsInRectangle(createdRect)) {
 					if (!_selectionRectanglewithshift || item.TopInStack) {
-						temp.Add(item.LampId);
+						idsInRectangle.Add(item.LampId);
 						item.State = NewLampProjection.States.Selected;
 						item.Redraw();
 					}
 				}
 			}
-			SelectByCellID(temp);
+			SelectByCellID(idsInRectangle);
 		}
 		
 		#endregion
