@@ -25,12 +25,12 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var maskTater = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
             // The descriptor's mask type is matched to the editor MaskType by member name, so both
             // enums must share names; a name MaskType lacks makes Enum.Parse throw.
-            return maskTater is null
+            return descriptor is null
                 ? MaskType.None
-                : (MaskType)Enum.Parse(typeof(MaskType), maskTater.MaskType.ToString());
+                : (MaskType)Enum.Parse(typeof(MaskType), descriptor.MaskType.ToString());
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

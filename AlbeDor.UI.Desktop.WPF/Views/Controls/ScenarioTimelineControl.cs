@@ -83,11 +83,11 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 
         private static void OnItemSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var n = d as ScenarioTimelineControl;
-            if(n != null)
+            var control = d as ScenarioTimelineControl;
+            if(control != null)
             {
-                n.Canvas.MasterSource = n.ItemSource;
-                n.ButtonEnablesChange?.Invoke( n, EventArgs.Empty );
+                control.Canvas.MasterSource = control.ItemSource;
+                control.ButtonEnablesChange?.Invoke( control, EventArgs.Empty );
             }
         }
 
@@ -101,13 +101,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         }
         private static void OnRulerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var n = d as ScenarioTimelineControl;
-            if(n == null)
+            var control = d as ScenarioTimelineControl;
+            if(control == null)
             {
                 return;
             }
 
-            n.Canvas.Ruler = n.Ruler;
+            control.Canvas.Ruler = control.Ruler;
         }
 
         public static readonly DependencyProperty DropCommandProperty = DependencyProperty.Register(
@@ -130,14 +130,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         }
         private static void OnRewindCommandChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var n = d as ScenarioTimelineControl;
+            var control = d as ScenarioTimelineControl;
 
-            if(n == null)
+            if(control == null)
             {
                 return;
             }
 
-            n.Canvas.RewindCommand = e.NewValue as ICommand;
+            control.Canvas.RewindCommand = e.NewValue as ICommand;
 
         }
 
@@ -158,14 +158,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         
         private static void OnElapsedTicksChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ScenarioTimelineControl n = d as ScenarioTimelineControl;
+            ScenarioTimelineControl control = d as ScenarioTimelineControl;
 
-            if(n == null)
+            if(control == null)
             {
                 return;
             }
 
-            n.Canvas.ElapsedTicks = (long)e.NewValue;
+            control.Canvas.ElapsedTicks = (long)e.NewValue;
 
         }
 
@@ -180,14 +180,14 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         }
         private static void OnStopCommandChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var n = d as ScenarioTimelineControl;
+            var control = d as ScenarioTimelineControl;
 
-            if (n == null)
+            if (control == null)
             {
                 return;
             }
 
-            n.Canvas.StopCommand = e.NewValue as ICommand;
+            control.Canvas.StopCommand = e.NewValue as ICommand;
         }
 
         

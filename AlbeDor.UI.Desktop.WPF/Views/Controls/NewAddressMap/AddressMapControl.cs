@@ -1010,19 +1010,19 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewAddressMap
         }
 
         /// <summary>
-        /// This is the inverse of GetAddressByCellPosition. With 32 columns, address 31 gives tmp
-        /// 32, which divides evenly, so row stays 1 and column is 32. Address 32 gives tmp 33, so
+        /// This is the inverse of GetAddressByCellPosition. With 32 columns, address 31 gives oneBasedAddress
+        /// 32, which divides evenly, so row stays 1 and column is 32. Address 32 gives oneBasedAddress 33, so
         /// row becomes 2 and column is 1.
         /// </summary>
         private Point GetCellPositionByAddress(int address)
         {
-            var tmp = address + 1;
-            var row = tmp / ColumnsCount;
-            if (tmp % ColumnsCount != 0)
+            var oneBasedAddress = address + 1;
+            var row = oneBasedAddress / ColumnsCount;
+            if (oneBasedAddress % ColumnsCount != 0)
             {
                 row++;
             }
-            return new Point(tmp - (row - 1) * ColumnsCount, row);
+            return new Point(oneBasedAddress - (row - 1) * ColumnsCount, row);
         }
 
         /// <summary>

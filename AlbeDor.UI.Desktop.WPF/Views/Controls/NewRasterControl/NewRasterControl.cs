@@ -179,19 +179,19 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			if (_draggingDimensionChanged) {
 				return;
 			}
-			NewRasterControl obj = d as NewRasterControl;
-			if (obj == null) {
+			NewRasterControl control = d as NewRasterControl;
+			if (control == null) {
 				return;
 			}
 			if (e.Property == RasterProperty) {
 						
-				obj._selectedCells.Clear();
-				obj.ClearCells();
-				obj.Redraw(false);
+				control._selectedCells.Clear();
+				control.ClearCells();
+				control.Redraw(false);
 				if (_fitafterupdate)
 				{
 					_fitafterupdate = false;
-					obj.FitToRaster();
+					control.FitToRaster();
 				}
 			}
 		}

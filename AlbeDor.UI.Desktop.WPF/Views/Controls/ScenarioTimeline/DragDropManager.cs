@@ -302,20 +302,20 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
 
             if (_draggingRow >= 0 && _masters.Count > _draggingRow && _masters[_draggingRow].HasChildren)
             {
-                var a = _masters[_draggingRow].Children;
-                if (a.Count != 0)
+                var children = _masters[_draggingRow].Children;
+                if (children.Count != 0)
                 {
-                    var prevPath = a.ElementAt(0);
-                    var path = new List<TimelineItemControl>(a.Count) { prevPath };
+                    var prevPath = children.ElementAt(0);
+                    var path = new List<TimelineItemControl>(children.Count) { prevPath };
 
-                    for (int i = 1; i < a.Count; i++)
+                    for (int i = 1; i < children.Count; i++)
                     {
-                        var currentPath = a.ElementAt(i);
+                        var currentPath = children.ElementAt(i);
 
                         if (currentPath.Start >= prevPath.Finish)
                         {
                             intersectItems.Add(path.ToArray());
-                            path = new List<TimelineItemControl>(a.Count);
+                            path = new List<TimelineItemControl>(children.Count);
                         }
 
                         path.Add(currentPath);

@@ -277,31 +277,31 @@ internal class MoveManager : IMoveManager
     /// </summary>
     private Dictionary<List<TimelineItemControl>, long> GetIntersectItemsAndEmptySpaceBeforeThem(IEnumerable<TimelineItemControl> pushedItems)
     {
-        var rtn = new Dictionary<List<TimelineItemControl>, long> { [new List<TimelineItemControl>()] = 0 };
+        var runs = new Dictionary<List<TimelineItemControl>, long> { [new List<TimelineItemControl>()] = 0 };
         long prev = 0;
         foreach (var item in pushedItems)
         {
             if (item.Start - prev > 0)
             {
-                rtn[new List<TimelineItemControl>()] = item.Start - prev;
+                runs[new List<TimelineItemControl>()] = item.Start - prev;
             }
 
-            rtn.Last().Key.Add(item);
+            runs.Last().Key.Add(item);
             prev = item.Finish;
         }
 
         if (_original.First().Start - prev > 0)
         {
-            rtn[new List<TimelineItemControl>()] = _original.First().Start - prev;
+            runs[new List<TimelineItemControl>()] = _original.First().Start - prev;
         }
         
-        rtn.Last().Key.AddRange(_original);
-        if (rtn.First().Value == 0)
+        runs.Last().Key.AddRange(_original);
+        if (runs.First().Value == 0)
         {
-            rtn.Remove(rtn.First().Key);
+            runs.Remove(runs.First().Key);
         }
 
-        return rtn;
+        return runs;
     }
 
     /// <summary>

@@ -192,9 +192,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         {
             // The inverse of GetScreenX, taking a control coordinate: the left margin is removed
             // before scaling.
-            double tmpx = x - _margin.Left;
+            double relativeX = x - _margin.Left;
             double size = _actualSize.Width - _margin.GetHorizontal();
-             return (long)Math.Round(From + (tmpx / size * GetDuration()));
+             return (long)Math.Round(From + (relativeX / size * GetDuration()));
         }
 
         public double GetFromPosition()
