@@ -218,7 +218,7 @@ namespace AlbeDor.UI.Desktop.WPF.Controls
             // because cos drives Y and canvas Y grows downward.
             for (var angle = 0; angle < 360; angle+=10)
             {
-                var currentAngle = LCMath.ToRadians((float)angle);
+                var currentAngle = LCMath.ToRadians(angle);
                 var cos = Math.Cos(currentAngle);
                 var sin = Math.Sin(currentAngle);
                 var ln = new LineGeometry()

@@ -43,7 +43,7 @@ public class MinimumValueMultiConverter : IMultiValueConverter
         }
         if (values[0] is int)
         {
-            var threshold = (int)System.Convert.ToInt32(values[0]);
+            var threshold = System.Convert.ToInt32(values[0]);
             var valueToCompare = System.Convert.ToInt32(values[1]);
 
             if (valueToCompare > threshold || threshold < 0)

@@ -24,9 +24,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                 Path = new PropertyPath("IsSelected")
             };
 
-            (listItem as System.Windows.FrameworkElement).SetBinding(ListBoxItem.IsSelectedProperty, b);
+            listItem.SetBinding(ListBoxItem.IsSelectedProperty, b);
 
-            (listItem as System.Windows.Controls.Control).MouseEnter += ListItem_MouseEnter;
+            listItem.MouseEnter += ListItem_MouseEnter;
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                 _editValue = this.EditValue;
                 // The editors take float values while bounds below are decimal; both conversions
                 // of int are exact for ordinary coordinates.
-                xField.EditValue = (float)_editValue.X;
-                yField.EditValue = (float)_editValue.Y;
+                xField.EditValue = _editValue.X;
+                yField.EditValue = _editValue.Y;
             }
         }
 
@@ -55,8 +55,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             {
                 if (control.MinValue.HasValue)
                 {
-                    control.xField.MinValue = (decimal)control.MinValue.Value.X;
-                    control.yField.MinValue = (decimal)control.MinValue.Value.Y;
+                    control.xField.MinValue = control.MinValue.Value.X;
+                    control.yField.MinValue = control.MinValue.Value.Y;
                 }
                 else
                 {
@@ -76,8 +76,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             {
                 if (control.MaxValue.HasValue)
                 {
-                    control.xField.MaxValue = (decimal)control.MaxValue.Value.X;
-                    control.yField.MaxValue = (decimal)control.MaxValue.Value.Y;
+                    control.xField.MaxValue = control.MaxValue.Value.X;
+                    control.yField.MaxValue = control.MaxValue.Value.Y;
                 }
                 else
                 {

@@ -351,7 +351,7 @@ public partial class MainWindow : IWindow, IMainWindow
         // TextEdit has focus, so typed letters are not treated as commands.
         if (_isCtrlHold is false && _isShiftHold is false)
         {
-            var target = ((KeyboardDevice)keyEventArgs.Device)?.Target as IInputElement;
+            var target = keyEventArgs.Device?.Target as IInputElement;
             if (!(target is System.Windows.Controls.TextBox))
                 if (!(target is DevExpress.Xpf.Editors.TextEdit))
                     SingleHotKeysProcessing(keyEventArgs);

@@ -372,7 +372,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 
 		private void NewLampProjection_Drop(NewLampProjection nlp, Point point) {
 			// The previous projection is kept so the history entry can undo the move.
-			CurrentRaster.OldProjection =  CurrentRaster.Projection.Clone() as List<LampProjection>;
+			CurrentRaster.OldProjection =  CurrentRaster.Projection.Clone();
 			List<int> indexstoswap = new List<int>();
 			foreach (NewLampProjection item in _selectedCells) {
 				indexstoswap.Add(item.IndexInProjection);
@@ -819,7 +819,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			clockWise = clockwise ? +1 : -1;
 			int a = clockwise ? 1 : -1;
 			_draggingDimensionChanged = true;
-			CurrentRaster.OldProjection = CurrentRaster.Projection.Clone() as List<LampProjection>;
+			CurrentRaster.OldProjection = CurrentRaster.Projection.Clone();
 
 			if (_selectedCells.Count == 0) {
 				SelectAll();
@@ -884,7 +884,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 		/// </summary>
 		private void FlipNlp(bool horizontal) {
 			_draggingDimensionChanged = true;
-			CurrentRaster.OldProjection = CurrentRaster.Projection.Clone() as List<LampProjection>;
+			CurrentRaster.OldProjection = CurrentRaster.Projection.Clone();
 
 			if (_selectedCells.Count == 0) {
 				SelectAll();
@@ -1117,7 +1117,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 		private void PasteProjectionsFromAnotherRaster() {
 			if (CheckPastingLampsInCurrentRaster()) {
 				_draggingDimensionChanged = true;
-				CurrentRaster.OldProjection = CurrentRaster.Projection.Clone() as List<LampProjection>;
+				CurrentRaster.OldProjection = CurrentRaster.Projection.Clone();
 				// Получаем координаты квадратов и вычисляем габариты
 				List<Point> cellPositions = _allCells.Select(s=>s.CellPosition).ToList();
 
@@ -1170,7 +1170,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				    AlbeDor.UI.Strings.Resources.ApplicationName, 
 				    MessageWindowButtons.OKCancel) == MessageWindowResult.OK) {
 				_draggingDimensionChanged = true;
-				CurrentRaster.OldProjection = CurrentRaster.Projection.Clone() as List<LampProjection>;
+				CurrentRaster.OldProjection = CurrentRaster.Projection.Clone();
 				_draggingDimensionChanged = true;
 				// Deletes whole lamps by id, so selecting one point of a multipoint projection
 				// removes all of its points.
