@@ -31,8 +31,7 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var title = GetControlDescriptor(value)?.ActionTitle;
-            return title;
+            return GetControlDescriptor(value)?.ActionTitle;
         }
 
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
