@@ -363,8 +363,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 				Point newPointOnCanvas = item.GetCellPositionOnCanvas();
 				newPointOnCanvas.X += vector.X;
 				newPointOnCanvas.Y += vector.Y;
-				newPointOnCanvas.X = Math.Round(newPointOnCanvas.X / 15) * 15;
-				newPointOnCanvas.Y = Math.Round(newPointOnCanvas.Y / 15) * 15;
+				newPointOnCanvas.X = Math.Round(newPointOnCanvas.X / SquareSize) * SquareSize;
+				newPointOnCanvas.Y = Math.Round(newPointOnCanvas.Y / SquareSize) * SquareSize;
 				item.TempPoint = newPointOnCanvas;
 				item.MoveTempCell();
 			}
@@ -402,7 +402,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.NewRasterControl {
 			if (item.State == NewLampProjection.States.DragAndDrop) {
 				// Converts the snapped pixel position back to a cell, then to stored raster
 				// coordinates. For example, pixel 2265 gives cell 151, which is stored as 1.
-				Point cellPosition = new Point(item.TempPoint.X / 15, item.TempPoint.Y / 15);
+				Point cellPosition = new Point(item.TempPoint.X / SquareSize, item.TempPoint.Y / SquareSize);
 				Point rasterPoint = ConvertPointToSaveInRaster(cellPosition);
 				item.Data.Points[item.NumInMultipoint] = new IntPoint((int) rasterPoint.X, (int) rasterPoint.Y);
 				item.CellPosition = cellPosition;

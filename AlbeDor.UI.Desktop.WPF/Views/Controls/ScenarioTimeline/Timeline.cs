@@ -127,7 +127,7 @@ internal class Timeline : TimelineItemControl {
             .TakeWhile(h => h.Start < _ruler.To).ToList();
         double x = _ruler.GetScreenX(_ruler.From);
         double visibleWidth = _ruler.GetScreenX(_ruler.To) - x;
-        _visibleRectangle = new Rect(x, _location.Y, visibleWidth, 20);
+        _visibleRectangle = new Rect(x, _location.Y, visibleWidth, TimelineItemControl.LineHeight);
     }
 
     /// <summary>

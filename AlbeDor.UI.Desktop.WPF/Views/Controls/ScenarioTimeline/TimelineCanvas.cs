@@ -609,7 +609,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
             // Rows are a fixed 20 units tall below the ruler. For example, with a ruler height of
             // 30, a scroll of 15 and y = 75, the row is (75 + 15 - 30) / 20 = 3. The int cast
             // truncates toward zero, so the first 20 units under the ruler map to row 0.
-            return (int)((y - _ruler.Height) / 20d);
+            return (int)((y - _ruler.Height) / TimelineItemControl.LineHeight);
         }
 
         public bool AnySelectedPath()

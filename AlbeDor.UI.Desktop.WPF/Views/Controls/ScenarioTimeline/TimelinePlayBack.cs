@@ -65,7 +65,7 @@ internal class TimelinePlayBack {
 
         if(x > middle - _halfTrianglePath && x < middle + _halfTrianglePath) {
             double rulerBottom = _ruler.Height - _rulerMargin.Bottom;
-            double bottom = _ruler.Height + _scrollVertPosition + _rowsCount * 20;
+            double bottom = _ruler.Height + _scrollVertPosition + _rowsCount * TimelineItemControl.LineHeight;
 
             if((y > rulerBottom - PertLength && y < rulerBottom) || (y > bottom && y < bottom + PertLength)) {
                 return true;
@@ -141,7 +141,7 @@ internal class TimelinePlayBack {
     public void RecalculateDrawingItems() {
         // Rows are taken as 20 units high; the line ends at the last row or at the control height,
         // whichever is smaller.
-        double bottom = _rowsCount * 20 + _ruler.Height;//ниэний предел видимого рабочего окна
+        double bottom = _rowsCount * TimelineItemControl.LineHeight + _ruler.Height;//ниэний предел видимого рабочего окна
         _guidelines = new GuidelineSet();
         _streamGeometry = new StreamGeometry();
         _start = new Point(_rulerMargin.Left + _ruler.GetScreenX(_elapsedTicks), _ruler.Height - _rulerMargin.Bottom - PertLength);
