@@ -27,7 +27,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.ScenarioTimeline
         /// Upper bound for zooming out: TryScale never moves To past this value, and GetMaxPosition
         /// maps it to the scroll extent.
         /// </summary>
-        private long _maxDuration = 600000;
+        private long _maxDuration = Max;
         /// <summary>
         /// Smallest visible span in milliseconds; TryScale refuses a zoom that would go under one
         /// second, and ToDefault opens at exactly this span.
