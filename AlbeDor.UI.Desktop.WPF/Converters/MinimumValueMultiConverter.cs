@@ -22,8 +22,8 @@ public class MinimumValueMultiConverter : IMultiValueConverter
         {
             // Parsing uses the invariant culture, so "1.5" reads as 1.5 under any UI culture. Text
             // that cannot be parsed throws.
-            var numbStr = double.Parse((string)values[0], CultureInfo.InvariantCulture);
-            if (System.Convert.ToDouble(values[1]) > numbStr || numbStr < 0)
+            var threshold = double.Parse((string)values[0], CultureInfo.InvariantCulture);
+            if (System.Convert.ToDouble(values[1]) > threshold || threshold < 0)
                 return values[1];
         
             return values[0];

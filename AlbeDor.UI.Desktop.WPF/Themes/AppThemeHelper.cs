@@ -51,7 +51,7 @@ namespace AlbeDor.UI.Desktop.WPF.Themes
 
 
             // Only the listed keys are overridden. Every other colour comes from Win11Dark.
-            LightweightTheme overridenTheme = LightweightTheme.OverridePalette(
+            LightweightTheme overriddenTheme = LightweightTheme.OverridePalette(
                 baseTheme: LightweightTheme.Win11Dark, 
                 name: "CustomTheme",
                 supportBurgerCustomColors: false,
@@ -62,8 +62,8 @@ namespace AlbeDor.UI.Desktop.WPF.Themes
 
             // The theme must be registered before its name is assigned, because the name is
             // resolved against registered themes.
-            LightweightThemeManager.RegisterTheme(overridenTheme);
-            ApplicationThemeHelper.ApplicationThemeName = overridenTheme.Name;
+            LightweightThemeManager.RegisterTheme(overriddenTheme);
+            ApplicationThemeHelper.ApplicationThemeName = overriddenTheme.Name;
 
             // The brushes, styles, templates and icons the views and their code look up.
             System.Windows.Application.Current.Resources.MergedDictionaries.Add(new System.Windows.ResourceDictionary
