@@ -58,7 +58,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         private void Update()
         {
             //清空属性名称和属性控件
-            ListDispalayName.Items.Clear();
+            ListDisplayName.Items.Clear();
             // The two list boxes are read side by side, so every case below must add both a name
             // and an editor, or neither. Otherwise names and editors shift out of line from that
             // row on.
@@ -78,25 +78,25 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         if (param is IntParamVM@int)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(@int.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(@int.DisplayName));
                             ListControl.Items.Add(CreateTextEditorWithMask(@int));
                         }
                         else if (param is FloatParamVM @float)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(@float.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(@float.DisplayName));
                             ListControl.Items.Add(CreateTextEditorWithMask(@float));
                         }
                         else if (param is Vector3ParamVM vector3)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(vector3.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(vector3.DisplayName));
                             ListControl.Items.Add(CreateVector3Control(vector3));
                         }
                         else if (param is Vector2ParamVM vector2)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(vector2.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(vector2.DisplayName));
                             ListControl.Items.Add(CreateVector2Control(vector2));
                         }
                         // A TextField parameter of any other view model type adds no row at all,
@@ -106,13 +106,13 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         if (param is IntParamVM @intSlider)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(intSlider.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(intSlider.DisplayName));
                             ListControl.Items.Add(CreateSlider(intSlider));
                         }
                         else if (param is FloatParamVM @floatSlider)
                         {
                             //属性名称和属性控件
-                            ListDispalayName.Items.Add(CreateTextBlock(floatSlider.DisplayName));
+                            ListDisplayName.Items.Add(CreateTextBlock(floatSlider.DisplayName));
                             ListControl.Items.Add(CreateSlider(floatSlider));
                         }
                         // A Slider parameter that is neither int nor float is skipped in the same
@@ -124,7 +124,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         // only be used with ExpParamVM.
                         var paramIndex = param as ExpParamVM;
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(paramIndex.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(paramIndex.DisplayName));
                         ListControl.Items.Add(CreateExpSlider(paramIndex));
                         break;
                     case ControlParamEnum.ComboBoxEdit://下拉列表
@@ -132,27 +132,27 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
                         // gives null here and fails on the next line.
                         var paramEnum = param as EnumParamVM;
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(paramEnum.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(paramEnum.DisplayName));
                         ListControl.Items.Add(CreateComboBox(paramEnum));
                         break;
                     case ControlParamEnum.CheckEdit://复选框
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateCheckBox(param));
                         break;
                     case ControlParamEnum.PopupColorEdit://颜色
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateColorEdit(param));
                         break;
                     case ControlParamEnum.TextEditorWithMask://自然值
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(param.DisplayName));
                         ListControl.Items.Add(CreateTextEditor(param));
                         break;
                     case ControlParamEnum.File:
                         //属性名称和属性控件
-                        ListDispalayName.Items.Add(CreateTextBlock(param.DisplayName));
+                        ListDisplayName.Items.Add(CreateTextBlock(param.DisplayName));
                         // A File parameter that is not a SkyBoxParamVM reaches CreateComboBoxEx as
                         // null.
                         ListControl.Items.Add(CreateComboBoxEx(param as SkyBoxParamVM));
