@@ -223,8 +223,8 @@ internal class Timeline : TimelineItemControl {
     /// </summary>
     /// <param name="dc"></param>
     /// <returns>Возвращает первый отрендерированный элемент</returns>
-    public Rect RenderDragItems(DrawingContext dc, TimelineItemControl[] draggings) {
-        return Render2(dc, draggings);
+    public Rect RenderDragItems(DrawingContext dc, TimelineItemControl[] draggedItems) {
+        return RenderInStartOrder(dc, draggedItems);
     }
 
     /// <summary>
@@ -258,14 +258,14 @@ internal class Timeline : TimelineItemControl {
         for(int i = 0; i < dragRenders.Count - 1; i++) {
             Rect rect1 = dragRenders.ElementAt(i).Value;
             Rect rect2 = dragRenders.ElementAt(i + 1).Value;
-            Rect trasitionRect = Rect.Intersect(rect1, rect2);
+            Rect transitionRect = Rect.Intersect(rect1, rect2);
 
             // A lone intersection is compared against Epsilon so that touching blocks, whose
             // intersection has zero width, draw no transition.
-            if(trasitionRect.Width > Epsilon) {
-                dc.DrawRectangle(DrawingInstruments.TransitionBrush, DrawingInstruments.TransitionPen, trasitionRect);
+            if(transitionRect.Width > Epsilon) {
+                dc.DrawRectangle(DrawingInstruments.TransitionBrush, DrawingInstruments.TransitionPen, transitionRect);
 
-                double half = trasitionRect.Width / 2;
+                double half = transitionRect.Width / 2;
                 TimelineItemControl item = dragRenders.ElementAt(i).Key;
                 // Overwriting an existing key keeps its position, so the shortened rect stays at
                 // index i for the next comparison.
@@ -287,7 +287,7 @@ internal class Timeline : TimelineItemControl {
     /// Same drawing as Render but sorted by Start, since dragged items come in any order, and
     /// transitions are drawn with rounded corners.
     /// </summary>
-    Rect Render2(DrawingContext dc, IEnumerable<TimelineItemControl> items) {
+    Rect RenderInStartOrder(DrawingContext dc, IEnumerable<TimelineItemControl> items) {
         var dragRenders = new Dictionary<TimelineItemControl, Rect>();
         foreach(TimelineItemControl timelineItemControl in items.OrderBy(a => a.Start)) {
             Rect rect = GetRect(timelineItemControl);
@@ -312,12 +312,12 @@ internal class Timeline : TimelineItemControl {
         for(int i = 0; i < dragRenders.Count - 1; i++) {
             Rect rect1 = dragRenders.ElementAt(i).Value;
             Rect rect2 = dragRenders.ElementAt(i + 1).Value;
-            Rect trasitionRect = Rect.Intersect(rect1, rect2);
+            Rect transitionRect = Rect.Intersect(rect1, rect2);
 
-            if(trasitionRect.Width > Epsilon) {
-                dc.DrawRoundedRectangle(DrawingInstruments.TransitionBrush, DrawingInstruments.TransitionPen, trasitionRect, 3, 3);
+            if(transitionRect.Width > Epsilon) {
+                dc.DrawRoundedRectangle(DrawingInstruments.TransitionBrush, DrawingInstruments.TransitionPen, transitionRect, 3, 3);
 
-                double half = trasitionRect.Width / 2;
+                double half = transitionRect.Width / 2;
                 TimelineItemControl item = dragRenders.ElementAt(i).Key;
                 dragRenders[item] = new Rect(rect1.Left, rect1.Top, rect1.Width - half, rect1.Height);
                 TimelineItemControl item2 = dragRenders.ElementAt(i + 1).Key;
