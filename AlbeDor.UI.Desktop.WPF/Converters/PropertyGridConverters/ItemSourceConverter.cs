@@ -9,9 +9,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
             // Yields null when no descriptor is found, so the editor gets no item source.
-            return val?.ItemSource;
+            return descriptor?.ItemSource;
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

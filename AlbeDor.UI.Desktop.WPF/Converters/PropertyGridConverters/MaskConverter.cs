@@ -10,9 +10,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
             // With no descriptor the mask is an empty string, not null.
-            return val is null ? string.Empty : val.Mask;
+            return descriptor is null ? string.Empty : descriptor.Mask;
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -9,9 +9,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val= GetControlDescriptor(value);
+            var descriptor= GetControlDescriptor(value);
             // Falls back to 0 when no descriptor is found, so the upper limit becomes zero.
-            return val?.Maximum??0;
+            return descriptor?.Maximum??0;
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

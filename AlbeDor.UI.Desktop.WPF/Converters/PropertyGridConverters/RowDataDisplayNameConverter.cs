@@ -9,10 +9,10 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
             // Both a missing descriptor and a null DisplayName give an empty caption, so the
             // header is never null.
-            return val?.DisplayName ?? string.Empty;
+            return descriptor?.DisplayName ?? string.Empty;
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -11,9 +11,9 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
             // Rows without a descriptor stay enabled.
-            return val?.IsEnabled ?? true;
+            return descriptor?.IsEnabled ?? true;
         }
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -29,10 +29,10 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = GetControlDescriptor(value);
+            var descriptor = GetControlDescriptor(value);
 
             // Null description means we don't care, so return true
-            if (val is null)
+            if (descriptor is null)
                 return true;
 
             var param = parameter as string;
@@ -44,15 +44,15 @@ namespace AlbeDor.UI.Desktop.WPF.Converters.PropertyGridConverters
 
             if (param.Equals("x", StringComparison.InvariantCultureIgnoreCase))
             {
-                return val.IsXFieldEnabled;
+                return descriptor.IsXFieldEnabled;
             }
             if (param.Equals("y", StringComparison.InvariantCultureIgnoreCase))
             {
-                return val.IsYFieldEnabled;
+                return descriptor.IsYFieldEnabled;
             }
             if (param.Equals("z", StringComparison.InvariantCultureIgnoreCase))
             {
-                return val.IsZFieldEnabled;
+                return descriptor.IsZFieldEnabled;
             }
 
             return true;

@@ -38,9 +38,9 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Blocks
             // is the element that owns the handler.
             if (e.Source is FrameworkElement draggedObject)
             {
-                FrameworkElement d = sender as FrameworkElement;
+                FrameworkElement dragSource = sender as FrameworkElement;
                 // DoDragDrop blocks until the drop ends or is cancelled.
-                DragDrop.DoDragDrop(d, draggedObject.DataContext, DragDropEffects.Link);
+                DragDrop.DoDragDrop(dragSource, draggedObject.DataContext, DragDropEffects.Link);
             }
         }
     }
