@@ -435,10 +435,10 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
         // ------------------------------------------------------------------------------
         private static void OnMaxLengthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ScenarioTimelineControl n = d as ScenarioTimelineControl;
-            if(n != null)
+            ScenarioTimelineControl control = d as ScenarioTimelineControl;
+            if(control != null)
             {
-                n.Canvas.MaxDuration = (long)e.NewValue;
+                control.Canvas.MaxDuration = (long)e.NewValue;
             }
         }
     }

@@ -34,10 +34,10 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
 
         private static void OnTreeFilterChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SearchTextBox txt = d as SearchTextBox;
-            if(txt != null)
+            SearchTextBox control = d as SearchTextBox;
+            if(control != null)
             {
-                txt.Update();
+                control.Update();
             }
         }
 

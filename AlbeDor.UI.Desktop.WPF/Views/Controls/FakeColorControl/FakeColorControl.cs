@@ -424,8 +424,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls.FakeColorControl
                 // values and takes ratio roots, which need positive starting points.
                 if (v1 == 0)
                     v1 += 0.1;
-                var vx = new FakeColorItem(i, v1, _values[j], _colors[i], IsSmooth);
-                _items.Add(vx);
+                var item = new FakeColorItem(i, v1, _values[j], _colors[i], IsSmooth);
+                _items.Add(item);
             }
 
             // Add last element
