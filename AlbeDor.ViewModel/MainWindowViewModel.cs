@@ -134,7 +134,7 @@ namespace AlbeDor.ViewModel
 			RoomManager.RoomChanged += Instance_RoomChanged;
 			RoomManager.SendCommandsToDevicesChanged += SetHardwareStatusAndVisibility;
 
-			SceneManager = (SceneManager)logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
+			SceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Default);
 			SceneManager.AttachObjectChanged += OnAttachObjectChanged;
 
             _addressingManager.LicenseChanged += AddressingManager_LicenseChanged;
@@ -1212,7 +1212,7 @@ namespace AlbeDor.ViewModel
 				}
 				// One-shot re-arm: the period is Timeout.Infinite, so each check schedules exactly
 				// one next check 900000 ms (15 minutes) later and checks never overlap.
-				_updatesTimer.Change((long)UPDATE_INTERVAL, Timeout.Infinite);
+				_updatesTimer.Change(UPDATE_INTERVAL, Timeout.Infinite);
 			}
 			catch (Exception)
 			{

@@ -337,7 +337,7 @@ namespace AlbeDor.ViewModel
             // Spokes every 10 degrees, running from the first ring out to the outermost ring.
             for (var i = 0; i < 360; i += 10)
             {
-                var ang = LCMath.ToRadians((float)i);
+                var ang = LCMath.ToRadians(i);
                 var cos = Math.Cos(ang);
                 var sin = Math.Sin(ang);
 

@@ -778,8 +778,8 @@ namespace AlbeDor.ViewModel.Blocks
             // Получение трансформации для положения объекта
             var transform = _sceneManager.Engine.GetAttachTransform(
                 args.Location,
-                (float)_projectManager.SceneWidth,
-                (float)_projectManager.SceneLength
+                _projectManager.SceneWidth,
+                _projectManager.SceneLength
             );
 
             // Информация о яркости света под курсором

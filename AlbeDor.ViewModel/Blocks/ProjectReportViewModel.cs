@@ -167,7 +167,7 @@ namespace AlbeDor.ViewModel.Blocks
         {
             // Returns the deepest bookmark on the page, searched in document order, or null when
             // none matches.
-            return ((Document)Report.PrintingSystem.PrintingDocument).BookmarkNodes.Cast<BookmarkNode>()
+            return Report.PrintingSystem.PrintingDocument.BookmarkNodes.Cast<BookmarkNode>()
                 .Select(book => FindNode(book, pagenum))
                 .FirstOrDefault(result => result != null);
         }

@@ -100,7 +100,7 @@ internal class ReplaceSceneObjectsCmd : CustomCommand
     List<LCSceneObject> list = new List<LCSceneObject>();
     foreach (LCSceneObject item in objectsToReplace)
     {
-      LCSceneObject clone = (LCSceneObject)newObject.Clone(null);
+      LCSceneObject clone = newObject.Clone(null);
       Transforms globalTransforms = item.GetGlobalTransforms();
       clone.PivotPoint.Position = globalTransforms.Position;
       clone.PivotPoint.Orientation = globalTransforms.Orientation;

@@ -77,7 +77,7 @@ public class ReplaceToCustomLampCmd : CustomCommand
       width = 0.1f;
     // The luminary's width maps to X, height to Y and length to Z.
     Vector3 scale = new Vector3(width, height, length);
-    ((LCSceneEntity)lamp).Children.ForEach((LCSceneEntity x) => { x.OriginalScale = scale; });
+    lamp.Children.ForEach((LCSceneEntity x) => { x.OriginalScale = scale; });
 
     CalculateLightDirection(lamp, lampGeometry.Geometry);
     // A luminary more than twice as wide as it is long, for example width 1.5 and length 0.5, gets
@@ -90,7 +90,7 @@ public class ReplaceToCustomLampCmd : CustomCommand
         LightSurface = LightSurfaces.UnderObjectOnly,
         EmissionType = EmissionTypes.DirectView
       };
-      ((LCLamp)lamp).LampDescriptor.Optical = optical;
+      lamp.LampDescriptor.Optical = optical;
     }
 
     // The lamp is registered and staged for placement rather than added through history; the

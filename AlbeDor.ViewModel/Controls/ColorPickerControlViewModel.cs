@@ -330,7 +330,7 @@ namespace AlbeDor.ViewModel.Controls
         public int CCT
         {
             // CCT is read as a whole number; 0 is treated elsewhere as "no temperature set".
-            get => (int)_workingColor.CCT;
+            get => _workingColor.CCT;
             set
             {
                 if (_workingColor.CCT != value)

@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             _settingsService = settingsService;
             _saveLoadMeshService = saveLoadMeshService;
 
-            _logicalTree = (SceneManager)logicalTreeService.GetLogicalTree(Model.LT.LogicalTreeType.CustomLuminaryWindow);
+            _logicalTree = logicalTreeService.GetLogicalTree(Model.LT.LogicalTreeType.CustomLuminaryWindow);
             Model3DVM = new LuminaryGraphicViewModel(_logicalTree, projectManager);
             Model3DVM.EngineInitialized += Model3DEngineInitialized;
             Model3DVM.LeftMouseClick += LeftMouseClickOnModel3D;

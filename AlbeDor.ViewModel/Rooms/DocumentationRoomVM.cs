@@ -492,7 +492,7 @@ public class DocumentationRoomVM : RoomVM
                 // The Bookmark and Tag bindings on LabelSeries give each data sheet a tree entry
                 // named after the lamp and keyed by its Id. This is what lets navigation and
                 // selection find a lamp.
-                var bookmark = ((XRControl)((DetailBand)_lamppassport.Bands[BandKind.Detail])?.Controls["LabelSeries"] as XRLabel);
+                var bookmark = (((DetailBand)_lamppassport.Bands[BandKind.Detail])?.Controls["LabelSeries"] as XRLabel);
                 var bm = new XRBinding("Bookmark", null, "Name");
                 bookmark?.DataBindings.Add(bm);
                 var bm2 = new XRBinding("Tag", null, "Id");

@@ -324,7 +324,7 @@ namespace AlbeDor.ViewModel.Rooms
             }
             // Finds the tree item for the new raster by id; an empty list results if the tree does
             // not yet hold it.
-            var selected = this._rastersTreeViewModel.TreeViewModel.ItemsSource.Where(x => x.Context.Id == lastAddedRaster.Id).Select(s => s.Context as LCObject).ToList();
+            var selected = this._rastersTreeViewModel.TreeViewModel.ItemsSource.Where(x => x.Context.Id == lastAddedRaster.Id).Select(s => s.Context).ToList();
 
             _rastersTreeViewModel.SelectTreeViewItems(selected);
 

@@ -227,7 +227,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
         private Transforms GetAttachTransforms(LCSceneObject[] obj, Vector2 mousePos)
         {
-            return _sceneManager.Engine.GetAttachTransform(mousePos, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength, new List<int>(obj.Select(x => x.Id)));
+            return _sceneManager.Engine.GetAttachTransform(mousePos, _projectManager.SceneWidth, _projectManager.SceneLength, new List<int>(obj.Select(x => x.Id)));
         }
 
         private void GizmoChanged(object sender, GizmoChangedEventArgs args)

@@ -171,7 +171,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             {
                 ignoredInstances.AddRange(entity.GetAllInstanceIds());
             }
-            Transforms transform = _sceneManager.Engine.GetAttachTransform(_mousePos, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength, ignoredInstances);
+            Transforms transform = _sceneManager.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth, _projectManager.SceneLength, ignoredInstances);
             if (transform == null)
                 return null;
 
@@ -179,7 +179,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             // half its height along the surface normal; a size Y of 2, for example, lifts it 1
             // unit.
             Vector3 center = obj.Position.Equals(Vector3.Zero) ? Vector3.Zero
-                : new Vector3(0, (float)obj.GetSize().Y / 2, 0);
+                : new Vector3(0, obj.GetSize().Y / 2, 0);
 
             transform.Scale = obj.GetSize();
             transform.Position += Vector3.Transform(center, Matrix4x4.CreateFromQuaternion(transform.Orientation));
@@ -213,7 +213,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             List<int> ignoredInstances = new List<int>();
             instances.OfType<LCSceneEntity>().ForEach(x => ignoredInstances.AddRange(x.GetAllInstanceIds()));
 
-            var transform = _sceneManager.Engine.GetAttachTransform(_mousePos, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength,
+            var transform = _sceneManager.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth, _projectManager.SceneLength,
                 ignoredInstances);
             if (transform == null)
                 return null;

@@ -168,8 +168,8 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 ignoredInstances.AddRange(entity.GetAllInstanceIds());
             }
 
-            Transforms transform = _logicalTree.Engine.GetAttachTransform(_mousePos, (float)_projectManager.SceneWidth,
-                (float)_projectManager.SceneLength, ignoredInstances);
+            Transforms transform = _logicalTree.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth,
+                _projectManager.SceneLength, ignoredInstances);
 
             if (transform == null)
                 return null;

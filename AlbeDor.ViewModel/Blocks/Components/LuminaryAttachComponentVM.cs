@@ -134,7 +134,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
                 ignoredInstances.AddRange(entity.GetAllInstanceIds());
             }
 
-            var transformBox = _logicalTree.Engine.GetAttachTransform(_mousePos, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength, ignoredInstances);
+            var transformBox = _logicalTree.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth, _projectManager.SceneLength, ignoredInstances);
             // Null means no surface was hit; the caller then keeps the previous box transform.
             if (transformBox == null) return null;
             // The engine returns a surface point, so the object is lifted along the surface normal
@@ -174,7 +174,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             var instaces = cluster.GetInstances();
             var ignoredInstances = new List<int>();
             instaces.OfType<LCSceneEntity>().ForEach(x => ignoredInstances.AddRange(x.GetAllInstanceIds()));
-            var newTransformBox = _logicalTree.Engine.GetAttachTransform(_mousePos, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength, ignoredInstances);
+            var newTransformBox = _logicalTree.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth, _projectManager.SceneLength, ignoredInstances);
             
             
             if (newTransformBox == null) return null;

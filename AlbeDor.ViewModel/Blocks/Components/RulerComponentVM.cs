@@ -82,7 +82,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 			{
 				return;
 			}
-			var mouseTransform = this._sceneManager.Engine.GetAttachTransform(me.Location, (float)_projectManager.SceneWidth, (float)_projectManager.SceneLength, null);
+			var mouseTransform = this._sceneManager.Engine.GetAttachTransform(me.Location, _projectManager.SceneWidth, _projectManager.SceneLength, null);
 			// A zero position means no attach point was found under the cursor, and the event is
 			// dropped.
 			if (mouseTransform.Position == System.Numerics.Vector3.Zero)

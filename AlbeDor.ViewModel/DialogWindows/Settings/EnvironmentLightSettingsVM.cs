@@ -168,7 +168,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             {
                 // Only the red, green and blue channels are passed, so the hex string is built
                 // from an opaque colour.
-                hexColor = Helper.ToHexString(System.Drawing.Color.FromArgb((int)color.Red, (int)color.Green, (int)color.Blue));
+                hexColor = Helper.ToHexString(System.Drawing.Color.FromArgb(color.Red, color.Green, color.Blue));
             });
             return hexColor;
         }

@@ -163,14 +163,14 @@ public class TextureEffectVM<T> : BaseMediaEffectVM<T> where T : Texture {
     /// state plus the single change.
     /// </summary>
     private void SetSpeed(int newValue) 
-        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, newValue, Model.Angle, Model.IsFloatingAngle, Model.IsStretched, ((BaseMediaEffect)Model).FileName);
+        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, newValue, Model.Angle, Model.IsFloatingAngle, Model.IsStretched, Model.FileName);
 
     private void SetAngle(int newValue) 
-        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, newValue, Model.IsFloatingAngle, Model.IsStretched, ((BaseMediaEffect)Model).FileName);
+        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, newValue, Model.IsFloatingAngle, Model.IsStretched, Model.FileName);
 
     private void SetIsFloatingAngle(bool newValue)
-      => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, Model.Angle, newValue, Model.IsStretched, ((BaseMediaEffect)Model).FileName);
+      => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, Model.Angle, newValue, Model.IsStretched, Model.FileName);
 
     private void SetIsStretched(bool newValue) 
-        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, Model.Angle, Model.IsFloatingAngle, newValue, ((BaseMediaEffect)Model).FileName);
+        => HistoryCommandBuilder.Current.ChangeTextureEffect(Model, Model.Speed, Model.Angle, Model.IsFloatingAngle, newValue, Model.FileName);
 }

@@ -28,7 +28,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         public override void Dispose()
         {
-            (Model as LCReportVisualizationPage3).ImageFileName3Changed -= Model_ImageFileNameChanged;
+            Model.ImageFileName3Changed -= Model_ImageFileNameChanged;
             base.Dispose();
         }
 
@@ -44,14 +44,14 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         public string ImageFileName3
         {
-            get => (Model as LCReportVisualizationPage3).ImageFileName3;
-            set => (Model as LCReportVisualizationPage3).ImageFileName3 = value;
+            get => Model.ImageFileName3;
+            set => Model.ImageFileName3 = value;
         }
 
         public string ImageTitle3
         {
-            get => (Model as LCReportVisualizationPage3).ImageTitle3;
-            set => (Model as LCReportVisualizationPage3).ImageTitle3 = value;
+            get => Model.ImageTitle3;
+            set => Model.ImageTitle3 = value;
         }
 
 

@@ -81,10 +81,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         public LCReportVisualizationPage.PageTypes PageType
         {
-            get => (Model as LCReportVisualizationPage).PageType;
+            get => Model.PageType;
             // Setting the type replaces the whole page model through a history command, so the
             // change can be undone.
-            set => HistoryCommandBuilder.Current.ChangeVisualizationPage(Model as LCReportVisualizationPage, GetVisualizationPageByType(value));
+            set => HistoryCommandBuilder.Current.ChangeVisualizationPage(Model, GetVisualizationPageByType(value));
         }
 
         /// <summary>
