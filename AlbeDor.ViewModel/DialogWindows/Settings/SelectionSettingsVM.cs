@@ -14,12 +14,12 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
     /// </summary>
     public class SelectionSettingsVM : BaseSettingsVM
     {
-        private readonly ApplicationSettings _sett;
+        private readonly ApplicationSettings _applicationSettings;
 
         public SelectionSettingsVM(SettingsType type, ISettingsService settingsService)
             : base(type, settingsService)
         {
-            _sett = _settings as ApplicationSettings;
+            _applicationSettings = _settings as ApplicationSettings;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         /// </summary>
         public void Activate()
         {
-            if (_sett == null)
+            if (_applicationSettings == null)
             {
                 return;
             }
@@ -37,13 +37,13 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             Collection = new ObservableCollection<UniParamVM>();
             UniParamVM paramViewModel;
 
-            paramViewModel = CreateParamViewModel(_sett.SelectionOutliningEnabled);
-            paramViewModel.DisplayName = _sett.SelectionOutliningEnabled.Name;
+            paramViewModel = CreateParamViewModel(_applicationSettings.SelectionOutliningEnabled);
+            paramViewModel.DisplayName = _applicationSettings.SelectionOutliningEnabled.Name;
             Collection.Add(paramViewModel);
 
 
-            paramViewModel = CreateParamViewModel(_sett.SelectionBoundingBoxEnabled);
-            paramViewModel.DisplayName = _sett.SelectionBoundingBoxEnabled.Name;
+            paramViewModel = CreateParamViewModel(_applicationSettings.SelectionBoundingBoxEnabled);
+            paramViewModel.DisplayName = _applicationSettings.SelectionBoundingBoxEnabled.Name;
             Collection.Add(paramViewModel);
 
 

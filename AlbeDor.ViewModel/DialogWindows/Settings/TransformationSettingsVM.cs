@@ -10,12 +10,12 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
 {
     public class TransformationSettingsVM : BaseSettingsVM
     {
-        private readonly ApplicationSettings _sett;
+        private readonly ApplicationSettings _applicationSettings;
 
         public TransformationSettingsVM(SettingsType type, ISettingsService settingsService)
             : base(type, settingsService)
         {
-            _sett = _settings as ApplicationSettings;
+            _applicationSettings = _settings as ApplicationSettings;
         }
 
         /// <summary>
@@ -24,19 +24,19 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         /// </summary>
         public void Activate()
         {
-            if (_sett is null) 
+            if (_applicationSettings is null) 
                 return;
             
             Collection = new ObservableCollection<UniParamVM>();
 
             // The cast assumes both steps produce FloatParamVM; any other type gives null and the
             // next line throws.
-            var rotation = CreateParamViewModel(_sett.RotateStep) as FloatParamVM;
-            rotation.DisplayName = _sett.RotateStep.Name;
+            var rotation = CreateParamViewModel(_applicationSettings.RotateStep) as FloatParamVM;
+            rotation.DisplayName = _applicationSettings.RotateStep.Name;
             Collection.Add(rotation);
 
-            var move = CreateParamViewModel(_sett.TranslateStep) as FloatParamVM;
-            move.DisplayName = _sett.TranslateStep.Name;
+            var move = CreateParamViewModel(_applicationSettings.TranslateStep) as FloatParamVM;
+            move.DisplayName = _applicationSettings.TranslateStep.Name;
             Collection.Add(move);
 
             // The collection is replaced rather than cleared, so the view must be told to rebind.
