@@ -64,12 +64,12 @@ namespace AlbeDor.ViewModel.MenuVM
         {
             if (_update)
             {
-                if (selectedMenuItem is BaseLightSettings lightSetttings)
+                if (selectedMenuItem is BaseLightSettings lightSettings)
                 {
                     // Unsubscribing during ToPreset stops the resulting SelectedPresetChanged from
                     // calling UpdateSelected inside this same selection change.
                     _environmentLightSettings.SelectedPresetChanged -= OnSelectedPresetChanged;
-                    _environmentLightSettings.ToPreset(lightSetttings);
+                    _environmentLightSettings.ToPreset(lightSettings);
                     _environmentLightSettings.SelectedPresetChanged += OnSelectedPresetChanged;
                 }
                 else if (selectedMenuItem != null)

@@ -332,8 +332,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         {
             get
             {
-                var phsicalParams = Model.LampDescriptor.PhysicalParams;
-                return phsicalParams.Weight.ToString("# ##0.##").Trim();
+                var physicalParams = Model.LampDescriptor.PhysicalParams;
+                return physicalParams.Weight.ToString("# ##0.##").Trim();
             }
         }
         public string PartNumber
