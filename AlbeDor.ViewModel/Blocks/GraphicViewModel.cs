@@ -61,7 +61,7 @@ namespace AlbeDor.ViewModel.Blocks
         private bool _isLeftMouseButtonDown;
         private int _lastPickedInstanceId;
 
-        private BaseComponentVM _cmpGismo;
+        private BaseComponentVM _cmpGizmo;
         private BaseComponentVM _cmpAimingPoint;
         private BaseComponentVM _cmpAddAttach;
         private BaseComponentVM _cmpProject;
@@ -559,7 +559,7 @@ namespace AlbeDor.ViewModel.Blocks
                     // the components know whether this drag starts on a selected object.
                     bool objectIsPickedAndInSelection = _selection.FindAssociatedSceneObjectInSelection(_sceneManager.LastInstanceUnderCursor) != null;                    
                     
-                    ((GizmoComponentVM)_cmpGismo).IsObjectPicked = objectIsPickedAndInSelection;
+                    ((GizmoComponentVM)_cmpGizmo).IsObjectPicked = objectIsPickedAndInSelection;
                     ((ProjectionComponentVM)_cmpProject).IsObjectPicked = objectIsPickedAndInSelection;
                     ((AimingPointComponentVM)_cmpAimingPoint).IsObjectPicked = objectIsPickedAndInSelection;
                 }
@@ -831,7 +831,7 @@ namespace AlbeDor.ViewModel.Blocks
                 return;
             }
 
-            _cmpGismo = new GizmoComponentVM(_selection, _layerManager, _sceneManager, _roomManager, _gizmoProcessor, _settingsService, _interactionService);
+            _cmpGizmo = new GizmoComponentVM(_selection, _layerManager, _sceneManager, _roomManager, _gizmoProcessor, _settingsService, _interactionService);
             _cmpAimingPoint = new AimingPointComponentVM(_selection, _sceneManager, _projectManager, _roomManager);
             _cmpAddAttach = new AddAttachRotateObjComponentVM(_sceneManager, _projectManager, _gizmoProcessor, _selection,_settingsService, _roomManager);
             _cmpAttachPivot = new AttachPivotPointComponentVM(_sceneManager, _projectManager, _selection);
@@ -844,7 +844,7 @@ namespace AlbeDor.ViewModel.Blocks
             // The list order is the order in which every mouse event reaches the components.
             _allComponents = new List<BaseComponentVM>
             {
-                _cmpGismo,
+                _cmpGizmo,
                 _cmpProject,
                 _cmpRuler,
                 _cmpAddAttach,
@@ -919,7 +919,7 @@ namespace AlbeDor.ViewModel.Blocks
                         CustomCursor = _cursors[CursorTypes.Arrow];
                         break;
                     }                      
-                    if (_cmpPivotGizmo.IsVisible || _cmpGismo.IsVisible)
+                    if (_cmpPivotGizmo.IsVisible || _cmpGizmo.IsVisible)
                     {
                         bool objectIsPickedAndInSelection = _selection.FindAssociatedSceneObjectInSelection(_sceneManager.LastInstanceUnderCursor) != null;
                         if (objectIsPickedAndInSelection)

@@ -485,7 +485,7 @@ namespace AlbeDor.ViewModel.Blocks
 
         private void Subscribe(EntityTreeItem item)
         {
-            item.ChildrensOrderChange += OnChildrenOrderChange;
+            item.ChildrenOrderChange += OnChildrenOrderChange;
 
             if (item.Context is LCSceneObject scnObj)
             {
@@ -500,7 +500,7 @@ namespace AlbeDor.ViewModel.Blocks
                 scnObj.IsFixedChanged -= OnSceneObjectIsFixedChanged;
             }
 
-            item.ChildrensOrderChange -= OnChildrenOrderChange;
+            item.ChildrenOrderChange -= OnChildrenOrderChange;
             item.UnsubscribeFromAllEvents();
         }
 

@@ -42,7 +42,7 @@ namespace AlbeDor.ViewModel.Blocks
             _pivotPointComponent = new PivotPointComponent();
             _pivotPointComponents = new List<PivotPointComponent>();
             _objectsToPivotComponent = new Dictionary<int, PivotPointComponent>();
-            _startEditPivotPointCommand = new Command(DoShowPivotPoint, CanDoshowPivotPoint);
+            _startEditPivotPointCommand = new Command(DoShowPivotPoint, CanDoShowPivotPoint);
             _selection.Changed += OnSelectionChanged;
         }
 
@@ -70,7 +70,7 @@ namespace AlbeDor.ViewModel.Blocks
             }
         }
 
-        private bool CanDoshowPivotPoint(object obj)
+        private bool CanDoShowPivotPoint(object obj)
         {
             return true;
         }

@@ -361,7 +361,7 @@ namespace AlbeDor.ViewModel.Blocks
 			}
 		}
 
-		private void UpadatePropertyGrid()
+		private void UpdatePropertyGrid()
 		{
             var visual = _treeVMFactory.GetViewModel(_raster);
 
@@ -486,7 +486,7 @@ namespace AlbeDor.ViewModel.Blocks
 				Raster.ProjectionChanged += OnProjectionMappingChanged;
 				Raster.RotationChanged += OnRotationChanged;
 			}
-			UpadatePropertyGrid();
+			UpdatePropertyGrid();
 			NotifyPropertyChanged(nameof(Projection));
             NotifyPropertyChanged(nameof(Raster));
         }

@@ -80,7 +80,7 @@ namespace AlbeDor.ViewModel.Blocks
             _logicalTree.ObjectsUpdated += OnUpdateObjects;
         }
 
-        #region Overrided
+        #region Overridden
         protected override FilterType[] Filter
         {
             get

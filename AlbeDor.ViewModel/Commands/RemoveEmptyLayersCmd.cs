@@ -26,15 +26,15 @@ internal class RemoveEmptyLayersCmd : CustomCommand
 
 	public override void Execute(object parameter)
 	{
-		List<Layer> removiableLayers = _manager.Layers.Where(l => l.IsDefault == false && l.Instances.Any() == false).
+		List<Layer> removableLayers = _manager.Layers.Where(l => l.IsDefault == false && l.Instances.Any() == false).
 			ToList();
 		// With nothing to remove, no history step is recorded.
-		if(removiableLayers.Any())
+		if(removableLayers.Any())
 		{
 			HistoryCommandBuilder.Current.OpenContainer();
 			// Each removal is a separate step inside one container, so undo restores all layers
 			// together.
-			removiableLayers.ForEach(l => HistoryCommandBuilder.Current.RemoveLayer(l));
+			removableLayers.ForEach(l => HistoryCommandBuilder.Current.RemoveLayer(l));
 			HistoryCommandBuilder.Current.CloseContainer();
 		}
 	}

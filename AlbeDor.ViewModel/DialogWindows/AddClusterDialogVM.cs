@@ -210,24 +210,24 @@ namespace AlbeDor.ViewModel.DialogWindows
                 }
                 if (!LCMath.IsZero(_interval.X) && LCMath.IsZero(_interval.Y) && LCMath.IsZero(_interval.Z))
                 {
-                    Vector3 euleOriginula = LCMath.ToEulerAngles(origin);
-                    euleOriginula.Y = MirrorAxis(euleOriginula.Y);
-                    euleOriginula.Z = MirrorAxis(euleOriginula.Z);
-                    return LCMath.ToQuaternion(euleOriginula);
+                    Vector3 eulerOrigin = LCMath.ToEulerAngles(origin);
+                    eulerOrigin.Y = MirrorAxis(eulerOrigin.Y);
+                    eulerOrigin.Z = MirrorAxis(eulerOrigin.Z);
+                    return LCMath.ToQuaternion(eulerOrigin);
                 }
                 if (!LCMath.IsZero(_interval.Y) && LCMath.IsZero(_interval.X) && LCMath.IsZero(_interval.Z))
                 {
-                    Vector3 euleOriginula = LCMath.ToEulerAngles(origin);
-                    euleOriginula.X = MirrorAxis(euleOriginula.X);
-                    euleOriginula.Z = MirrorAxis(euleOriginula.Z);
-                    return LCMath.ToQuaternion(euleOriginula);
+                    Vector3 eulerOrigin = LCMath.ToEulerAngles(origin);
+                    eulerOrigin.X = MirrorAxis(eulerOrigin.X);
+                    eulerOrigin.Z = MirrorAxis(eulerOrigin.Z);
+                    return LCMath.ToQuaternion(eulerOrigin);
                 }
                 if (!LCMath.IsZero(_interval.Z) && LCMath.IsZero(_interval.X) && LCMath.IsZero(_interval.Y))
                 {
-                    Vector3 euleOriginula = LCMath.ToEulerAngles(origin);
-                    euleOriginula.Y = MirrorAxis(euleOriginula.Y);
-                    euleOriginula.X = MirrorAxis(euleOriginula.X);
-                    return LCMath.ToQuaternion(euleOriginula);
+                    Vector3 eulerOrigin = LCMath.ToEulerAngles(origin);
+                    eulerOrigin.Y = MirrorAxis(eulerOrigin.Y);
+                    eulerOrigin.X = MirrorAxis(eulerOrigin.X);
+                    return LCMath.ToQuaternion(eulerOrigin);
                 }
                 return origin;
 

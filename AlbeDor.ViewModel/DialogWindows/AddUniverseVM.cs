@@ -17,7 +17,7 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         #endregion
 
-        #region - Construcor -
+        #region - Constructor -
 
         private readonly IAddressingManager _addressingManager;
         private readonly IInteractionService _interactionService;

@@ -20,7 +20,7 @@ namespace AlbeDor.ViewModel.DialogWindows
     /// </summary>
     public class SchedulerDateDialogVM : BaseDialogViewModel
     {
-        private ScheduleItemVM _sheduleItem;
+        private ScheduleItemVM _scheduleItem;
         private bool _isScenarioSelected;
         private int _dimmingLevel;
         private StartTimeType _timeType;
@@ -103,10 +103,10 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         public ScheduleItemVM SchedulerItem
         {
-            get => this._sheduleItem;
+            get => this._scheduleItem;
             set
             {
-                this._sheduleItem = value;
+                this._scheduleItem = value;
                 NotifyPropertyChanged("SchedulerItem");
             }
         }

@@ -51,9 +51,9 @@ namespace AlbeDor.ViewModel.ParamVM
             set => _displayName = value;
         }
 
-        private void ModelOnChanged(object sender, params string[] propaertyName)
+        private void ModelOnChanged(object sender, params string[] propertyNames)
         {
-            NotifyPropertiesChanged(propaertyName);
+            NotifyPropertiesChanged(propertyNames);
         }
     }
 }

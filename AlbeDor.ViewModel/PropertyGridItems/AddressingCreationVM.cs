@@ -51,11 +51,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 if (Model.LampProjection.Angle == 90 || Model.LampProjection.Angle == 270)
                 {
-                    SetDimentionY(value);
+                    SetDimensionY(value);
                     return;
                 }
 
-                SetDimentionX(value);
+                SetDimensionX(value);
             }
         }
 
@@ -66,11 +66,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 if (Model.LampProjection.Angle == 90 || Model.LampProjection.Angle == 270)
                 {
-                    SetDimentionX(value);
+                    SetDimensionX(value);
                     return;
                 }
 
-                SetDimentionY(value);
+                SetDimensionY(value);
             }
         }
         public bool ManualSet
@@ -132,18 +132,18 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         {
             get
             {
-                if(Model.CreationOption is ContinuousAddressingOption continius)
+                if(Model.CreationOption is ContinuousAddressingOption continuous)
                 {
-                    return continius.StartDmxAddress+1;
+                    return continuous.StartDmxAddress+1;
                 }
                 return 1;
             }
             set
             {
-                if (Model.CreationOption is ContinuousAddressingOption continius)
+                if (Model.CreationOption is ContinuousAddressingOption continuous)
                 {
                     if(value < 0) { return; }
-                    continius.StartDmxAddress = value-1;
+                    continuous.StartDmxAddress = value-1;
                 }
             }
         }
@@ -156,18 +156,18 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         {
             get
             {
-                if (Model.CreationOption is ContinuousAddressingOption continius)
+                if (Model.CreationOption is ContinuousAddressingOption continuous)
                 {
-                    return continius.EndDmxAddress+1;
+                    return continuous.EndDmxAddress+1;
                 }
                 return 1;
             }
             set
             {
-                if (Model.CreationOption is ContinuousAddressingOption continius)
+                if (Model.CreationOption is ContinuousAddressingOption continuous)
                 {
                     if (value < 0) { return; }
-                    continius.EndDmxAddress = value-1;
+                    continuous.EndDmxAddress = value-1;
                 }
             }
         }
@@ -394,12 +394,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             DoRefresh();
         }
 
-        private void SetDimentionX(int dimXNewValue)
+        private void SetDimensionX(int dimXNewValue)
         {
             Model.LampProjection.DimensionX = dimXNewValue;
         }
 
-        private void SetDimentionY(int dimYNewValue)
+        private void SetDimensionY(int dimYNewValue)
         {
             Model.LampProjection.DimensionY = dimYNewValue;
         }

@@ -583,8 +583,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             var zScaleProperty = properties.FirstOrDefault(p => p.PropertyName == nameof(UserScale));
             properties.Remove(zScaleProperty);
 
-            var reserScaleProperty = properties.FirstOrDefault(x => x.PropertyName.Equals(nameof(ResetScale)));
-            properties.Remove(reserScaleProperty);
+            var resetScaleProperty = properties.FirstOrDefault(x => x.PropertyName.Equals(nameof(ResetScale)));
+            properties.Remove(resetScaleProperty);
 
             var isIlluminableProperty = properties.FirstOrDefault(x => x.PropertyName.Equals(nameof(Illuminable), StringComparison.InvariantCulture));
             properties.Remove(isIlluminableProperty);

@@ -20,8 +20,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
     /// </summary>
     public class RadialClusterVM<T> : SceneObjectVM<T> where T : LCRadialCluster
     {
-        private const int MaxAxiesValue = 999999999;
-        private const int MinAxiesValue = 0;
+        private const int MaxAxesValue = 999999999;
+        private const int MinAxesValue = 0;
         private const int MinAngleValue = 0;
         private const int MaxAngleValue = 360;
         IRoomManager _roomManager;
@@ -45,7 +45,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 // Out-of-range input is dropped silently, so the model keeps its old value and the
                 // editor shows it again on the next read.
-                if (value < 0 || value > MaxAxiesValue)
+                if (value < 0 || value > MaxAxesValue)
                     return;
                 HistoryCommandBuilder.Current.OpenContainer();
                 // The other axis is read back through the rounded getter, so editing one axis also
@@ -63,7 +63,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             }
             set
             {
-                if (value < 0 || value > MaxAxiesValue)
+                if (value < 0 || value > MaxAxesValue)
                     return;
                 HistoryCommandBuilder.Current.OpenContainer();
                 // Same as above: the big axis is passed rounded to two decimals, not the raw model

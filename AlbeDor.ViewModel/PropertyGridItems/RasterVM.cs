@@ -49,9 +49,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 // At 90 or 270 degrees the displayed width is the model's height, so the edit goes
                 // to the Y dimension; e.g. entering 40 at 90 degrees sets DimensionY to 40.
                 if (Model.Angle == 90 || Model.Angle == 270)
-                    SetDimentionY(value);
+                    SetDimensionY(value);
                 else
-                    SetDimentionX(value);
+                    SetDimensionX(value);
             }
         }
 
@@ -63,9 +63,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 // Mirror of DimensionX: at quarter turns the displayed height maps to the model's
                 // X dimension.
                 if (Model.Angle == 90 || Model.Angle == 270)
-                    SetDimentionX(value);
+                    SetDimensionX(value);
                 else
-                    SetDimentionY(value);
+                    SetDimensionY(value);
             }
         }
 
@@ -174,7 +174,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// </summary>
         private void OnManualSetChanged(object sender, EventArgs e) => DoRefresh();
 
-        private void SetDimentionX(int dimXNewValue)
+        private void SetDimensionX(int dimXNewValue)
         {
             if (IsTempRaster())
             {
@@ -186,7 +186,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             HistoryCommandBuilder.Current.ChangeRaster(Model, dimXNewValue, DimensionY, new List<LampProjection>(), ManualSet, RasterChanges.Default);
         }
 
-        private void SetDimentionY(int dimYNewValue)
+        private void SetDimensionY(int dimYNewValue)
         {
             if (IsTempRaster())
             {

@@ -168,8 +168,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             bool isScaleEnabled = IsScaleEnabled();
             bool isIlluminableEnabled = RoomManager.CurrentRoomType == Rooms.Scene;
 
-            List<ControlDescription> propertyGridKontrolDescriptionCollection = base.GetStandartPropertyColl();
-            propertyGridKontrolDescriptionCollection.Add(new ControlDescription()
+            List<ControlDescription> propertyGridControlDescriptionCollection = base.GetStandartPropertyColl();
+            propertyGridControlDescriptionCollection.Add(new ControlDescription()
             {
                 PropertyName = nameof(UserScale),
                 DisplayName = Resources.Scale,
@@ -177,7 +177,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Control = ControlEnum.Vector3Single,
                 IsEnabled = isScaleEnabled
             });
-            propertyGridKontrolDescriptionCollection.Add(new ControlDescription()
+            propertyGridControlDescriptionCollection.Add(new ControlDescription()
             {
                 PropertyName = nameof(ResetScale),
                 Category = Resources.General,
@@ -186,7 +186,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 ActionTitle = Resources.Normalize,
                 IsEnabled = isScaleEnabled
             });
-            propertyGridKontrolDescriptionCollection.Add(new ControlDescription()
+            propertyGridControlDescriptionCollection.Add(new ControlDescription()
             {
                 PropertyName = nameof(Size),
                 DisplayName = Resources.Size,
@@ -200,9 +200,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             // The pivot control is shown only in the scene room, which is the same condition that
             // enables the Illuminable checkbox.
             if (isIlluminableEnabled)
-                propertyGridKontrolDescriptionCollection.Add(PivotControlDescription);
+                propertyGridControlDescriptionCollection.Add(PivotControlDescription);
 
-            propertyGridKontrolDescriptionCollection.Add(new ControlDescription()
+            propertyGridControlDescriptionCollection.Add(new ControlDescription()
             {
                 PropertyName = nameof(Illuminable),
                 DisplayName = Resources.Illuminable,
@@ -210,7 +210,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Category = Resources.General,
                 IsEnabled = isIlluminableEnabled
             });
-            return propertyGridKontrolDescriptionCollection;
+            return propertyGridControlDescriptionCollection;
         }
 
         protected override List<ControlDescription> GetAddingPropertyColl()
@@ -218,8 +218,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             // Building the adding layout switches Illuminable to direct, non-history writes across
             // the whole subtree.
             _isAdding = true;
-            List<ControlDescription> propertyGridKontrolDescriptionCollection = base.GetAddingPropertyColl();
-            propertyGridKontrolDescriptionCollection.AddRange(new ControlDescription[]
+            List<ControlDescription> propertyGridControlDescriptionCollection = base.GetAddingPropertyColl();
+            propertyGridControlDescriptionCollection.AddRange(new ControlDescription[]
             {
               new ControlDescription()
               {
@@ -286,7 +286,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Category = Resources.Description
               }
             });
-            return propertyGridKontrolDescriptionCollection;
+            return propertyGridControlDescriptionCollection;
         }
 
         void Model_IlluminableChanged(object sender, EventArgs e)

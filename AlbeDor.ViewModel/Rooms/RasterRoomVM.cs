@@ -53,7 +53,7 @@ namespace AlbeDor.ViewModel.Rooms
                 layerManager, logicalTree, roomManager, settingsService, interactionService, scenarioPlayer, updatingService)
         {
             this._lampsTreeViewModel = lampsTreeViewModel;
-            this._lampsTreeViewModel.FilterLampsByRaster += Filterlamps;
+            this._lampsTreeViewModel.FilterLampsByRaster += FilterLamps;
 
             this._rastersTreeViewModel = rastersTreeViewModel;
             this._rastersTreeViewModel.FilterLampsByRaster += OnRasterChanged;
@@ -76,7 +76,7 @@ namespace AlbeDor.ViewModel.Rooms
             await Task.Delay(100);
             // Reapplies the last requested filter state to the new raster rather than switching
             // filtering on or off.
-            Filterlamps(sender, this._isRasterFilterLamps);
+            FilterLamps(sender, this._isRasterFilterLamps);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace AlbeDor.ViewModel.Rooms
         /// carries the requested filter state and is remembered so a later raster change can
         /// reapply it.
         /// </summary>
-        private async void Filterlamps(object sender, bool e)
+        private async void FilterLamps(object sender, bool e)
         {
             if (this._isRasterFilterLamps != e)
             {

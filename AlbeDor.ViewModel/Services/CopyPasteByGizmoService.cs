@@ -437,7 +437,7 @@ namespace AlbeDor.ViewModel.Services
             Quaternion SO_globalOrientation = Quaternion.Identity;
             for (var i = 0; i < copiesParams.Count; i++)
             {
-                var addedSceneObjecs = new List<LCLayeredObject>();
+                var addedSceneObjects = new List<LCLayeredObject>();
 
                 manipulationArgs.LcObjectInitValues = new();
                 manipulationArgs.LcObjectInitCenter = new();
@@ -459,7 +459,7 @@ namespace AlbeDor.ViewModel.Services
                     if (instance is LCBaseCluster)
                     {
                         var cluster = (LCBaseCluster)instance.Clone(null, true);
-                        addedSceneObjecs.AddRange(cluster.GetInstances());
+                        addedSceneObjects.AddRange(cluster.GetInstances());
                         newInstance = cluster;
                     }
                     else
@@ -496,7 +496,7 @@ namespace AlbeDor.ViewModel.Services
                         nameParts = nameParts + "_1";
                     newInstance.Name = nameParts;
 
-                    addedSceneObjecs.Add(newInstance);
+                    addedSceneObjects.Add(newInstance);
                     manipulationArgs.LcObjectInitValues.Add(newInstance.Id, globalTransform);
                     manipulationArgs.LcObjectInitCenter.Add(newInstance.Id, instanceTransform);
                 }
@@ -509,12 +509,12 @@ namespace AlbeDor.ViewModel.Services
                     Orientation = SO_delta * SO_globalOrientation,
                     Scale = Vector3.One
                 };
-                HistoryCommandBuilder.Current.AddLayeredObjects(_layerManager.ActiveLayer, addedSceneObjecs.ToArray());
+                HistoryCommandBuilder.Current.AddLayeredObjects(_layerManager.ActiveLayer, addedSceneObjects.ToArray());
                 //нужно выделять копию для повторного ее трансформирования
-                HistoryCommandBuilder.Current.SelectObjects(addedSceneObjecs, false);
+                HistoryCommandBuilder.Current.SelectObjects(addedSceneObjects, false);
                 _gizmoProcessor.ProcessGizmoOut(_manipulationType, manipulationArgs);
                 SO_globalOrientation = SO_delta * SO_globalOrientation;
-                standAloneInstances.AddRange(addedSceneObjecs);
+                standAloneInstances.AddRange(addedSceneObjects);
             }
 
             HistoryCommandBuilder.Current.RemoveSceneObjects(_pastedSceneObjects, true);
@@ -577,7 +577,7 @@ namespace AlbeDor.ViewModel.Services
         {
             // The list order is preserved. Parents come before their children, so a clone's parent
             // already exists when the clone is added.
-            var addedSceneObjecs = new List<LCLayeredObject>();
+            var addedSceneObjects = new List<LCLayeredObject>();
             foreach (var originalSceneObject in originals)
             {
                 if (originalSceneObject is LCBaseCluster)
@@ -585,9 +585,9 @@ namespace AlbeDor.ViewModel.Services
                     // Cloned clusters are not registered here, but their instances are added to
                     // the layer along with them.
                     var cluster = (LCBaseCluster)originalSceneObject.Clone(null, true);
-                    addedSceneObjecs.Add(cluster);
+                    addedSceneObjects.Add(cluster);
                     _pastedSceneObjects.Add(cluster);
-                    addedSceneObjecs.AddRange(cluster.GetInstances());
+                    addedSceneObjects.AddRange(cluster.GetInstances());
                     if (originalSceneObject == sceneObjectUnderGizmo)
                         sceneObjectUnderGizmo = cluster;
                 }
@@ -599,13 +599,13 @@ namespace AlbeDor.ViewModel.Services
                     newSceneObject.PivotPoint.Position = originGlobalTransform.Position;
                     newSceneObject.PivotPoint.Orientation = originGlobalTransform.Orientation;
                     newSceneObject.GetAllChildren<LCSceneObject>().ForEach(x => x.IsLocked = false);
-                    addedSceneObjecs.Add(newSceneObject);
+                    addedSceneObjects.Add(newSceneObject);
                     _pastedSceneObjects.Add(newSceneObject);
                     if (originalSceneObject == sceneObjectUnderGizmo)
                         sceneObjectUnderGizmo = newSceneObject;
                 }
             }
-            HistoryCommandBuilder.Current.AddLayeredObjects(_layerManager.ActiveLayer, addedSceneObjecs.ToArray());
+            HistoryCommandBuilder.Current.AddLayeredObjects(_layerManager.ActiveLayer, addedSceneObjects.ToArray());
         }
     }
 }

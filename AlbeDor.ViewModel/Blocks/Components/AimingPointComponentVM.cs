@@ -104,7 +104,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
         #region Methods
 
-        #region Reridden Methods
+        #region Overridden Methods
 
         public override void OnMouseEvent(InputEventsArgs me)
         {
@@ -171,7 +171,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             }
         }
 
-        #endregion Reridden Methods
+        #endregion Overridden Methods
 
         private GizmoArgs GetGizmoParameters()
         {

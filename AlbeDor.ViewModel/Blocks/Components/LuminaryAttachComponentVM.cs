@@ -25,18 +25,18 @@ namespace AlbeDor.ViewModel.Blocks.Components
     /// </summary>
     public class LuminaryAttachComponentVM : BaseComponentVM
     {
-        private readonly bool _addCommandtoHistory;
+        private readonly bool _addCommandToHistory;
         private LCSceneObject _attachObj;
         private Vector2 _mousePos;
         private readonly SceneManager _logicalTree;
         private readonly IProjectManager _projectManager;
         private MouseBox _mouseBox;
 
-        public LuminaryAttachComponentVM(SceneManager logicalTree, IProjectManager projectManager, bool addCommandtoHistory)
+        public LuminaryAttachComponentVM(SceneManager logicalTree, IProjectManager projectManager, bool addCommandToHistory)
         {
             _logicalTree = logicalTree ?? throw new ArgumentNullException(nameof(logicalTree));
             _projectManager = projectManager ?? throw new ArgumentNullException(nameof(projectManager));
-            _addCommandtoHistory = addCommandtoHistory;
+            _addCommandToHistory = addCommandToHistory;
             IsControlsNeeded = true;
             IsMouseNeeded = true;
         }
@@ -147,7 +147,7 @@ namespace AlbeDor.ViewModel.Blocks.Components
             var localPosition = TransformHelper.GetLocalPosition(transformBox.Position, obj.Parent?.GetGlobalTransforms());
             var localOrientation =
                 TransformHelper.GetLocalOrientation(transformBox.Orientation, obj.Parent?.GetGlobalTransforms().Orientation ?? Quaternion.Identity);
-            if (_addCommandtoHistory)
+            if (_addCommandToHistory)
             {
                 var dictionary = new Dictionary<LCSceneObject, Transforms> {
                     { obj, new Transforms(localPosition,localOrientation,Vector3.One) }
@@ -171,9 +171,9 @@ namespace AlbeDor.ViewModel.Blocks.Components
         {
             var dictionary = new Dictionary<LCSceneObject, Transforms>();
 
-            var instaces = cluster.GetInstances();
+            var instances = cluster.GetInstances();
             var ignoredInstances = new List<int>();
-            instaces.OfType<LCSceneEntity>().ForEach(x => ignoredInstances.AddRange(x.GetAllInstanceIds()));
+            instances.OfType<LCSceneEntity>().ForEach(x => ignoredInstances.AddRange(x.GetAllInstanceIds()));
             var newTransformBox = _logicalTree.Engine.GetAttachTransform(_mousePos, _projectManager.SceneWidth, _projectManager.SceneLength, ignoredInstances);
             
             

@@ -51,7 +51,7 @@ namespace AlbeDor.ViewModel.Controls.AddressMap
 
             DeleteCommand = new RelayCommand((_) => { DeleteSelectedAddressLamps(); }, (_) => HasSelection());
             AddressMapSelectionChanged = new Command(OnAddressMapSelectionChanged);
-            MagnificateOnSceneCommand = new RelayCommand((_) => { MaginificateOnScene(); }, (_) => HasSelection());
+            MagnifyOnSceneCommand = new RelayCommand((_) => { MagnifyOnScene(); }, (_) => HasSelection());
             ChangeStartAddressCommand = new RelayCommand((o) => ChangeStartAddress(o as AddressMapData));
 
             CreateCommands();
@@ -59,10 +59,10 @@ namespace AlbeDor.ViewModel.Controls.AddressMap
 
         public RelayCommand DeleteCommand { get; }
         public Command AddressMapSelectionChanged { get; }
-        public RelayCommand MagnificateOnSceneCommand { get; }
+        public RelayCommand MagnifyOnSceneCommand { get; }
         public RelayCommand ChangeStartAddressCommand { get; }
 
-        private void MaginificateOnScene()
+        private void MagnifyOnScene()
         {
             IEnumerable<int> selectedIds = SelectedAddressItems.Select(x => x.Data).OfType<LCAddressLamp>().Select(x => x.LampId);
             HistoryCommandBuilder.Current.SelectAndMagnifyToSceneObjects(selectedIds.ToList());
@@ -185,7 +185,7 @@ namespace AlbeDor.ViewModel.Controls.AddressMap
             _menuVM.Add(new ButtonVM(Resources.Delete, ToolbarIcons.Remove, DeleteCommand)
             { SeparatorId = 0 });
 
-            _menuVM.Add(new ButtonVM(Resources.Select, ToolbarIcons.Selection, MagnificateOnSceneCommand)
+            _menuVM.Add(new ButtonVM(Resources.Select, ToolbarIcons.Selection, MagnifyOnSceneCommand)
             { SeparatorId = 1 });
         }
 

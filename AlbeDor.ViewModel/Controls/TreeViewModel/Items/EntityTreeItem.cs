@@ -25,7 +25,7 @@ namespace AlbeDor.ViewModel.Controls.TreeViewModel.Items
     public class EntityTreeItem : BindableBase,
         ITreeItemComparable
     {
-        public event EventHandler ChildrensOrderChange;
+        public event EventHandler ChildrenOrderChange;
         public EntityTreeItem(LCObject obj, FilterType filterType)
         {
             AddCommand = new RelayCommand(CreateChild);
@@ -121,9 +121,9 @@ namespace AlbeDor.ViewModel.Controls.TreeViewModel.Items
             // The stored icon always changes, but the view is told only while IsDisplay is set.
             TryNotifyPropertyChanged(nameof(Icon));
         }
-        protected void ChangeChildrensOrder()
+        protected void ChangeChildrenOrder()
         {
-            ChildrensOrderChange?.Invoke(this, EventArgs.Empty);
+            ChildrenOrderChange?.Invoke(this, EventArgs.Empty);
         }
         private void OnNameChanged(object sender, EventArgs e)
         {

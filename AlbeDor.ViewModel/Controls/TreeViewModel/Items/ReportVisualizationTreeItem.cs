@@ -20,7 +20,7 @@ namespace AlbeDor.ViewModel.Controls.TreeViewModel.Items
         /// </summary>
         private void OnPagesChanged()
         {
-            ChangeChildrensOrder();
+            ChangeChildrenOrder();
         }
 
         public override void UnsubscribeFromAllEvents()

@@ -115,6 +115,6 @@ public class ScenarioTaskTreeItem : PlayingEntityWithRasterTreeItem, IPasteEntit
     {
        // Children are reordered only when just start times changed; other sequence changes leave
        // the order alone.
-       if(e.IsChangeStartsOnly) ChangeChildrensOrder();
+       if(e.IsChangeStartsOnly) ChangeChildrenOrder();
     }
 }

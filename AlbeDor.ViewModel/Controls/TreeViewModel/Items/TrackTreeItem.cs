@@ -157,6 +157,6 @@ public class TrackTreeItem : PlayingEntityWithRasterTreeItem, IDrag, IDrop, IPas
     private void OnSequenceChanged(object sender, SequenceEventArgs e)
     {
         // Children are reordered only when just start times changed.
-        if (e.IsChangeStartsOnly) ChangeChildrensOrder();
+        if (e.IsChangeStartsOnly) ChangeChildrenOrder();
     }
 }
