@@ -404,13 +404,13 @@ namespace AlbeDor.ViewModel.DialogWindows
             // The imported entity is fixed in place for the preview.
             ent.IsFixed = true;
 
-            var resourses = ent
+            var saveLoadObjects = ent
                 .GetAllLCObjects<LCSceneObject>()
                 .Cast<ISaveLoad>().ToList();
 
             return new SaveLoadDto
             {
-                SaveLoadObjects = resourses,
+                SaveLoadObjects = saveLoadObjects,
                 Geometry = data.Meshes,
                 Materials = data.Materials
             };
