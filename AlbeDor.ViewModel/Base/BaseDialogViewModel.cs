@@ -13,7 +13,7 @@ namespace AlbeDor.ViewModel.Base
 		public BaseDialogViewModel()
 		{
 			CancelCommand = new Command(DoCancel, CanCancel);
-			OkCommand = new Command(DoAprove, CanOk);
+			OkCommand = new Command(DoApprove, CanOk);
 		}
 
 		public bool? DialogResult
@@ -62,7 +62,7 @@ namespace AlbeDor.ViewModel.Base
 			return true;
 		}
 
-		protected virtual void DoAprove()
+		protected virtual void DoApprove()
 		{
 			DialogResult = true;
 		}

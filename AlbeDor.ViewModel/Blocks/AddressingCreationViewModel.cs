@@ -79,7 +79,7 @@ namespace AlbeDor.ViewModel.Blocks
         /// </summary>
         public int Height => _addressingCreationParams?.LampProjection.RotatedHeight ?? 0;
 
-        public AddressingCreationParams.OrderTypes AdddressOrderType => _addressingCreationParams?.OrderType
+        public AddressingCreationParams.OrderTypes AddressOrderType => _addressingCreationParams?.OrderType
                                                                     ?? AddressingCreationParams.OrderTypes.Spatial;
 
         /// <summary>
@@ -507,7 +507,7 @@ namespace AlbeDor.ViewModel.Blocks
 
         private void OnOrderTypeChanged(AddressingCreationParams.OrderTypes obj)
         {
-            NotifyPropertyChanged(nameof(AdddressOrderType));
+            NotifyPropertyChanged(nameof(AddressOrderType));
         }
 
         private void DimensionChanged(object sender, EventArgs e)

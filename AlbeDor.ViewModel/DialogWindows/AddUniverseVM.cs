@@ -83,10 +83,10 @@ namespace AlbeDor.ViewModel.DialogWindows
         /// <summary>
         /// Approval is refused with a message while the id collides with an existing universe.
         /// </summary>
-        protected override void DoAprove()
+        protected override void DoApprove()
         {
             if (IsUIdValid)
-                base.DoAprove();
+                base.DoApprove();
             else
             {
                 _interactionService.ShowInformationBox(UI.Strings.Resources.UniverseExistError, UI.Strings.Resources.ApplicationName);

@@ -36,9 +36,9 @@ namespace AlbeDor.ViewModel.DialogWindows
         /// Each section first writes into its settings object, and then that settings type is
         /// persisted; this order has to be kept for every section.
         /// </summary>
-        protected override void DoAprove()
+        protected override void DoApprove()
         {
-            base.DoAprove();
+            base.DoApprove();
             StreamingSettingsVm.Save();
             _settingsService.Save(SettingsTypes.Hardware);
             ModbusSettingsVm.Save();

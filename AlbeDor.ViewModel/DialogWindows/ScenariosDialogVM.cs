@@ -53,7 +53,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             _okCommand = new Command(DoOk, CanDoOk);
         }
 
-        public ICommand AproveCommand => _okCommand;
+        public ICommand ApproveCommand => _okCommand;
 
         public List<EnableDisableScenarioItem> ScenarioItems { get; set; }
 

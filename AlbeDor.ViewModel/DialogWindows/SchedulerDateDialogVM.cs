@@ -154,7 +154,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 NotifyPropertyChanged("IsTime");
                 NotifyPropertyChanged("IsAstronomic");
                 NotifyPropertyChanged("IsSunSet");
-                NotifyPropertyChanged("IsSunRize");
+                NotifyPropertyChanged("IsSunRise");
 
             }
         }
@@ -172,7 +172,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 NotifyPropertyChanged("IsTimeFinish");
                 NotifyPropertyChanged("IsAstronomicFinish");
                 NotifyPropertyChanged("IsSunSetFinish");
-                NotifyPropertyChanged("IsSunRizeFinish");
+                NotifyPropertyChanged("IsSunRiseFinish");
 
             }
         }
@@ -221,7 +221,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             }
         }
 
-        public bool IsSunRize
+        public bool IsSunRise
         {
             get
             {
@@ -278,7 +278,7 @@ namespace AlbeDor.ViewModel.DialogWindows
             }
         }
 
-        public bool IsSunRizeFinish
+        public bool IsSunRiseFinish
         {
             get
             {

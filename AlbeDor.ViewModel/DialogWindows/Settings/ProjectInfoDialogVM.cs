@@ -266,7 +266,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         /// <summary>
         /// Approving the dialog runs the same path as the accept command.
         /// </summary>
-        protected override void DoAprove()
+        protected override void DoApprove()
         {
             Accept();
         }

@@ -40,7 +40,7 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
             StartupSettings =  new StartupSettingsVM(settingsService.GetSettings(SettingsType.Application) as ApplicationSettings);
             StreamingSettingsVm = new StreamingSettingsVM(settingsService.GetSettings(SettingsType.Hardware) as HardwareSettings);
             // Modbus and REST pages exist only when the application name contains "Control".
-            // Otherwise they stay null, which DoAprove checks.
+            // Otherwise they stay null, which DoApprove checks.
             if (IsLCControl)
             {
                 ModbusSettingsVm = new ModbusSettingsVM(settingsService.GetSettings(SettingsType.Modbus) as ModbusSettings);
@@ -132,9 +132,9 @@ namespace AlbeDor.ViewModel.DialogWindows.Settings
         /// <summary>
         /// Each page copies its edits into its settings object before that settings type is saved.
         /// </summary>
-        protected override void DoAprove()
+        protected override void DoApprove()
         {
-            base.DoAprove();
+            base.DoApprove();
             if (StreamingSettingsVm != null)
             {
                 StreamingSettingsVm.Save();

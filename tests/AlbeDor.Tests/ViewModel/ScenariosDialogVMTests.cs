@@ -23,6 +23,6 @@ public class ScenariosDialogVMTests
         Assert.Equal(["Show", "Night"], dialog.ScenarioItems.Select(x => x.Name));
         Assert.Equal([true, false], dialog.ScenarioItems.Select(x => x.IsEnabled));
         Assert.False(dialog.ScenarioItems[0].CheckEnabled);
-        Assert.True(dialog.AproveCommand.CanExecute(null));
+        Assert.True(dialog.ApproveCommand.CanExecute(null));
     }
 }
