@@ -573,7 +573,7 @@ namespace AlbeDor.ViewModel.Blocks
 
             // Only the shared _inputEventArgs reaches the engine, never the args parameter; the
             // two are the same object when called from MouseEvent, which is the only caller shown.
-            var res = _sceneManager.Engine.OnInputEvent(_inputEventArgs);
+            var handledByEngine = _sceneManager.Engine.OnInputEvent(_inputEventArgs);
 
             if (args.Type == InputEventType.DoubleClick)
             {
@@ -600,7 +600,7 @@ namespace AlbeDor.ViewModel.Blocks
             // A true result from the engine means it handled the event itself, for example a
             // camera move, so the editing components and the left-button selection logic below are
             // skipped for this event.
-            if (res)
+            if (handledByEngine)
             {
                 //mouseMove event must be reset after rotating camera => but not on all components,
                 //because attaching component must track mouse positions

@@ -124,10 +124,10 @@ public class ScheduleGroupViewModel : BlockVM
 
             // Falls back to the first schedule when none is flagged as selected, so every group
             // must hold at least one schedule or indexing throws here.
-            var temp = SelectedGroup.GroupSchedulesVM.ListItems.FirstOrDefault(f => f.IsSelected)
+            var selectedSchedule = SelectedGroup.GroupSchedulesVM.ListItems.FirstOrDefault(f => f.IsSelected)
                        ?? SelectedGroup.GroupSchedulesVM.ListItems[0];
 
-            SelectedGroup.GroupSchedulesVM.SelectedItem = temp;
+            SelectedGroup.GroupSchedulesVM.SelectedItem = selectedSchedule;
             SelectedGroup.GroupSchedulesVM.SelectedItem.Model.NameChanged += OnParamChanged;
             SelectedGroup.GroupSchedulesVM.SelectedItem.IsSelected = true;
 

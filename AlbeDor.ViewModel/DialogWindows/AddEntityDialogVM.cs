@@ -326,9 +326,9 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void RemoveCustomLuminary()
         {
-            var res = _interactionService.ShowWarningBox(Resources.RemoveConfirmation, Resources.ApplicationName,
+            var answer = _interactionService.ShowWarningBox(Resources.RemoveConfirmation, Resources.ApplicationName,
                 MessageWindowButtons.YesNo);
-            if (res == MessageWindowResult.No) return;
+            if (answer == MessageWindowResult.No) return;
 
             // A copy of the selection is iterated because deleting items changes SelectedItems;
             // the selection is cleared before each delete.
@@ -348,8 +348,8 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void RemoveRecentLuminary()
         {
-            var res = _interactionService.ShowWarningBox(Resources.RemoveConfirmation, Resources.ApplicationName, MessageWindowButtons.YesNo);
-            if (res == MessageWindowResult.No) return;
+            var answer = _interactionService.ShowWarningBox(Resources.RemoveConfirmation, Resources.ApplicationName, MessageWindowButtons.YesNo);
+            if (answer == MessageWindowResult.No) return;
 
             foreach (var item in LuminariesVM.RecentRepositoryVM.SelectedItems.ToList())
             {

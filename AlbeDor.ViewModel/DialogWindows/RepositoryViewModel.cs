@@ -330,26 +330,26 @@ namespace AlbeDor.ViewModel.DialogWindows
         /// </summary>
         private IEnumerable<RepositoryItem> GetRecentItems()
         {
-            var res = new List<RepositoryItem>();
+            var recentItems = new List<RepositoryItem>();
 
             foreach (var item in ApplicationSettings.RecentLuminaries.Value)
             {
                 var appRepItem = _appRepositoryManager.GetRepositoryItemByIdFromCache(Guid.Parse(item));
                 if (appRepItem != null)
                 {
-                    res.Add(appRepItem);
+                    recentItems.Add(appRepItem);
                     continue;
                 }
                 var userRepItem = _userRepositoryManager.GetRepositoryItemByIdFromCache(Guid.Parse(item));
                 if (userRepItem != null)
                 {
-                    res.Add(userRepItem);
+                    recentItems.Add(userRepItem);
                     continue;
                 }
 
             }
 
-            return res;
+            return recentItems;
         }
 
         /// <summary>

@@ -100,14 +100,14 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private void OnDownCommand()
         {
-            var temp = SelectedItem;
+            var movedItem = SelectedItem;
             int sourceIndex = ListItems.IndexOf(SelectedItem);
             // The last item cannot move down.
             if (sourceIndex >= ListItems.Count - 1) return;
             sourceIndex++;
             ListItems.Remove(SelectedItem);
-            ListItems.Insert(sourceIndex, temp);
-            SelectedItem = temp;
+            ListItems.Insert(sourceIndex, movedItem);
+            SelectedItem = movedItem;
         }
 
         private bool CanDownCommand(object sender)

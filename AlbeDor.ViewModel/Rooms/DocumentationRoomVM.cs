@@ -184,17 +184,17 @@ public class DocumentationRoomVM : RoomVM
             // The step is capped so zoom stays within 0.5 to 2.0 in steps of 0.25. Removing the
             // remainder snaps an odd value such as 1.1 up to 1.25.
             if (_projectReportVM.ZoomFactor > 1.75) return;
-            var tmp = _projectReportVM.ZoomFactor + 0.25;
-            tmp = tmp - (tmp % 0.25);
-            _projectReportVM.ZoomFactor = tmp;
+            var zoomFactor = _projectReportVM.ZoomFactor + 0.25;
+            zoomFactor = zoomFactor - (zoomFactor % 0.25);
+            _projectReportVM.ZoomFactor = zoomFactor;
         }));
         var zoomOut = new BarButtonVM(Resources.ZoomOut, MainToolbarIcons.ZoomOut, new Command(() =>
         {
             // The lower limit: below 0.75 a further step would drop under 0.5.
             if (_projectReportVM.ZoomFactor < 0.75) return;
-            var tmp = _projectReportVM.ZoomFactor - 0.25;
-            tmp = tmp - (tmp % 0.25);
-            _projectReportVM.ZoomFactor = tmp;
+            var zoomFactor = _projectReportVM.ZoomFactor - 0.25;
+            zoomFactor = zoomFactor - (zoomFactor % 0.25);
+            _projectReportVM.ZoomFactor = zoomFactor;
         }));
 
         _zoomComboBox = new ZoomComboVM()
@@ -403,9 +403,9 @@ public class DocumentationRoomVM : RoomVM
         // Page tracking is detached while the report is rebuilt. VMPageCountChanges reattaches it
         // once the new page count is known, so it is not subscribed twice.
         _projectReportVM.PageNumberChanged -= PageNumberChanged;
-        var pspc = mv.GetProjectSpecification(true);
+        var projectSpecification = mv.GetProjectSpecification(true);
         var willsave = _projectManager.IsProjectWasSaved();
-        foreach (var pair in pspc)
+        foreach (var pair in projectSpecification)
         {
             var (lamp, quantity) = (pair.Key, pair.Value);
             var lampdescr = lamp.LampDescriptor;
@@ -451,8 +451,8 @@ public class DocumentationRoomVM : RoomVM
         {
             _titledisplayname = title.DisplayName;
             var titlereport = new LampTitle();
-            var thelist = new List<ProjectInfo>() { _projectManager.CurrentProject.ProjectInfo };
-            titlereport.DataSource = thelist;
+            var projectInfos = new List<ProjectInfo>() { _projectManager.CurrentProject.ProjectInfo };
+            titlereport.DataSource = projectInfos;
             var subtitle = new XRSubreport() { ReportSource = titlereport };
             reportHeader.Controls.Add(subtitle);
             // shownumpagefrom is raised once for the title page and once for the contents page, so

@@ -459,12 +459,12 @@ public abstract class RoomVM : BaseViewModel<Room>
         if (!_projectManager.CanSaveProject)
             return true;
 
-        var res = mw.ShowInformationBox(string.Format(UI.SaveChanges, _projectManager.ProjectName),
+        var answer = mw.ShowInformationBox(string.Format(UI.SaveChanges, _projectManager.ProjectName),
             UI.Save, MessageWindowButtons.YesNoCancel);
-        if (res == MessageWindowResult.Cancel)
+        if (answer == MessageWindowResult.Cancel)
             return false;
 
-        return res != MessageWindowResult.Yes || SaveProject();
+        return answer != MessageWindowResult.Yes || SaveProject();
     }
 
     protected void ShowOpenProjectDialog()
@@ -825,13 +825,13 @@ public abstract class RoomVM : BaseViewModel<Room>
         // goes ahead even if that save fails.
         if (_projectManager.IsProjectChanged)
         {
-            var res = mw.ShowMessageBox(UI.SaveBeforePackage, UI.ApplicationName,
+            var answer = mw.ShowMessageBox(UI.SaveBeforePackage, UI.ApplicationName,
                 MessageWindowButtons.YesNoCancel, MessageWindowIcons.Question);
-            if (res == MessageWindowResult.Cancel)
+            if (answer == MessageWindowResult.Cancel)
             {
                 return;
             }
-            if (res == MessageWindowResult.Yes)
+            if (answer == MessageWindowResult.Yes)
                 SaveProject();
         }
 

@@ -140,7 +140,7 @@ namespace AlbeDor.ViewModel.Services
         private void OnAddCluster(AddClusterDialogVM clusterDialogVM)
         {
             LCLayeredObject[] newLCObjects = null;
-            var cponame = string.Empty;
+            var containerName = string.Empty;
 
             try
             {
@@ -152,12 +152,12 @@ namespace AlbeDor.ViewModel.Services
                 if (clusterDialogVM.IsCartesianChecked)
                 {
                     newLCObjects = CreateCartesianCluster(clusterDialogVM.CartesianCluster, clusterDialogVM.Name);
-                    cponame = Resources.CreateCartesianCluster;
+                    containerName = Resources.CreateCartesianCluster;
                 }
                 else if (clusterDialogVM.IsRadialChecked)
                 {
                     newLCObjects = CreateRadialCluster(clusterDialogVM.RadialCluster, clusterDialogVM.Name);
-                    cponame = Resources.CreateRadialCluster;
+                    containerName = Resources.CreateRadialCluster;
                 }
                 else
                 {
@@ -170,7 +170,7 @@ namespace AlbeDor.ViewModel.Services
                     {
                         newLCObjects = CreateStandAloneInstances(clusterDialogVM.CopyParams, clusterDialogVM.Name);
                     }
-                    cponame = Resources.Copy;
+                    containerName = Resources.Copy;
                 }
             }
             catch (Exception e)
@@ -182,7 +182,7 @@ namespace AlbeDor.ViewModel.Services
                 _sceneManager.EndTransformation();
                 // This call also runs after an exception, in which case newLCObjects may be null.
                 HistoryCommandBuilder.Current.SelectObjects(newLCObjects, false);
-                HistoryCommandBuilder.Current.CloseContainer(cponame, true, true);
+                HistoryCommandBuilder.Current.CloseContainer(containerName, true, true);
             }
         }
 

@@ -198,8 +198,8 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
             if (SelectedTag != _allTag && 
                 (tags.Count > 0 || SelectedTag != _untaggedTag))
             { 
-                var res = tags.FirstOrDefault(HasTag);
-                return res != null;
+                var matchingTag = tags.FirstOrDefault(HasTag);
+                return matchingTag != null;
             }
             return true;
         }
