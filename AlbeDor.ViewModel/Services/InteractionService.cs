@@ -664,8 +664,7 @@ namespace AlbeDor.ViewModel.Services
         }
         public IWindow? GetView(string viewName)
         {
-            var p = _entityResolver.ResolveMany<IWindow>().FirstOrDefault(x => x.WindowName.Equals(viewName));
-            return p;
+            return _entityResolver.ResolveMany<IWindow>().FirstOrDefault(x => x.WindowName.Equals(viewName));
         }
         /// <summary>
         /// This assumes the view exists, and a name that cannot be resolved throws

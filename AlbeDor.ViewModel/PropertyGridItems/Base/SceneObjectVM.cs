@@ -188,8 +188,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
                         Quaternion globalOrientation = Model.GetPivotGlobalTransforms().Orientation;
                         // Rotation relative to the snapshot: inverse(baseline) * current. It
                         // equals identity right after capture.
-                        Quaternion localRot = Quaternion.Inverse(_lastLocalOrientation) * globalOrientation;
-                        return localRot;
+                        return Quaternion.Inverse(_lastLocalOrientation) * globalOrientation;
                 }
 
                 return Quaternion.Identity;

@@ -400,8 +400,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
                 .Where(x => LCFileManager.FileNameExtensionMatch(x, _fileExtensions)).Select(Path.GetFileName).ToList();
             // Key and value are both the file name. Names in one folder are distinct, so no key
             // repeats.
-            var dict = foundFiles.ToDictionary(a => a, b => b);
-            return dict;
+            return foundFiles.ToDictionary(a => a, b => b);
         }
 
         /// <summary>

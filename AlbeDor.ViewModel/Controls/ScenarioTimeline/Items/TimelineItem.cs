@@ -100,8 +100,7 @@ public abstract class TimelineItem : ITimelineItem
         // Ticks are treated as milliseconds: 2350 becomes 2.35 seconds, which rounds to 2.4 for
         // display.
         var seconds = (Finish - Start) / 1000f;
-        var duration = Math.Round(seconds, _digitsCount);
-        return duration;
+        return Math.Round(seconds, _digitsCount);
     }
 
     protected abstract void UpdateDisplayString();
