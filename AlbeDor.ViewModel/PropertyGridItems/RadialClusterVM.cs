@@ -45,7 +45,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 // Out-of-range input is dropped silently, so the model keeps its old value and the
                 // editor shows it again on the next read.
-                if (value < 0 || value > MaxAxesValue)
+                if (value < MinAxesValue || value > MaxAxesValue)
                     return;
                 HistoryCommandBuilder.Current.OpenContainer();
                 // The other axis is read back through the rounded getter, so editing one axis also
@@ -63,7 +63,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             }
             set
             {
-                if (value < 0 || value > MaxAxesValue)
+                if (value < MinAxesValue || value > MaxAxesValue)
                     return;
                 HistoryCommandBuilder.Current.OpenContainer();
                 // Same as above: the big axis is passed rounded to two decimals, not the raw model
@@ -82,7 +82,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             set
             {
                 // Bounds are inclusive: 0 and 360 are both accepted.
-                if (value < 0 || value > MaxAngleValue)
+                if (value < MinAngleValue || value > MaxAngleValue)
                     return;
                 // The finally block closes the container even if the model throws, so the history
                 // builder is never left with an open container.
@@ -108,7 +108,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             }
             set
             {
-                if (value < 0 || value > MaxAngleValue)
+                if (value < MinAngleValue || value > MaxAngleValue)
                     return;
                 try
                 {

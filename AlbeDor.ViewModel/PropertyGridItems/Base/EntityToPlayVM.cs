@@ -105,7 +105,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
                 Minimum = 0,
                 Maximum = maxDuration,
                 TickFrequency = 0.1f,
-                Mask = $"{Helper.FormatGeneral}1",
+                Mask = $"{Helper.FormatGeneral}{_decimalDigits}",
                 Category = Res.General
             };
             var propFadeTime = new ControlDescription
@@ -116,7 +116,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
                 Minimum = 0,
                 Maximum = maxDuration,
                 TickFrequency = 0.1f,
-                Mask = $"{Helper.FormatGeneral}1",
+                Mask = $"{Helper.FormatGeneral}{_decimalDigits}",
                 Category = Res.General
             };
 
