@@ -135,7 +135,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             {
                 // Zero and negatives are dropped along with anything above one million, matching
                 // the editor's Minimum of 1 and Maximum of 1000000.
-                if (value <= 0 || value > 1000_000)
+                if (value <= 0 || value > LCBaseCluster.MaxCountOfInstance)
                     return;
                 // Unlike the axis and angle setters, this call is not wrapped in a history
                 // container.
@@ -242,7 +242,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                         Control = ControlEnum.TextEditorWithMask,
                         Mask = "g0",
                         Minimum = 1,
-                        Maximum = 1000000,
+                        Maximum = LCBaseCluster.MaxCountOfInstance,
                         Category = Resources.General,
                         IsEnabled = isEditable
                     }
