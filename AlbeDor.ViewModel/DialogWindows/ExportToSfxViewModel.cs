@@ -35,10 +35,10 @@ namespace AlbeDor.ViewModel.DialogWindows
         #region Private readonly structs
         
         /// <summary>
-        /// Lenght is the byte size used for copy progress; zero for entries that should not count
+        /// Length is the byte size used for copy progress; zero for entries that should not count
         /// toward it.
         /// </summary>
-        private readonly record struct FileToCopy(string From, string To, long Lenght);
+        private readonly record struct FileToCopy(string From, string To, long Length);
         
         #endregion
 
@@ -151,7 +151,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 Directory.CreateDirectory(directoryName);
                 if(File.Exists(item.From))
                     File.Copy(item.From, item.To, true);
-                progressPosition += item.Lenght;
+                progressPosition += item.Length;
             }
             return zip;
         }
@@ -172,7 +172,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         {
             replaceFrom ??= dir.FullName;
             replaceTo ??= _portableTmpPath;
-            long lenght = 0;
+            long length = 0;
             foreach (var file in dir.GetFiles(filesExtension, SearchOption.AllDirectories))
             {
                 if ((file.Attributes & FileAttributes.Directory) != 0) continue;
@@ -184,9 +184,9 @@ namespace AlbeDor.ViewModel.DialogWindows
                     var dirName = file.DirectoryName.Replace(replaceFrom, replaceTo);
                     files.Add(new FileToCopy(file.FullName, Path.Combine(dirName, file.Name), file.Length));
                 }
-                lenght +=file.Length;
+                length +=file.Length;
             }
-            return lenght;
+            return length;
         }
 
         public string PathToExport

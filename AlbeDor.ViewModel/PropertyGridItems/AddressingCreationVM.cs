@@ -299,10 +299,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// <summary>
         /// Read-only layout. Projection fields are disabled, and the end address is not listed.
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var standartPropertyArray = base.GetStandartPropertyColl();
-            standartPropertyArray.AddRange(new ControlDescription[]
+            var standardPropertyArray = base.GetStandardPropertyColl();
+            standardPropertyArray.AddRange(new ControlDescription[]
                 {
                     new ControlDescription
                     {
@@ -349,7 +349,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 });
             if (CreationParamType == CreationParams.ContinuousAddressing)
             {
-                standartPropertyArray.Add(new ControlDescription()
+                standardPropertyArray.Add(new ControlDescription()
                 {
                     PropertyName = nameof(StartDmxAddress),
                     DisplayName = Resources.StartDmxAddress,
@@ -362,7 +362,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             }
             else if(CreationParamType == CreationParams.MaxRowsPerUniverse)
             {
-                standartPropertyArray.Add(new ControlDescription()
+                standardPropertyArray.Add(new ControlDescription()
                 {
                     PropertyName = nameof(MaxRowsCountPerUniverse),
                     DisplayName = Resources.MaxRowsCountPerUniverse,
@@ -374,7 +374,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 });
 
             }
-            return standartPropertyArray;
+            return standardPropertyArray;
         }
         /// <summary>
         /// Rotation also swaps which model axis each property reads, so both are re-raised

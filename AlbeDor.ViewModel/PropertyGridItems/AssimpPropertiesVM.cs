@@ -142,7 +142,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// This list is built from scratch instead of extending the base list, so this panel shows
         /// none of the base rows.
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             var coll = new List<ControlDescription>();
             coll.AddRange(new ControlDescription[]

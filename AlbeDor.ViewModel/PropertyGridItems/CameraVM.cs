@@ -57,9 +57,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             base.Dispose();
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var coll = base.GetStandartPropertyColl();
+            var coll = base.GetStandardPropertyColl();
             coll.AddRange(new ControlDescription[]
             {
                 new ControlDescription

@@ -114,7 +114,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             Model.StepChanged -= Model_StepChanged;
             base.Dispose();
         }
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // Step, dimensions and reset can be edited only in the scene room and when the
             // cluster is visible and unlocked. This is evaluated each time the list is built.
@@ -124,7 +124,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             // The step descriptor is a shared instance, so its enabled state is set here before it
             // is added to the list again.
             _stepControlDescriptor.IsEnabled = stepEditable;
-            var coll = base.GetStandartPropertyColl();
+            var coll = base.GetStandardPropertyColl();
             coll.AddRange(new ControlDescription[]
             {
                 PivotControlDescription,

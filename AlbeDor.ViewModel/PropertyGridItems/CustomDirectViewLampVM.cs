@@ -58,9 +58,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
         /// </summary>
         public override string Flux => FluxValue.ToString("# ##0.##").Trim();
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            return base.GetStandartPropertyColl();
+            return base.GetStandardPropertyColl();
         }
     }
 }

@@ -373,9 +373,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             base.Dispose();
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var properties = base.GetStandartPropertyColl();
+            var properties = base.GetStandardPropertyColl();
             // Colour, light-on, dimming, shadow and influence-radius rows are editable only in the
             // scene room; in other rooms they are still listed but disabled.
             bool isEnabledColor = RoomManager.CurrentRoomType == Rooms.Scene;

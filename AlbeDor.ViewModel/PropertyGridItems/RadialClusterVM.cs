@@ -183,12 +183,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             return levelPropertyColl;
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // Editing is allowed only in the scene room and only while the cluster is visible
             // and unlocked; this is evaluated when the list is built, not on each edit.
             bool isEditable = RoomManager.CurrentRoomType == AlbeDor.Model.Rooms.Rooms.Scene && Model.IsVisible && !Model.IsLocked;
-            List<ControlDescription> baseClusterPropertyColl = base.GetStandartPropertyColl();
+            List<ControlDescription> baseClusterPropertyColl = base.GetStandardPropertyColl();
             baseClusterPropertyColl.AddRange(new ControlDescription[]
             {
                     PivotControlDescription,

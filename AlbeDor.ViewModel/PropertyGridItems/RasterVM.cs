@@ -126,9 +126,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             return list;
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var list = base.GetStandartPropertyColl();
+            var list = base.GetStandardPropertyColl();
             list.AddRange(new ControlDescription[]
             {
                 new ControlDescription()

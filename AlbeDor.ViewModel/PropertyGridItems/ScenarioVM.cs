@@ -26,9 +26,9 @@ public class ScenarioVM<T> : EntityToPlayWithRasterVM<T> where T : Scenario
     /// Swaps the base Name row for one that commits on lost focus and keeps it first in the list.
     /// If the base has no Name row, one is still added.
     /// </summary>
-    protected override List<ControlDescription> GetStandartPropertyColl()
+    protected override List<ControlDescription> GetStandardPropertyColl()
     {
-        var collection = base.GetStandartPropertyColl(); 
+        var collection = base.GetStandardPropertyColl(); 
         var nameCtrlDescription = collection.FirstOrDefault(x => x.PropertyName == nameof(Name));
 
         if (nameCtrlDescription != null)

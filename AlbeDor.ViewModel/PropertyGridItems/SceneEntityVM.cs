@@ -161,14 +161,14 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             return base.VisualAppearenceMap(type);
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // Scale editing requires a visible, unlocked entity in the scene room with no lamps
             // beneath it. The scale field and the normalize button share this one result.
             bool isScaleEnabled = IsScaleEnabled();
             bool isIlluminableEnabled = RoomManager.CurrentRoomType == Rooms.Scene;
 
-            List<ControlDescription> propertyGridControlDescriptionCollection = base.GetStandartPropertyColl();
+            List<ControlDescription> propertyGridControlDescriptionCollection = base.GetStandardPropertyColl();
             propertyGridControlDescriptionCollection.Add(new ControlDescription()
             {
                 PropertyName = nameof(UserScale),

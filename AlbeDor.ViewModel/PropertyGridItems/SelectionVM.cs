@@ -308,7 +308,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             switch (type)
             {
                 case VisualAppearenceTypes.Standart:
-                    return GetStandartPropertyColl();
+                    return GetStandardPropertyColl();
                 default:
                     return new List<ControlDescription>();
             }
@@ -325,7 +325,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             NotifyPropertyChanged(nameof(Orientation));
         }
 
-        private List<ControlDescription> GetStandartPropertyColl()
+        private List<ControlDescription> GetStandardPropertyColl()
         {
             // Position, orientation and the lamp and material edits are enabled only in the scene
             // room. Elsewhere they stay visible but read-only.

@@ -23,9 +23,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             set { }
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> baseProperties = base.GetStandartPropertyColl();
+            List<ControlDescription> baseProperties = base.GetStandardPropertyColl();
 
             baseProperties.AddRange(new[]
             {

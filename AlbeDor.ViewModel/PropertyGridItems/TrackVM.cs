@@ -45,9 +45,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             HistoryCommandBuilder.Current.ChangeTrackOpacity(Model, level); ;
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> baseProperties = base.GetStandartPropertyColl();
+            List<ControlDescription> baseProperties = base.GetStandardPropertyColl();
             // Slider from 0 to 1 in steps of 0.01, shown with two significant digits.
             ControlDescription opacity = new()
             {

@@ -46,9 +46,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             base.Dispose();
             Model.TransitionTypeChanged -= Model_TransitionTypeChanged;
         }
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var properties = base.GetStandartPropertyColl();
+            var properties = base.GetStandardPropertyColl();
             properties.AddRange(
                 [
                     new()

@@ -37,7 +37,7 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
         private const long PreviewInterval = 40L;
         private const int PreviewWidth = 200;
         private const int PreviewHeight = 200;
-        public const int SearchLenghtThreshold = 2;
+        public const int SearchLengthThreshold = 2;
         private readonly ITreeVMFactory _treeVMFactory;
         private readonly ScenarioManager _scenarioManager;
         private readonly IShaderManager _shaderManager;
@@ -204,7 +204,7 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
                 NotifyPropertyChanged(nameof(SearchString));
                 // Only searches longer than the threshold of 2 characters take effect. Such a
                 // search resets tag filters to "all" so matches are not hidden by a tag selection.
-                if (_searchString?.Length > SearchLenghtThreshold)
+                if (_searchString?.Length > SearchLengthThreshold)
                 {
                     TagsStandard.SelectTagAll();
                     TagsUsers.SelectTagAll();
@@ -277,7 +277,7 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
             if (obj is StandardShaderItemViewModel item)
             {
                 // A search overrides tags and favourites. Only the name match counts.
-                if (SearchString.Length > SearchLenghtThreshold)
+                if (SearchString.Length > SearchLengthThreshold)
                 {
                     return item.Name.Contains(SearchString, StringComparison.OrdinalIgnoreCase);
                 }
@@ -296,7 +296,7 @@ namespace AlbeDor.ViewModel.DialogWindows.ChangeEffect
         {
             if (obj is EffectItemViewModel item)
             {
-                if (SearchString.Length > SearchLenghtThreshold)
+                if (SearchString.Length > SearchLengthThreshold)
                 {
                     return item.Name.Contains(SearchString, StringComparison.OrdinalIgnoreCase);
                 }

@@ -64,7 +64,7 @@ public class AddressPortVM<T> : TreeVM<T> where T : LCAddressDevicePort
     set => SetDmxSize(value);
   }
 
-  protected override List<ControlDescription> GetStandartPropertyColl()
+  protected override List<ControlDescription> GetStandardPropertyColl()
   {
     return new List<ControlDescription>()
     {

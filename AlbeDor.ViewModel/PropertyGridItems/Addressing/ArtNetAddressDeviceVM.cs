@@ -23,9 +23,9 @@ public class ArtNetAddressDeviceVM<T>(T model) : TreeVM<T>(model) where T : LCAr
     get => Model.Protocol;
   }
 
-  protected override List<ControlDescription> GetStandartPropertyColl()
+  protected override List<ControlDescription> GetStandardPropertyColl()
   {
-    var list = base.GetStandartPropertyColl();
+    var list = base.GetStandardPropertyColl();
     list.Add(new ControlDescription
     {
       PropertyName = nameof(IpAddress),

@@ -9,8 +9,8 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Addressing;
 /// </summary>
 public class UniverseGroupVM<T>(T model) : TreeVM<T>(model) where T : LCAddressUniverseGroup
 {
-    protected override List<ControlDescription> GetStandartPropertyColl()
+    protected override List<ControlDescription> GetStandardPropertyColl()
     {
-        return base.GetStandartPropertyColl();
+        return base.GetStandardPropertyColl();
     }
 }

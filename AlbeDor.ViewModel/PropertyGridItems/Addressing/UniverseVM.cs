@@ -38,7 +38,7 @@ public class UniverseVM<T> : TreeVM<T> where T : LCAddressUniverse
   /// </summary>
   public DmxSizeTypes DmxSize => Model.DmxSize;
 
-  protected override List<ControlDescription> GetStandartPropertyColl()
+  protected override List<ControlDescription> GetStandardPropertyColl()
   {
     return new List<ControlDescription>
     {

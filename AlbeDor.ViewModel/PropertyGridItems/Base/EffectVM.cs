@@ -82,9 +82,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
 
         public string RasterName => Model.Raster?.DisplayName;
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> propertyColl = base.GetStandartPropertyColl();
+            List<ControlDescription> propertyColl = base.GetStandardPropertyColl();
 
             // Inserted at index 0 so the effect type shows first, ahead of the base properties.
             propertyColl.Insert(0, new ControlDescription()

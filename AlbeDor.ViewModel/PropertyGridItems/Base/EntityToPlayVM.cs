@@ -69,9 +69,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
             Model.DimmingLevelChanged -= DimmingLevelChanged;
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var propertyColl = base.GetStandartPropertyColl();
+            var propertyColl = base.GetStandardPropertyColl();
 
             propertyColl.Add(new ControlDescription
             {

@@ -79,9 +79,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
             _rasters.Clear();
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> propertyColl = base.GetStandartPropertyColl();
+            List<ControlDescription> propertyColl = base.GetStandardPropertyColl();
 
             bool rasterUsed = Model.UseParentRaster;
             propertyColl.AddRange(

@@ -145,7 +145,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
         {
             get
             {
-                // _referenceSystem is refreshed only in GetStandartPropertyColl. Until the
+                // _referenceSystem is refreshed only in GetStandardPropertyColl. Until the
                 // property list has been built, the field holds its default enum value.
                 switch (_referenceSystem)
                 {
@@ -301,9 +301,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
             base.Dispose();
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> properties = base.GetStandartPropertyColl();
+            List<ControlDescription> properties = base.GetStandardPropertyColl();
             // This is where the active frame is read. Position and Orientation getters and setters
             // depend on this assignment having run.
             _referenceSystem = RoomManager.CurrentRoom.RoomState.ReferenceSystem;

@@ -44,7 +44,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
       // it.
       return type switch
       {
-        VisualAppearenceTypes.Standart => GetStandartPropertyColl(),
+        VisualAppearenceTypes.Standart => GetStandardPropertyColl(),
         VisualAppearenceTypes.Attach => GetAttachPropertyColl(),
         VisualAppearenceTypes.Adding => GetAddingPropertyColl(),
         VisualAppearenceTypes.EffectDialog => GetDialogPropertyColl(),
@@ -63,7 +63,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
     {
       return new List<ControlDescription>();
     }
-    protected virtual List<ControlDescription> GetStandartPropertyColl()
+    protected virtual List<ControlDescription> GetStandardPropertyColl()
     {
       return new List<ControlDescription>()
       {

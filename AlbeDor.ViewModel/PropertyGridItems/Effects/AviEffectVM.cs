@@ -141,12 +141,12 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
 
         public string VideoResolution => $"{Model.VideoWidth}x{Model.VideoHeight}";
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // Film parameters must match the model's file before the slider limits below are
             // computed from them.
             UpdateFilmParams();
-            var listResult = base.GetStandartPropertyColl();
+            var listResult = base.GetStandardPropertyColl();
 
             listResult.Add(new()
             {

@@ -52,9 +52,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
             set => SetCyclicFadeTime(value);
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var listResult = base.GetStandartPropertyColl();
+            var listResult = base.GetStandardPropertyColl();
             var lstOwnProps = GetOwnPropertyColl();
             listResult.AddRange(lstOwnProps);
             return listResult;

@@ -130,13 +130,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
         /// <summary>
         /// The standard grid is the base cyclic-effect rows followed by this effect's own rows.
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // This sets the enabled state on the live CompColor wrapper as well as on the row
             // description. That keeps the popup consistent with IsRandomColor each time the grid
             // is rebuilt.
             _compColor.IsEnabled = !IsRandomColor;
-            var propertyCollection = base.GetStandartPropertyColl();
+            var propertyCollection = base.GetStandardPropertyColl();
             propertyCollection.AddRange(GetOwnPropertyColl());
             return propertyCollection;
         }

@@ -99,9 +99,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
             }
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            List<ControlDescription> list = base.GetStandartPropertyColl();
+            List<ControlDescription> list = base.GetStandardPropertyColl();
             list.AddRange(GetOwnPropertyColl());
 
             return list;

@@ -67,14 +67,14 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
             _compColor.ColorChanged -= CompColor_ColorChanged;
         }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // The fill colour editor is disabled while the random colour option is on. This value
             // is evaluated only when the standard list is rebuilt, which is why
             // OnIsRandomColorChanged refreshes the grid.
             CompColor.IsEnabled = !IsRandomColor;
 
-            var list = base.GetStandartPropertyColl();
+            var list = base.GetStandardPropertyColl();
             list.AddRange(GetOwnPropertyColl());
 
             return list;

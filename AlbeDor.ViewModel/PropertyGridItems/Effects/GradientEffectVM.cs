@@ -126,9 +126,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Effects
         /// Both the standard grid and the dialog grid append the same gradient rows after the rows
         /// of the base effect.
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var result = base.GetStandartPropertyColl();
+            var result = base.GetStandardPropertyColl();
             result.AddRange(GetOwnPropertyColl());
             return result;
         }

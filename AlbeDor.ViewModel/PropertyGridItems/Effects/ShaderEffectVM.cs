@@ -101,9 +101,9 @@ public class ShaderEffectVM<T> : Base.EffectVM<T> where T : ShaderEffect
     /// Canvas size and offset are disabled while FitToRaster is on. IsEnabled is read here when the
     /// list is built, so a toggle needs DoRefresh to rebuild it.
     /// </summary>
-    protected override List<Utils.ControlDescription> GetStandartPropertyColl()
+    protected override List<Utils.ControlDescription> GetStandardPropertyColl()
     {
-        var list = base.GetStandartPropertyColl();
+        var list = base.GetStandardPropertyColl();
         
         // General
         list.Add(new Utils.ControlDescription()

@@ -115,9 +115,9 @@ public class StarsEffectVM<T> : Base.EffectVM<T> where T : Stars
         }
 
     }
-    protected override List<ControlDescription> GetStandartPropertyColl()
+    protected override List<ControlDescription> GetStandardPropertyColl()
     {
-        var list = base.GetStandartPropertyColl();
+        var list = base.GetStandardPropertyColl();
         list.AddRange(GetOwnPropertyColl());
         return list;
     }

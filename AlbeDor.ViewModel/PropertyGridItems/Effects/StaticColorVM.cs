@@ -42,8 +42,8 @@ public class StaticColorVM<T> : EffectVM<T> where T : StaticColor {
         _background.ColorChanged -= Background_ColorChanged;
     }
     
-    protected override List<ControlDescription> GetStandartPropertyColl() {
-        var propertyColl = base.GetStandartPropertyColl();
+    protected override List<ControlDescription> GetStandardPropertyColl() {
+        var propertyColl = base.GetStandardPropertyColl();
         propertyColl.AddRange(GetOwnPropertyColl());
             
         return propertyColl;

@@ -65,8 +65,8 @@ public class TextureEffectVM<T> : BaseMediaEffectVM<T> where T : Texture {
         base.Dispose();
     }
     
-    protected override List<ControlDescription> GetStandartPropertyColl() {
-        var propertyColl = base.GetStandartPropertyColl();
+    protected override List<ControlDescription> GetStandardPropertyColl() {
+        var propertyColl = base.GetStandardPropertyColl();
         // Canvas size is shown read-only.
         propertyColl.Add(new ControlDescription {
             PropertyName = nameof(CanvasSize),

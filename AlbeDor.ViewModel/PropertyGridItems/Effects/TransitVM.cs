@@ -79,8 +79,8 @@ public class TransitVM<T> : EffectVM<T> where T : Transit {
         base.Dispose();
     }
     
-    protected override List<ControlDescription> GetStandartPropertyColl() {
-        var propertyColl = base.GetStandartPropertyColl();
+    protected override List<ControlDescription> GetStandardPropertyColl() {
+        var propertyColl = base.GetStandardPropertyColl();
         propertyColl.AddRange(GetOwnPropertyColl());
             
         return propertyColl;

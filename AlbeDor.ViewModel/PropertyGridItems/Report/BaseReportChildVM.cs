@@ -12,7 +12,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
     public class BaseReportChildVM<T> : Base.TreeVM<T> where T : LCBaseReportChild
     {
         public BaseReportChildVM(T model) : base(model) { }
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             return new List<ControlDescription>
             {
@@ -29,11 +29,11 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         /// <summary>
         /// Attached properties reuse the standard list, so a subclass overriding
-        /// GetStandartPropertyColl changes both.
+        /// GetStandardPropertyColl changes both.
         /// </summary>
         protected override List<ControlDescription> GetAttachPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
     }
 }

@@ -7,5 +7,5 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report;
 /// </summary>
 public interface IReportVisualizationPageVM<out T>
 {
-    List<ControlDescription> GetStandartPropertyColl();
+    List<ControlDescription> GetStandardPropertyColl();
 }

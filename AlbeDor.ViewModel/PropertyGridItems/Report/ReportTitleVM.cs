@@ -26,9 +26,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         public string ProjectInfoButton => Resources.Menu_ProjectInfo;
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
-            var coll = base.GetStandartPropertyColl();
+            var coll = base.GetStandardPropertyColl();
 
             coll.Add(new()
             {

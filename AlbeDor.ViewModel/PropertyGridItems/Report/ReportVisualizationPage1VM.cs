@@ -50,7 +50,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         public VisualizationPreviewViewModel PreviewViewModel { get; }
 
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // General properties come first, so on the two-image page both images are listed
             // before the single preview at the end.
@@ -71,7 +71,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// </summary>
         protected virtual List<ControlDescription> GetGeneralPropertyColl()
         {
-            var properties = base.GetStandartPropertyColl();
+            var properties = base.GetStandardPropertyColl();
 
             properties.Add(new()
             {
@@ -95,7 +95,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         protected override List<ControlDescription> GetAttachPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
         /// <summary>
         /// async void because it is called as a button action. The file name is written once the

@@ -71,7 +71,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         protected override List<ControlDescription> GetAttachPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
         /// <summary>
         /// Same pattern as the first image, with the result written to the second file name.

@@ -69,7 +69,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
 
         protected override List<ControlDescription> GetAttachPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// <summary>
         /// Стандартные свойства
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             return new List<ControlDescription>()
             {
@@ -99,14 +99,14 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
             };
         }
 
-        List<ControlDescription> IReportVisualizationPageVM<T>.GetStandartPropertyColl()
+        List<ControlDescription> IReportVisualizationPageVM<T>.GetStandardPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
 
         protected override List<ControlDescription> GetAttachPropertyColl()
         {
-            return GetStandartPropertyColl();
+            return GetStandardPropertyColl();
         }
 
         internal async Task<string> SelectFile()

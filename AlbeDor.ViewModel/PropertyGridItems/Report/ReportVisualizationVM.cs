@@ -129,7 +129,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         public string NewImageTitle2
         {
             // Image 2 accessors assume a LCReportVisualizationPage2. The grid lists them only when
-            // the page is one (see GetStandartPropertyColl).
+            // the page is one (see GetStandardPropertyColl).
             get => (_visualizationPageForAdd as LCReportVisualizationPage2).ImageTitle2;
             set
             {
@@ -214,7 +214,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// Rows for images 2 and 3 are appended only when the current page type supports them. The
         /// preview row always comes last.
         /// </summary>
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             var collection = new List<ControlDescription>
             {
@@ -260,7 +260,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Report
         /// <summary>
         /// Attached and standard views show the same rows.
         /// </summary>
-        protected override List<ControlDescription> GetAttachPropertyColl() => GetStandartPropertyColl();
+        protected override List<ControlDescription> GetAttachPropertyColl() => GetStandardPropertyColl();
 
         #region Methods
 

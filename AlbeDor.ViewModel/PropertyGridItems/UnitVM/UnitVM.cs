@@ -78,13 +78,13 @@ namespace AlbeDor.ViewModel.PropertyGridItems.UnitVM
             base.Dispose();
             Model.TracksChanged -= Model_TracksChanged;
         }
-        protected override List<ControlDescription> GetStandartPropertyColl()
+        protected override List<ControlDescription> GetStandardPropertyColl()
         {
             // Rebuilt on every call so the items match the current tracks. Model_TracksChanged
             // reads this list.
             _mixing = GetMixingItems();
 
-            var baseProperties = base.GetStandartPropertyColl();
+            var baseProperties = base.GetStandardPropertyColl();
             var durationIndex = baseProperties.FindIndex(a => a.PropertyName == nameof(Duration));
             if (durationIndex >= 0)
             {
