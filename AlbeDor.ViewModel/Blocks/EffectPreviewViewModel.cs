@@ -165,9 +165,9 @@ public class EffectPreviewViewModel : BlockVM, IDisposable {
             if (prevRaster != null) {
                 // Names are compared, not references, because the items are rebuilt each time; for
                 // example "Fire" stays selected when it is still present.
-                var r = PreviewRasters.Find(a => a.Name == prevRaster.Name, f => f);
-                if (r != null) {
-                    SelectedRaster = r;
+                var matchingRaster = PreviewRasters.Find(a => a.Name == prevRaster.Name, f => f);
+                if (matchingRaster != null) {
+                    SelectedRaster = matchingRaster;
                 } else {
                     SelectedRaster = null;
                 }

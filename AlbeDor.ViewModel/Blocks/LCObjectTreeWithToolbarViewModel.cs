@@ -259,16 +259,16 @@ namespace AlbeDor.ViewModel.Blocks
                 // selection is left unchanged, and the finally block still re-enables reacting.
                 var serviceDict = lcObjects.ToDictionary(x => x.Id);
 
-                var tmpColl = new BindingList<EntityTreeItem>();
+                var matchedItems = new BindingList<EntityTreeItem>();
                 foreach (var item in TreeViewModel.ItemsSource)
                 {
                     if (serviceDict.ContainsKey(item.Id))
                     {
-                        tmpColl.Add(item);
+                        matchedItems.Add(item);
                     }
                 }
 
-                TreeViewModel.SelectedItems = tmpColl;
+                TreeViewModel.SelectedItems = matchedItems;
                 // The view scrolls to the first matched item. When nothing matches, FirstOrDefault
                 // gives null.
                 TreeViewModel.ScrollToItem = TreeViewModel.SelectedItems.FirstOrDefault();

@@ -677,9 +677,9 @@ namespace AlbeDor.ViewModel.Blocks
             // but it doesn't notify the property change.
             // To notify the property change, set Raster to null and then to the New Raster value.
 
-            var r = Raster;
+            var raster = Raster;
             Raster = null;
-            Raster = r;
+            Raster = raster;
 
             NotifyPropertyChanged(nameof(Raster));
         }

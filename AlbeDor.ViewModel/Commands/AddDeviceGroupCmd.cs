@@ -18,10 +18,10 @@ namespace AlbeDor.ViewModel.Commands
 
         public override void Execute(object parameter)
         {
-            var obj = parameter as LCAddressDeviceGroup;
+            var parentGroup = parameter as LCAddressDeviceGroup;
             // Nests the group under a selected group, otherwise under parent 0; any other selected
             // object is ignored.
-            int parent = obj != null ? obj.Id : 0;
+            int parent = parentGroup != null ? parentGroup.Id : 0;
 
             var newAddressObject = new LCAddressDeviceGroup(parent) { Id = _addressingManager.GetNewCurrentId() };
             // The name is made unique among the siblings under the same parent.

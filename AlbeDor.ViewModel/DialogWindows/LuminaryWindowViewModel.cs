@@ -207,7 +207,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         private void DoAttach()
         {
             // Attach Object To Point
-            LCLamp obj;
+            LCLamp lamp;
             // Each call toggles state. The first click attaches the selected lamp to the 3D view,
             // and the second detaches it and moves it back to the computed position with identity
             // orientation. The detach branch only runs after an attach, so the lamp is guaranteed
@@ -221,22 +221,22 @@ namespace AlbeDor.ViewModel.DialogWindows
                     return;
                 }
 
-                obj = _selectedSubject.SaveLoadObjects.OfType<LCLamp>().FirstOrDefault();
-                Model3DVM.Lamp = obj;
+                lamp = _selectedSubject.SaveLoadObjects.OfType<LCLamp>().FirstOrDefault();
+                Model3DVM.Lamp = lamp;
             }
             else
             {
-                obj = Model3DVM.Lamp;
+                lamp = Model3DVM.Lamp;
                 Model3DVM.Lamp = null;
 
-                Pivot pivot = obj.PivotPoint;
-                pivot.Position = CalculatePosition(obj.GetBoundingBox());
+                Pivot pivot = lamp.PivotPoint;
+                pivot.Position = CalculatePosition(lamp.GetBoundingBox());
                 // The pivot's position and orientation must be set before GetTransforms is called,
                 // because TransformPivots applies the transforms captured in the dictionary.
-                obj.PivotPoint.Orientation = Quaternion.Identity;
+                lamp.PivotPoint.Orientation = Quaternion.Identity;
                 var dictionary = new Dictionary<LCSceneObject, Transforms>
                 {
-                    { obj, obj.GetTransforms() }
+                    { lamp, lamp.GetTransforms() }
                 };
 
                 _logicalTree.TransformPivots(dictionary);

@@ -19,7 +19,7 @@ namespace AlbeDor.ViewModel.MenuVM
         {
             Style = ComboStyle.Iconable;
             _state = state;
-            var lst = new List<ComboEnumItemVM>
+            var items = new List<ComboEnumItemVM>
             {
                 new ComboEnumItemVM(LightZoneVisibility.Hide, true)
                 {
@@ -31,10 +31,10 @@ namespace AlbeDor.ViewModel.MenuVM
                 },
             };
 
-            ItemsSource = new ObservableCollection<object>(lst);
+            ItemsSource = new ObservableCollection<object>(items);
             // Sets the backing field directly so construction neither writes to the state nor
             // raises change notifications; stays null if the state holds a value not in the list.
-            _selectItem = lst.FirstOrDefault(a => (LightZoneVisibility)a.Value == state.LightZoneVisibility);
+            _selectItem = items.FirstOrDefault(a => (LightZoneVisibility)a.Value == state.LightZoneVisibility);
         }
 
         public override object SelectItem

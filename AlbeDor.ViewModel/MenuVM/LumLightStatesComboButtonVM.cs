@@ -28,7 +28,7 @@ namespace AlbeDor.ViewModel.MenuVM
             _roomManager = roomManager;
             _selection = selection;
 
-            var lst = new ObservableCollection<object>
+            var items = new ObservableCollection<object>
             {
                 _lumLightOnComboItem, 
                 _lumLightOffComboItem, 
@@ -36,7 +36,7 @@ namespace AlbeDor.ViewModel.MenuVM
             };
             
             Style = ComboStyle.Iconable;
-            ItemsSource = lst;
+            ItemsSource = items;
             _roomManager.LightOnOffChanged += RoomManagerLightOnOffChanged;
             _roomManager.LightSelectedChanged += RoomManagerLightSelectedChanged;
             RoomManagerLightSelectedChanged();

@@ -25,11 +25,11 @@ namespace AlbeDor.ViewModel.MenuVM
         {
             _update = true;
             _state = state;
-            var lst = Helper.GetEnumValues<ReferenceSystems>().Select(a => new ComboEnumItemVM(a, true)).ToList();
+            var items = Helper.GetEnumValues<ReferenceSystems>().Select(a => new ComboEnumItemVM(a, true)).ToList();
 
-            ItemsSource = new ObservableCollection<object>(lst);
+            ItemsSource = new ObservableCollection<object>(items);
             // Backing field set directly so construction records no history entry.
-            _selectItem = lst.FirstOrDefault(a => (ReferenceSystems)a.Value == _state.ReferenceSystem);
+            _selectItem = items.FirstOrDefault(a => (ReferenceSystems)a.Value == _state.ReferenceSystem);
             _state.ReferenceSystemChanged += OnReferenceSystemChanged;
         }
 
