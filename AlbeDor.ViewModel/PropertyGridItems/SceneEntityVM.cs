@@ -59,7 +59,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             // The stored OriginalScale.X is divided by the factor for the current units and
             // rounded to three decimals. For example, OriginalScale.X = 0.0254 with a factor of
             // 0.0254 shows 1.
-            get { return (float)Math.Round(Model.OriginalScale.X / AlbeDor.Model.Helper.UnitsToDouble[Model.MeasurementUnits], 3); }
+            get { return (float)Math.Round(Model.OriginalScale.X / AlbeDor.Model.Helper.UnitsToDouble[Model.MeasurementUnits], ScaleRoundDigits); }
             set
             {
                 // The lower clamp of 0.001 matches the three decimals shown by the getter and
