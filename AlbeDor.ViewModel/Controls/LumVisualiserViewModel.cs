@@ -29,17 +29,17 @@ namespace AlbeDor.ViewModel.Controls
         }
 
         /// <summary>
-        /// c is the candela table indexed by the azimuthal and polar angles; mc is its maximum,
-        /// kept separately for scaling.
+        /// candels is the candela table indexed by the azimuthal and polar angles; maxCandels is its
+        /// maximum, kept separately for scaling.
         /// </summary>
-        public LumVisualiserViewModel(float[] aa, float[] pa, float[,] c, float mc, float f, float p,double rotation)
+        public LumVisualiserViewModel(float[] azimutAngles, float[] polarAngles, float[,] candels, float maxCandels, float flux, float power,double rotation)
         {
-            AzimutAngles = aa;
-            PolarAngles = pa;
-            Candels = c;
-            MaxCandels = mc;
-            Flux = f;
-            Power = p;
+            AzimutAngles = azimutAngles;
+            PolarAngles = polarAngles;
+            Candels = candels;
+            MaxCandels = maxCandels;
+            Flux = flux;
+            Power = power;
             Rotation = rotation;
             // With no azimuthal angles the current angle stays 0 and the setter is not run, so
             // AngleChanged is not raised during construction.

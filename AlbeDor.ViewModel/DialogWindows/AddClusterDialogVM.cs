@@ -579,9 +579,9 @@ namespace AlbeDor.ViewModel.DialogWindows
         /// Reflects an angle in radians about ±π/2; for example 0.5 becomes π − 0.5, about 2.64,
         /// and −0.5 becomes about −2.64. Zero stays zero because Math.Sign returns 0 for it.
         /// </summary>
-        private static float MirrorAxis(float aa)
+        private static float MirrorAxis(float angle)
         {
-            return (float)(Math.Sign(aa) * (Math.PI - Math.Abs(aa)));
+            return (float)(Math.Sign(angle) * (Math.PI - Math.Abs(angle)));
         }
 
         #endregion

@@ -269,7 +269,7 @@ namespace AlbeDor.ViewModel.DialogWindows
         /// The previous entity view model is disposed before a new one is requested, so only one is
         /// alive at a time.
         /// </summary>
-        private void PropertyGridSetData(LCSceneEntity obj, VisualAppearenceTypes str, DrawingDataInfo drawingDataInfo)
+        private void PropertyGridSetData(LCSceneEntity obj, VisualAppearenceTypes appearanceType, DrawingDataInfo drawingDataInfo)
         {
             if (_subjVM != null)
             {
@@ -288,7 +288,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 objectVm.TexturesCount = drawingDataInfo.TexturesCount;
             }
 
-            PropertyGridVM.SetSelection(visualAppearence, str);
+            PropertyGridVM.SetSelection(visualAppearence, appearanceType);
             // _subjVM is kept only for a real object, so Dispose never releases the view model of
             // an empty selection.
             _subjVM = obj == null ? null : PropertyGridVM.GetObjectVM() as SceneEntityVM<LCSceneEntity>;

@@ -42,8 +42,8 @@ namespace AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories
             }
 
             // Copied because clearing SelectedItem below can change the live selection.
-            var selecteds = Repository.SelectedItems.ToList();
-            foreach (var selected in selecteds)
+            var selectedItems = Repository.SelectedItems.ToList();
+            foreach (var selected in selectedItems)
             {
                 Repository.SelectedItem = null;
                 foreach (var recentItem in _applicationSettings.RecentLuminaries.Value)

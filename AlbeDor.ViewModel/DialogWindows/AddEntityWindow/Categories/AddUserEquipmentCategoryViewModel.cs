@@ -56,8 +56,8 @@ namespace AlbeDor.ViewModel.DialogWindows.AddEntityWindow.Categories
             }
 
             // Copied so the deletions cannot alter the collection being enumerated.
-            var selecteds = Repository.SelectedItems.ToList();
-            foreach (var selected in selecteds)
+            var selectedItems = Repository.SelectedItems.ToList();
+            foreach (var selected in selectedItems)
             {
                 LCApplication.Instance.UserRepositoryManager.DeleteRepositoryItem(selected.Model);
             }
