@@ -443,14 +443,14 @@ namespace AlbeDor.ViewModel.DialogWindows
 
             // An axis gets 2 instances only when its step exceeds the minimum step, for example
             // step (3,1,1) with min (1,1,1) gives dimension (2,1,1). Otherwise it stays at 1.
-            var d = new Vector3
+            var dimension = new Vector3
             {
                 X = (step.X > minStep.X) ? 2 : 1,
                 Y = (step.Y > minStep.Y) ? 2 : 1,
                 Z = (step.Z > minStep.Z) ? 2 : 1
             };
 
-            CartesianCluster.Dimension = d;
+            CartesianCluster.Dimension = dimension;
             // Both semi-axes start at minStep.X, so the initial ellipse is a circle.
             RadialCluster = new RadialClusterParams {Count = 10, SemiAxis1 = minStep.X, SemiAxis2 = minStep.X};
 

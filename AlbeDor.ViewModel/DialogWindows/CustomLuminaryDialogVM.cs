@@ -516,8 +516,8 @@ namespace AlbeDor.ViewModel.DialogWindows
 
         private LCLamp GetCustomLamp(LCSceneEntity lampSceneEntity)
         {
-            var t = lampSceneEntity.GetGlobalTransforms();
-            var customLamp = new LCLamp(lampSceneEntity) { PivotPoint = { Position = t.Position, Orientation = t.Orientation }, OriginalScale = t.Scale, UserScale = Vector3.One };
+            var globalTransforms = lampSceneEntity.GetGlobalTransforms();
+            var customLamp = new LCLamp(lampSceneEntity) { PivotPoint = { Position = globalTransforms.Position, Orientation = globalTransforms.Orientation }, OriginalScale = globalTransforms.Scale, UserScale = Vector3.One };
             customLamp.Children.ForEach(x => x.Parent = customLamp);
             customLamp.IsAlwaysFixed = false;
             // New fixtures start with one logical pixel, three colour channels, matte glass and

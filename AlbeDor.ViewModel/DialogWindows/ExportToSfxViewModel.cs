@@ -366,7 +366,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                 CurrentProgress = value.ProgressPercentage;
                 CurrentProgressTxt = Resources.Sfx_Ziping ?? "";
             });
-            var p = new Process
+            var process = new Process
             {
                 StartInfo =
                 {
@@ -377,7 +377,7 @@ namespace AlbeDor.ViewModel.DialogWindows
                     CreateNoWindow = true
                 }
             };
-            p.OutputDataReceived += (_, e) =>
+            process.OutputDataReceived += (_, e) =>
             {
                 if (e.Data == null) return;
                 var split = e.Data.Trim().Split(' ');
@@ -387,18 +387,18 @@ namespace AlbeDor.ViewModel.DialogWindows
             };
             try
             {
-                p.Start();
-                p.BeginOutputReadLine();
-                await p.WaitForExitAsync(_cts.Token);
+                process.Start();
+                process.BeginOutputReadLine();
+                await process.WaitForExitAsync(_cts.Token);
             }
             catch (OperationCanceledException)
             {
                 // On cancel the process is killed and awaited so ExitCode can be read; that code
                 // is then returned as the result.
-                p.Kill();
-                await p.WaitForExitAsync();
+                process.Kill();
+                await process.WaitForExitAsync();
             }
-            return p.ExitCode;
+            return process.ExitCode;
         }
         
         private void DoSelectFolder()

@@ -58,8 +58,8 @@ namespace AlbeDor.ViewModel.Blocks.Components
         public override void OnControlsEvent(InputEvent ie)
         {
             // The converted keyboard event is not used further.
-            var t = new InputEventsArgs();
-            t.FromKeyboard(ie);
+            var keyboardArgs = new InputEventsArgs();
+            keyboardArgs.FromKeyboard(ie);
         }
 
         private void SelectionFrameOnChanged(object sender, Engine3D.VCL.Selection.FrameChangedEventArgs e)

@@ -53,10 +53,10 @@ internal class FactoryScenarioTreeItem
             // Fallback for derived types: the first registered key the entity's type inherits from
             // is used, so the result follows the dictionary's enumeration order if several keys
             // match.
-            var cc = _dictionary.Keys.FirstOrDefault(t => type.IsSubclassOf(t));
-            if (cc != null)
+            var baseType = _dictionary.Keys.FirstOrDefault(t => type.IsSubclassOf(t));
+            if (baseType != null)
             {
-                output = _dictionary[cc](entity);
+                output = _dictionary[baseType](entity);
             }
         }
 

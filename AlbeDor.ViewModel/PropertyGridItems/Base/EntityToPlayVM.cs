@@ -185,14 +185,14 @@ namespace AlbeDor.ViewModel.PropertyGridItems.Base
             // Truncates to whole 100 ms and sets a floor of 100 ms. For example, 2.37 s gives
             // 2370, then 2300; 0.05 s gives 100. The float-to-long cast may lose precision for
             // very large values.
-            long l = (long)(value * 1000f);
-            l -= l % 100;
-            l = Math.Max(l, 100);
+            long duration = (long)(value * 1000f);
+            duration -= duration % 100;
+            duration = Math.Max(duration, 100);
 
             // Equal durations record no history command.
-            if (Math.Abs(l - Model.TotalTicks) > 0)
+            if (Math.Abs(duration - Model.TotalTicks) > 0)
             {
-                SetDuration(l);
+                SetDuration(duration);
             }
         }
 
