@@ -6,7 +6,7 @@ namespace AlbeDor.CommonEntities.Settings
     /// <summary>
     /// A group of parameters saved together as one XML document: a Root element with one child per
     /// parameter, named by its PropertyName. Location tells the settings service where the file
-    /// goes. After SubscriptionСhanges any parameter change marks the group changed and raises
+    /// goes. After SubscriptionChanges any parameter change marks the group changed and raises
     /// SettingChanged.
     /// </summary>
     public abstract class BaseSetting : IDisposable
@@ -28,7 +28,7 @@ namespace AlbeDor.CommonEntities.Settings
         {
         }
 
-        protected void SubscriptionСhanges()
+        protected void SubscriptionChanges()
         {
             foreach (var param in List)
                 param.Changed += OnChange;

@@ -30,7 +30,7 @@ namespace AlbeDor.CommonEntities.Settings
 			// one.
 			ToDefault();
 			// Runs after ToDefault, so the default values are already set when subscribing.
-			SubscriptionСhanges();
+			SubscriptionChanges();
 		}
 
 		public const string Name = "ConverterSettings";

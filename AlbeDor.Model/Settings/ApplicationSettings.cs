@@ -118,7 +118,7 @@ public class ApplicationSettings : BaseSetting
             // ToDefault must run after every param exists, because it assigns to each one and a
             // null param would throw NullReferenceException.
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
     }
 
     #region Declaration

@@ -40,7 +40,7 @@ public class ModbusSettings : BaseSetting
             CoilPerGroup,
         });
         ToDefault();
-        SubscriptionСhanges();
+        SubscriptionChanges();
     }
     
     public BoolParam Enabled { get; }

@@ -28,7 +28,7 @@ public class RESTSettings : BaseSetting
             Port,
         });
         ToDefault();
-        SubscriptionСhanges();
+        SubscriptionChanges();
     }
     
     public BoolParam Enabled { get; }

@@ -25,7 +25,7 @@ public class SchedulerSettings : BaseSetting
             ScheduleFiles,
         });
         ToDefault();
-        SubscriptionСhanges();
+        SubscriptionChanges();
     }
 
     public BoolParam Started { get; }

@@ -24,7 +24,7 @@ public class VideoMakerSettings : BaseSetting
             Fps
         });
         ToDefault();
-        SubscriptionСhanges();
+        SubscriptionChanges();
     }
     
     public EnumParam Resolution { get; }

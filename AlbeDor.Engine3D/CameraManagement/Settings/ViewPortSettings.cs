@@ -30,7 +30,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
                 CameraType
             });
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         public Vector3Param CameraFrom { get; }

@@ -26,7 +26,7 @@ namespace AlbeDor.Engine3D.CameraManagement.Settings
             Location = SettingsLocation.Application;
             Layouts = InitLayouts();
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         /// <summary>

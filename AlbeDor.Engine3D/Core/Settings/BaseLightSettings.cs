@@ -76,7 +76,7 @@ namespace AlbeDor.Engine3D.Core.Settings
             // Defaults have to be assigned before the change subscription starts, otherwise
             // setting these initial values would be reported as user edits.
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         public IntParam TotalIntensity { get; }

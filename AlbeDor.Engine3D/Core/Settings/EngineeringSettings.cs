@@ -38,7 +38,7 @@ namespace AlbeDor.Engine3D.Core.Settings
             });
 
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         public FloatParam MinimumLodDistance { get; }

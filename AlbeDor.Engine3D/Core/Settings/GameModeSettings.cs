@@ -31,7 +31,7 @@ public class GameModeSettings : BaseSetting
             
         ToDefault();
         // Subscribes after defaults are set, so setting them does not count as a user change.
-        SubscriptionСhanges();
+        SubscriptionChanges();
     }
 
     public IntParam Speed { get; }

@@ -94,7 +94,7 @@ namespace AlbeDor.Engine3D.Core.Settings
 
             ToDefault();
 
-			SubscriptionСhanges();
+			SubscriptionChanges();
 		}
 
 

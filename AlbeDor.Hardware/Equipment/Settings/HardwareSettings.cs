@@ -23,10 +23,10 @@ namespace AlbeDor.Hardware.Equipment.Settings
                 IpAddress
             });
 
-            // Sets the defaults before SubscriptionСhanges, so filling them in does not raise
+            // Sets the defaults before SubscriptionChanges, so filling them in does not raise
             // change events.
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         public BoolParam UseFrameSync { get;  }
@@ -68,7 +68,7 @@ namespace AlbeDor.Hardware.Equipment.Settings
             });
 
             ToDefault();
-            SubscriptionСhanges();
+            SubscriptionChanges();
         }
 
         public BoolParam UseSystemPolling { get;  }
