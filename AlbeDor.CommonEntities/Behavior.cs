@@ -7,7 +7,7 @@ namespace AlbeDor.CommonEntities
     /// </summary>
     public class Behavior
     {
-        public Light ShowArtificalLights { get; set; }
+        public Light ShowArtificialLights { get; set; }
         public AmbientAndDirectionalLight ShowAmbientLights { get; set; }
         public ViewportsLayoutType ViewportsLayoutType { get; set; }
         public bool Primary3DGridVisible { get; set; } = true;

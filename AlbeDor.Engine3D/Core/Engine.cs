@@ -856,7 +856,7 @@ namespace AlbeDor.Engine3D.Core
 
 		public void SetEngineBehaviors(Behavior behavior)
 		{
-			UpdateLightsOnSetting(behavior.ShowArtificalLights);
+			UpdateLightsOnSetting(behavior.ShowArtificialLights);
 			UpdateUseVoxelsSetting(_engineConfiguration.UseVoxels);
 			UpdateAmbientAndDirectionalLightOnSetting(behavior.ShowAmbientLights);
 			UpdatePrimaryGridSetting(behavior.Primary3DGridVisible);
@@ -1046,12 +1046,12 @@ namespace AlbeDor.Engine3D.Core
 			_renderer?.SetLampsOn(newLightsOnSetting == Light.On);
 			// Shadows are recomputed only on an Off to On change, which is why the behaviour field
 			// is updated last.
-			if (_engineBehavior.ShowArtificalLights == Light.Off && newLightsOnSetting == Light.On)
+			if (_engineBehavior.ShowArtificialLights == Light.Off && newLightsOnSetting == Light.On)
 			{
 				_lightManager?.UpdateShadows();
 			}
 
-			_engineBehavior.ShowArtificalLights = newLightsOnSetting;
+			_engineBehavior.ShowArtificialLights = newLightsOnSetting;
 		}
 
 		private void UpdateUseVoxelsSetting(bool useVoxels)

@@ -167,7 +167,7 @@ namespace AlbeDor.Model.LT {
 										 AmbientAndDirectionalLight ambientAndDirectionalLight) {
 			var behavior = new Behavior() {
 				Primary3DGridVisible = primary3DGridVisible,
-				ShowArtificalLights = lightOnOff,
+				ShowArtificialLights = lightOnOff,
 				ViewportsLayoutType = viewportsLayoutType,
 				ShowAmbientLights = ambientAndDirectionalLight
 			};
