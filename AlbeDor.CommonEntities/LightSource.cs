@@ -32,7 +32,7 @@ namespace AlbeDor.CommonEntities
             PixelCount = pixelCount;
             // Must run after LightForm, LuminaryBounds and PixelCount are assigned, and uses the
             // base Transform, which the base constructor has already set.
-            CalculateDimmentions();
+            CalculateDimensions();
             MaxInfluenceRadius = maxInfluenceRadius;
             Flux = flux;
             CastShadows = lampCastShadows;
@@ -63,7 +63,7 @@ namespace AlbeDor.CommonEntities
         /// For line lamps, finds the longest bounds axis scaled by the transform and how many lamps
         /// fit along it; other forms keep PrimaryDimension 0 and LampPerPixel 1.
         /// </summary>
-        private void CalculateDimmentions()
+        private void CalculateDimensions()
         {
             PrimaryDimension = 0;
             LampPerPixel = 1;
@@ -72,29 +72,29 @@ namespace AlbeDor.CommonEntities
                 return;
 
             var size = LuminaryBounds.GetSize();
-            var dimentions = new[] { size.X, size.Y, size.Z };
-            var dimentionId = 0;
-            var maxDimention = 0f;
+            var dimensions = new[] { size.X, size.Y, size.Z };
+            var dimensionId = 0;
+            var maxDimension = 0f;
 
             // Ties favour X, then Y; a Y-Z tie picks Z because the Y test is strict.
-            if (dimentions[0] >= dimentions[1] && dimentions[0] >= dimentions[2])
+            if (dimensions[0] >= dimensions[1] && dimensions[0] >= dimensions[2])
             {
-                maxDimention = dimentions[0] * Transform.Scale.X;
-                dimentionId = 0;
+                maxDimension = dimensions[0] * Transform.Scale.X;
+                dimensionId = 0;
             }
-            else if (dimentions[1] > dimentions[2])
+            else if (dimensions[1] > dimensions[2])
             {
-                maxDimention = dimentions[1] * Transform.Scale.Y;
-                dimentionId = 1;
+                maxDimension = dimensions[1] * Transform.Scale.Y;
+                dimensionId = 1;
             }
             else
             {
-                maxDimention = dimentions[2] * Transform.Scale.Z;
-                dimentionId = 2;
+                maxDimension = dimensions[2] * Transform.Scale.Z;
+                dimensionId = 2;
             }
 
-            PrimaryDimension = maxDimention;
-            PrimaryDimensionId = dimentionId;
+            PrimaryDimension = maxDimension;
+            PrimaryDimensionId = dimensionId;
             // One lamp per 0.15 units when a single pixel drives the line: a 1.2 long line gives
             // 8, a 0.05 line rounds to 0. Multi-pixel lines keep 1.
             LampPerPixel = PixelCount == 1 ? Convert.ToInt32(PrimaryDimension / 0.15f) : 1;

@@ -313,7 +313,7 @@ namespace AlbeDor.CommonEntities.Cache
                 var points = pr.Key;
 				// The index base comes from the caller and is not checked against the current
 				// vertex count.
-				var fisrIndex = pr.Value;
+				var firstIndex = pr.Value;
 
                 // Entries that do not have exactly 4 points are skipped silently.
                 if (points.Length == 4) 
@@ -327,8 +327,8 @@ namespace AlbeDor.CommonEntities.Cache
 					textureCoords.AddRange(new List<Vector2>() { zeroCoord, zeroCoord, zeroCoord, zeroCoord });
 					// Two triangles share the diagonal from corner 0 to corner 2; with base 8 the
 					// indices are 8,9,10 and 8,10,11.
-					indices.AddRange(new List<int>() { fisrIndex, fisrIndex+1, fisrIndex+2, 
-						fisrIndex, fisrIndex+2, fisrIndex+3});
+					indices.AddRange(new List<int>() { firstIndex, firstIndex+1, firstIndex+2, 
+						firstIndex, firstIndex+2, firstIndex+3});
 				}
 			}
 

@@ -10,7 +10,7 @@ namespace AlbeDor.CommonEntities.UniParams
     public class ExpParam : UniParam
     {
         private float _inputParametr = 0;
-        private int _numberSimbleAfterComma = 3;
+        private int _numberSymbolAfterComma = 3;
         private float _maximum = 100000;
         private float _minimum = 0.01f;
         private float _step = 100;
@@ -25,13 +25,13 @@ namespace AlbeDor.CommonEntities.UniParams
             set => base.Value = value;
         }
 
-        public int NumberSimbleAfterComma
+        public int NumberSymbolAfterComma
         {
-            get => _numberSimbleAfterComma;
+            get => _numberSymbolAfterComma;
             set
             {
                 if (value >= 0)
-                    _numberSimbleAfterComma = value;
+                    _numberSymbolAfterComma = value;
             }
         }
 
@@ -99,7 +99,7 @@ namespace AlbeDor.CommonEntities.UniParams
                 var val = Convert.ToSingle(value);
                 val = Math.Max(val, _minimum);
                 val = Math.Min(val, _maximum);
-                _inputParametr = (float)Math.Log(val / _minimum, GetKoeff());
+                _inputParametr = (float)Math.Log(val / _minimum, GetCoefficient());
                 OnChanged(nameof(InputParametr));
                 return val;
             }
@@ -113,7 +113,7 @@ namespace AlbeDor.CommonEntities.UniParams
         void UpdateValue()
         {
             _validate = false;
-            Value = _minimum * (float)Math.Pow(GetKoeff(), _inputParametr);
+            Value = _minimum * (float)Math.Pow(GetCoefficient(), _inputParametr);
             OnChanged(nameof(Value));
             _validate = true;
         }
@@ -138,7 +138,7 @@ namespace AlbeDor.CommonEntities.UniParams
             el.SetAttribute("Value", Value.ToString());
         }
 
-        float GetKoeff()
+        float GetCoefficient()
         {
             // Returns 0 for a non-positive step or minimum, which makes UpdateValue yield 0 or 1
             // and the log in ValidateValue undefined.
