@@ -16,7 +16,7 @@ namespace AlbeDor.Core.Services.Importer.Parsers
         public static readonly string[] ValidExtensions = { ".cib", ".tml" };
 
         const string CIBSEString = "CIBSE";
-        const int MetersToMillies = 1000;
+        const int MetersToMillimeters = 1000;
 
         /// <summary>
         /// Per instance, so the dictionary is built once per parser; later AddDictionary calls return
@@ -48,9 +48,9 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             }
 
             //loading of photometrics - 12 and later
-            bool isSuceeded = LoadPhotometry(lines, ref lDescriptor, 12);
+            bool isSucceeded = LoadPhotometry(lines, ref lDescriptor, 12);
 
-            if (!isSuceeded)
+            if (!isSucceeded)
                 return null;
 
             //last string in file is not in dictionary
@@ -80,9 +80,9 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                 //DataString1
                 {"LampNum",         (ld, x) => ld.Photometry.LampNum =      (int)LCMath.ParseFloat(x)         },
                 {"PhotometryType",  (ld, x) => ld.Photometry.PhotometryType =(int)LCMath.ParseFloat(x)        },
-                {"Width",           (ld, x) => ld.Geometry.Width =          LCMath.ParseFloat(x) * MetersToMillies},
-                {"Length",          (ld, x) => ld.Geometry.Length =         LCMath.ParseFloat(x) * MetersToMillies},
-                {"Height",          (ld, x) => ld.Geometry.Height =         LCMath.ParseFloat(x) * MetersToMillies},
+                {"Width",           (ld, x) => ld.Geometry.Width =          LCMath.ParseFloat(x) * MetersToMillimeters},
+                {"Length",          (ld, x) => ld.Geometry.Length =         LCMath.ParseFloat(x) * MetersToMillimeters},
+                {"Height",          (ld, x) => ld.Geometry.Height =         LCMath.ParseFloat(x) * MetersToMillimeters},
 
                 //DataString2
                 {"BallastCoeff",    (ld, x) => ld.Photometry.BallastCoeff = LCMath.ParseFloat(x)        },
