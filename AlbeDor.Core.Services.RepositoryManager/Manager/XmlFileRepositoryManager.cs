@@ -133,7 +133,7 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
             }
 
             // Resources are resolved relative to the catalogue file's folder.
-            var repositienceFolder = Path.GetDirectoryName(DbFilePath);
+            var repositoryFolder = Path.GetDirectoryName(DbFilePath);
             var root = XDocument.Load(DbFilePath).Root;
             if (root == null)
             {
@@ -148,14 +148,14 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
                 {
                     var lamp = new RepositoryLamp();
                     lamp.FromXml(element);
-                    lamp.ResourcesFolderPath = repositienceFolder;
+                    lamp.ResourcesFolderPath = repositoryFolder;
                     _lamps.Add(lamp);
                 }
                 else if (element.Name.LocalName.Equals("RepositoryLightSensor"))
                 {
                     var lightSensor = new RepositoryLightSensor();
                     lightSensor.FromXml(element);
-                    lightSensor.ResourcesFolderPath = repositienceFolder;
+                    lightSensor.ResourcesFolderPath = repositoryFolder;
                     _lightSensors.Add(lightSensor);
                 }
                 else if (element.Name.LocalName.Equals("RepositoryMotionSensor"))
@@ -163,14 +163,14 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
                     // Like the other kinds, motion sensors get their ResourcesFolderPath here.
                     var motionSensor = new RepositoryMotionSensor();
                     motionSensor.FromXml(element);
-                    motionSensor.ResourcesFolderPath = repositienceFolder;
+                    motionSensor.ResourcesFolderPath = repositoryFolder;
                     _motionSensors.Add(motionSensor);
                 }
                 else if (element.Name.LocalName.Equals("RepositorySceneObject"))
                 {
                     var sceneObject = new RepositorySceneObject();
                     sceneObject.FromXml(element);
-                    sceneObject.ResourcesFolderPath = repositienceFolder;
+                    sceneObject.ResourcesFolderPath = repositoryFolder;
                     _sceneObjects.Add(sceneObject);
                 }
             }
