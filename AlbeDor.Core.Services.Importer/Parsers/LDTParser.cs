@@ -136,25 +136,25 @@ namespace AlbeDor.Core.Services.Importer.Parsers
 
             // Done in long so huge counts from the file can't overflow the sum before comparing;
             // e.g. 42 + 24 + 19 = 85 lines needed.
-            if ((long)StringNumbers.LastDirectRatio + 1 + (long)descriptor.Photometry.AzimutCount + (long)descriptor.Photometry.PolarCount > lines.Length)
+            if ((long)StringNumbers.LastDirectRatio + 1 + descriptor.Photometry.AzimutCount + descriptor.Photometry.PolarCount > lines.Length)
             {
                 return null;
             }
 
-            descriptor.Photometry.AzimutAngles = new float[(int)descriptor.Photometry.AzimutCount];
-            descriptor.Photometry.PolarAngles = new float[(int)descriptor.Photometry.PolarCount];
-            descriptor.Photometry.Candels = new float[(int)descriptor.Photometry.AzimutCount, (int)descriptor.Photometry.PolarCount];
+            descriptor.Photometry.AzimutAngles = new float[descriptor.Photometry.AzimutCount];
+            descriptor.Photometry.PolarAngles = new float[descriptor.Photometry.PolarCount];
+            descriptor.Photometry.Candels = new float[descriptor.Photometry.AzimutCount, descriptor.Photometry.PolarCount];
 
             int indexOfAzimutStart = (int)StringNumbers.LastDirectRatio + 1;
-            int indexOfAzimutEnd = indexOfAzimutStart + (int)descriptor.Photometry.AzimutCount;
+            int indexOfAzimutEnd = indexOfAzimutStart + descriptor.Photometry.AzimutCount;
 
             int indexOfPolarStart = indexOfAzimutEnd;
-            int indexOfPolarEnd = indexOfPolarStart + (int)descriptor.Photometry.PolarCount;
+            int indexOfPolarEnd = indexOfPolarStart + descriptor.Photometry.PolarCount;
 
             AddNumberStrings(ReadModes.DirectRatios, lines, ref descriptor, (int)StringNumbers.FirstDirectRatio, (int)StringNumbers.LastDirectRatio);
             AddNumberStrings(ReadModes.Azimuts, lines, ref descriptor, indexOfAzimutStart, indexOfAzimutEnd - 1);
             AddNumberStrings(ReadModes.Polars, lines, ref descriptor, indexOfPolarStart, indexOfPolarEnd - 1);
-            long candelCount = (long)descriptor.Photometry.AzimutCount * (long)descriptor.Photometry.PolarCount;
+            long candelCount = (long)descriptor.Photometry.AzimutCount * descriptor.Photometry.PolarCount;
             // Intensity values past the end of the file are not read; the missing cells stay zero.
             // With 24 azimuths and 19 polars, 456 values are expected.
             int indexOfCandelEnd = (int)Math.Min(lines.Length - 1L, indexOfPolarEnd + candelCount - 1);
@@ -292,9 +292,9 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                         // Values run polar-fastest: with 19 polars, value 20 goes to row 1, column
                         // 1. Isym 3 gives C270 through C0 to C90, so its rows start at row 3Mc/4 and wrap
                         // to row 0.
-                        int correctLine = stringNumber / (int)ld.Photometry.PolarCount;
+                        int correctLine = stringNumber / ld.Photometry.PolarCount;
                         if (ld.Definition.SymmetryType == (byte)Symmetry.Symmetry90To270) correctLine = (correctLine + 3 * ld.Photometry.AzimutCount / 4) % ld.Photometry.AzimutCount;
-                        int correctColumn = stringNumber % (int)ld.Photometry.PolarCount;
+                        int correctColumn = stringNumber % ld.Photometry.PolarCount;
                         ld.Photometry.Candels[correctLine, correctColumn] = number;
 
                         if (ld.Photometry.LampNum > 1)
