@@ -216,7 +216,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                     break;
                 default:
                     // Any unlisted preset means no post-processing steps.
-                    _postProcessStepsPreset = 0;
+                    _postProcessStepsPreset = PostProcessSteps.None;
                     break;
             }
             _flipNormals = (bool)converterSettings.FlipNormals;
@@ -537,7 +537,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             var coldiffuse = assimpMaterial.HasColorDiffuse ? assimpMaterial.ColorDiffuse.ToVector4() : LCMaterial.DefaultDiffuse;
             var colspecular = assimpMaterial.HasColorSpecular ? assimpMaterial.ColorSpecular.ToVector4() : LCMaterial.DefaultSpecular;
             // Materials without shininess get 20.
-            var shininess = assimpMaterial.HasShininess ? assimpMaterial.Shininess : 20f;
+            var shininess = assimpMaterial.HasShininess ? assimpMaterial.Shininess : LCMaterial.DefaultShiness;
 
             var diffuseTexture = GetDiffuseTextureFromMaterial(assimpMaterial, modelFileInfo);
             var opacityTexture = GetOpacityTextureFromMaterial(assimpMaterial, modelFileInfo);
