@@ -37,14 +37,14 @@ namespace AlbeDor.CommonEntities.Cache
 			Shiness = DefaultShiness;
 		}
 
-		public LCMaterial(string name, Vector4 ambient, Vector4 diffuse, Vector4 specular, float shines,
+		public LCMaterial(string name, Vector4 ambient, Vector4 diffuse, Vector4 specular, float shininess,
 			LCTexture diffuseTexture,LCTexture opacityTexture, LCTexture specularTexture)
 		{
 			Name = name;
 			Ambient = ambient;
 			Diffuse = diffuse;
 			Specular = specular;
-			Shiness = shines;
+			Shiness = shininess;
 			DiffuseTexture = diffuseTexture;
 			OpacityTexture = opacityTexture;
 			SpecularTexture = specularTexture;
@@ -53,8 +53,8 @@ namespace AlbeDor.CommonEntities.Cache
 			Id = GetId();
 		}
 		
-		public LCMaterial(int id, string name, Vector4 ambient, Vector4 diffuse, Vector4 specular, float shines,
-			int diffuseTexture, int opacityTextureId, int specularTextureId)
+		public LCMaterial(int id, string name, Vector4 ambient, Vector4 diffuse, Vector4 specular, float shininess,
+			int diffuseTextureId, int opacityTextureId, int specularTextureId)
 		{
 			// The Id and texture ids are taken as given and not recomputed; the texture properties
 			// stay null until Load finds matching textures.
@@ -63,8 +63,8 @@ namespace AlbeDor.CommonEntities.Cache
 			Ambient = ambient;
 			Diffuse = diffuse;
 			Specular = specular;
-			Shiness = shines;
-			_diffuseTextureId = diffuseTexture;
+			Shiness = shininess;
+			_diffuseTextureId = diffuseTextureId;
 			_opacityTextureId = opacityTextureId;
 			_specularTextureId = specularTextureId;
 		}

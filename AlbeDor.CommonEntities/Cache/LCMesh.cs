@@ -227,10 +227,10 @@ namespace AlbeDor.CommonEntities.Cache
 
 		public void Load(List<ISaveLoad> primitives, int indexInPrimitives, string projectFolderPath)
 		{
-            IEnumerable<LCMeshLod> meshes = primitives
+            IEnumerable<LCMeshLod> lods = primitives
                 .OfType<LCMeshLod>();
 
-            foreach (LCMeshLod lod in meshes)
+            foreach (LCMeshLod lod in lods)
             {
                 // A level with MeshId -1 is claimed by the first mesh whose Load runs. After that,
                 // only levels carrying this mesh's Id are taken.

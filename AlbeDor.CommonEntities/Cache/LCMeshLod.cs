@@ -199,24 +199,24 @@ namespace AlbeDor.CommonEntities.Cache
 				result = Helper.CombineHashCodes(result, GetV3Hashcode(position));
 			}
 
-            foreach (Vector3 position in Normals)
+            foreach (Vector3 normal in Normals)
             {
-                result = Helper.CombineHashCodes(result, position.GetHashCode());
+                result = Helper.CombineHashCodes(result, normal.GetHashCode());
             }
 
-            foreach (Vector4 position in Colors)
+            foreach (Vector4 color in Colors)
             {
-                result = Helper.CombineHashCodes(result, position.GetHashCode());
+                result = Helper.CombineHashCodes(result, color.GetHashCode());
             }
 
-            foreach (Vector2 position in TextureCoordinates)
+            foreach (Vector2 textureCoordinate in TextureCoordinates)
             {
-                result = Helper.CombineHashCodes(result, position.GetHashCode());
+                result = Helper.CombineHashCodes(result, textureCoordinate.GetHashCode());
             }
 
-            foreach (int position in ColorIndices)
+            foreach (int colorIndex in ColorIndices)
             {
-                result = Helper.CombineHashCodes(result, position.GetHashCode());
+                result = Helper.CombineHashCodes(result, colorIndex.GetHashCode());
             }
 
             return result;
