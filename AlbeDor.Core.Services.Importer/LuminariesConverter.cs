@@ -56,8 +56,8 @@ namespace AlbeDor.Core.Services.Importer
         {
             // Lines are read once here and handed to the parser, which works on the array rather
             // than reopening the file.
-            var ldtStrings = File.ReadAllLines(path); //do not put it to Load to avoid read it twice, lines can be changed
-            var desc = parser.Load(ldtStrings);
+            var lines = File.ReadAllLines(path); //do not put it to Load to avoid read it twice, lines can be changed
+            var desc = parser.Load(lines);
 
             if (desc == null)
             {

@@ -421,7 +421,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             var positions = new Vector3[numVertices];
             var vertexColors = new Vector4[numVertices];
             var normals = new Vector3[numVertices];
-            var textCoords = new Vector2[numVertices];
+            var textureCoordinates = new Vector2[numVertices];
             var indices = new List<int>();
 
             Vector4 vertexColor;
@@ -442,7 +442,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 }
                 // V is flipped (1 - v), e.g. 0.25 becomes 0.75, to change the texture origin
                 // between top and bottom.
-                textCoords[i] = assimpMesh.HasTextureCoords(0) ? new Vector2(assimpMesh.TextureCoordinateChannels[0][i].X, 1 - assimpMesh.TextureCoordinateChannels[0][i].Y) : _defaultTextureCoordinate;
+                textureCoordinates[i] = assimpMesh.HasTextureCoords(0) ? new Vector2(assimpMesh.TextureCoordinateChannels[0][i].X, 1 - assimpMesh.TextureCoordinateChannels[0][i].Y) : _defaultTextureCoordinate;
             }
 
             var vertexIndices = assimpMesh.GetIndices();
@@ -491,7 +491,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 }
                 var id = mesh.Id;
                 var meshName = mesh.Name;
-                var meshLod = new LCMeshLod(positions, vertexColors, normals, textCoords, null, indices.ToArray(), meshPrimitive,
+                var meshLod = new LCMeshLod(positions, vertexColors, normals, textureCoordinates, null, indices.ToArray(), meshPrimitive,
                     default(CullMode?), false, 0, id, meshName){TempIndex = lod};
                 mesh.AddLod(meshLod);
 
@@ -516,7 +516,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             _allItemsMesh.Add(assimpMesh, lcMesh);
             var lodId = lcMesh.Id;
             var lodName = lcMesh.Name;
-            var originMeshLod = new LCMeshLod(positions, vertexColors, normals, textCoords, null, indices.ToArray(),
+            var originMeshLod = new LCMeshLod(positions, vertexColors, normals, textureCoordinates, null, indices.ToArray(),
                 meshPrimitive, default(CullMode?), false, 0, lodId, lodName);
             // The base geometry is marked -1 and inserted first so it stays ahead of numbered
             // levels.

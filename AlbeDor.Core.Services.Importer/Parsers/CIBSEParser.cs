@@ -243,17 +243,17 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                 case PhotometryParseMode.Candels:
                     // Candelas are listed azimuth by azimuth: with PolarCount 3, value 4 lands at
                     // azimuth 1, polar 1.
-                    var azimutCounter = counter / ld.Photometry.PolarCount;
-                    var polarCounter = counter % ld.Photometry.PolarCount;
+                    var azimuthIndex = counter / ld.Photometry.PolarCount;
+                    var polarIndex = counter % ld.Photometry.PolarCount;
 
-                    ld.Photometry.Candels[azimutCounter, polarCounter] = LCMath.ParseFloat(token);
+                    ld.Photometry.Candels[azimuthIndex, polarIndex] = LCMath.ParseFloat(token);
 
                     //count of lamps to calculate photometry for one lamp
                     if (ld.Photometry.LampNum > 1)
                     {
                         // Values are multiplied by LampNum so the table covers the whole fitting;
                         // a LampNum of 0 or 1 leaves them unchanged.
-                        ld.Photometry.Candels[azimutCounter, polarCounter] *= ld.Photometry.LampNum;
+                        ld.Photometry.Candels[azimuthIndex, polarIndex] *= ld.Photometry.LampNum;
                     }
                     break;
             }

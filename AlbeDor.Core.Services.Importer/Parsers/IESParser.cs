@@ -242,7 +242,7 @@ public class IESParser : LumParser
     private int LoadGeometry(IReadOnlyList<string> fileStrings, ref LumDescriptor ld, int firstGeometryString)
     {
         // Placeholder value; it is set properly once the first geometry line has been collected.
-        int secondIterator = firstGeometryString + 1;
+        int secondGeometryString = firstGeometryString + 1;
         for (int i = firstGeometryString; i < fileStrings.Count; i++)
         {
             var trimmed = fileStrings[i].Trim();
@@ -262,12 +262,12 @@ public class IESParser : LumParser
                 // The ten values may span several lines. The index i is advanced to the last line
                 // consumed, so the second group starts on the line after it.
                 string[] tokens = CollectTokens(fileStrings, 10, ref i);
-                secondIterator = i + 1;
+                secondGeometryString = i + 1;
 
                 LoadGeometryTokens(tokens, ref ld, true);
             }
             // second geometry and lumen string param tokens
-            else if (i == secondIterator)
+            else if (i == secondGeometryString)
             {
                 // Three values: ballast factor, version token and input watts.
                 string[] tokens = CollectTokens(fileStrings, 3, ref i);
@@ -485,11 +485,11 @@ public class IESParser : LumParser
             case PhotometryParseMode.Candels:
                 // Counter is the flat candela index. For example, with 37 polar angles, counter 40
                 // gives azimuth 1 and polar 3.
-                var azimutIterator = counter / ld.Photometry.PolarCount;
-                var polarIterator = counter % ld.Photometry.PolarCount;
+                var azimuthIndex = counter / ld.Photometry.PolarCount;
+                var polarIndex = counter % ld.Photometry.PolarCount;
 
                 // The file's candela multiplier is applied to intensities only, not to the angles.
-                ld.Photometry.Candels[azimutIterator, polarIterator] = LCMath.ParseFloat(token) *
+                ld.Photometry.Candels[azimuthIndex, polarIndex] = LCMath.ParseFloat(token) *
                                                                        ld.Photometry.Multiplier;
                 break;
         }
