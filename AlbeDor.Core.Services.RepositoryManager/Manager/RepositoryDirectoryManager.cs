@@ -122,12 +122,12 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
                 _repositoryFileManagers.Add(repositoryFileManager);
             }
 
-            foreach (var x in _repositoryFileManagers)
+            foreach (var fileManager in _repositoryFileManagers)
             {
                 try
                 {
                     // A broken file is logged and skipped, so the other catalogues still load.
-                    x.FillCache();
+                    fileManager.FillCache();
                 }
                 catch (Exception ex)
                 {
@@ -163,12 +163,12 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
         /// </summary>
         public T GetRepositoryItem<T>(string name) where T : RepositoryItem
         {
-            foreach (var e in _repositoryFileManagers)
+            foreach (var fileManager in _repositoryFileManagers)
             {
-                var t = e.GetRepositoryItem<T>(name);
-                if (t != null)
+                var item = fileManager.GetRepositoryItem<T>(name);
+                if (item != null)
                 {
-                    return t;
+                    return item;
                 }
             }
             return null;
@@ -176,12 +176,12 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
 
         public RepositoryItem GetRepositoryItemByIdFromCache(Guid id)
         {
-            foreach (var e in _repositoryFileManagers)
+            foreach (var fileManager in _repositoryFileManagers)
             {
-                var t = e.GetRepositoryItemByIdFromCache(id);
-                if (t != null)
+                var item = fileManager.GetRepositoryItemByIdFromCache(id);
+                if (item != null)
                 {
-                    return t;
+                    return item;
                 }
             }
             return null;

@@ -191,9 +191,9 @@ namespace AlbeDor.Core.Services.RepositoryManager.Manager
                 equipments.Add(saveLoadXml.ToXml());
             }
 
-            var dbFilePath = Path.GetDirectoryName(DbFilePath);
+            var dbFolderPath = Path.GetDirectoryName(DbFilePath);
             // Creates the folder first so a catalogue added for a new path can be saved.
-            LCFileManager.CreateIfNotExist(dbFilePath, FileAttributes.Directory);
+            LCFileManager.CreateIfNotExist(dbFolderPath, FileAttributes.Directory);
 
             var xDoc = new XDocument(equipments);
             // Overwrites the whole file with the cache under an Equipments root.
