@@ -174,13 +174,13 @@ namespace AlbeDor.CommonEntities.Cache
 		/// </summary>
 		/// <param name="lodIndex"></param>
 		/// <param name="color"></param>
-		/// <param name="prs"></param>
-		public void AddRectangles(int lodIndex, Vector4 color, params KeyValuePair<Vector3[], int>[] prs) 
+		/// <param name="rectangles"></param>
+		public void AddRectangles(int lodIndex, Vector4 color, params KeyValuePair<Vector3[], int>[] rectangles) 
 		{
 			if (!ContainsLod(lodIndex))
 				return;
 
-			Lods[lodIndex]?.AddRectangles(color, prs);
+			Lods[lodIndex]?.AddRectangles(color, rectangles);
 			Id = CalculateId();
         }
 

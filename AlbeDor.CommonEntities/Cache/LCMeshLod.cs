@@ -297,8 +297,8 @@ namespace AlbeDor.CommonEntities.Cache
 		/// <summary>
 		/// Добавляет к geometry.Positions еще 4 точки вместе с нормалями face-а и цветом = color.
 		/// </summary>
-		/// <param name="prs"></param>
-		public void AddRectangles(Vector4 color, params KeyValuePair<Vector3[], int>[] prs)
+		/// <param name="rectangles"></param>
+		public void AddRectangles(Vector4 color, params KeyValuePair<Vector3[], int>[] rectangles)
 		{
 			// The arrays are copied into lists and then replaced, so arrays handed out earlier
 			// keep the old data.
@@ -308,12 +308,12 @@ namespace AlbeDor.CommonEntities.Cache
 			List<Vector2> textureCoords = new List<Vector2>(this.TextureCoordinates);
             List<int> indices = new List<int>(this.Indices);
 
-            foreach (var pr in prs)
+            foreach (var rectangle in rectangles)
 			{
-                var points = pr.Key;
+                var points = rectangle.Key;
 				// The index base comes from the caller and is not checked against the current
 				// vertex count.
-				var firstIndex = pr.Value;
+				var firstIndex = rectangle.Value;
 
                 // Entries that do not have exactly 4 points are skipped silently.
                 if (points.Length == 4) 
