@@ -650,10 +650,10 @@ namespace AlbeDor.Core.Services.Importer.Converters
         {
             try
             {
-                var combine = Path.Combine(path, filename);
-                if (File.Exists(combine))
+                var filePath = Path.Combine(path, filename);
+                if (File.Exists(filePath))
                 {
-                    return combine;
+                    return filePath;
                 }
                 if (level <= 0)
                 {
@@ -661,10 +661,10 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 }
                 foreach (var dir in Directory.GetDirectories(path))
                 {
-                    var s = FindFile(dir, filename, level - 1);
-                    if (!string.IsNullOrEmpty(s))
+                    var foundPath = FindFile(dir, filename, level - 1);
+                    if (!string.IsNullOrEmpty(foundPath))
                     {
-                        return s;
+                        return foundPath;
                     }
                 }
                 return string.Empty;

@@ -200,11 +200,11 @@ public class IESParser : LumParser
         for (int j = 0; j < 4; j++)
         {
             var line = tiltInfo[j].Trim();
-            string[] arr = Array.Empty<string>();
+            string[] values = Array.Empty<string>();
 
             // Only the angle and multiplier lines are split, using single spaces. Each list must
             // therefore fit on one line.
-            if (j > 1) arr = line.Split(' ');
+            if (j > 1) values = line.Split(' ');
             
             var numberType = (TiltParseMode)j;
 
@@ -228,12 +228,12 @@ public class IESParser : LumParser
                 // tilt - 3-angles
                 case TiltParseMode.Angles:
                     for (var k = 0; k < ld.Geometry.TiltAnglesCount; k++)
-                        ld.Geometry.TiltAngles[k] = LCMath.ParseFloat(arr[k]);
+                        ld.Geometry.TiltAngles[k] = LCMath.ParseFloat(values[k]);
                     break;
                 // tilt - 4-multipliers
                 case TiltParseMode.Multipliers:
                     for (var k = 0; k < ld.Geometry.TiltAnglesCount; k++)
-                        ld.Geometry.TiltMultipliers[k] = LCMath.ParseFloat(arr[k]);
+                        ld.Geometry.TiltMultipliers[k] = LCMath.ParseFloat(values[k]);
                     break;
             }
         }
