@@ -151,8 +151,8 @@ namespace AlbeDor.Core.Services.DrawingDataCache
             var texturesFolderPath = LCFileManager.GetTexturesFolderPath(projectFolderPath);
             foreach (var texture in textures)
             {
-                var existFile = Path.Combine(texturesFolderPath, texture.GetFileName());
-                if (File.Exists(existFile))
+                var textureFilePath = Path.Combine(texturesFolderPath, texture.GetFileName());
+                if (File.Exists(textureFilePath))
                 {
                     // A texture gets its folder only when its file is on disk; otherwise its
                     // folder path is left unchanged.
