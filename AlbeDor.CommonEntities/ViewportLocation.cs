@@ -30,8 +30,7 @@ namespace AlbeDor.CommonEntities
 
             // Casting a non-ViewportLocation object throws InvalidCastException instead of
             // returning false.
-            ViewportLocation vp = (ViewportLocation)obj;
-            return Equals(vp);
+            return Equals((ViewportLocation)obj);
         }
 
         public bool Equals(ViewportLocation vpl)
@@ -43,8 +42,7 @@ namespace AlbeDor.CommonEntities
         {
             // Sum of the two fields, so different locations such as (1,0) and (0,1) share a hash;
             // equality still separates them.
-            var location = (byte)LayoutType + ViewportId;
-            return location;
+            return (byte)LayoutType + ViewportId;
         }
 
         public static bool operator ==(ViewportLocation lhs, ViewportLocation rhs)

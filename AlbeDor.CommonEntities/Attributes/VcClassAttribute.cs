@@ -29,9 +29,7 @@ public class VcClassAttribute : Attribute
 	{
 		if (obj is VcClassAttribute vcClassAttribute && vcClassAttribute.Version == Version)
 		{
-			string jsonName = vcClassAttribute.JsonName;
-			string jsonName2 = JsonName;
-			if (jsonName.Equals(jsonName2))
+			if (vcClassAttribute.JsonName.Equals(JsonName))
 			{
 				return true;
 			}

@@ -182,20 +182,17 @@ namespace AlbeDor.CommonEntities.Cache
 			// matches, the slot becomes null.
 			if (_diffuseTextureId != 0)
 			{
-				LCTexture[] textures = LoadTextures(primitives, _diffuseTextureId);
-				DiffuseTexture = textures.FirstOrDefault();
+				DiffuseTexture = LoadTextures(primitives, _diffuseTextureId).FirstOrDefault();
 			}
 			
 			if (_opacityTextureId != 0)
 			{
-				LCTexture[] textures = LoadTextures(primitives, _opacityTextureId);
-				OpacityTexture = textures.FirstOrDefault();
+				OpacityTexture = LoadTextures(primitives, _opacityTextureId).FirstOrDefault();
 			}
 			
 			if (_specularTextureId != 0)
 			{
-				LCTexture[] textures = LoadTextures(primitives, _specularTextureId);
-				SpecularTexture = textures.FirstOrDefault();
+				SpecularTexture = LoadTextures(primitives, _specularTextureId).FirstOrDefault();
 			}
 		}
 

@@ -29,8 +29,7 @@ public class LCTextureArray
     public void Add(LCTexture texture)
     {
         // A texture with an Id already present is ignored, so the first one added wins.
-        bool has = _textures.Any(x => x.Id == texture.Id);
-        if (has)
+        if (_textures.Any(x => x.Id == texture.Id))
             return;
 
         _textures.Add(texture);
