@@ -255,8 +255,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
 
                     // Paths with Cyrillic letters are opened as a .NET stream rather than passed
                     // to Assimp as a path.
-                    var match = Regex.IsMatch(fileName, @"[А-Яа-я]");
-                    if (match)
+                    if (Regex.IsMatch(fileName, @"[А-Яа-я]"))
                     {
                         using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
@@ -424,14 +423,12 @@ namespace AlbeDor.Core.Services.Importer.Converters
             var textureCoordinates = new Vector2[numVertices];
             var indices = new List<int>();
 
-            Vector4 vertexColor;
             for (int i = 0; i < numVertices; i++)
             {
                 positions[i] = assimpMesh.Vertices[i].ToVector3();
                 // Only channel 0 of colours and texture coordinates is read; further channels are
                 // ignored.
-                vertexColor = assimpMesh.HasVertexColors(0) ? assimpMesh.VertexColorChannels[0][i].ToVector4() : _defaultVertexColor;
-                vertexColors[i] = vertexColor;
+                vertexColors[i] = assimpMesh.HasVertexColors(0) ? assimpMesh.VertexColorChannels[0][i].ToVector4() : _defaultVertexColor;
                 if (assimpMesh.HasNormals)
                 {
                     normals[i] = assimpMesh.Normals[i].ToVector3();
@@ -489,10 +486,8 @@ namespace AlbeDor.Core.Services.Importer.Converters
                     _allItemsMesh.Add(assimpMesh, mesh);
                     _lodOnlyMeshes[nameWithoutLod] = assimpMesh;
                 }
-                var id = mesh.Id;
-                var meshName = mesh.Name;
                 var meshLod = new LCMeshLod(positions, vertexColors, normals, textureCoordinates, null, indices.ToArray(), meshPrimitive,
-                    default(CullMode?), false, 0, id, meshName){TempIndex = lod};
+                    default(CullMode?), false, 0, mesh.Id, mesh.Name){TempIndex = lod};
                 mesh.AddLod(meshLod);
 
                 // Detail levels never create their own scene node.
@@ -514,10 +509,8 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 lcMesh = new LCMesh(nodeName, LCMeshDescription.Default);
             }
             _allItemsMesh.Add(assimpMesh, lcMesh);
-            var lodId = lcMesh.Id;
-            var lodName = lcMesh.Name;
             var originMeshLod = new LCMeshLod(positions, vertexColors, normals, textureCoordinates, null, indices.ToArray(),
-                meshPrimitive, default(CullMode?), false, 0, lodId, lodName);
+                meshPrimitive, default(CullMode?), false, 0, lcMesh.Id, lcMesh.Name);
             // The base geometry is marked -1 and inserted first so it stays ahead of numbered
             // levels.
             originMeshLod.TempIndex = -1;

@@ -163,8 +163,7 @@ namespace AlbeDor.Core.Services.Importer.Parsers
 
         void AddMetaString(StringNumbers num, string stringToParse, ref LumDescriptor ld)
         {
-            var str = Helper.ConvertToString(num);
-            ParseMeta(str, stringToParse, ref ld);
+            ParseMeta(Helper.ConvertToString(num), stringToParse, ref ld);
         }
         /// <summary>
         /// Values flow through one counter across lines: all polar angles, then all azimuth angles,
