@@ -77,20 +77,20 @@ namespace AlbeDor.CommonEntities.Cache {
         /// </summary>
         public List<LCDrawingDataNode> GetAllChildren() {
             var items = new List<LCDrawingDataNode>();
-            GetChildrensRecursive(this, ref items);
+            GetChildrenRecursive(this, ref items);
             return items;
         }
         
         /// <summary>
         /// 递归获取子节点集合
         /// </summary>
-        private static void GetChildrensRecursive(LCDrawingDataNode node, ref List<LCDrawingDataNode> items) {
+        private static void GetChildrenRecursive(LCDrawingDataNode node, ref List<LCDrawingDataNode> items) {
             // Collects nodes depth-first in pre-order and leaves out the starting node. The tree
             // must be acyclic, or the recursion never ends.
-            foreach (var childrenNode in node.Children)
+            foreach (var childNode in node.Children)
             {
-                items.Add(childrenNode);
-                GetChildrensRecursive(childrenNode, ref items);
+                items.Add(childNode);
+                GetChildrenRecursive(childNode, ref items);
             }
         }
         

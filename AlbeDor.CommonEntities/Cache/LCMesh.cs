@@ -121,10 +121,10 @@ namespace AlbeDor.CommonEntities.Cache
 			Id = CalculateId();
         }
 
-		public void SortMeshes()
+		public void SortLods()
 		{
 			if (Lods.Count > 1)
-				Lods = Lods.OrderBy(x => x.TempIndex).ToList();
+				Lods = Lods.OrderBy(x => x.LodLevel).ToList();
 		}
 
 		public void AddLod( LCMeshLod lod) 

@@ -146,7 +146,7 @@ namespace AlbeDor.CommonEntities.Cache
         [SaveLoad]
         public int[] Indices { get; private set; }
 
-		public int TempIndex { get; set; }
+		public int LodLevel { get; set; }
 
         /// <summary>
         /// Формат вершин.

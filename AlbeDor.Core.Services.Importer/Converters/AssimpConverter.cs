@@ -144,7 +144,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
             
             // Sorting runs after the whole tree is walked, because detail levels of one mesh can
             // come from several nodes.
-            _allItemsMesh.Values.ForEach(x => x.SortMeshes());
+            _allItemsMesh.Values.ForEach(x => x.SortLods());
 
             // Cleanup and pivot work run only over the root's direct children.
             RemoveEmptyNodes(drawingDataNode);
@@ -174,7 +174,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
 
             RestoreDefaultSettings();
             
-            _allItemsMesh.Values.ForEach(x => x.SortMeshes());
+            _allItemsMesh.Values.ForEach(x => x.SortLods());
 
             RemoveEmptyNodes(drawingDataNode);
             RecalculatePivot(drawingDataNode);
@@ -487,7 +487,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                     _lodOnlyMeshes[nameWithoutLod] = assimpMesh;
                 }
                 var meshLod = new LCMeshLod(positions, vertexColors, normals, textureCoordinates, null, indices.ToArray(), meshPrimitive,
-                    default(CullMode?), false, 0, mesh.Id, mesh.Name){TempIndex = lod};
+                    default(CullMode?), false, 0, mesh.Id, mesh.Name){LodLevel = lod};
                 mesh.AddLod(meshLod);
 
                 // Detail levels never create their own scene node.
@@ -513,7 +513,7 @@ namespace AlbeDor.Core.Services.Importer.Converters
                 meshPrimitive, default(CullMode?), false, 0, lcMesh.Id, lcMesh.Name);
             // The base geometry is marked -1 and inserted first so it stays ahead of numbered
             // levels.
-            originMeshLod.TempIndex = -1;
+            originMeshLod.LodLevel = -1;
             
             lcMesh.InsertTo(0, originMeshLod);
 
