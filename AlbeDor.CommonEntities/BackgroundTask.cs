@@ -10,7 +10,7 @@ namespace AlbeDor.CommonEntities
     /// </summary>
     public class BackgroundTask
     {
-        private readonly Dictionary<BackgroundTaskType, string> _allTasks = new()
+        private readonly Dictionary<BackgroundTaskType, string> _taskNames = new()
         {
             {BackgroundTaskType.Render, "Render"},
             {BackgroundTaskType.AutoSave, Resources.BackgroundTasks_AutoSaveTaskName},
@@ -23,12 +23,12 @@ namespace AlbeDor.CommonEntities
         {
             if (action is null)
                 throw new ArgumentNullException(nameof(action));
-            // Only types listed in _allTasks can be built, so Name is always set from that table.
-            if (!_allTasks.ContainsKey(type))
+            // Only types listed in _taskNames can be built, so Name is always set from that table.
+            if (!_taskNames.ContainsKey(type))
                 throw new ArgumentException(nameof(type));
 
             _task = new Task(action);
-            Name = _allTasks[type];
+            Name = _taskNames[type];
             State = "Idle";
             TaskType = type;
         }
