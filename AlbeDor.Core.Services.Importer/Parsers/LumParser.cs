@@ -35,9 +35,9 @@ namespace AlbeDor.Core.Services.Importer.Parsers
             // Filtering duplicates keeps Add from throwing when two parsers define the same key.
             var resultList = result.Where(newEntry => !ParserDict.ContainsKey(newEntry.Key));
 
-            foreach (var newEntries in resultList)
+            foreach (var newEntry in resultList)
             {
-                ParserDict.Add(newEntries.Key, newEntries.Value);
+                ParserDict.Add(newEntry.Key, newEntry.Value);
             }
         }
 
