@@ -47,9 +47,7 @@ namespace AlbeDor.Control
             IEffectFactory effectFactory = _composingRoot.Resolve<IEffectFactory>();
             IRoomManager roomManager = _composingRoot.Resolve<IRoomManager>();
 
-            // The cast yields null if the main logical tree is not a SceneManager, and that null
-            // is handed on to the history command builder.
-            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main3DViewSingleton) as SceneManager;
+            SceneManager sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main3DViewSingleton);
             IRepositoryItemLoader repositoryItemLoader = _composingRoot.Resolve<IRepositoryItemLoader>();
             IInteractionService interactionService = _composingRoot.Resolve<IInteractionService>();
                

@@ -563,7 +563,7 @@ namespace AlbeDor.Control.ViewModels {
             if (switched) {
                 NLog.LogManager.GetCurrentClassLogger().Debug($"group {groupIndex}, switch to schedule={number}");
                 if (updateModbus) {
-                    _modbusReceiver.SetHoldingRegister((ushort)(100 + 5 * (groupIndex-1) + 1),  (ushort)number);
+                    _modbusReceiver.SetHoldingRegister((ushort)(100 + 5 * (groupIndex-1) + 1),  number);
                 }
             }
         }
