@@ -183,9 +183,9 @@ namespace AlbeDor.Control.ViewModels {
         /// </summary>
         private void UpdateCelestial() {
             (_latitude, _longitude) = _projectManager.CurrentProject.ProjectInfo.GetCoordinates();
-            var task = GeoTimeZone.TimeZoneLookup.GetTimeZone(_latitude, _longitude);
+            var timeZoneResult = GeoTimeZone.TimeZoneLookup.GetTimeZone(_latitude, _longitude);
             // Waits on the lookup result synchronously, on the thread that starts the scheduler.
-            var timeZoneInfo = TimeZoneConverter.TZConvert.GetTimeZoneInfo(task.Result);
+            var timeZoneInfo = TimeZoneConverter.TZConvert.GetTimeZoneInfo(timeZoneResult.Result);
             _timeZone = timeZoneInfo;
             
             _nextSunriseCache.Clear();
