@@ -103,8 +103,7 @@ namespace AlbeDor.Control
         private string GetStartupProjectFromReg()
         {
             //从reg获取启动命令行参数
-            var regCmdParams = CommandParameters.CreateFromReg();
-            return regCmdParams.LoadFilePath;
+            return CommandParameters.CreateFromReg().LoadFilePath;
         }
     }
 }

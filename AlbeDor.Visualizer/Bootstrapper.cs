@@ -89,8 +89,7 @@ namespace AlbeDor.Visualizer {
         }
 
         private string GetStartupProjectFromReg() {
-            var cmdPara = CommandParameters.CreateFromReg();
-            return cmdPara.LoadFilePath;
+            return CommandParameters.CreateFromReg().LoadFilePath;
         }
     }
 }

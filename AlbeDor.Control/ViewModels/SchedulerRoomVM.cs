@@ -185,8 +185,7 @@ namespace AlbeDor.Control.ViewModels {
             (_latitude, _longitude) = _projectManager.CurrentProject.ProjectInfo.GetCoordinates();
             var timeZoneResult = GeoTimeZone.TimeZoneLookup.GetTimeZone(_latitude, _longitude);
             // Waits on the lookup result synchronously, on the thread that starts the scheduler.
-            var timeZoneInfo = TimeZoneConverter.TZConvert.GetTimeZoneInfo(timeZoneResult.Result);
-            _timeZone = timeZoneInfo;
+            _timeZone = TimeZoneConverter.TZConvert.GetTimeZoneInfo(timeZoneResult.Result);
             
             _nextSunriseCache.Clear();
             _lastSunriseCache.Clear();

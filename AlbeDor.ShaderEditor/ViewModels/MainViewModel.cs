@@ -396,8 +396,7 @@ public partial class MainViewModel : ViewModelBase
         // A clean or missing document always lets the caller continue without asking.
         if (SourceCode?.IsDirty == true)
         {
-            var tuple = ("Confirmation", message);
-            var result = await ConfirmYesNoCancelInteraction.Handle(tuple);
+            var result = await ConfirmYesNoCancelInteraction.Handle(("Confirmation", message));
 
             switch (result)
             {

@@ -102,10 +102,9 @@ public class StringIntConverter : IValueConverter
     {
         if (value is string str)
         {
-            var temp = float.TryParse(str, System.Globalization.CultureInfo.InvariantCulture, out var result);
             // Parsing as float lets stored text such as "3.7" still load, truncated toward zero to
             // 3; the failure value is a float, not an int.
-            return temp ? (int)result : 0f;
+            return float.TryParse(str, System.Globalization.CultureInfo.InvariantCulture, out var result) ? (int)result : 0f;
         }
         return 0f;
     }
