@@ -34,7 +34,7 @@ public class ControlApp : Application
         Dispatcher.UnhandledException += AppDispatcherUnhandledException;
         // Exceptions on non-UI threads land here; logging is all that happens, and the runtime may
         // still terminate afterwards.
-        AppDomain.CurrentDomain.UnhandledException += CurrentOnDispatcherUnhandledException;
+        AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
         // Faulted tasks nobody awaited are logged and marked observed when the finalizer reports
         // them.
         TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
@@ -138,7 +138,7 @@ public class ControlApp : Application
         System.Threading.Thread.CurrentThread.CurrentUICulture = cultureInfo;
     }
 
-    private void CurrentOnDispatcherUnhandledException(object? sender, UnhandledExceptionEventArgs e)
+    private void CurrentDomainOnUnhandledException(object? sender, UnhandledExceptionEventArgs e)
     {
         var exception = e.ExceptionObject as Exception;
         if (exception == null) return;

@@ -38,7 +38,7 @@ namespace AlbeDor.Main
             // load are logged and shown.
             Current.DispatcherUnhandledException += AppDispatcherUnhandledException;
             Dispatcher.UnhandledException += AppDispatcherUnhandledException;
-            AppDomain.CurrentDomain.UnhandledException += CurrentOnDispatcherUnhandledException;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
             TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
 
             var composingRoot = new ComposingRoot();
@@ -113,7 +113,7 @@ namespace AlbeDor.Main
                 SplashScreenManager.CloseAll();
             }
         }
-        private void CurrentOnDispatcherUnhandledException(object? sender, UnhandledExceptionEventArgs e)
+        private void CurrentDomainOnUnhandledException(object? sender, UnhandledExceptionEventArgs e)
         {
             if(e.ExceptionObject is not Exception exception)
                 return;

@@ -32,7 +32,7 @@ public class ViApp : Application
         // logged instead of ending the process silently.
         Current.DispatcherUnhandledException += AppDispatcherUnhandledException;
         Dispatcher.UnhandledException += AppDispatcherUnhandledException;
-        AppDomain.CurrentDomain.UnhandledException += CurrentOnDispatcherUnhandledException;
+        AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
         TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
 
         ComposingRoot root = new();
@@ -124,7 +124,7 @@ public class ViApp : Application
         Thread.CurrentThread.CurrentUICulture = selectedCulture;
     }
 
-    private void CurrentOnDispatcherUnhandledException(object sender, UnhandledExceptionEventArgs e)
+    private void CurrentDomainOnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         if (e.ExceptionObject is not Exception exception) return;
         ShowError(exception);
