@@ -47,13 +47,13 @@ public class EngineeringRoomVM : AlbeDor.ViewModel.Rooms.EngineeringRoomVM
         var fileMenu =
             ConstructFileMenu(Resources.Menu_Open, Resources.Save, Resources.SaveAs, Resources.Menu_ProjectInfo,Resources.Menu_Configuration, Resources.Exit);
 
-        var roomBegin =
+        var roomsMenu =
             GetRoomsMenu(Resources.RoomEngineering);
 
         LeftMenu = new List<BaseButtonVM>
             { fileMenu };
         // The room entries are appended after the File menu, so File always stays first.
-        LeftMenu.AddRange(roomBegin);
+        LeftMenu.AddRange(roomsMenu);
 
         RightMenu = new List<BaseButtonVM>
         {

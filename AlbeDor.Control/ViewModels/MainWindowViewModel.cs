@@ -49,7 +49,7 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         if (restSettings != null)
         {
             // This handler runs on every setting change, not only on the enabled flag.
-            restSettings.SettingChanged += _restSettings_RestServiceEnabledChanged;
+            restSettings.SettingChanged += _restSettings_SettingChanged;
         }
 
         // Must be assigned before InitializeRestApi, which reads it.
@@ -75,7 +75,7 @@ public class MainWindowViewModel : AlbeDor.ViewModel.MainWindowViewModel
         }
     }
 
-    private void _restSettings_RestServiceEnabledChanged(object? sender, EventArgs e)
+    private void _restSettings_SettingChanged(object? sender, EventArgs e)
     {
         // When enabled, any change (address or port too) goes back through setup; when disabled,
         // the listener is stopped.
