@@ -142,7 +142,7 @@ public class ControlApp : Application
     {
         var exception = e.ExceptionObject as Exception;
         if (exception == null) return;
-        ShowError(exception);
+        LogError(exception);
     }
     private void TaskSchedulerOnUnobservedTaskException(object? sender, UnobservedTaskExceptionEventArgs e)
     {
@@ -150,7 +150,7 @@ public class ControlApp : Application
         {
             return;
         }
-        ShowError(e.Exception);
+        LogError(e.Exception);
         e.SetObserved();
     }
     private void AppDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
@@ -159,11 +159,11 @@ public class ControlApp : Application
         {
             return;
         }
-        ShowError(e.Exception);
+        LogError(e.Exception);
         e.Handled = true;
     }
 
-    private void ShowError(Exception exception)
+    private void LogError(Exception exception)
     {
         LogManager.GetCurrentClassLogger().Error(exception, exception.ToString());
     }

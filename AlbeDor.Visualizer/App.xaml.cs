@@ -65,10 +65,10 @@ public class ViApp : Application
         LoggingConfiguration config = new();
         // One log file per day, e.g. 2024.03.07.log; a session crossing midnight keeps writing to
         // the first day's file.
-        var currentTime = DateTime.Now.ToString("yyyy.MM.dd");
+        var date = DateTime.Now.ToString("yyyy.MM.dd");
         var target = new FileTarget("logfile")
         {
-            FileName = Path.Combine(LCFileManager.LogFolder, currentTime + ".log"),
+            FileName = Path.Combine(LCFileManager.LogFolder, date + ".log"),
             Layout = "${longdate}|${level:uppercase=true}|${logger}|Line:${callsite-linenumber}|${message}"
         };
         // The stored level is taken as an NLog ordinal, so 0 logs Trace and up, 2 logs Info and
@@ -127,7 +127,7 @@ public class ViApp : Application
     private void CurrentDomainOnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         if (e.ExceptionObject is not Exception exception) return;
-        ShowError(exception);
+        LogError(exception);
     }
 
     /// <summary>
@@ -137,7 +137,7 @@ public class ViApp : Application
     private void TaskSchedulerOnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
     {
         if (e.Observed) return;
-        ShowError(e.Exception);
+        LogError(e.Exception);
         e.SetObserved();
     }
 
@@ -145,11 +145,11 @@ public class ViApp : Application
     {
         // Marking the exception handled keeps the dispatcher running after logging.
         if (e.Handled) return;
-        ShowError(e.Exception);
+        LogError(e.Exception);
         e.Handled = true;
     }
 
-    void ShowError(Exception exception)
+    void LogError(Exception exception)
     {
         LogManager.GetCurrentClassLogger().Error(exception, exception.ToString());
     }
