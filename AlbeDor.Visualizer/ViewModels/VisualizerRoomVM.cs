@@ -158,9 +158,9 @@ public class VisualizerRoomVM : RoomVM
             // colors.
             if (lamp.AddressData is not null && addressToUniverse.TryGetValue(lamp.AddressData.ParentId, out var universe))
             {
-                if (_dmxMap.TryGetValue(universe, out var lst))
+                if (_dmxMap.TryGetValue(universe, out var universeLamps))
                 {
-                    lst.Add(lamp);
+                    universeLamps.Add(lamp);
                 }
                 else
                 {
@@ -306,9 +306,9 @@ public class VisualizerRoomVM : RoomVM
 
     private void StopReceive()
     {
-        if (_ctx != null)
+        if (_receiveCancellation != null)
         {
-            _ctx?.Cancel();
+            _receiveCancellation?.Cancel();
             if (_artNetSocket is not null)
             {
                 _artNetSocket.NewPacket -= ArtNetSocketOnNewPacket;
@@ -325,9 +325,9 @@ public class VisualizerRoomVM : RoomVM
         _artNetSocket.NewPacket += ArtNetSocketOnNewPacket;
         // This listens on any local address on UDP port 6454, the standard Art-Net port.
         _artNetSocket.Open(IPAddress.Any, IPAddress.Broadcast, 6454, true);
-        _ctx = new CancellationTokenSource();
+        _receiveCancellation = new CancellationTokenSource();
         // The parse loop runs until the token made here is cancelled by StopReceive.
-        Task.Factory.StartNew(() => ParsePackets(_ctx.Token));
+        Task.Factory.StartNew(() => ParsePackets(_receiveCancellation.Token));
     }
     private Task ParsePackets(CancellationToken cancel)
     {
@@ -355,9 +355,9 @@ public class VisualizerRoomVM : RoomVM
     private bool _batchReady;
     private bool _universesCounted;
     private int _universeCounter;
-    private CancellationTokenSource? _ctx;
+    private CancellationTokenSource? _receiveCancellation;
     private bool _isDmxStreamReceived;
-    private bool IsListening => _ctx != null;
+    private bool IsListening => _receiveCancellation != null;
 
     #region Overrides
     public bool IsDmxStreamReceived
