@@ -162,26 +162,26 @@ namespace AlbeDor.Visualizer.ViewModels
             }
         }
 
-        private ScrollBarVisibility _horizontalScollBarVisibility = ScrollBarVisibility.Disabled;
+        private ScrollBarVisibility _horizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
 
         public ScrollBarVisibility HorizontalScollBarVisibility
         {
-            get => _horizontalScollBarVisibility;
+            get => _horizontalScrollBarVisibility;
             set
             {
-                _horizontalScollBarVisibility = value;
+                _horizontalScrollBarVisibility = value;
                 NotifyPropertyChanged();
             }
         }
 
-        private ScrollBarVisibility _verticalScollBarVisibility = ScrollBarVisibility.Disabled;
+        private ScrollBarVisibility _verticalScrollBarVisibility = ScrollBarVisibility.Disabled;
 
         public ScrollBarVisibility VerticalScrollBarVisibility
         {
-            get => _verticalScollBarVisibility;
+            get => _verticalScrollBarVisibility;
             set
             {
-                _verticalScollBarVisibility = value;
+                _verticalScrollBarVisibility = value;
                 NotifyPropertyChanged();
             }
         }
