@@ -486,7 +486,7 @@ namespace AlbeDor.Main
 		/// Variant that also passes a local package path. The path is read from the user-level
 		/// LC_VELOPATH environment variable.
 		/// </summary>
-		private void GetLocalDriveUpdateService(string name)
+		private void RegisterLocalDriveUpdateService(string name)
 		{
 			// Stays empty if reading the variable throws. If the variable is not set,
 			// GetEnvironmentVariable returns null and overwrites this.

@@ -178,7 +178,7 @@ namespace AlbeDor.Visualizer
             // dialogs, so its position has no effect on resolution.
             Container.Register<IWindow, UpdatingDialog>(Reuse.Transient, FactoryMethod.ConstructorWithResolvableArguments, serviceKey: typeof(UpdatingDialog));
 
-            // Only the CDN-based update service is registered; GetLocalDriveUpdateService would
+            // Only the CDN-based update service is registered; RegisterLocalDriveUpdateService would
             // register an alternative for the same IUpdatingService.
             RegisterCdnUpdateService("AlbeDor");
         }
@@ -196,7 +196,7 @@ namespace AlbeDor.Visualizer
         /// Reads the update source folder from the per-user environment variable LC_VELOPATH. On
         /// failure the error is written to the console and path keeps its earlier value.
         /// </summary>
-        private void GetLocalDriveUpdateService(string name)
+        private void RegisterLocalDriveUpdateService(string name)
         {
             string path = string.Empty;
             try
