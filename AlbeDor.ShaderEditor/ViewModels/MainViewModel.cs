@@ -129,7 +129,7 @@ public partial class MainViewModel : ViewModelBase
         // Defer calling Async function since it needs an Avalonia dispatcher main loop
         RxApp.MainThreadScheduler.Schedule(async () =>
         {
-            var timeLine = await GlPlayer.PlayCommand.Execute();
+            await GlPlayer.PlayCommand.Execute();
 
             // Index 0 is the program itself, so args[1] is the file passed on the command line,
             // for example by OpenNewWindowByFilename.
@@ -188,7 +188,7 @@ public partial class MainViewModel : ViewModelBase
                 // exception from the interaction is swallowed.
                 try
                 {
-                    var r = await ShowNotificationInteraction.Handle(("Compilation ended with errors", NotificationType.Error));
+                    await ShowNotificationInteraction.Handle(("Compilation ended with errors", NotificationType.Error));
                 }
                 catch (Exception) { }
             }
@@ -216,8 +216,7 @@ public partial class MainViewModel : ViewModelBase
         var canContinue = !string.IsNullOrEmpty(param) || await CheckIsDirtyAndSave(message);
         if (canContinue)
         {
-            var dialogResult = OpenFileInteraction.Handle("Open File");
-            var file = await dialogResult;
+            var file = await OpenFileInteraction.Handle("Open File");
             if (file is not null)
             {
                 var filename = file.TryGetLocalPath();
@@ -253,7 +252,7 @@ public partial class MainViewModel : ViewModelBase
         else
         {
             // Not Founded
-            var r = await ShowNotificationInteraction.Handle(($"File '{filename}' not founded.", NotificationType.Error));
+            await ShowNotificationInteraction.Handle(($"File '{filename}' not founded.", NotificationType.Error));
 
             // A missing file is dropped from the recent list so the stale entry cannot be picked
             // again.
@@ -301,8 +300,7 @@ public partial class MainViewModel : ViewModelBase
     {
         if (SourceCode is not null)
         {
-            var dialogResult = SaveFileInteraction.Handle(Path.GetFileName(SourceCode.Filename));
-            var file = await dialogResult;
+            var file = await SaveFileInteraction.Handle(Path.GetFileName(SourceCode.Filename));
             try
             {
                 if (file is not null)
@@ -384,7 +382,7 @@ public partial class MainViewModel : ViewModelBase
             catch(Exception ex)
             {
                 System.Console.WriteLine(ex);
-                var r = await ShowNotificationInteraction.Handle(($"{CurrentShader?.Name} was not saved.", NotificationType.Error));
+                await ShowNotificationInteraction.Handle(($"{CurrentShader?.Name} was not saved.", NotificationType.Error));
             }
         }
         
