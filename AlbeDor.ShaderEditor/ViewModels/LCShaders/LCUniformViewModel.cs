@@ -18,8 +18,8 @@ public partial class LCUniformViewModel : ViewModelBase
     /// Each subscription handle is disposed by Dispose; ShaderViewModel disposes old uniform view
     /// models before replacing them on recompile.
     /// </summary>
-    private IDisposable? _disposableV;
-    private IDisposable? _disposableU;
+    private IDisposable? _valueSubscription;
+    private IDisposable? _selectedEnumValueSubscription;
 
     [Reactive] private string _name;
     [Reactive] private string _uniformName;
@@ -58,13 +58,13 @@ public partial class LCUniformViewModel : ViewModelBase
 
         // Any change to Value, including the initial one raised on subscribe, marks the uniform
         // dirty so UpdateUniforms sends it.
-        _disposableV = this.WhenAnyValue(viewModel => viewModel.Value)
+        _valueSubscription = this.WhenAnyValue(viewModel => viewModel.Value)
             .Do(_ => Reset())
             .Subscribe();
 
         // Picking an enum item writes its number into Value, which in turn marks the uniform
         // dirty.
-        _disposableU = this.WhenAnyValue(viewModel => viewModel.SelectedEnumValue)
+        _selectedEnumValueSubscription = this.WhenAnyValue(viewModel => viewModel.SelectedEnumValue)
             .WhereNotNull()
             .Do(x => Value = x.Value.ToString())
             .Subscribe();
@@ -72,8 +72,8 @@ public partial class LCUniformViewModel : ViewModelBase
 
     public void Dispose()
     {
-        _disposableU?.Dispose();
-        _disposableV?.Dispose();
+        _selectedEnumValueSubscription?.Dispose();
+        _valueSubscription?.Dispose();
     }
 
     public void Update(LCUniform uniform)
