@@ -59,7 +59,7 @@ public partial class LCUniformViewModel : ViewModelBase
         // Any change to Value, including the initial one raised on subscribe, marks the uniform
         // dirty so UpdateUniforms sends it.
         _valueSubscription = this.WhenAnyValue(viewModel => viewModel.Value)
-            .Do(_ => Reset())
+            .Do(_ => MarkDirty())
             .Subscribe();
 
         // Picking an enum item writes its number into Value, which in turn marks the uniform
@@ -109,7 +109,7 @@ public partial class LCUniformViewModel : ViewModelBase
         CorrectValue(uniform);
     }
 
-    public void Reset()
+    public void MarkDirty()
     {
         IsDirty = true;
     }
@@ -121,7 +121,7 @@ public partial class LCUniformViewModel : ViewModelBase
 
         SetEnumValue(Value);
 
-        Reset();
+        MarkDirty();
     }
 
     private void SetEnumValue(string value)
