@@ -139,30 +139,30 @@ public partial class LCUniformViewModel : ViewModelBase
     /// </summary>
     private static bool CheckRange(LCUniform uniform)
     {
-        bool CheckEnum(LCUniform d)
+        bool CheckEnum(LCUniform u)
         {
-            return d.Labels.Count == d.Values.Count;
+            return u.Labels.Count == u.Values.Count;
         }
 
-        bool CheckFloatRange(LCUniform e)
+        bool CheckFloatRange(LCUniform u)
         {
-            return float.TryParse(e.MaxValue, CultureInfo.InvariantCulture, out var max) &&
-                   float.TryParse(e.MinValue, CultureInfo.InvariantCulture, out var min) &&
+            return float.TryParse(u.MaxValue, CultureInfo.InvariantCulture, out var max) &&
+                   float.TryParse(u.MinValue, CultureInfo.InvariantCulture, out var min) &&
                    max > min;
         }
 
-        bool CheckIntRange(LCUniform s)
+        bool CheckIntRange(LCUniform u)
         {
-            return int.TryParse(s.MaxValue, CultureInfo.InvariantCulture, out var max) &&
-                   int.TryParse(s.MinValue, CultureInfo.InvariantCulture, out var min) &&
+            return int.TryParse(u.MaxValue, CultureInfo.InvariantCulture, out var max) &&
+                   int.TryParse(u.MinValue, CultureInfo.InvariantCulture, out var min) &&
                    max > min;
         }
 
-        bool CheckPointRange(LCUniform x)
+        bool CheckPointRange(LCUniform u)
         {
             // Point bounds are "x,y" pairs; both axes must increase, e.g. min "0,0" and max "1,1".
-            var min = x.MinValue.ToVector2(",");
-            var max = x.MaxValue.ToVector2(",");
+            var min = u.MinValue.ToVector2(",");
+            var max = u.MaxValue.ToVector2(",");
 
             return max != null && min != null && max.Value.X > min.Value.X && max.Value.Y > min.Value.Y;
         }
