@@ -98,14 +98,14 @@ public partial class SourceCodeViewModel : ViewModelBase
     var  isCommentNeeded  = !linesValue.All(x => x.Trim().StartsWith(CommentString));
     // Uses the smallest indentation among non-empty lines so the markers line up. Lines of "  a"
     // and "    b" give 2.
-    var  minimalLength    = linesValue
+    var  minimalIndent    = linesValue
         .Select(x => x.Length == 0
             ? int.MaxValue
             : x.Length - x.TrimStart().Length)
         .Min();
     // When every line is empty, all entries are int.MaxValue, so fall back to column 0.
-    if (minimalLength == int.MaxValue)
-      minimalLength = 0;
+    if (minimalIndent == int.MaxValue)
+      minimalIndent = 0;
 
     // Groups the edits into a single undo step.
     DocumentText.BeginUpdate();
@@ -115,8 +115,8 @@ public partial class SourceCodeViewModel : ViewModelBase
       var line  = DocumentText.Lines[index];
       if (isCommentNeeded)
         DocumentText.Insert(
-            line.Offset + (line.Length == 0 ? 0 : minimalLength),
-            CommentString.PadLeft(line.Length == 0 ? 2 + minimalLength : 0, ' '));
+            line.Offset + (line.Length == 0 ? 0 : minimalIndent),
+            CommentString.PadLeft(line.Length == 0 ? 2 + minimalIndent : 0, ' '));
       else
       {
         var  commentIndex  = DocumentText.Text
