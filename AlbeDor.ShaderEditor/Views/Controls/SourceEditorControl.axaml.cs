@@ -83,9 +83,9 @@ public partial class SourceEditorControl : ReactiveUserControl<SourceCodeViewMod
         {
             // An empty selection is reported as the caret line with zero columns, flagged as
             // empty.
-            SelectionViewModel selectionViewModel0 = new SelectionViewModel(_editor.TextArea.Caret.Line, 
+            SelectionViewModel emptySelection = new SelectionViewModel(_editor.TextArea.Caret.Line, 
                     0, 0, 0, true);
-            arg.SetOutput(selectionViewModel0);
+            arg.SetOutput(emptySelection);
             return Task.CompletedTask;
         }
         int startLine = selection.StartPosition.Line;
@@ -136,21 +136,21 @@ public partial class SourceEditorControl : ReactiveUserControl<SourceCodeViewMod
 
     protected void MyPointerWheelChanged(PointerWheelEventArgs e)
     {
-        bool b = e.KeyModifiers.HasFlag(KeyModifiers.Control);
-        if (b)
+        bool isControlPressed = e.KeyModifiers.HasFlag(KeyModifiers.Control);
+        if (isControlPressed)
         {
             // Delta.Y is added as-is, so one wheel notch of +1 turns a 12 pt font into 13 pt.
-            double d = _editor.FontSize + e.Delta.Y;
+            double fontSize = _editor.FontSize + e.Delta.Y;
             // The bounds are exclusive, so a size can never reach 6 or 32; a step that would land
             // on or beyond either is ignored and the size stays put.
-            if (d > 6.0 && d < 32.0)
+            if (fontSize > 6.0 && fontSize < 32.0)
             {
-                _editor.FontSize = d;
+                _editor.FontSize = fontSize;
             }
         }
 
         // Plain wheel events stay unhandled so normal scrolling still works.
-        e.Handled = b;
+        e.Handled = isControlPressed;
     }
 
     protected override void OnKeyUp(KeyEventArgs e)
