@@ -32,7 +32,7 @@ public class VectorPicker : TemplatedControl
 
 
 
-    private void OnCanvasReleased(object sender, PointerPressedEventArgs e)
+    private void OnCanvasPressed(object sender, PointerPressedEventArgs e)
     {
         double x = e.GetPosition(_canvas).X;
         double y = e.GetPosition(_canvas).Y;
@@ -188,9 +188,9 @@ public class VectorPicker : TemplatedControl
         _thumb = e.NameScope.Find<Thumb>("PART_Thumb") ?? throw new NullReferenceException("PART_Thumb");
         _canvas = e.NameScope.Find<Canvas>("PART_Canvas") ?? throw new NullReferenceException("PART_Canvas");
         _thumb.AddHandler(Thumb.DragDeltaEvent, Thumb_OnDragDelta, RoutingStrategies.Direct | RoutingStrategies.Bubble);
-        // Despite the handler name, this listens for the press, so a click on the canvas moves the
+        // This listens for the press, so a click on the canvas moves the
         // value to that point immediately.
-        _canvas.AddHandler(Canvas.PointerPressedEvent, OnCanvasReleased, RoutingStrategies.Direct | RoutingStrategies.Bubble);
+        _canvas.AddHandler(Canvas.PointerPressedEvent, OnCanvasPressed, RoutingStrategies.Direct | RoutingStrategies.Bubble);
     }
 
     private double _xScale = 1;
