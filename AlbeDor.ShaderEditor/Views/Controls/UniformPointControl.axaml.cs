@@ -46,34 +46,34 @@ public partial class UniformPointControl : UserControl
         InitializeComponent();
     }
 
-    private static void OnMinimumChanged(UniformPointControl arg1, AvaloniaPropertyChangedEventArgs arg2)
+    private static void OnMinimumChanged(UniformPointControl control, AvaloniaPropertyChangedEventArgs e)
     { 
-        if (arg2.NewValue is Vector2 vector)
+        if (e.NewValue is Vector2 vector)
         { 
             // The decimal cast throws OverflowException for NaN, infinity, or floats outside the
             // decimal range.
-            arg1._xValue.Minimum = (decimal)vector.X;
-            arg1._yValue.Minimum = (decimal)vector.Y; 
+            control._xValue.Minimum = (decimal)vector.X;
+            control._yValue.Minimum = (decimal)vector.Y; 
         } 
     }
 
-    private static void OnMaximumChanged(UniformPointControl arg1, AvaloniaPropertyChangedEventArgs arg2)
+    private static void OnMaximumChanged(UniformPointControl control, AvaloniaPropertyChangedEventArgs e)
     { 
-        if (arg2.NewValue is Vector2 vector)
+        if (e.NewValue is Vector2 vector)
         { 
-            arg1._xValue.Maximum = (decimal)vector.X;
-            arg1._yValue.Maximum = (decimal)vector.Y; 
+            control._xValue.Maximum = (decimal)vector.X;
+            control._yValue.Maximum = (decimal)vector.Y; 
         } 
     }
 
-    private static void OnValueChanged(UniformPointControl arg1, AvaloniaPropertyChangedEventArgs arg2)
+    private static void OnValueChanged(UniformPointControl control, AvaloniaPropertyChangedEventArgs e)
     { 
-        if (arg2.NewValue is Vector2 vector)
+        if (e.NewValue is Vector2 vector)
         { 
             // Writing a field fires its ValueChanged handler, which builds a Vector2 from both
             // fields; while only X is updated, that vector pairs the new X with the old Y.
-            arg1._xValue.Value = (decimal)vector.X;
-            arg1._yValue.Value = (decimal)vector.Y; 
+            control._xValue.Value = (decimal)vector.X;
+            control._yValue.Value = (decimal)vector.Y; 
         } 
     }
 

@@ -73,12 +73,12 @@ public class VectorPicker : TemplatedControl
         base.OnSizeChanged(e);
         double maxSize = 400;
         double minSize = 150;
-        float maxValueX = MathF.Abs(Max.X - Min.X);
-        float maxValueY = MathF.Abs(Max.Y - Min.Y);
+        float rangeX = MathF.Abs(Max.X - Min.X);
+        float rangeY = MathF.Abs(Max.Y - Min.Y);
         // Canvas size follows the value range at _multiScale pixels per unit, held between 150 and
         // 400; a range of 1 gives 100, raised to 150.
-        _canvasWidth = Math.Max(minSize, Math.Min(maxSize, maxValueX * _multiScale));
-        _canvasHeight = Math.Max(minSize, Math.Min(maxSize, maxValueY * _multiScale));
+        _canvasWidth = Math.Max(minSize, Math.Min(maxSize, rangeX * _multiScale));
+        _canvasHeight = Math.Max(minSize, Math.Min(maxSize, rangeY * _multiScale));
         // Thumb bounds are read here rather than in OnApplyTemplate, so half-thumb offsets stay
         // zero until the first layout pass.
         _thumbHeight = _thumb.Bounds.Height;
@@ -118,63 +118,63 @@ public class VectorPicker : TemplatedControl
     /// Mirrors Min into the per-axis XMin and YMin properties and recomputes scales against the
     /// current canvas size.
     /// </summary>
-    private static void OnMinChanged(VectorPicker arg1, AvaloniaPropertyChangedEventArgs arg2)
+    private static void OnMinChanged(VectorPicker picker, AvaloniaPropertyChangedEventArgs e)
     { 
-        if (arg2.NewValue is Vector2 min)
+        if (e.NewValue is Vector2 min)
         {
-            arg1.XMin = min.X;
-            arg1.YMin = min.Y;
-            arg1.Rescale();
+            picker.XMin = min.X;
+            picker.YMin = min.Y;
+            picker.Rescale();
         }
     }
 
     /// <summary>
     /// Mirrors Max into XMax and YMax and recomputes scales against the current canvas size.
     /// </summary>
-    private static void OnMaxChanged(VectorPicker arg1, AvaloniaPropertyChangedEventArgs arg2)
+    private static void OnMaxChanged(VectorPicker picker, AvaloniaPropertyChangedEventArgs e)
     {
-        if (arg2.NewValue is Vector2 max)
+        if (e.NewValue is Vector2 max)
         {
-            arg1.XMax = max.X;
-            arg1.YMax = max.Y;
-            arg1.Rescale();
+            picker.XMax = max.X;
+            picker.YMax = max.Y;
+            picker.Rescale();
         }
     }
 
-    private static void OnValueChanged(VectorPicker a, AvaloniaPropertyChangedEventArgs x)
+    private static void OnValueChanged(VectorPicker picker, AvaloniaPropertyChangedEventArgs e)
     {
-        if (x.NewValue is Vector2 v)
+        if (e.NewValue is Vector2 v)
         {
             // Value can be set before the template applies; the thumb is then positioned later by
             // OnSizeChanged.
-            if (a._thumb is { })
+            if (picker._thumb is { })
             {
                 // Places the thumb's top-left so that its centre sits on the value's canvas point.
-                Canvas.SetTop(a._thumb, (v.Y - a.Min.Y) / a._yScale - a._thumbHeight / 2);
-                Canvas.SetLeft(a._thumb, (v.X - a.Min.X) / a._xScale - a._thumbWidth / 2);
+                Canvas.SetTop(picker._thumb, (v.Y - picker.Min.Y) / picker._yScale - picker._thumbHeight / 2);
+                Canvas.SetLeft(picker._thumb, (v.X - picker.Min.X) / picker._xScale - picker._thumbWidth / 2);
             }
         }
     }
 
-    private static void OnYChanged(VectorPicker a, AvaloniaPropertyChangedEventArgs y)
+    private static void OnYChanged(VectorPicker picker, AvaloniaPropertyChangedEventArgs e)
     {
-        if (a._thumb is { })
+        if (picker._thumb is { })
         {
             // Only a float new value is applied; Value is rebuilt from the current X and this Y.
-            if (y.NewValue is float v)
+            if (e.NewValue is float v)
             {
-                a.Value = new Vector2(a.X, v);
+                picker.Value = new Vector2(picker.X, v);
             }
         }
     }
 
-    private static void OnXChanged(VectorPicker a, AvaloniaPropertyChangedEventArgs x)
+    private static void OnXChanged(VectorPicker picker, AvaloniaPropertyChangedEventArgs e)
     {
-        if (a?._thumb is { })
+        if (picker?._thumb is { })
         {
-            if (x.NewValue is float v)
+            if (e.NewValue is float v)
             {
-                a.Value = new Vector2(v, a.Y);
+                picker.Value = new Vector2(v, picker.Y);
             }
         }
     }
