@@ -78,8 +78,7 @@ public class StringToFloatConverters : IValueConverter
         {
             // Invariant culture keeps the stored text using '.' as the decimal point whatever the
             // user's locale.
-            var temp = float.TryParse(str, System.Globalization.CultureInfo.InvariantCulture, out var result);
-            return temp ? result : 0f;
+            return float.TryParse(str, System.Globalization.CultureInfo.InvariantCulture, out var result) ? result : 0f;
         }
         return 0f;
     }
