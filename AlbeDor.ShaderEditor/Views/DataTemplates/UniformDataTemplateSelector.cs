@@ -19,11 +19,11 @@ public class UniformDataTemplateSelector : IDataTemplate
 
     public Control Build(object param)
     {
-        if (param is LCUniformViewModel control)
+        if (param is LCUniformViewModel uniform)
         {
             // The key is the enum member name, so the Templates dictionary must hold an entry for
             // each listed type plus "Common"; a missing key throws KeyNotFoundException.
-            return Templates[control.UniformType switch
+            return Templates[uniform.UniformType switch
             {
                 LCUniformType.Float => nameof(LCUniformType.Float),
                 LCUniformType.Integer => nameof(LCUniformType.Integer),
