@@ -7,7 +7,7 @@ public partial class HorizontalMainMenu : UserControl
 {
     /// <summary>
     /// Styles, bindings and commands live in the paired .axaml; DataContext must be a
-    /// MainWindowViewModel.
+    /// MainViewModel.
     /// </summary>
     public HorizontalMainMenu()
     {
