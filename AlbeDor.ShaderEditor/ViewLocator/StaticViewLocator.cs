@@ -20,14 +20,14 @@ public class StaticViewLocator : IDataTemplate, IStaticViewLocator
     /// </summary>
     public void AddView<TType>(Func<Control> activator)
     {
-        var type = typeof(TType).FullName;
+        var typeName = typeof(TType).FullName;
 
-        if (string.IsNullOrEmpty(type))
+        if (string.IsNullOrEmpty(typeName))
             return;
 
-        if (!_container.ContainsKey(type))
+        if (!_container.ContainsKey(typeName))
         {
-            _container.Add(type, activator);
+            _container.Add(typeName, activator);
         }
     }
 
@@ -36,18 +36,18 @@ public class StaticViewLocator : IDataTemplate, IStaticViewLocator
         if (data is null)
             return null;
 
-        var viewType = data.GetType().FullName;
+        var viewModelTypeName = data.GetType().FullName;
 
         // Lookup uses the exact runtime type, so a derived view model does not pick up its base
         // type's view.
-        if (!string.IsNullOrEmpty(viewType) && _container.TryGetValue(viewType, out var activator))
+        if (!string.IsNullOrEmpty(viewModelTypeName) && _container.TryGetValue(viewModelTypeName, out var activator))
         {
             return activator();
         }
 
         // A visible placeholder is returned instead of null so a missing registration shows on
         // screen.
-        return new TextBlock() { Text = $"Not Found template for: {viewType ?? "<empty>"}" };
+        return new TextBlock() { Text = $"Not Found template for: {viewModelTypeName ?? "<empty>"}" };
     }
 
     public bool Match(object? data)

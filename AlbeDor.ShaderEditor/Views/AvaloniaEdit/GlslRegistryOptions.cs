@@ -29,20 +29,20 @@ namespace AlbeDor.ShaderEditor.Views.AvaloniaEdit
             // matches the bundled grammar.
             if (scopeName.ToLower().Equals(GlslPrefix))
             {
-                Stream? _glsl = LoadGlslGrammarFromStream();
+                Stream? grammarStream = OpenGlslGrammarStream();
 
                 // A missing asset returns null, which leaves GLSL text without highlighting
                 // instead of throwing.
-                if (_glsl == null)
+                if (grammarStream == null)
                 {
                     return default;
                 }
 
                 // Both the stream and the reader are disposed once the grammar has been parsed,
                 // because ReadGrammarSync reads it completely.
-                using (_glsl)
+                using (grammarStream)
                 {
-                    using (StreamReader reader = new StreamReader(_glsl))
+                    using (StreamReader reader = new StreamReader(grammarStream))
                     {
                         return GrammarReader.ReadGrammarSync(reader);
                     }
@@ -54,7 +54,7 @@ namespace AlbeDor.ShaderEditor.Views.AvaloniaEdit
             }
         }
 
-        private Stream? LoadGlslGrammarFromStream()
+        private Stream? OpenGlslGrammarStream()
         {
             // Checking that the asset exists first avoids the exception AssetLoader.Open throws
             // for a missing resource.

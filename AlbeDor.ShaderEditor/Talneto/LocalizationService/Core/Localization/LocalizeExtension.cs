@@ -15,17 +15,17 @@ public sealed class LocalizeExtension : MarkupExtension
 
     public override object ProvideValue(IServiceProvider serviceProvider)
     {
-        var string_key = Key;
+        var lookupKey = Key;
 
         if (!string.IsNullOrWhiteSpace(Context))
         {
             // With Context "Menu" and Key "Open" the lookup key is "Menu/Open"; a blank Context
             // leaves Key alone.
-            string_key = $"{Context}/{Key}";
+            lookupKey = $"{Context}/{Key}";
         }
 
         // Localizer is read here, so markup loaded before Initialize binds to null.
-        var binding = new ReflectionBindingExtension($"[{string_key}]")
+        var binding = new ReflectionBindingExtension($"[{lookupKey}]")
         {
             Mode = BindingMode.OneWay,
             Source = LocalizationManager.Localizer
