@@ -36,7 +36,7 @@ namespace AlbeDor.Visualizer {
         public void Load() {
             var selection = _composingRoot.Resolve<ISelection>();
             var blocks = _composingRoot.ResolveMany<IBlock>();
-            var logicalTree = _composingRoot.Resolve<ILogicalTreeService>();
+            var logicalTreeService = _composingRoot.Resolve<ILogicalTreeService>();
             var projectManager = _composingRoot.Resolve<IProjectManager>();
             var scenarioManager = _composingRoot.Resolve<ScenarioManager>();
             var rasterManager = _composingRoot.Resolve<RasterManager>();
@@ -46,7 +46,7 @@ namespace AlbeDor.Visualizer {
             var layerManager = _composingRoot.Resolve<ILayerManager>();
             var effectFactory = _composingRoot.Resolve<IEffectFactory>();
             var roomManager = _composingRoot.Resolve<IRoomManager>();
-            var sceneManager = logicalTree.GetLogicalTree(LogicalTreeType.Main3DViewSingleton);
+            var sceneManager = logicalTreeService.GetLogicalTree(LogicalTreeType.Main3DViewSingleton);
             var repoLoader = _composingRoot.Resolve<IRepositoryItemLoader>();
             var interactionService = _composingRoot.Resolve<IInteractionService>();
 
