@@ -52,10 +52,9 @@ public class ControlApp : Application
         settingsService.Register(SettingsType.REST, new RESTSettings(), "RESTSettings");
 
         var appSettings = (ApplicationSettings)settingsService.GetSettings(SettingsType.Application);
-        var locale = appSettings.SelectedLocale;
         // Culture is applied to the startup thread only and before anything is shown, so the
         // splash and later windows format with it.
-        SetLocale(locale);
+        SetLocale(appSettings.SelectedLocale);
 
         Global.CommandParameters = CommandParameters.Create(e.Args);
 
