@@ -63,10 +63,10 @@ public class VisualizerRoomVM : RoomVM
         _toolbarTemplatesDict[ToolbarCmds.Scenarios] = new RootButtonVM(Resources.Scenarios, [_scenariosList], false);
         _toolbarTemplatesDict[ToolbarCmds.ScenarioPlayer] = new RootButtonVM(Resources.Player, [_playerControl], false);
         // The SFX build omits the Open and Export to SFX entries from the file menu.
-        BarButtonVM openMenu = ConstructFileMenu(Global.CommandParameters.IsSfx
+        BarButtonVM fileMenu = ConstructFileMenu(Global.CommandParameters.IsSfx
             ? [Resources.Menu_ProjectInfo, Resources.Menu_Configuration, Resources.Exit]
             : [Resources.Menu_Open, Resources.Menu_ProjectInfo, Resources.Menu_ExportToSfx, Resources.Menu_Configuration, Resources.Exit]);
-        LeftMenu = [openMenu];
+        LeftMenu = [fileMenu];
         RightMenu = [_helpMenu];
         // In SFX mode sending to devices is forced off. Otherwise the current setting is kept.
         RoomManager.SendCommandsToDevices = !Global.CommandParameters.IsSfx && RoomManager.SendCommandsToDevices;
