@@ -4,12 +4,12 @@ using System.Xml;
 namespace AlbeDor.CommonEntities.UniParams
 {
     /// <summary>
-    /// Float setting edited on an exponential slider: InputParametr is the slider position and
-    /// Value = Minimum * k^InputParametr, where k = (Maximum/Minimum)^(1/Step).
+    /// Float setting edited on an exponential slider: InputParameter is the slider position and
+    /// Value = Minimum * k^InputParameter, where k = (Maximum/Minimum)^(1/Step).
     /// </summary>
     public class ExpParam : UniParam
     {
-        private float _inputParametr = 0;
+        private float _inputParameter = 0;
         private int _numberSymbolAfterComma = 3;
         private float _maximum = 100000;
         private float _minimum = 0.01f;
@@ -77,13 +77,13 @@ namespace AlbeDor.CommonEntities.UniParams
             }
         }
 
-        public float InputParametr
+        public float InputParameter
         {
-            get => _inputParametr;
+            get => _inputParameter;
             set
             {
-                _inputParametr = value;
-                OnChanged(nameof(InputParametr));
+                _inputParameter = value;
+                OnChanged(nameof(InputParameter));
                 UpdateValue();
             }
         }
@@ -99,8 +99,8 @@ namespace AlbeDor.CommonEntities.UniParams
                 var val = Convert.ToSingle(value);
                 val = Math.Max(val, _minimum);
                 val = Math.Min(val, _maximum);
-                _inputParametr = (float)Math.Log(val / _minimum, GetCoefficient());
-                OnChanged(nameof(InputParametr));
+                _inputParameter = (float)Math.Log(val / _minimum, GetCoefficient());
+                OnChanged(nameof(InputParameter));
                 return val;
             }
             return value;
@@ -113,7 +113,7 @@ namespace AlbeDor.CommonEntities.UniParams
         void UpdateValue()
         {
             _validate = false;
-            Value = _minimum * (float)Math.Pow(GetCoefficient(), _inputParametr);
+            Value = _minimum * (float)Math.Pow(GetCoefficient(), _inputParameter);
             OnChanged(nameof(Value));
             _validate = true;
         }

@@ -14,11 +14,11 @@ namespace AlbeDor.ViewModel.ParamVM
     {
       _model = model;
       Step = _model.Step;
-      InputParametr = _model.InputParametr;
+      InputParameter = _model.InputParameter;
     }
 
     public float Step { get; set; }
-    public float InputParametr { get; set; }
+    public float InputParameter { get; set; }
 
     public override object Value
     {

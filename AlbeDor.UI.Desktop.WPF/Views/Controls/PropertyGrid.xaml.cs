@@ -291,7 +291,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             ColumnDefinition columnDefinition1 = new ColumnDefinition() { Width = new GridLength(60) };
             sliderGrid.ColumnDefinitions.AddRange(new[] { columnDefinition0, columnDefinition1 });
 
-            // The slider moves InputParametr over the range 1 to Step, with whole steps. The
+            // The slider moves InputParameter over the range 1 to Step, with whole steps. The
             // parameter's Value is not set by the slider directly; it is shown in the text block
             // beside it.
             Slider inputSlider = new Slider()
@@ -303,7 +303,7 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Controls
             };
 
             // Both bindings convert the float values to the double values that Slider works with.
-            CreateBinding(inputSlider, Slider.ValueProperty, param, "InputParametr", BindingMode.TwoWay, UpdateSourceTrigger.PropertyChanged, new FloatToDoubleConverter());
+            CreateBinding(inputSlider, Slider.ValueProperty, param, "InputParameter", BindingMode.TwoWay, UpdateSourceTrigger.PropertyChanged, new FloatToDoubleConverter());
             // The slider's upper end follows Step.
             CreateBinding(inputSlider, Slider.MaximumProperty, param, "Step", BindingMode.TwoWay, UpdateSourceTrigger.PropertyChanged, new FloatToDoubleConverter());
 
