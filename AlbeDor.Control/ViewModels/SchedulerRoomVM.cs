@@ -134,7 +134,7 @@ namespace AlbeDor.Control.ViewModels {
                     _scenarioChanged = false;
                     if (!groupVM.IsEnabled) {
                         // A disabled group is switched off on every tick, not only once.
-                        _multiPlayer.TurnOfGroup(groupVM.Id);
+                        _multiPlayer.TurnOffGroup(groupVM.Id);
                         groupVM.GroupSchedulesVM.PlayingItem.ClearCurrentNextText();
                         continue;
                     }

@@ -22,7 +22,7 @@ public class MultiPlayer
     private readonly IColorsMap _colorsMap;
 
     /// <summary>
-    /// Written under _locker by AddScenario and TurnOfGroup; the timer thread only reads the copy
+    /// Written under _locker by AddScenario and TurnOffGroup; the timer thread only reads the copy
     /// in _scenarios2.
     /// </summary>
     private readonly Dictionary<int, (Scenario scenario, long totalTicks, long start, float dimming)> _scenarios = [];
@@ -210,7 +210,7 @@ public class MultiPlayer
     private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
     private int ccc;
 
-    public void TurnOfGroup(int id)
+    public void TurnOffGroup(int id)
     {
         lock (_locker)
         {
