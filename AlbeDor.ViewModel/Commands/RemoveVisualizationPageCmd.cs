@@ -24,7 +24,7 @@ public class RemoveVisualizationPageCmd : CustomCommand
     {
         // Other selected items are ignored.
         var pages = _treeViewModel.SelectedItems.Select(x => x.Context).OfType<LCReportVisualizationPage>().ToList();
-        HistoryCommandBuilder.Current.RemoverVisualizationPages(pages);
+        HistoryCommandBuilder.Current.RemoveVisualizationPages(pages);
     }
 
     private bool CanExecute()

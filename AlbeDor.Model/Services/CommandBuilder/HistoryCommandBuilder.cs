@@ -871,7 +871,7 @@ public class HistoryCommandBuilder
     /// Удалить страницы визуализации
     /// </summary>
     /// <param name="pages"></param>
-    public void RemoverVisualizationPages(List<LCReportVisualizationPage> pages)
+    public void RemoveVisualizationPages(List<LCReportVisualizationPage> pages)
     {
         if (pages.Any())
         {
