@@ -106,7 +106,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
             // Runs on every save, including save-as, after the full snapshot above.
             SceneManager.SaveSceneObjects2(path);
             AddressingManager.Save(path, CurrentProject.Name);
-            _scheduleManager.NewSaveMethod(path);
+            _scheduleManager.Save(path);
 
         }
     }

@@ -336,7 +336,7 @@ namespace AlbeDor.Control.ViewModels {
             NLog.LogManager.GetCurrentClassLogger().Debug($"REST: group {gid}' set enabled {enabled}");
             
             // Each REST change is saved to the project path straight away.
-            _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
+            _scheduleManager.Save(_projectManager.CurrentProject.Path);
         }
         
         private void RestRequestReceiverOnSwitchScheduleReceived(int gid, int sid) {
@@ -348,7 +348,7 @@ namespace AlbeDor.Control.ViewModels {
             }
             NLog.LogManager.GetCurrentClassLogger().Debug($"REST: group {gid}' set schedule {sid}");
             
-            _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
+            _scheduleManager.Save(_projectManager.CurrentProject.Path);
         }
 
         private void RestRequestReceiverOnSetDimmingLevelReceived(int gid, int dimming) {
@@ -361,7 +361,7 @@ namespace AlbeDor.Control.ViewModels {
             }
             NLog.LogManager.GetCurrentClassLogger().Debug($"REST: group {gid}' set level {dimming}");
             
-            _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
+            _scheduleManager.Save(_projectManager.CurrentProject.Path);
         }
 
         public override void OpenSettingDialog() {
@@ -497,7 +497,7 @@ namespace AlbeDor.Control.ViewModels {
             // _changed is a shared field: ChangeSchedulerTask also sets it, so a schedule switch
             // in the loop is saved here too, even though that case never sets it directly.
             if (_changed) {
-                _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
+                _scheduleManager.Save(_projectManager.CurrentProject.Path);
                 // The changes are applied at once, without waiting for the next timer tick.
                 Application.Current.Dispatcher.Invoke(() => TimerOnTick(null, null));
             }
@@ -524,7 +524,7 @@ namespace AlbeDor.Control.ViewModels {
             // The written coils are cleared after the switch, so the next write of the same coil
             // is seen as a new request.
             _modbusReceiver.ResetCoils(startAddress, numberOfPoints);
-            _scheduleManager.NewSaveMethod(_projectManager.CurrentProject.Path);
+            _scheduleManager.Save(_projectManager.CurrentProject.Path);
         }
 
         private void AddNumberHotKeys() {

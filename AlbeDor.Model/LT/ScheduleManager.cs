@@ -207,7 +207,7 @@ namespace AlbeDor.Model.LT
         /// <summary>
         /// Saves the groups to the file in use of the project at projectPath.
         /// </summary>
-        public void NewSaveMethod(string projectPath)
+        public void Save(string projectPath)
         {
             if (string.IsNullOrEmpty(projectPath))
             {

@@ -11,7 +11,7 @@ using Xunit;
 namespace AlbeDor.Tests.Model.Scheduling;
 
 /// <summary>
-/// The control program saves the schedule groups after every change (NewSaveMethod) and loads
+/// The control program saves the schedule groups after every change (Save) and loads
 /// them with the project.
 /// </summary>
 public class ScheduleManagerTests : IDisposable
@@ -33,7 +33,7 @@ public class ScheduleManagerTests : IDisposable
     }
 
     [Fact]
-    public void NewSaveMethodAndLoad_KeepGroupsSchedulesAndTasks()
+    public void SaveAndLoad_KeepGroupsSchedulesAndTasks()
     {
         var (manager, scenarios) = CreateManagers();
         var show = new Scenario { Id = scenarios.GetNewCurrentId(), Name = "Show" };
@@ -51,7 +51,7 @@ public class ScheduleManagerTests : IDisposable
         group.Schedules.Add(schedule);
         manager.AddObjects(manager.PrepareSchedulesToAddOrSaveLoad([group]).Cast<LCObject>().ToArray());
 
-        manager.NewSaveMethod(_projectFolder);
+        manager.Save(_projectFolder);
         var (loaded, loadedScenarios) = CreateManagers();
         loadedScenarios.AddObjects(new Scenario { Id = 7, Name = "Show" });
         Assert.True(loaded.Load(_projectFolder, null));
