@@ -104,7 +104,7 @@ public class ProjectManager : Model.Services.ProjectManager.ProjectManager
             }
 
             // Runs on every save, including save-as, after the full snapshot above.
-            SceneManager.SaveSceneObjects2(path);
+            SceneManager.SaveSceneObjectsOnly(path);
             AddressingManager.Save(path, CurrentProject.Name);
             _scheduleManager.Save(path);
 

@@ -574,7 +574,7 @@ namespace AlbeDor.Model.LT {
 			_saveLoadSceneObject.SaveSceneObject(sceneObjects.ToArray(), projectFolderPath, projectFileName, true);
 		}
 
-		public void SaveSceneObjects2(string projectFolderPath) {
+		public void SaveSceneObjectsOnly(string projectFolderPath) {
 			var projectFileName = CurrentProject.Name + ".lcdz";
 			var sceneObjects = GetSceneObjectsForSave();
 
