@@ -177,7 +177,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
                 else
                 {
                     // Position is 1-based for display, e.g. the third task shows as "3 - ...".
-                    return $"{ScheduleItems.IndexOf(playingItem) + 1} - \"{playingItem.ScenarioName}\" ({playingItem.Model.Start1})";
+                    return $"{ScheduleItems.IndexOf(playingItem) + 1} - \"{playingItem.ScenarioName}\" ({playingItem.Model.RealStartTime})";
                 }
             }
         }
@@ -194,7 +194,7 @@ namespace AlbeDor.ViewModel.Controls.NewSchedulerControls
                 }
                 else
                 {
-                    return $"{ScheduleItems.IndexOf(nextItem) + 1} - \"{nextItem.ScenarioName}\" ({nextItem.Model.Start2})";
+                    return $"{ScheduleItems.IndexOf(nextItem) + 1} - \"{nextItem.ScenarioName}\" ({nextItem.Model.NextStartTime})";
                 }
             }
         }
