@@ -16,6 +16,7 @@ public class DeleteScheduleGroup : IAppCommand
 {
 	private readonly ScheduleManager _scheduleManager;
 	private readonly LCScheduleGroup _scheduleGroup;
+	private bool _isRemoved;
 
 	public DeleteScheduleGroup(ScheduleManager scheduleManager, LCScheduleGroup scheduleGroup)
 	{
@@ -30,8 +31,9 @@ public class DeleteScheduleGroup : IAppCommand
 	public void Execute()
 	{
 		var groups = _scheduleManager.GetScheduleGroups();
-		// With only one group left, Execute does nothing, yet Undo still inserts the group again.
-		if (groups.Any(a => a.Id == _scheduleGroup.Id) && groups.Count > 1)
+		// With only one group left, Execute does nothing, and so does Undo.
+		_isRemoved = groups.Any(a => a.Id == _scheduleGroup.Id) && groups.Count > 1;
+		if (_isRemoved)
 		{
 			groups.Remove(_scheduleGroup);
 
@@ -50,6 +52,8 @@ public class DeleteScheduleGroup : IAppCommand
 
 	public void Undo()
 	{
+		if (!_isRemoved)
+			return;
 		var groups = _scheduleManager.GetScheduleGroups();
 
 		// Reopens the gap at the removed group's index before reinserting it, e.g. indices 0,1

@@ -5,6 +5,7 @@ using AlbeDor.Model.Entities.Playing;
 using AlbeDor.Model.Entities.Schedule;
 using AlbeDor.Model.Enums;
 using AlbeDor.Model.LT;
+using AlbeDor.Model.Services.CommandBuilder.Commands;
 using AlbeDor.Serialization;
 using Xunit;
 
@@ -66,5 +67,19 @@ public class ScheduleManagerTests : IDisposable
         Assert.Equal(new TimeSpan(21, 15, 0), task.SpecifiedDateTime.TimeOfDay);
         Assert.Equal(60, task.DimmingLevel);
         Assert.Same(task, loaded.GetLCObjectById(task.Id));
+    }
+
+    [Fact]
+    public void DeletingTheOnlyGroup_ThenUndo_LeavesItAsItWas()
+    {
+        var (manager, _) = CreateManagers();
+        var group = new LCScheduleGroup(manager.GetNewCurrentId(), 0, "Facade", 80, 0, true, "front");
+        manager.AddObjects(manager.PrepareSchedulesToAddOrSaveLoad([group]).Cast<LCObject>().ToArray());
+        var delete = new DeleteScheduleGroup(manager, group);
+
+        delete.Execute();
+        delete.Undo();
+
+        Assert.Equal(0, Assert.Single(manager.GetScheduleGroups()).Index);
     }
 }
