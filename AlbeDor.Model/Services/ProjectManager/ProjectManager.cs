@@ -725,9 +725,8 @@ using Helper = AlbeDor.Global.Helper;
         }
 
         /// <summary>
-        /// Catalogue entries that no scene object refers to are removed, mesh files that no object
-        /// uses are deleted from the meshes folder, and the IES file of every lamp that has one is
-        /// deleted.
+        /// Catalogue entries that no scene object refers to are removed, and mesh files and IES
+        /// files that no object uses are deleted from the meshes and photometry folders.
         /// </summary>
         public void DeleteUnusedRepositoryItems(LCSceneEntity[] sceneObjects, string? projectPath, IRepositoryFileManager repositoryManager)
         {
@@ -751,13 +750,15 @@ using Helper = AlbeDor.Global.Helper;
             
             LCFileManager.RemoveUnusedFiles(meshIdsInProject, LCFileManager.GetMeshesFolderPath(projectPath));
             
+            var iesFilesInProject = new HashSet<string>();
             foreach (var lamp in sceneObjects.OfType<LCLamp>())
             {
                 if (!string.IsNullOrEmpty(lamp.IesRelativeFilePath))
                 {
-                    LCFileManager.DeleteFile(Path.Combine(projectPath, lamp.IesRelativeFilePath));
+                    iesFilesInProject.Add(Path.Combine(projectPath, lamp.IesRelativeFilePath));
                 }
             }
+            LCFileManager.RemoveUnusedFiles(iesFilesInProject, LCFileManager.GetLampPhotometryFolderPath(projectPath));
         }
         /// <summary>
         /// Lamps need a full descriptor here, because the null-forgiving chain throws if any part
