@@ -141,9 +141,9 @@ public class RestRequestReceiver
                             if (schedule.IsCurrent == true)
                             {
                                 groupObj["current_schedule_id"] = schedule.Index + 1;
-                                groupObj["current_scenario"] = schedule.CurrentScheduleItem?.Scenario.ScenarioDispName;
+                                groupObj["current_scenario"] = schedule.CurrentScheduleItem?.Scenario?.ScenarioDispName;
                                 groupObj["current_scenario_start"] = schedule.CurrentScheduleItem?.RealStartTime.ToString("HH:mm:ss dd.MM.yyyy");
-                                groupObj["next_scenario"] = schedule.NextScheduleItem?.Scenario.ScenarioDispName;
+                                groupObj["next_scenario"] = schedule.NextScheduleItem?.Scenario?.ScenarioDispName;
                                 // The next task's coming start is its NextStartTime only when it is the current task too.
                                 groupObj["next_scenario_start"] = (schedule.NextScheduleItem == schedule.CurrentScheduleItem ? schedule.NextScheduleItem?.NextStartTime : schedule.NextScheduleItem?.RealStartTime)?.ToString("HH:mm:ss dd.MM.yyyy");
                             }

@@ -86,6 +86,21 @@ public class RestRequestReceiverTests : IDisposable
         Assert.InRange(DateTime.ParseExact((string)answer["time"]!, "HH:mm:ss dd.MM.yyyy", CultureInfo.InvariantCulture), DateTime.Now.AddMinutes(-1), DateTime.Now);
     }
 
+    [Fact]
+    public async Task Status_OfATaskWhoseScenarioWasNotFound_IsAnsweredWithItsStart()
+    {
+        var group = new LCScheduleGroup(_scheduleManager.GetNewCurrentId(), 0, "Facade", 80, 0, true, "front");
+        var schedule = new LCSchedule(_scheduleManager.GetNewCurrentId(), group.Id, "Daily", 0, true);
+        schedule.ScheduleItems.Add(new LCScheduleItem { Id = _scheduleManager.GetNewCurrentId(), Scenario = null, SelectedWeekDays = WeekDays.ALL, SpecifiedDateTime = DateTime.Today + new TimeSpan(13, 30, 0) });
+        group.Schedules.Add(schedule);
+        _scheduleManager.AddObjects(_scheduleManager.PrepareSchedulesToAddOrSaveLoad([group]).Cast<LCObject>().ToArray());
+        schedule.SortItems((_, _) => TimeSpan.Zero, new DateTime(2030, 5, 7, 19, 35, 0));
+
+        var answer = JObject.Parse(await Client.GetStringAsync(_address + "/status"));
+
+        Assert.Equal("13:30:00 07.05.2030", (string)answer["groups"]![0]!["current_scenario_start"]!);
+    }
+
     [Theory]
     [InlineData("/group/1/switch/1", "no such group")]
     [InlineData("/group/1/dimming/full", "wrong request url")]
