@@ -431,7 +431,8 @@ public class IESParser : LumParser
         {
             var tokens = fileStrings[i].Split(_splitSeparator,
                 StringSplitOptions.RemoveEmptyEntries);
-            // The section limit is fixed from the mode at the start of each line.
+            // The section limit is set from the mode at the start of each line, and again when a
+            // section ends within the line.
             int maxCounter = 0;
 
             // to be able to use enums
@@ -466,6 +467,9 @@ public class IESParser : LumParser
                     // switchCounter - which data type started to count
                     counter = 0;
                     switchCounter++;
+                    maxCounter = switchCounter == (int)PhotometryParseMode.Azimut
+                        ? ld.Photometry.AzimutCount
+                        : ld.Photometry.PolarCount * ld.Photometry.AzimutCount;
                 }
             }
         }

@@ -110,6 +110,17 @@ public class LuminariesConverterTests : IDisposable
     }
 
     [Fact]
+    public void IesAzimuthsOnThePolarLine_AreReadAsAzimuths()
+    {
+        var lines = string.Join("\n", Ies()).Replace("0 45 90\n0 180", "0 45 90 0 180").Split('\n');
+
+        var lum = new LuminariesConverter().ImportFile(Write("oneline.ies", lines));
+
+        Assert.Equal(new[] { 0f, 180f }, lum.Photometry.AzimutAngles);
+        Assert.Equal(new float[,] { { 200, 160, 40 }, { 180, 140, 20 } }, lum.Photometry.Candels);
+    }
+
+    [Fact]
     public void EulumdatWithSeveralLamps_GivesFluxPerLampAndIntensitiesForAll()
     {
         var lum = new LuminariesConverter().ImportFile(Write("twin.ldt", Ldt(lampCount: "2")));
