@@ -190,7 +190,7 @@ namespace AlbeDor.Core.Services.Importer.Parsers
                 { "Luminaire", (LumDescriptor ld, string x) => ld.Definition.Luminaire = x }, //Luminaire = Luminaire string
                 { "Date", (LumDescriptor ld, string x) => ld.Definition.Date = x }, //Date = date string
                 { "Lamp", (LumDescriptor ld, string x) => ld.Definition.Lamp = x }, //Lamp = lamp string
-                { "LumAreaEnd", (LumDescriptor ld, string x) => ld.Photometry.ColorConstant = x }, //LumAreaEnd = color constant string
+                { "ColorConstant", (LumDescriptor ld, string x) => ld.Photometry.ColorConstant = x }, //ColorConstant = color constant string
                 { "SymmetryType", (LumDescriptor ld, string x) => ld.Definition.SymmetryType = int.Parse(x) }, //SymmetryType = int.Parse(x)
                 { "AzimutCount", (LumDescriptor ld, string x) => ld.Photometry.AzimutCount = int.Parse(x) }, //AzimutCount = int.Parse(x)
                 { "PolarCount", (LumDescriptor ld, string x) => ld.Photometry.PolarCount = int.Parse(x) }, //PolarCount = int.Parse(x)

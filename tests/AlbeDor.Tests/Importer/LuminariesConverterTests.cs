@@ -101,6 +101,14 @@ public class LuminariesConverterTests : IDisposable
     }
 
     [Fact]
+    public void EulumdatColourRenderingLine_IsKeptAsColorConstant()
+    {
+        var lum = new LuminariesConverter().ImportFile(Write("cri.ldt", Ldt()));
+
+        Assert.Equal("80", lum.Photometry.ColorConstant);
+    }
+
+    [Fact]
     public void IesSizesInFeet_AreConvertedToMeters()
     {
         var lum = new LuminariesConverter().ImportFile(Write("feet.ies", Ies(unitsCode: "1")));
