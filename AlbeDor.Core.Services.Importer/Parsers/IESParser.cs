@@ -69,7 +69,7 @@ public class IESParser : LumParser
         dict.Add("COLORCONSTANT", (ld, x) => {ld.Photometry.ColorConstant += x;}); // multiplier of other coefficients
         // This assignment replaces LightFlux rather than appending to it. A positive flux in the
         // first geometry line overwrites it again later.
-        dict.Add("_ABSOLUTELUMENS", (ld, x) => {ld.LightFlux = int.Parse(x);}); // more precise luminous flux value
+        dict.Add("_ABSOLUTELUMENS", (ld, x) => {ld.LightFlux = LCMath.ParseFloat(x);}); // more precise luminous flux value
         // MORE continues the last non-MORE keyword with a leading space. For example, "[LAMP] A"
         // then "[MORE] B" gives Lamp "A B".
         dict.Add("MORE", (ld, x) => {AddToMetainfo(_lastParameter, " "+x, ref ld);}); // info continuation

@@ -129,6 +129,16 @@ public class LuminariesConverterTests : IDisposable
     }
 
     [Fact]
+    public void IesAbsoluteLumensWithDecimals_GiveTheFlux()
+    {
+        var lines = Ies(keywords: "[_ABSOLUTELUMENS] 1520.5").Select(l => l.Replace("1 1000 2 ", "1 -1 2 ")).ToArray();
+
+        var lum = new LuminariesConverter().ImportFile(Write("absolute.ies", lines));
+
+        Assert.Equal(1520.5f, lum.LightFlux);
+    }
+
+    [Fact]
     public void EulumdatWithSeveralLamps_GivesFluxPerLampAndIntensitiesForAll()
     {
         var lum = new LuminariesConverter().ImportFile(Write("twin.ldt", Ldt(lampCount: "2")));
