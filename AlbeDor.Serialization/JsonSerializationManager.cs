@@ -20,7 +20,8 @@ public class JsonSerializationManager : ISerializationManager {
             TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple,
             NullValueHandling = NullValueHandling.Ignore, // 提高序列化效率
             PreserveReferencesHandling = PreserveReferencesHandling.None,
-            ContractResolver = new PrivateSetterJsonContractResolver()
+            ContractResolver = new PrivateSetterJsonContractResolver(),
+            SerializationBinder = new KnownTypesSerializationBinder()
         };
         _settingsV2.Converters.Add(new Vector2Converter());
         _settingsV2.Converters.Add(new Vector3Converter());
@@ -30,7 +31,8 @@ public class JsonSerializationManager : ISerializationManager {
             TypeNameHandling = TypeNameHandling.All,
             TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple,
             NullValueHandling = NullValueHandling.Ignore,
-            PreserveReferencesHandling = PreserveReferencesHandling.None
+            PreserveReferencesHandling = PreserveReferencesHandling.None,
+            SerializationBinder = new KnownTypesSerializationBinder()
         };
     }
 
@@ -87,5 +89,29 @@ class PrivateSetterJsonContractResolver : Newtonsoft.Json.Serialization.DefaultC
             }
         }
         return prop;
+    }
+}
+
+/// <summary>
+/// Resolves embedded type names as the default binder does, but only to the program's own types (assemblies
+/// named AlbeDor* or Talneto*), strings and system value types, vectors, and the generic collections and arrays of these.
+/// </summary>
+class KnownTypesSerializationBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder {
+    public override Type BindToType(string? assemblyName, string typeName) {
+        var type = base.BindToType(assemblyName, typeName);
+        if (!IsKnown(type))
+            throw new JsonSerializationException($"Type '{typeName}, {assemblyName}' is not allowed.");
+        return type;
+    }
+
+    private static bool IsKnown(Type type) {
+        if (type.IsArray)
+            return IsKnown(type.GetElementType()!);
+        if (type.IsGenericType && !type.IsGenericTypeDefinition)
+            return IsKnown(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsKnown);
+        var assemblyName = type.Assembly.GetName().Name ?? string.Empty;
+        return assemblyName.StartsWith("AlbeDor") || assemblyName.StartsWith("Talneto")
+            || type == typeof(string) || (type.IsValueType && type.Namespace == "System")
+            || type.Namespace is "System.Collections.Generic" or "System.Collections.ObjectModel" or "System.Numerics";
     }
 }

@@ -90,6 +90,14 @@ public class JsonSerializationManagerTests
     }
 
     [Fact]
+    public void RefusesTypeNamesOutsideTheProgramsOwnTypes()
+    {
+        var bytes = Encoding.UTF8.GetBytes("""{"$type":"System.Text.StringBuilder, System.Private.CoreLib","Capacity":16}""");
+
+        Assert.ThrowsAny<Exception>(() => _manager.Deserialize<object>(bytes));
+    }
+
+    [Fact]
     public void SkipsBytesBeforeTheFirstBrace()
     {
         var bytes = Encoding.UTF8.GetBytes("??").Concat(_manager.Serialize(Sample())).ToArray();
