@@ -294,6 +294,12 @@ public class AlbeDorProject
 
             albeDorProject.ProjectInfo = info;
 
+            // Before the scenarios and AVI buffers below, which are set up with this Fps.
+            if (albeDorProject.ProjectInfo.Fps == 0)
+            {
+                albeDorProject.ProjectInfo.Fps = 25;
+            }
+
             // A bare file name has no directory part, so it fails here.
             albeDorProject._projectDirectory = Path.GetDirectoryName(filename) ?? string.Empty;
             if (string.IsNullOrEmpty(albeDorProject._projectDirectory))
@@ -334,8 +340,7 @@ public class AlbeDorProject
                     try
                     {
                         var dmxScenario = new DmxScenario();
-                        // Uses Fps as it stands at this point; the 0 → 25 fallback below comes
-                        // later.
+                        // Uses Fps after the 0 → 25 fallback above.
                         dmxScenario.Initialize(file, albeDorProject.ProjectInfo.Fps);
 
                         scenarios.Add(dmxScenario);
@@ -397,13 +402,6 @@ public class AlbeDorProject
                 BindTextures(albeDorProject);
                 BindAvi(albeDorProject, buffers);
                 BindFootprint(albeDorProject.Universes, albeDorProject.Lamps);
-
-                // Runs after binding, so the AVI buffers above already received the unadjusted
-                // value.
-                if (albeDorProject.ProjectInfo.Fps == 0)
-                {
-                    albeDorProject.ProjectInfo.Fps = 25;
-                }
             }
 
             return albeDorProject;

@@ -127,6 +127,20 @@ public class ProjectLoadTests : IDisposable
     }
 
     [Fact]
+    public void Load_ZeroFps_SetsUpDmxsScenariosAtTheFallbackRate()
+    {
+        var content = WriteProject();
+        Write("info.json", JsonSerializer.Serialize(new AlbeDorProjectInfo { ProjectName = "Hall", Fps = 0 }, ExportOptions));
+        // One universe (id 3, 6 channels), then two frames.
+        File.WriteAllBytes(Path.Combine(_dir, "Scenarios", "show.dmxs"), [1, 0, 0, 0, 3, 0, 6, 0, .. new byte[12]]);
+
+        var project = AlbeDorProject.Load(content);
+
+        Assert.Equal(25, project.ProjectInfo.Fps);
+        Assert.Equal(80, project.Scenarios.OfType<DmxScenario>().Single().Duration);
+    }
+
+    [Fact]
     public void Load_WithoutInfo_Throws()
     {
         var content = WriteProject();
