@@ -181,9 +181,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Model.DimensionX = dimXNewValue;
                 return;
             }
-            // The other dimension is passed as its rotated display value, and an empty projection
+            // The other dimension is passed as the model's own value, and an empty projection
             // list is sent, so projections are not carried over by a dimension change.
-            HistoryCommandBuilder.Current.ChangeRaster(Model, dimXNewValue, DimensionY, new List<LampProjection>(), ManualSet, RasterChanges.Default);
+            HistoryCommandBuilder.Current.ChangeRaster(Model, dimXNewValue, Model.DimensionY, new List<LampProjection>(), ManualSet, RasterChanges.Default);
         }
 
         private void SetDimensionY(int dimYNewValue)
@@ -193,7 +193,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
                 Model.DimensionY = dimYNewValue;
                 return;
             }
-            HistoryCommandBuilder.Current.ChangeRaster(Model, DimensionX, dimYNewValue, new List<LampProjection>(), ManualSet, RasterChanges.Default);
+            HistoryCommandBuilder.Current.ChangeRaster(Model, Model.DimensionX, dimYNewValue, new List<LampProjection>(), ManualSet, RasterChanges.Default);
         }
 
         private void SetManualSet(bool value)
@@ -205,7 +205,7 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             }
             // Here the current projection mapping is copied into a list and passed along, unlike
             // the dimension setters, which send an empty list.
-            HistoryCommandBuilder.Current.ChangeRaster(Model, DimensionX, DimensionY, Model.ProjectionMapping.ToList(), value, RasterChanges.Default);
+            HistoryCommandBuilder.Current.ChangeRaster(Model, Model.DimensionX, Model.DimensionY, Model.ProjectionMapping.ToList(), value, RasterChanges.Default);
         }
 
         private void SetName(string value)
