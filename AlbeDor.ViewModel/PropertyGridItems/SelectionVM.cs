@@ -246,7 +246,9 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             set
             {
                 _illuminable = value;
-                HistoryCommandBuilder.Current.OnOffLampCastShadow(_castShadows, _lamps);
+                HistoryCommandBuilder.Current.OpenContainer();
+                _lamps.ForEach(x => HistoryCommandBuilder.Current.ChangeIlluminable(x, _illuminable));
+                HistoryCommandBuilder.Current.CloseContainer();
                 DoRefresh();
             }
         }
