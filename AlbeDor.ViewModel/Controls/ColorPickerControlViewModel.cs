@@ -479,8 +479,8 @@ namespace AlbeDor.ViewModel.Controls
         {
             if (!rgbaItemVm.Color.HasValue) return;
             _workingColor = rgbaItemVm.Color.Value;
-            CalculateResultColor();
-            NotifyPropertiesChanged(nameof(Red), nameof(Green), nameof(Blue), nameof(Rgb), nameof(Hue), nameof(Saturation), nameof(Brightness), nameof(Hex));
+            RecalculateHSB();
+            NotifyPropertiesChanged(nameof(Red), nameof(Green), nameof(Blue), nameof(Rgb), nameof(Hue), nameof(Saturation), nameof(Brightness), nameof(Hex), nameof(Amber), nameof(White), nameof(CCT));
         }
 
         private bool IsAllLampsSupportColor()
