@@ -56,9 +56,8 @@ namespace AlbeDor.UI.Desktop.WPF.Views.Windows
             var wind = (ModalWindow)sender;
             if (wind.Visibility == Visibility.Visible && e.NewValue != null)
             {
-                // The value is inverted before it becomes DialogResult: true from the view model
-                // gives DialogResult false, and false gives true.
-                wind.DialogResult = !(bool?)e.NewValue;
+                // The view model's result becomes the window's DialogResult as it is.
+                wind.DialogResult = (bool?)e.NewValue;
                 wind.Visibility = Visibility.Hidden;
             }
         }
