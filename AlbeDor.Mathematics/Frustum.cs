@@ -133,7 +133,9 @@ namespace AlbeDor.Mathematics
             Plane topPlane = Plane.Normalize(Plane.CreateFromVertices(ntr, ftr, fbr));
             Plane bottomPlane = Plane.Normalize(Plane.CreateFromVertices(fbl, ftl, ntl));
 
-            return new Frustum(nearPlane, farPlane, leftPlane, rightPlane, topPlane, bottomPlane);
+            // up × look points to the viewer's left in this right-handed space, so the plane on the
+            // rightDir side is the left one in the corner order of GetPoints.
+            return new Frustum(nearPlane, farPlane, rightPlane, leftPlane, topPlane, bottomPlane);
         }
 
         // 从正交投影参数构造视锥体
@@ -171,7 +173,9 @@ namespace AlbeDor.Mathematics
             Plane topPlane = Plane.Normalize(Plane.CreateFromVertices(ntr, ftr, fbr));
             Plane bottomPlane = Plane.Normalize(Plane.CreateFromVertices(fbl, ftl, ntl));
 
-            return new Frustum(nearPlane, farPlane, leftPlane, rightPlane, topPlane, bottomPlane);
+            // up × look points to the viewer's left in this right-handed space, so the plane on the
+            // rightDir side is the left one in the corner order of GetPoints.
+            return new Frustum(nearPlane, farPlane, rightPlane, leftPlane, topPlane, bottomPlane);
         }
 
         // 由 8 个顶点构建视锥体（内部使用）

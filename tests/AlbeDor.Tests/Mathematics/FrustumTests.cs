@@ -63,6 +63,16 @@ public class FrustumTests
     }
 
     [Fact]
+    public void ACameraBuiltFrustumMovesWithTheTransform()
+    {
+        var ortho = Frustum.FromCameraOrtho(new Vector3(0, 0, 10), -Vector3.UnitZ, Vector3.UnitY, 10f, 10f, 1f, 100f);
+
+        var moved = ortho.GetTransformedFrustum(Matrix4x4.CreateTranslation(100, 0, 0));
+
+        Assert.Equal(ContainmentType.Contains, moved.Contains(new BoundingBox(new Vector3(99, -1, -1), new Vector3(101, 1, 1))));
+    }
+
+    [Fact]
     public void ATriangleInsideIsContainedAndIntersects()
     {
         var triangle = new Triangle(new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
