@@ -33,6 +33,10 @@ public class LightManager
     private readonly IBackgroundTaskManager _backgroundTaskManager;
     private readonly VoxelGrid _voxelGrid;
 
+    // Held by the background voxel rebuild and by the main-thread calls that add, move or remove
+    // light sources or renumber their instances.
+    private readonly object _locker = new();
+
     public bool UseShadows
     {
         get => _useShadows;
@@ -78,57 +82,60 @@ public class LightManager
 
     public void AddLightSources(List<Node> nodes, List<LightSource> lightSources)
     {
-        bool isChanged = false;
-
-        var lampIndex = new Dictionary<int, List<LightSource>>();
-
-        foreach (var lampInstance in lightSources)
+        lock (_locker)
         {
-            // Standalone lamp
-            if (lampInstance.ParentId == 0)
+            bool isChanged = false;
+
+            var lampIndex = new Dictionary<int, List<LightSource>>();
+
+            foreach (var lampInstance in lightSources)
             {
-                AddStandaloneLamp(lampInstance);
+                // Standalone lamp
+                if (lampInstance.ParentId == 0)
+                {
+                    AddStandaloneLamp(lampInstance);
+                    isChanged = true;
+                }
+                else // Add it to the index, will process it later under the right ParentId node
+                {
+                    if (lampIndex.TryGetValue(lampInstance.ParentId, out var values))
+                    {
+                        values.Add(lampInstance);
+                    }
+                    else
+                    {
+                        lampIndex.Add(lampInstance.ParentId, new List<LightSource> { lampInstance });
+                    }
+                }
+            }
+
+            foreach (Node node in nodes)
+            {
+                // A cluster's light source is created from the first lamp in its group, so a group
+                // must share photometric data.
+                if (lampIndex.TryGetValue(node.Id, out var values))
+                {
+                    AddLampsCluster(node, values); // Lamp group
+                    lampIndex.Remove(node.Id);
+                    isChanged = true;
+                }
+            }
+
+            // Second pass - add any remaining lamp instances
+            foreach (var kv in lampIndex)
+            {
+                AddLampsInstances(kv.Value);
                 isChanged = true;
             }
-            else // Add it to the index, will process it later under the right ParentId node
+
+            if (isChanged)
             {
-                if (lampIndex.TryGetValue(lampInstance.ParentId, out var values))
-                {
-                    values.Add(lampInstance);
-                }
-                else
-                {
-                    lampIndex.Add(lampInstance.ParentId, new List<LightSource> { lampInstance });
-                }
+                Rebuild();
+                // Lighting data is uploaded again because new lamps may bring new photometric data.
+                BindLightSourceData(bindIes: true);
             }
+            lampIndex.Clear();
         }
-
-        foreach (Node node in nodes)
-        {
-            // A cluster's light source is created from the first lamp in its group, so a group
-            // must share photometric data.
-            if (lampIndex.TryGetValue(node.Id, out var values))
-            {
-                AddLampsCluster(node, values); // Lamp group
-                lampIndex.Remove(node.Id);
-                isChanged = true;
-            }
-        }
-
-        // Second pass - add any remaining lamp instances
-        foreach (var kv in lampIndex)
-        {
-            AddLampsInstances(kv.Value);
-            isChanged = true;
-        }
-
-        if (isChanged)
-        {
-            Rebuild();
-            // Lighting data is uploaded again because new lamps may bring new photometric data.
-            BindLightSourceData(bindIes: true);
-        }
-        lampIndex.Clear();
     }
 
     public void UpdateLightSources(
@@ -136,97 +143,106 @@ public class LightManager
         List<LightSource> lightSources, 
         bool rebuildVoxels)
     {
-        bool isChanged = false;
-
-        // Update lamp cluster positions
-        foreach (var node in nodes)
+        lock (_locker)
         {
-            isChanged |= TransformLampsCluster(node);
-        }
+            bool isChanged = false;
 
-        var lamps = new List<LightSource>();
-        foreach (var lampInstance in lightSources)
-        {
-            if (lampInstance.ParentId == 0)
+            // Update lamp cluster positions
+            foreach (var node in nodes)
             {
-                TransformStandaloneLamp(lampInstance);
-            }
-            else
-            {
-                lamps.Add(lampInstance);
+                isChanged |= TransformLampsCluster(node);
             }
 
-            // Any incoming lamp marks a change, even one that is not registered.
-            isChanged = true;
-        }
-        TransformLampsInstances(lamps);
+            var lamps = new List<LightSource>();
+            foreach (var lampInstance in lightSources)
+            {
+                if (lampInstance.ParentId == 0)
+                {
+                    TransformStandaloneLamp(lampInstance);
+                }
+                else
+                {
+                    lamps.Add(lampInstance);
+                }
 
-        if (!isChanged)
-        {
-            return;
-        }
+                // Any incoming lamp marks a change, even one that is not registered.
+                isChanged = true;
+            }
+            TransformLampsInstances(lamps);
 
-        if (rebuildVoxels)
-        {
-            Rebuild();
+            if (!isChanged)
+            {
+                return;
+            }
+
+            if (rebuildVoxels)
+            {
+                Rebuild();
+            }
+            // Only positions change here, so the photometric data is not re-sent.
+            BindLightSourceData(bindIes: false);
         }
-        // Only positions change here, so the photometric data is not re-sent.
-        BindLightSourceData(bindIes: false);
     }
     
     public void RemoveLightSources(List<Node> nodes, List<LightSource> lightSources)
     {
-        bool needRebuild = false;
-        bool isChanged = false;
-        var lamps = new List<LightSource>();
-        foreach (var lampInstance in lightSources)
+        lock (_locker)
         {
-            // Standalone lamp
-            if (lampInstance.ParentId == 0)
+            bool needRebuild = false;
+            bool isChanged = false;
+            var lamps = new List<LightSource>();
+            foreach (var lampInstance in lightSources)
             {
-                RemoveStandaloneLamp(lamp: lampInstance);
-                needRebuild = true;
+                // Standalone lamp
+                if (lampInstance.ParentId == 0)
+                {
+                    RemoveStandaloneLamp(lamp: lampInstance);
+                    needRebuild = true;
+                    isChanged = true;
+                }
+                else
+                {
+                    lamps.Add(lampInstance);
+                }
+            }
+
+            if (lamps.Count > 0)
+            {
+                RemoveLampsInstances(lampInstances: lamps);
                 isChanged = true;
             }
-            else
+
+            // Clusters are removed after their instances so grouped lamps finish first.
+            foreach (Node node in nodes)
             {
-                lamps.Add(lampInstance);
+                bool removed = RemoveLampsCluster(cluster: node); // Lamp group
+                isChanged |= removed;
+                needRebuild |= removed;
             }
-        }
 
-        if (lamps.Count > 0)
-        {
-            RemoveLampsInstances(lampInstances: lamps);
-            isChanged = true;
+            if (isChanged)
+            {
+                Rebuild();
+                // Photometric data is uploaded again only when a whole light source went away.
+                BindLightSourceData(bindIes: needRebuild);
+            }
+            lamps.Clear();
         }
-
-        // Clusters are removed after their instances so grouped lamps finish first.
-        foreach (Node node in nodes)
-        {
-            bool removed = RemoveLampsCluster(cluster: node); // Lamp group
-            isChanged |= removed;
-            needRebuild |= removed;
-        }
-
-        if (isChanged)
-        {
-            Rebuild();
-            // Photometric data is uploaded again only when a whole light source went away.
-            BindLightSourceData(bindIes: needRebuild);
-        }
-        lamps.Clear();
     }
 
     public void Clear()
     {
-        foreach (var lampSource in _lightSources.Values)
+        lock (_locker)
         {
-            lampSource.Clear();
-        }
+            foreach (var lampSource in _lightSources.Values)
+            {
+                lampSource.Clear();
+            }
 
-        _lightSources.Clear();
-        _sceneObjectsToLightSourcesMap.Clear();
-        _nextLightSourceId = 0;
+            _lightSources.Clear();
+            _sceneObjectsToLightSourcesMap.Clear();
+            _nextLightSourceId = 0;
+        }
     }
 
     public void SetRenderer(DxRenderer renderer)
@@ -523,68 +539,71 @@ public class LightManager
             return;
         }
 
-        var lightSourceInstanceData = new List<float[]>();
-        int lightSourceInstanceIndex = 0;
-        int shadowIndex = 0;
-
-        var iesPaths = new List<string>();
-
-        _shadowMapIndices.Clear();
-
-        var iesData = new List<float[]>();
-
-        foreach (var lamp in _lightSources.Values)
+        lock (_locker)
         {
-            // Light sources sharing a photometric path share one id. Without bindIes the ids still
-            // count every path, while no data is collected for the GPU.
-            int idIndex = iesPaths.IndexOf(lamp.IesPath);
+            var lightSourceInstanceData = new List<float[]>();
+            int lightSourceInstanceIndex = 0;
+            int shadowIndex = 0;
 
-            int iesId;
-            if (idIndex > -1)
+            var iesPaths = new List<string>();
+
+            _shadowMapIndices.Clear();
+
+            var iesData = new List<float[]>();
+
+            foreach (var lamp in _lightSources.Values)
             {
-                iesId = idIndex;
-            }
-            else
-            {
-                iesPaths.Add(item: lamp.IesPath);
-                if (bindIes)
+                // Light sources sharing a photometric path share one id. Without bindIes the ids
+                // still count every path, while no data is collected for the GPU.
+                int idIndex = iesPaths.IndexOf(lamp.IesPath);
+
+                int iesId;
+                if (idIndex > -1)
                 {
-                    iesData.Add(item: lamp.IesData);
+                    iesId = idIndex;
+                }
+                else
+                {
+                    iesPaths.Add(item: lamp.IesPath);
+                    if (bindIes)
+                    {
+                        iesData.Add(item: lamp.IesData);
+                    }
+
+                    iesId = iesPaths.Count - 1;
                 }
 
-                iesId = iesPaths.Count - 1;
-            }
-
-            foreach (var instance in lamp.Instances.Values)
-            {
-                // Instance indices follow dictionary order and are reassigned on every bind.
-                instance.Index = lightSourceInstanceIndex;
-
-                // Shadow indices are packed densely over shadow-casting instances only.
-                instance.ShadowIndex = instance.CastShadows ? shadowIndex++ : -1;
-
-                if (UseShadows && instance.ShadowIndex > -1)
+                foreach (var instance in lamp.Instances.Values)
                 {
-                    _shadowMapIndices.Add(instance.Index);
-                }
+                    // Instance indices follow dictionary order and are reassigned on every bind.
+                    instance.Index = lightSourceInstanceIndex;
 
-                lightSourceInstanceData.Add(instance.GetDataForEngine(iesId));
+                    // Shadow indices are packed densely over shadow-casting instances only.
+                    instance.ShadowIndex = instance.CastShadows ? shadowIndex++ : -1;
+
+                    if (UseShadows && instance.ShadowIndex > -1)
+                    {
+                        _shadowMapIndices.Add(instance.Index);
+                    }
+
+                    lightSourceInstanceData.Add(instance.GetDataForEngine(iesId));
                 
-                lightSourceInstanceIndex++;
+                    lightSourceInstanceIndex++;
+                }
             }
-        }
 
-        if (bindIes)
-        {
-            _renderer.UpdateIesData(iesData);
-        }
+            if (bindIes)
+            {
+                _renderer.UpdateIesData(iesData);
+            }
 
-        if (UseShadows)
-        {
-            UpdateShadows();
-        }
+            if (UseShadows)
+            {
+                UpdateShadows();
+            }
 
-        _renderer.UpdateLightSourceData(lightSourceInstanceData);
+            _renderer.UpdateLightSourceData(lightSourceInstanceData);
+        }
     }
 
     public void UpdateShadows()
@@ -684,35 +703,38 @@ public class LightManager
             return;
         }
 
-        // Bounds are refreshed before the grid is filled from them.
-        RecalculateBounds();
-
-        var visibleInstances = new List<LightSourceInstance>();
-
-        int newLightSourceInstanceIndex = 0;
-
-        foreach (var lightSource in _lightSources.Values)
+        lock (_locker)
         {
-            foreach (var instance in lightSource.Instances.Values)
+            // Bounds are refreshed before the grid is filled from them.
+            RecalculateBounds();
+
+            var visibleInstances = new List<LightSourceInstance>();
+
+            int newLightSourceInstanceIndex = 0;
+
+            foreach (var lightSource in _lightSources.Values)
             {
-                // This excludes only negative visibility. Zero-visibility instances still get an
-                // index and a grid slot, and their indices are renumbered, which differs from the
-                // bind order.
-                if (!(instance.Visible < 0.0f))
+                foreach (var instance in lightSource.Instances.Values)
                 {
-                    instance.Index = newLightSourceInstanceIndex++;
-                    visibleInstances.Add(instance);
+                    // This excludes only negative visibility. Zero-visibility instances still get
+                    // an index and a grid slot, and their indices are renumbered, which differs
+                    // from the bind order.
+                    if (!(instance.Visible < 0.0f))
+                    {
+                        instance.Index = newLightSourceInstanceIndex++;
+                        visibleInstances.Add(instance);
+                    }
                 }
             }
-        }
 
-        // With no visible instances the old voxel data stays on the GPU.
-        if (visibleInstances.Count > 0)
-        {
-            _voxelGrid.Add(visibleInstances);
-            _voxelGrid.GetPackets(out var voxelHashTablePacket,
-                out var voxelDataArrayPacket);
-             _renderer.UpdateVoxelData(voxelHashTablePacket, voxelDataArrayPacket);
+            // With no visible instances the old voxel data stays on the GPU.
+            if (visibleInstances.Count > 0)
+            {
+                _voxelGrid.Add(visibleInstances);
+                _voxelGrid.GetPackets(out var voxelHashTablePacket,
+                    out var voxelDataArrayPacket);
+                 _renderer.UpdateVoxelData(voxelHashTablePacket, voxelDataArrayPacket);
+            }
         }
     }
 
