@@ -1399,10 +1399,12 @@ public class Dx11 : IDisposable
         _screenShotFinalBufferSurface?.Dispose();
 
         _screenShotLowResPassBufferTexture2DView?.Dispose();
+        _screenShotGlowMaskBufferTexture2DView?.Dispose();
         _screenShotHorizBlurPassBufferTexture2DView?.Dispose();
         _screenShotVertBlurPassBufferTexture2DView?.Dispose();
 
         _screenShotLowResPassRenderView?.Dispose();
+        _screenShotGlowMaskRenderView?.Dispose();
         _screenShotHorizBlurPassRenderView?.Dispose();
         _screenShotVertBlurPassRenderView?.Dispose();
 
@@ -1418,6 +1420,7 @@ public class Dx11 : IDisposable
         _screenShotFinalDepthView?.Dispose();
 
         _screenShotLowResPassBuffer?.Dispose();
+        _screenShotGlowMaskBuffer?.Dispose();
         _screenShotHorizBlurPassBuffer?.Dispose();
         _screenShotVertBlurPassBuffer?.Dispose();
 
@@ -1445,13 +1448,11 @@ public class Dx11 : IDisposable
 
         _lowResPassBufferTexture2DView?.Dispose();
         _glowMaskBufferTexture2DView?.Dispose();
-        _screenShotGlowMaskBufferTexture2DView?.Dispose();
         _horizBlurPassBufferTexture2DView?.Dispose();
         _vertBlurPassBufferTexture2DView?.Dispose();
 
         _lowResPassRenderView?.Dispose();
         _glowMaskRenderView?.Dispose();
-        _screenShotGlowMaskRenderView?.Dispose();
         _horizBlurPassRenderView?.Dispose();
         _vertBlurPassRenderView?.Dispose();
 
@@ -1513,7 +1514,6 @@ public class Dx11 : IDisposable
 
         _lowResPassBuffer?.Dispose();
         _glowMaskBuffer?.Dispose();
-        _screenShotGlowMaskBuffer?.Dispose();
         _horizBlurPassBuffer?.Dispose();
         _vertBlurPassBuffer?.Dispose();
 
