@@ -14,9 +14,9 @@ namespace AlbeDor.Engine3D.Core
 {
     /// <summary>
     /// Pushes ambient and directional light levels, light direction and skybox orientation to the
-    /// renderer, and reapplies them whenever the settings raise SettingChanged.
+    /// renderer, and reapplies them whenever the settings raise SettingChanged, until disposed.
     /// </summary>
-    public class EnvironmentLighting
+    public class EnvironmentLighting : IDisposable
     {
         private readonly DxRenderer _renderer;
         private readonly bool _viewerOnly;
@@ -61,8 +61,8 @@ namespace AlbeDor.Engine3D.Core
                 _skybox = new Skybox(_skyboxResource) { Visible = true };
                 vclManager.RegisterComponents(_skybox);
             }
-            // Subscribed before the first Apply so later changes reach the renderer; the handler
-            // is never removed, so the settings object keeps this instance alive.
+            // Subscribed before the first Apply so later changes reach the renderer; Dispose
+            // removes the handler, since the shared settings object outlives this instance.
             _settings.SettingChanged += EnvironmentLightSettings_Changed;
             Apply();
         }
@@ -80,6 +80,11 @@ namespace AlbeDor.Engine3D.Core
         private void EnvironmentLightSettings_Changed(object? sender, EventArgs e)
         {
             Apply();
+        }
+
+        public void Dispose()
+        {
+            _settings.SettingChanged -= EnvironmentLightSettings_Changed;
         }
 
         /// <summary>
