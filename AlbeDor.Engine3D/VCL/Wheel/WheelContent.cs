@@ -26,12 +26,11 @@ public class WheelNode
 
     public WheelNode(WheelNode parent)
     {
-        // Set before the child list exists; SetEnabled does not run into a null list here because
-        // children are created only after.
+        // The child list is created first, because setting Enabled walks it.
+        _children = new();
         Enabled = true;
         
         _parent = parent;
-        _children = new();
     }
 
     private void SetEnabled(bool value)
