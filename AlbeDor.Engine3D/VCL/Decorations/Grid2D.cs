@@ -9,8 +9,8 @@ using AlbeDor.Mathematics;
 namespace AlbeDor.Engine3D.VCL.Decorations
 {
     /// <summary>
-    /// Grid drawn as a line list with the decor shader; unlike Grid3D it rebuilds without checking
-    /// whether CreateGrid produced vertices.
+    /// Grid drawn as a line list with the decor shader; like Grid3D it rebuilds only when
+    /// CreateGrid produced vertices.
     /// </summary>
     public class Grid2D : BaseGrid
     {
@@ -19,8 +19,8 @@ namespace AlbeDor.Engine3D.VCL.Decorations
         public Grid2D(float cellSize, int widthInCells, float elevation, CoordinatePlane plane, Vector4 color)
             : base(cellSize, widthInCells, elevation, plane, color)
         {
-            // Only this constructor builds geometry; the parameterless one leaves the grid empty
-            // until Update or SetViewport runs.
+            // No viewport is set yet, so this builds nothing; the grid is built once Update or
+            // SetViewport runs with a viewport.
             BuildGrid();
         }
         
@@ -48,9 +48,10 @@ namespace AlbeDor.Engine3D.VCL.Decorations
 
         private void BuildGrid()
         {
-            CreateGrid(out var vertices);
+            if (!CreateGrid(out var vertices)) return;
             
             EngineDrawingData.BuildLineListWithDecorShader(vertices);
+            EngineDrawingData.SetGeometryDirty(true);
         }
     }
 }
