@@ -296,15 +296,17 @@ namespace AlbeDor.Engine3D.CameraManagement.Layouts
         }
 
         /// <summary>
-        /// Copies each pane's camera and shading from the same id in the other layout. The source
-        /// must have every id this layout has, otherwise viewportOrigin is null and the copy
-        /// throws.
+        /// Copies each pane's camera and shading from the same id in the other layout. A pane whose
+        /// id the other layout lacks keeps its own settings.
         /// </summary>
         public void CopyParams(BaseLayout layout)
         {
             foreach (var viewport in _viewports)
             {
-                layout.GetViewport(viewport.GetId(), out ViewPort viewportOrigin);
+                if (!layout.GetViewport(viewport.GetId(), out ViewPort viewportOrigin))
+                {
+                    continue;
+                }
                 viewport.GetSettings().CameraFrom.Value = viewportOrigin.GetSettings().CameraFrom.Value;
                 viewport.GetSettings().CameraTo.Value = viewportOrigin.GetSettings().CameraTo.Value;
                 viewport.GetSettings().CameraType.Value = viewportOrigin.GetSettings().CameraType.Value;

@@ -22,4 +22,17 @@ public class ViewportLayoutTests
         Assert.Same(active, layout.GetActiveViewport());
         Assert.False(layout.IsActiveViewportMaximized());
     }
+
+    [Fact]
+    public void CopyingFromALayoutWithFewerPanesCopiesThePanesItHas()
+    {
+        var manager = new ViewportLayoutSettingsManager();
+        var four = new FourPanesLayout(CameraFeatures.Full, manager.Layouts.First(x => x.ViewportLayoutType == ViewportsLayoutType.FourPanes), _ => { });
+        var one = new OnePaneLayout(CameraFeatures.Full, manager.Layouts.First(x => x.ViewportLayoutType == ViewportsLayoutType.OnePane), _ => { });
+
+        four.CopyParams(one);
+
+        four.GetViewport(0, out var pane);
+        Assert.Equal(CameraViewType.Free, pane.GetSettings().ViewType.Value);
+    }
 }
