@@ -448,6 +448,7 @@ namespace AlbeDor.Engine3D.Core
 			{
 				_gameModeSettings.SettingChanged -= GameModeSettings_Changed;
 			}
+			_environmentLighting?.Dispose();
 		}
 
 		public void Dispose()
