@@ -126,9 +126,10 @@ namespace AlbeDor.ViewModel.Blocks.Components
 
             base.OnControlsEvent(ie);
 
-            // Any key release counts as a cancel. It closes the open history container and undoes
-            // it, which rolls back every orientation set during the drag.
-            if (ie.Type == InputEventType.Key)
+            // A key release during a drag counts as a cancel. It closes the open history container
+            // and undoes it, which rolls back every orientation set during the drag. With no drag
+            // (gizmo Idle) no container is open, so the release is ignored.
+            if (ie.Type == InputEventType.Key && _gizmo.CurrentState == AimingPointGizmo.States.Changing)
             {
                 CancelOperation();
             }
