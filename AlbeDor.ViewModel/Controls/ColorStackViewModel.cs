@@ -139,6 +139,7 @@ namespace AlbeDor.ViewModel.Controls
         {
             if (selectedColorVM == null) return;
             _storedColor = selectedColorVM.Model;
+            NotifyPropertyChanged(nameof(PasteEnabled));
         }
         
         /// <summary>
