@@ -170,9 +170,10 @@ namespace AlbeDor.ViewModel.PropertyGridItems
             get => _brightness;
             set
             {
-                // History is written only when the change exceeds 0.01, which matches the slider's
-                // tick of 0.01. Smaller moves still update the field without adding an undo step.
-                if (Math.Abs(_brightness - value) > 0.01f)
+                // History is written once the change reaches half the slider's tick of 0.01, so a
+                // one-tick move, which float rounding leaves just under 0.01 (1 - 0.99f), dims the
+                // lamps. Smaller moves still update the field without adding an undo step.
+                if (Math.Abs(_brightness - value) >= 0.005f)
                 {
                     HistoryCommandBuilder.Current.ChangeSelectedLampsBrightness(value, _colorsMap, _lamps.ToArray());
                 }
