@@ -157,6 +157,14 @@ namespace AlbeDor.ViewModel.Blocks.Components
             _gizmo.SetParameters(gizmoParameters);
         }
 
+        public override void Hide()
+        {
+            // Ends a drag left open, so hiding (switching tool, clearing the selection, a cancel)
+            // closes its history container and transformation, and the next Show opens new ones.
+            _gizmo.CurrentState = AimingPointGizmo.States.Idle;
+            base.Hide();
+        }
+
         public override void OnRoomStateChanged(ManipulationTypes mtp, bool isPivotSelected)
         {
             // Hide always runs first, so switching manipulation type or pivot mode never leaves a
