@@ -29,7 +29,7 @@ public class EffectTypeVM : Notifier {
         }
     }
     
-    private void ChangeType() => HistoryCommandBuilder.Current.ChangeEffectType(_model);
+    private void ChangeType() => HistoryCommandBuilder.Current.ChangeEffect(_model, _selectedItem.Func());
 
     /// <summary>
     /// Shader effects show their shader name; other effects show their class name.
