@@ -123,6 +123,7 @@ namespace AlbeDor.ViewModel.Controls.ScenarioTimeline
         private void OnTimeLineIntervalChanged(object sender, EventArgs e)
         {
             MaxDuration = _timeLine.Finish + (_timeLine.Finish / 10);
+            SetRuler();
         }
 
         #region PlayerProperties
