@@ -177,7 +177,9 @@ public class VisualizerRoomVM : RoomVM
         {
             _batch.Clear();
         }
-        StartReceive();
+        // Like the send-to-devices switch, receiving starts only while that flag is on.
+        if (RoomManager.SendCommandsToDevices)
+            StartReceive();
     }
 
     private void Parse()
