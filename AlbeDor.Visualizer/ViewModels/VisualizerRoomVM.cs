@@ -134,7 +134,9 @@ public class VisualizerRoomVM : RoomVM
 
     private void ProjectManagerOnProjectLoaded(object sender, EventArgs e)
     {
-        // The universe-to-lamps map is rebuilt from scratch for every loaded project.
+        // The universe-to-lamps map is rebuilt from scratch for every loaded project. Receiving is
+        // stopped first, so the parse loop and the socket callback don't read the maps meanwhile.
+        StopReceive();
         _dmxMap.Clear();
         var addresses = _addressingManager.GetPrimitives<LCObject>();
         var lamps = mv.GetPrimitives<LCLamp>();
@@ -316,6 +318,8 @@ public class VisualizerRoomVM : RoomVM
                 _artNetSocket.NewPacket -= ArtNetSocketOnNewPacket;
                 _artNetSocket.Close();
             }
+            // The parse loop is waited for; WaitAny, unlike Wait, does not rethrow its fault.
+            Task.WaitAny(_parseTask!);
         }
     }
     private void StartReceive()
@@ -329,7 +333,7 @@ public class VisualizerRoomVM : RoomVM
         _artNetSocket.Open(IPAddress.Any, IPAddress.Broadcast, 6454, true);
         _receiveCancellation = new CancellationTokenSource();
         // The parse loop runs until the token made here is cancelled by StopReceive.
-        Task.Factory.StartNew(() => ParsePackets(_receiveCancellation.Token));
+        _parseTask = Task.Factory.StartNew(() => ParsePackets(_receiveCancellation.Token));
     }
     private Task ParsePackets(CancellationToken cancel)
     {
@@ -358,6 +362,7 @@ public class VisualizerRoomVM : RoomVM
     private bool _universesCounted;
     private int _universeCounter;
     private CancellationTokenSource? _receiveCancellation;
+    private Task? _parseTask;
     private bool _isDmxStreamReceived;
     private bool IsListening => _receiveCancellation != null;
 
