@@ -171,7 +171,9 @@ public class VisualizerRoomVM : RoomVM
             }
         }
 
-        // The counting and batch state is reset so the new project's universes are counted afresh.
+        // The counting and batch state is reset so the new project's universes are counted afresh,
+        // and the last project's lamp colors are dropped, as its lamp ids may name other lamps now.
+        _lampIdToColor.Clear();
         _universesCounted = false;
         _universes.Clear();
         _batchReady = false;
