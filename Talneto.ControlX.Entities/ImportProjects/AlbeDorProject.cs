@@ -80,8 +80,9 @@ public class AlbeDorProject
     public void SaveDevices(IReadOnlyList<ArtNetDevice> devices)
     {
         // _projectDirectory is empty unless this instance came from Load, so the path is then
-        // relative to the working directory. The Devices folder must already exist, and any
+        // relative to the working directory. A missing Devices folder is created, and any
         // existing file is overwritten.
+        CreateIfNotExist(Path.Combine(_projectDirectory, devices_dir));
         string filePath = Path.Combine(_projectDirectory, devices_dir, DEVICES_FILENAME);
         string json = JsonSerializer.Serialize(devices, _options);
 
@@ -175,6 +176,7 @@ public class AlbeDorProject
 
         if (File.Exists(devicesFilePath))
         {
+            CreateIfNotExist(Path.Combine(_projectDirectory, devices_dir));
             string destFilePath = Path.Combine(_projectDirectory, devices_dir, DEVICES_FILENAME);
             File.Copy(devicesFilePath, destFilePath, overwrite: true);
         }

@@ -141,6 +141,30 @@ public class ProjectLoadTests : IDisposable
     }
 
     [Fact]
+    public void SaveDevices_WithoutDevicesFolder_WritesThemForLoad()
+    {
+        var content = WriteProject();
+        Directory.Delete(Path.Combine(_dir, "Devices"), true);
+
+        AlbeDorProject.Load(content).SaveDevices([new ArtNetDevice { Id = 6, Name = "door", IPAddress = "127.0.0.3" }]);
+
+        Assert.Equal("door", Assert.Single(AlbeDorProject.Load(content).Devices).Name);
+    }
+
+    [Fact]
+    public void UpdateProject_WithoutDevicesFolder_CopiesTheDevices()
+    {
+        var content = WriteProject();
+        var update = Path.Combine(_dir, "update");
+        Directory.CreateDirectory(update);
+        Directory.Move(Path.Combine(_dir, "Devices"), Path.Combine(update, "Devices"));
+
+        AlbeDorProject.Load(content).UpdateProject(update);
+
+        Assert.Equal("gate", Assert.Single(AlbeDorProject.Load(content).Devices).Name);
+    }
+
+    [Fact]
     public void Load_WithoutInfo_Throws()
     {
         var content = WriteProject();
