@@ -886,7 +886,7 @@ namespace AlbeDor.Engine3D.Core
 
 		public BoundingBox GetSceneBounds()
 		{
-			return _sceneSpatialIndex.GetSceneBounds();
+			return _sceneSpatialIndex?.GetSceneBounds() ?? SceneSpatialIndex.DefaultSceneBounds;
 		}
 
 		private void GameModeSettings_Changed(object sender, EventArgs eventArgs)
