@@ -781,9 +781,7 @@ public class ProjectExporter : IProjectExporter
                             }
                             else
                             {
-                                // Called without a null check; with no subscriber this throws,
-                                // which the scenario worker then swallows.
-                                ProgressChanged.Invoke(this, new ProgressChangedEventArgs(60, new ScenarioProgressArgs()
+                                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(60, new ScenarioProgressArgs()
                                 {
                                     ScenarioName = cadScenario.Name,
                                     Progress = 100,

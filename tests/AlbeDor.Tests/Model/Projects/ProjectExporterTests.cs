@@ -1,8 +1,14 @@
 using System.IO.Compression;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Core.Services.VersionControlEx;
+using AlbeDor.Engine3D.Core;
+using AlbeDor.Model.Entities;
 using AlbeDor.Model.LT;
 using AlbeDor.Model.Services.ExportProjects;
 using AlbeDor.Model.Services.ProjectManager;
+using AlbeDor.Tests.Model.Playing;
 using Talneto.ControlX.Entities.CompositeColors;
 using Talneto.ControlX.Entities.ImportProjects;
 using Talneto.ControlX.Entities.Lamps;
@@ -16,7 +22,8 @@ namespace AlbeDor.Tests.Model.Projects;
 /// <summary>
 /// The controller package as ProjectExporter.Save writes it, read back by the controller's
 /// AlbeDorProject.Load. (ExportCurrentProject builds the package from the scene manager, whose
-/// engine needs a Direct3D 11 device; here the package is given.)
+/// engine needs a Direct3D 11 device; the first test gives the package, the others export an
+/// empty scene.)
 /// </summary>
 public class ProjectExporterTests
 {
@@ -50,5 +57,58 @@ public class ProjectExporterTests
         Assert.Equal("Evening", loadedScenario.Name);
         Assert.Same(Assert.Single(loaded.Rasters), loadedScenario.Raster);
         Assert.Equal(7, Assert.Single(loadedScenario.Raster.Lamps).Id);
+    }
+
+    [Fact]
+    public void ExportCurrentProject_WithoutProgressHandler_ExportsTheScenario()
+    {
+        var scenarios = new ScenarioManager(new VersionControlManager(), null);
+        var (scenario, _) = ScenarioFrameTests.BuildScenario((new AlbeDor.Model.Entities.Playing.Effects.StaticColor { Id = 10 }, 0));
+        scenarios.AddObjects(scenario);
+        var folder = TestFolders.NewFolder();
+        var fileName = Path.Combine(folder, "Bridge.cxp");
+
+        ExporterOf(scenarios).ExportCurrentProject(new ExportProjectArgument { Filename = fileName, Scenarios = [new ScenarioExportItem { ScenarioName = scenario.Name }] });
+        ZipFile.ExtractToDirectory(fileName, Path.Combine(folder, "Bridge"));
+
+        Assert.Equal(scenario.Name, Assert.Single(AlbeDorProject.Load(Path.Combine(folder, "Bridge", "content.json")).Scenarios).Name);
+    }
+
+    /// <summary>
+    /// An exporter over an empty scene, addressing and project. The scene's engine is left
+    /// uninitialized, as a real one needs Direct3D 11 and the export draws nothing.
+    /// </summary>
+    private static ProjectExporter ExporterOf(ScenarioManager scenarios)
+    {
+        var scene = new SceneManager((Engine)RuntimeHelpers.GetUninitializedObject(typeof(Engine)), null, ServiceDouble.Create<ISettingsService>());
+        return new ProjectExporter(Answering.Create<IProjectManager>(new Project()), new RasterManager(new VersionControlManager()),
+            Answering.Create<ILogicalTreeService>(scene), Answering.Create<IAddressingManager>(), scenarios);
+    }
+}
+
+/// <summary>
+/// A service answering each call with the first given value of the asked type, an empty
+/// collection where a collection is asked, and defaults otherwise.
+/// </summary>
+public class Answering : DispatchProxy
+{
+    private object[] _answers = [];
+
+    public static T Create<T>(params object[] answers)
+    {
+        var service = Create<T, Answering>();
+        ((Answering)(object)service!)._answers = answers;
+        return service;
+    }
+
+    protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+    {
+        var type = targetMethod!.ReturnType;
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IReadOnlyCollection<>))
+        {
+            return Array.CreateInstance(type.GetGenericArguments()[0], 0);
+        }
+        return _answers.FirstOrDefault(type.IsInstanceOfType)
+            ?? (type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
     }
 }
