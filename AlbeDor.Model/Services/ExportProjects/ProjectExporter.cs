@@ -611,8 +611,8 @@ public class ProjectExporter : IProjectExporter
         // scenariosForExport and can differ between runs.
         Parallel.ForEach(scenariosForExport, cadScenario =>
         {
-            // Any failure in one scenario, including cancellation, is swallowed here, so that
-            // scenario is left out and the others still export.
+            // A failure in one scenario, including cancellation, is passed on, so it ends the loop
+            // and reaches ExportCurrentProject as an AggregateException, and the export fails.
             try
             {
                 AlbeDor.Model.Entities.Playing.Scenario? scenario = _scenarioManager.GetPrimitives<AlbeDor.Model.Entities.Playing.Scenario>(
@@ -656,7 +656,7 @@ public class ProjectExporter : IProjectExporter
             }
             catch (Exception)
             {
-
+                throw;
             }
         });
 

@@ -74,6 +74,23 @@ public class ProjectExporterTests
         Assert.Equal(scenario.Name, Assert.Single(AlbeDorProject.Load(Path.Combine(folder, "Bridge", "content.json")).Scenarios).Name);
     }
 
+    [Fact]
+    public void ExportCurrentProject_ScenarioThatCannotBeWritten_FailsTheExport()
+    {
+        var scenarios = new ScenarioManager(new VersionControlManager(), null);
+        var scenario = scenarios.CreateDefaultScenario();
+        scenario.Name = "Day/Night";
+        scenarios.AddObjects(scenario);
+        var argument = new ExportProjectArgument
+        {
+            Filename = Path.Combine(TestFolders.NewFolder(), "Bridge.cxp"),
+            Scenarios = [new ScenarioExportItem { ScenarioName = "Day/Night", ExportAsDmxStream = true }],
+        };
+
+        Assert.Throws<OperationCanceledException>(() => ExporterOf(scenarios).ExportCurrentProject(argument));
+        Assert.False(File.Exists(argument.Filename));
+    }
+
     /// <summary>
     /// An exporter over an empty scene, addressing and project. The scene's engine is left
     /// uninitialized, as a real one needs Direct3D 11 and the export draws nothing.
