@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using AlbeDor.CommonEntities.Interfaces;
 using AlbeDor.Core.Services.VersionControlEx;
@@ -98,34 +97,7 @@ public class ProjectExporterTests
     private static ProjectExporter ExporterOf(ScenarioManager scenarios)
     {
         var scene = new SceneManager((Engine)RuntimeHelpers.GetUninitializedObject(typeof(Engine)), null, ServiceDouble.Create<ISettingsService>());
-        return new ProjectExporter(Answering.Create<IProjectManager>(new Project()), new RasterManager(new VersionControlManager()),
-            Answering.Create<ILogicalTreeService>(scene), Answering.Create<IAddressingManager>(), scenarios);
-    }
-}
-
-/// <summary>
-/// A service answering each call with the first given value of the asked type, an empty
-/// collection where a collection is asked, and defaults otherwise.
-/// </summary>
-public class Answering : DispatchProxy
-{
-    private object[] _answers = [];
-
-    public static T Create<T>(params object[] answers)
-    {
-        var service = Create<T, Answering>();
-        ((Answering)(object)service!)._answers = answers;
-        return service;
-    }
-
-    protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
-    {
-        var type = targetMethod!.ReturnType;
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IReadOnlyCollection<>))
-        {
-            return Array.CreateInstance(type.GetGenericArguments()[0], 0);
-        }
-        return _answers.FirstOrDefault(type.IsInstanceOfType)
-            ?? (type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
+        return new ProjectExporter(ServiceDouble.Create<IProjectManager>(new Project()), new RasterManager(new VersionControlManager()),
+            ServiceDouble.Create<ILogicalTreeService>(scene), ServiceDouble.Create<IAddressingManager>(), scenarios);
     }
 }

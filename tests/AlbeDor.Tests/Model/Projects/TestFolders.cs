@@ -31,15 +31,23 @@ internal static class TestFolders
 }
 
 /// <summary>
-/// A service the model asks for but the test does not use, answering with defaults; as the project
-/// manager it records whether the project was marked changed. (The real ProjectManager and logical
-/// tree need the scene manager, whose engine needs a Direct3D 11 device.)
+/// A service the model asks for but the test does not use, answering each call with the first
+/// given value of the asked type, an empty collection where a collection is asked, and defaults
+/// otherwise; as the project manager it records whether the project was marked changed. (The real
+/// ProjectManager and logical tree need the scene manager, whose engine needs a Direct3D 11 device.)
 /// </summary>
 public class ServiceDouble : DispatchProxy
 {
+    private object[] _answers = [];
+
     public bool IsProjectChanged { get; private set; }
 
-    public static T Create<T>() => DispatchProxy.Create<T, ServiceDouble>();
+    public static T Create<T>(params object[] answers)
+    {
+        var service = DispatchProxy.Create<T, ServiceDouble>();
+        ((ServiceDouble)(object)service!)._answers = answers;
+        return service;
+    }
 
     protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
     {
@@ -47,8 +55,12 @@ public class ServiceDouble : DispatchProxy
         {
             IsProjectChanged = (bool)args![0]!;
         }
-        return targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void)
-            ? Activator.CreateInstance(targetMethod.ReturnType)
-            : null;
+        var type = targetMethod.ReturnType;
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IReadOnlyCollection<>))
+        {
+            return Array.CreateInstance(type.GetGenericArguments()[0], 0);
+        }
+        return _answers.FirstOrDefault(type.IsInstanceOfType)
+            ?? (type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
     }
 }
